@@ -1,0 +1,24 @@
+using System.Windows.Documents;
+using AvailabilityLineViewModel = Fenvato.Smartpoint.Plugins.AirAvailability.Module.Highlighting.ViewModels.AvailabilityLineViewModel;
+
+namespace Fenvato.Smartpoint.Plugins.AirAvailability.Module.Highlighting.Views
+{
+    /// <summary>
+    /// Interaction logic for AvailabilityLine.xaml
+    /// </summary>
+    public partial class AvailabilityLine : Span
+    {
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="AvailabilityLine" /> class
+        /// </summary>
+        public AvailabilityLine()
+        {
+            // Loads the XAML root Span, which declares no content of its own; content is added by
+            // code that uses this view.
+            InitializeComponent();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows;
+using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.CustomControls;
+using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels;
+
+namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Views.Group
+{
+    public partial class SnapshotView : GroupViewBase
+    {
+        /// <summary>
+        /// Loads the XAML, which declares only the GroupViewBase root.
+        /// </summary>
+        public SnapshotView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

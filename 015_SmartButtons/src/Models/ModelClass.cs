@@ -1,0 +1,9 @@
+namespace SmartButtons.Models
+{
+    /// <summary>
+    /// Internal type with no members.
+    /// </summary>
+    class ModelClass
+    {
+    }
+}

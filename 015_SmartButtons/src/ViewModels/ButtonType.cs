@@ -1,0 +1,7 @@
+namespace SmartButtons.ViewModels
+{
+    /// <summary>
+    /// Button ownership scope.
+    /// </summary>
+    public enum ButtonType { personal, office };
+}

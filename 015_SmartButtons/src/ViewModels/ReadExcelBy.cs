@@ -1,0 +1,7 @@
+namespace SmartButtons.ViewModels
+{
+    /// <summary>
+    /// How Excel data is read.
+    /// </summary>
+    public enum ReadExcelBy { Row, Column, Cell }
+}

@@ -1,0 +1,40 @@
+namespace Fenvato.Smartpoint.Plugins.ClientProfileManager.Properties {
+    
+    
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "16.10.0.0")]
+    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
+        
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+        
+        public static Settings Default {
+            get {
+                return defaultInstance;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("#CPM")]
+        public string ClientProfileMoveCommand {
+            get {
+                return ((string)(this["ClientProfileMoveCommand"]));
+            }
+            set {
+                this["ClientProfileMoveCommand"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("#CI")]
+        public string RedisplayUTTCommand {
+            get {
+                return ((string)(this["RedisplayUTTCommand"]));
+            }
+            set {
+                this["RedisplayUTTCommand"] = value;
+            }
+        }
+    }
+}
