@@ -1,0 +1,103 @@
+// The start for the plug-ins: it does the host application's part and no more. It loads the plug-in
+// assemblies, creates and starts each plug-in, raises the host's events, then passes terminal entries
+// through the host's pre-send event and prints what reached the terminal and the host.
+//
+// usage: mono PluginHost.exe <plug-in folder or .dll>... [--entries FILE] [--responses FILE]
+//        (entries are read from stdin when no file is given; one entry per line)
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Autofac;
+using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.StandIn;
+using Fenvato.SmartpointPro.Business.Interfaces;
+using Fenvato.SmartpointPro.Business.Services;
+using Fenvato.SmartpointPro.Container;
+
+namespace PluginHost
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            var paths = new List<string>();
+            string entriesFile = null;
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--entries") entriesFile = args[++i];
+                else if (args[i] == "--responses") HostTerminal.LoadResponses(args[++i]);
+                else paths.Add(args[i]);
+            }
+
+            var dlls = paths.SelectMany(p => Directory.Exists(p) ? Directory.GetFiles(p, "*.dll") : new[] { p }).Select(Path.GetFullPath).ToList();
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+            {
+                string name = new AssemblyName(e.Name).Name + ".dll";
+                string found = dlls.Select(d => Path.Combine(Path.GetDirectoryName(d), name)).FirstOrDefault(File.Exists);
+                return found == null ? null : Assembly.LoadFrom(found);
+            };
+            var assemblies = new List<Assembly>();
+            foreach (string dll in dlls)
+            {
+                try
+                {
+                    Assembly assembly = Assembly.LoadFrom(dll);
+                    assembly.GetTypes();
+                    assemblies.Add(assembly);
+                }
+                catch (Exception)
+                {
+                    // Libraries whose types cannot all load here (WPF, Windows-only) hold no plug-in we can start.
+                }
+            }
+
+            foreach (var plugin in StandInHost.LoadPlugins(assemblies, (type, error) =>
+                Console.WriteLine($"plug-in {type.FullName} did not start: {error.GetType().Name}: {error.Message}" +
+                    (error is FileNotFoundException || error is TypeLoadException ? " (it needs WPF, which does not run here)" : ""))))
+            {
+                Console.WriteLine($"plug-in {plugin.GetType().FullName} loaded and executed");
+            }
+            if (!assemblies.Any(a => a.GetName().Name == "Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation"))
+            {
+                // Part 008's plug-in registers the host's PnrAssist core service; without it, register it as 008 does.
+                PnrAssistContainer.Builder.RegisterType<PnrAssistCoreService>().As<IPnrAssistCoreService>().SingleInstance().PropertiesAutowired(PropertyWiringOptions.AllowCircularDependencies);
+                Console.WriteLine("host: part 008 not loaded; its PnrAssistCoreService registration is made as 008 makes it");
+            }
+            StandInHost.Start();
+            Console.WriteLine("host: plug-ins loaded, Smartpoint ready");
+            if (PnrAssistContainer.IsInitialized && PnrAssistContainer.Instance.TryResolve(out IPnrAssistCoreService pnrAssist))
+            {
+                Console.WriteLine($"host: PnrAssist product authorized: {(pnrAssist.IsAuthorizedPNRAssit ? "yes" : "no (entitlements answer not authorized here, so PnrAssist rules do not apply)")}");
+            }
+            Flush();
+
+            TextReader input = entriesFile != null ? new StreamReader(entriesFile) : Console.In;
+            string entry;
+            while ((entry = input.ReadLine()) != null)
+            {
+                if (entry.Trim().Length == 0) continue;
+                var result = StandInHost.Enter(entry);
+                Console.WriteLine($"entry {entry}: " + (result.Handled || string.IsNullOrEmpty(result.TerminalEntry)
+                    ? "handled by a plug-in" : "passed to the host"));
+                Flush();
+            }
+            return 0;
+        }
+
+        private static int sentShown, outputShown, commandsShown, failuresShown;
+
+        private static void Flush()
+        {
+            foreach (string sent in HostTerminal.SentEntries.Skip(sentShown)) Console.WriteLine($"  sent to host: {sent}");
+            foreach (string line in HostTerminal.Output.Skip(outputShown).Where(l => l.Length > 0)) Console.WriteLine($"  terminal: {line}");
+            foreach (string command in CoreHelper.Instance.InvokedCommands.Skip(commandsShown)) Console.WriteLine($"  plug-in command invoked: {command}");
+            foreach (string failure in StandInHost.Failures.Skip(failuresShown)) Console.WriteLine($"  plug-in handler failed: {failure}");
+            failuresShown = StandInHost.Failures.Count;
+            sentShown = HostTerminal.SentEntries.Count;
+            outputShown = HostTerminal.Output.Count;
+            commandsShown = CoreHelper.Instance.InvokedCommands.Count;
+        }
+    }
+}

@@ -1,0 +1,51 @@
+// Stand-in for the host's core helper: the host's events, raised by the host (example or test), and the
+// dispatch of plug-in commands to the [PluginInvokedMethod] methods of the loaded plug-ins.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.StandIn;
+
+namespace Fenvato.Smartpoint.Helpers.Core
+{
+    public class CoreHelperEventArgs : EventArgs
+    {
+    }
+
+    public class CoreHelper
+    {
+        public static CoreHelper Instance { get; internal set; } = new CoreHelper();
+
+        public event EventHandler<CoreHelperEventArgs> OnPluginsLoaded;
+
+        public event EventHandler<CoreHelperEventArgs> OnSmartpointReady;
+
+        /// <summary>The plug-ins the host loaded, in load order.</summary>
+        public List<HostPlugin> Plugins { get; } = new List<HostPlugin>();
+
+        /// <summary>Every plug-in command invoked, in order.</summary>
+        public List<string> InvokedCommands { get; } = new List<string>();
+
+        public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
+
+        public void RaiseSmartpointReady() => StandInHost.Raise(OnSmartpointReady, this, new CoreHelperEventArgs());
+
+        public Dictionary<string, object> InvokePluginCommand(string command, Dictionary<string, object> parameters = null, IPlugin sender = null)
+        {
+            InvokedCommands.Add(command);
+            foreach (HostPlugin plugin in Plugins.ToList())
+            {
+                foreach (MethodInfo method in plugin.GetType().GetMethods())
+                {
+                    var attribute = method.GetCustomAttribute<PluginInvokedMethodAttribute>();
+                    if (attribute != null && string.Equals(attribute.Command, command, StringComparison.OrdinalIgnoreCase))
+                    {
+                        return method.Invoke(plugin, new object[] { sender, parameters }) as Dictionary<string, object>;
+                    }
+                }
+            }
+            return null;
+        }
+    }
+}

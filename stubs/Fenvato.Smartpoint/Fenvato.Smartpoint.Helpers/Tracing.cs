@@ -1,0 +1,13 @@
+// Stand-in for the host's trace log: writes to standard error.
+using System;
+
+namespace Fenvato.Smartpoint.Helpers
+{
+    public static class Tracing
+    {
+        public static void LogError(Exception exception, string message)
+        {
+            Console.Error.WriteLine($"ERROR {message}: {exception?.Message}");
+        }
+    }
+}

@@ -1,0 +1,99 @@
+// Stand-in for the host application's own part: it holds the host's services, loads the plug-ins the way
+// the host does and passes terminal entries through the host's pre-send event to the terminal.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.SmartpointPro.Business.Services;
+using Fenvato.SmartpointPro.Container;
+using Fenvato.SmartpointPro.Framework.Services;
+
+namespace Fenvato.Smartpoint.StandIn
+{
+    public static class StandInHost
+    {
+        public static SmartpointCoreService CoreService { get; private set; } = new SmartpointCoreService();
+
+        public static EntriesBlockerService EntriesBlockerService { get; private set; } = new EntriesBlockerService();
+
+        /// <summary>Plug-in handlers of host events that threw (a plug-in that needs WPF fails here), as the host logs them.</summary>
+        public static List<string> Failures { get; } = new List<string>();
+
+        /// <summary>Calls each handler on its own, as the host does, so that one failing plug-in does not stop the others.</summary>
+        public static void Raise<T>(EventHandler<T> handlers, object sender, T args)
+        {
+            foreach (EventHandler<T> handler in handlers?.GetInvocationList() ?? new Delegate[0])
+            {
+                try
+                {
+                    handler(sender, args);
+                }
+                catch (Exception error)
+                {
+                    Failures.Add($"{handler.Method.DeclaringType?.FullName}.{handler.Method.Name}: {error.GetType().Name}: {error.Message}" +
+                        (error is System.IO.FileNotFoundException ? " (it needs WPF, which does not run here)" : ""));
+                }
+            }
+        }
+
+        /// <summary>A new host session: fresh services, events, container and terminal.</summary>
+        public static void Reset()
+        {
+            CoreService = new SmartpointCoreService();
+            EntriesBlockerService = new EntriesBlockerService();
+            CoreHelper.Instance = new CoreHelper();
+            HostTerminal.Clear();
+            Failures.Clear();
+            PnrAssistContainer.Reset();
+        }
+
+        /// <summary>
+        /// Creates each [SmartPointPlugin] HostPlugin class of the assemblies and calls Execute(). A plug-in that
+        /// fails to start is reported through <paramref name="failed"/> and the others go on.
+        /// </summary>
+        public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
+        {
+            var loaded = new List<HostPlugin>();
+            foreach (Type type in assemblies.SelectMany(a => a.GetTypes()))
+            {
+                if (!typeof(HostPlugin).IsAssignableFrom(type) || type.IsAbstract || type.GetCustomAttribute<SmartPointPluginAttribute>() == null)
+                {
+                    continue;
+                }
+                try
+                {
+                    var plugin = (HostPlugin)Activator.CreateInstance(type);
+                    plugin.Execute();
+                    CoreHelper.Instance.Plugins.Add(plugin);
+                    loaded.Add(plugin);
+                }
+                catch (Exception error)
+                {
+                    failed?.Invoke(type, error is TargetInvocationException && error.InnerException != null ? error.InnerException : error);
+                }
+            }
+            return loaded;
+        }
+
+        /// <summary>The host has loaded every plug-in and its window is ready.</summary>
+        public static void Start()
+        {
+            CoreHelper.Instance.RaisePluginsLoaded();
+            CoreHelper.Instance.RaiseSmartpointReady();
+        }
+
+        /// <summary>An agent's entry: the pre-send event first; where no plug-in handled it, it goes to the host.</summary>
+        public static TerminalEventArgs Enter(string entry)
+        {
+            var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = new TEControl() };
+            CoreService.RaiseTerminalPreSend(args);
+            if (!args.Handled && !string.IsNullOrEmpty(args.TerminalEntry))
+            {
+                HostTerminal.Output.Add(HostTerminal.Send(args.TerminalEntry));
+            }
+            return args;
+        }
+    }
+}

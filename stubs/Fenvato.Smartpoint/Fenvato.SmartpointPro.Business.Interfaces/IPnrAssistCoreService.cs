@@ -1,0 +1,13 @@
+// Stand-in for the host's PnrAssist core service contract.
+using System;
+using Fenvato.SmartpointPro.Utils.Events;
+
+namespace Fenvato.SmartpointPro.Business.Interfaces
+{
+    public interface IPnrAssistCoreService
+    {
+        bool IsAuthorizedPNRAssit { get; }
+
+        event EventHandler<TenantChangedEventArgs> OnTenantChanged;
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for the host's Smartpoint core service: raises the host's terminal events and writes into the
+// stand-in terminal.
+using System;
+using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.StandIn;
+using Fenvato.SmartpointPro.Framework.Interfaces;
+using Fenvato.SmartpointPro.Utils;
+
+namespace Fenvato.SmartpointPro.Framework.Services
+{
+    public class SmartpointCoreService : ISmartpointCoreService
+    {
+        public event EventHandler<TerminalEventArgs> OnTerminalPreSend;
+
+        public event EventHandler<EntriesBlockerStatusChangedEventArgs> OnEntriesBlockerStatusChanged;
+
+        public void SetMessageInCurrentTerminal(string message) => HostTerminal.Output.Add(message);
+
+        public void RaiseTerminalPreSend(TerminalEventArgs args) => StandInHost.Raise(OnTerminalPreSend, this, args);
+
+        public void RaiseEntriesBlockerStatusChanged(bool isEnabled) =>
+            StandInHost.Raise(OnEntriesBlockerStatusChanged, this, new EntriesBlockerStatusChangedEventArgs { IsEnabled = isEnabled });
+    }
+}

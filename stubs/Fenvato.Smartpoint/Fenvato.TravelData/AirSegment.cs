@@ -1,0 +1,7 @@
+// Stand-in for the host's air segment model.
+namespace Fenvato.TravelData
+{
+    public class AirSegment
+    {
+    }
+}
