@@ -12,6 +12,12 @@ namespace SmartButtonsCommon
         NotSelected = 0,
         DeepLink = 1,
         SecurityKey = 2,
-        FenvatoStandardScript = 3
+        ShareKey = SecurityKey,
+        FenvatoStandardScript = 3,
+
+        /// <summary>
+        /// Sent by name as the share key of scripts shared with everyone (shareKey=Shared).
+        /// </summary>
+        Shared = 4
     }
 }

@@ -13,8 +13,8 @@ using SmartButtons.Classes;
 using SmartButtons.Controls;
 using SmartButtons.View;
 using SmartButtons.ViewModels;
-using SmartButtonsCommon.Classes;
 using Fenvato.MvvmHelper;
+using RelayCommand = SmartButtons.Classes.RelayCommand;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.Helpers.Core;
@@ -52,6 +52,9 @@ namespace SmartButtons {
     public static string PluginFilePath;
 
     public static string OrdinalConfigFilepath { get; set; }
+
+    /// <summary>Where the latest-version information is read when the settings name no place (setting LatestVersionUrl).</summary>
+    public static string DefaultLatestVersionUrl => Properties.Settings.Default.LatestVersionUrl;
 
     public static string CurrentPcc => UIHelper.Instance.CurrentTEControl.Connection.CommunicationFactory.GetCurrentPcc();
 
@@ -170,7 +173,7 @@ namespace SmartButtons {
               .Root?.Attribute("version");
 
             if (attrSmartpointVersion != null) {
-              Version.TryParse(attrSmartpointVersion.Value, out Version versionSmartpointFile);
+              System.Version.TryParse(attrSmartpointVersion.Value, out Version versionSmartpointFile);
 
               if (File.Exists(PossibleXmlElementsFilePath)) {
                 XAttribute attrCurrentSmartpointInstalled = XDocument
@@ -182,7 +185,7 @@ namespace SmartButtons {
                   fiP.CopyTo(PossibleXmlElementsFilePath, true);
                 }
                 else {
-                  Version.TryParse(attrCurrentSmartpointInstalled.Value,
+                  System.Version.TryParse(attrCurrentSmartpointInstalled.Value,
                     out Version versionCurrentSmartpointFileInstalled);
 
                   // Replaces only when the install copy is strictly newer. Missing components rank

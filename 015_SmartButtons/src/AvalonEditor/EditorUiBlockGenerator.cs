@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Xml;
 using ICSharpCode.AvalonEdit.Rendering;
-using ICSharpCode.AvalonEdit.Utils;
 using SmartButtons.Classes;
 using SmartButtons.Controls;
 using SmartButtons.Controls.MagicButtonsDialogs;

@@ -241,7 +241,7 @@ namespace SmartButtons.Classes
                     // working-area height is divided by the DPI scale and multiplied by the 0.85
                     // ratio. Each error line then takes ValidationLineHeight + 1 pixels. For
                     // example, 1080 / 1.5 * 0.85 = 612, and 3 errors leave 612 - 51 = 561.
-                    var scrSizeInPixels = h / PresentationSource.FromVisual(UIHelper.Instance.CurrentTEControl)
+                    var scrSizeInPixels = h / PresentationSource.FromVisual(UIHelper.Instance.CurrentTEControl.TerminalRTB)
                         ?.CompositionTarget?.TransformToDevice.M11 * resolutionRatio;
                     // Without a presentation source the DPI factor is null, so 60% of the raw
                     // working-area height is used instead.
@@ -550,7 +550,7 @@ namespace SmartButtons.Classes
         /// </summary>
         private static Rect GetWindowSizeWithDpiScale(Rectangle currentScreen)
         {
-            var dpi = PresentationSource.FromVisual(UIHelper.Instance.CurrentTEControl)?.CompositionTarget
+            var dpi = PresentationSource.FromVisual(UIHelper.Instance.CurrentTEControl.TerminalRTB)?.CompositionTarget
                 ?.TransformToDevice.M11;
             double h = currentScreen.Height;
             double w = currentScreen.Width;

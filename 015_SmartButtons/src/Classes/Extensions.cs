@@ -17,6 +17,7 @@ namespace SmartButtons.Classes
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
     using Fenvato.Smartpoint;
+    using Fenvato.Smartpoint.Common;
     using Fenvato.Smartpoint.Controls;
     using Fenvato.Smartpoint.Helpers.Core;
     using Fenvato.Smartpoint.Helpers.PNR;

@@ -33,6 +33,9 @@ namespace SmartButtons.Classes
         private const string SharedScriptsFileName = "SharedScripts.json";
         internal List<ShareScriptModel> SharedScripts = new List<ShareScriptModel>();
 
+        /// <summary>The share API used when the settings name none (setting AzureFunctionBaseUrl).</summary>
+        internal static string DefaultAzureFunctionBaseUrl => Properties.Settings.Default.AzureFunctionBaseUrl;
+
         public ShareImportFactory(ButtonsVm buttonsVm)
         {
             _buttonsVm = buttonsVm;

@@ -7,6 +7,7 @@ using ICSharpCode.AvalonEdit.CodeCompletion;
 using ICSharpCode.AvalonEdit.Highlighting;
 using ICSharpCode.AvalonEdit.Indentation;
 using SmartButtons.Classes;
+using SmartButtons.Models;
 using SmartButtons.ViewModels;
 
 namespace SmartButtons.Controls

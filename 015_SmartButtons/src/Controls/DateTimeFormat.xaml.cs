@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using SmartButtons.Classes;
 using Fenvato.MvvmHelper;
+using RelayCommand = SmartButtons.Classes.RelayCommand;
 using Fenvato.Smartpoint.Helpers.UI;
 
 namespace SmartButtons.Controls

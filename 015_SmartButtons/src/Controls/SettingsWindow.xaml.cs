@@ -18,6 +18,7 @@ using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.UI;
 using SmartButtons.Classes;
+using SmartButtons.Models;
 using SmartButtons.Telemetry;
 using SmartButtons.ViewModels;
 using SmartButtonsCommon;

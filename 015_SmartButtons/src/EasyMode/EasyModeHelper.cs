@@ -1,9 +1,6 @@
 using Newtonsoft.Json;
 using SmartButtons.Classes;
-using SmartButtons.Commands;
-using SmartButtons.Configs;
 using SmartButtons.Controls;
-using SmartButtons.Helpers;
 using SmartButtons.Models;
 using SmartButtons.ViewModels;
 using SmartButtonsCommon;

@@ -8,6 +8,9 @@ using System.Xml.Linq;
 
 namespace SmartButtons.Models
 {
+    /// <summary>Puts the button's variable values into a text (see Helper.InsertVariableToString).</summary>
+    public delegate string InsertVariableDelegate(string input, bool decrypt = true, bool changeToUpper = false, bool canUseOnlyPrecalculateVariables = true);
+
     /// <summary>
     /// Settings for one button. The ConfigElements setter builds the root XML from these
     /// properties, so set them before assigning it.
@@ -55,7 +58,7 @@ namespace SmartButtons.Models
 		
 		public Dictionary<string,string> VariableVsdValue { get; set; }
 
-        public Func<string, bool, bool,string> InsertVariableFunct { get; internal set; }
+        public InsertVariableDelegate InsertVariableFunct { get; internal set; }
 
         public Grid DialogGrid { get; set; }
 

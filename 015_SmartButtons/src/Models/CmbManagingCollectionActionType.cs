@@ -29,5 +29,7 @@ namespace SmartButtons.Models
         Sum = 6,
         [Description("Average of numbers")]
         Average = 7,
+        [Description("Return all elements")]
+        ReturnAll = 8,
     }
 }

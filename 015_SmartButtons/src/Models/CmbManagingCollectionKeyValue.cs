@@ -9,9 +9,12 @@ namespace SmartButtons.Models
     {
         [Description("Value/Key")]
         ValueKey =0,
+        Element = ValueKey,
         [Description("Value")]
         Value=1,
         [Description("Key")]
-        Key=2
+        Key=2,
+        [Description("None")]
+        None=3
     }
 }

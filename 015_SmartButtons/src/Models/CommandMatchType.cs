@@ -8,6 +8,7 @@ namespace SmartButtons.Models
     public enum CommandMatchType
     {
         Equal,
+        Matches = Equal,
         [Description("Starts with")]
         StartsWith,
         [Description("Ends with")]

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Xml.Linq;
+using SmartButtons.ViewModels;
 
 namespace SmartButtons.Models
 {

@@ -6,6 +6,9 @@ namespace SmartButtons.Models
     public enum ControlType
     {
         Exit,
-        BookingFileBrowser
+        BookingFileBrowser,
+        ApiCall, ArithmeticalOperation, BenchmarkPerPax, CheckComboBox, CheckListBox, ComboBox, ConditionalAction, DatePicker, DateTime,
+        FileOperation, ForEach, GetString, JsSnippet, ManageCollection, QuestionsBlock, ReadFromExcel, RunCommand, RunExe, RunOtherButton,
+        SetString, SetStringBlock, ShowMessage, Snippet, SnippetClass, SnippetMethod, StringOperation, TextBlock, TextBox, Variable, VariableMatch, br
     }
 }

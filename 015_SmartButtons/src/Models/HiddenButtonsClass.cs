@@ -1,4 +1,5 @@
 using SmartButtons.Classes;
+using SmartButtons.ViewModels;
 
 namespace SmartButtons.Models
 {

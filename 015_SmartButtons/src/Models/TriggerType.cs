@@ -9,6 +9,7 @@ namespace SmartButtons.Models
     {
         [Description("-SELECT-")]
         Select,
+        NotSet = Select,
 
         [Description("Terminal command")]
         TerminalCommand,

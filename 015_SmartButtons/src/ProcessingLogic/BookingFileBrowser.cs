@@ -29,7 +29,7 @@ namespace SmartButtons.ProcessingLogic
         private const string CollectionItemByIndexPattern = @"^(\w*)\[(\d+)\](?:\.(.+))?$";
 
         private readonly SmartButtons.Models.ButtonConfig _config;
-        private readonly SmartButtons.ViewModels.ConfigContainer _configContainer;
+        private readonly SmartButtons.Models.ConfigContainer _configContainer;
         private readonly BookingFile _bookingFile;
 
         public BookingFileBrowser()
@@ -40,7 +40,7 @@ namespace SmartButtons.ProcessingLogic
         /// The booking is passed by ref so that a fetched file is handed back and reused by later
         /// steps.
         /// </summary>
-        public BookingFileBrowser(SmartButtons.Models.ButtonConfig config, SmartButtons.ViewModels.ConfigContainer configContainer, ref BookingFile bookingFile)
+        public BookingFileBrowser(SmartButtons.Models.ButtonConfig config, SmartButtons.Models.ConfigContainer configContainer, ref BookingFile bookingFile)
         {
             _config = config;
             _configContainer = configContainer;

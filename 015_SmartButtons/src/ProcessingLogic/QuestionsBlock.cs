@@ -140,7 +140,7 @@ namespace SmartButtons.ProcessingLogic
                     switch (question.Name.LocalName)
                     {
                         case "TextBox":
-                            var textBoxContainer = ReadXmlUIElements.ReadTextBoxXml(question, -1, _buttonConfig, fromDesignerMode: true);
+                            var textBoxContainer = ReadXmlUIElements.ReadTextBoxXml(question, -1, _buttonConfig, customGui: true);
                             // Controls that no condition refers to get no handler, so changing
                             // them never triggers a re-evaluation.
                             AttachControlToEvent((IControlBehaviorChanged)textBoxContainer.UIControl);
@@ -148,13 +148,13 @@ namespace SmartButtons.ProcessingLogic
                             break;
 
                         case "ComboBox":
-                            var comboBoxContainer = ReadXmlUIElements.ReadComboBoxXml(question, -1, _buttonConfig, fromDesignerMode: true);
+                            var comboBoxContainer = ReadXmlUIElements.ReadComboBoxXml(question, -1, _buttonConfig, customGui: true);
                             AttachControlToEvent((IControlBehaviorChanged)comboBoxContainer.UIControl);
                             uiElements.Add(comboBoxContainer);
                             break;
 
                         case "DatePicker":
-                            var datePickerContainer = ReadXmlUIElements.ReadDatePickerXml(question, -1, _buttonConfig, fromDesignerMode: true);
+                            var datePickerContainer = ReadXmlUIElements.ReadDatePickerXml(question, -1, _buttonConfig, customGui: true);
                             // Behaviour rules target the inner date picker control, not the
                             // DatePickerCollection wrapper.
                             AttachControlToEvent((IControlBehaviorChanged)(datePickerContainer.UIControl as DatePickerCollection)?.DatePickerControl);
@@ -178,13 +178,13 @@ namespace SmartButtons.ProcessingLogic
                             break;
 
                         case "CheckListBox":
-                            var checkListBoxContainer = ReadXmlUIElements.ReadCheckListBoxXml(question, -1, _buttonConfig, fromDesignerMode: true);
+                            var checkListBoxContainer = ReadXmlUIElements.ReadCheckListBoxXml(question, -1, _buttonConfig, customGui: true);
                             AttachControlToEvent((IControlBehaviorChanged)checkListBoxContainer.UIControl);
                             uiElements.Add(checkListBoxContainer);
                             break;
 
                         case "TextBlock":
-                            var textBlockContainer = ReadXmlUIElements.ReadTextBlockXml(question, -1, _buttonConfig, fromDesignerMode: true);
+                            var textBlockContainer = ReadXmlUIElements.ReadTextBlockXml(question, -1, _buttonConfig, customGui: true);
                             if (textBlockContainer != null)
                                 uiElements.Add(textBlockContainer);
                             break;
@@ -458,12 +458,10 @@ namespace SmartButtons.ProcessingLogic
                                 IsForEachBody = _buttonConfig.IsForEachBody,
                                 ParrentType = _configContainer.Type,
                                 ConfigElements = configElements,
-                                EasyMode = false,
-                                BaseRunner = _buttonConfig,
-                                UserInterfaceMode = _buttonConfig.UserInterfaceMode
+                                EasyMode = false
                             };
 
-                            _buttonsVm.RunSmartButton(runnerNested, ExecuteOpenDetailsIf: false, saveRecentButtons: true);
+                            _buttonsVm.RunSmartButton(runnerNested);
                         }
                     }
                 }
@@ -493,9 +491,6 @@ namespace SmartButtons.ProcessingLogic
                             return;
                         }
 
-                        runner.BaseRunner = _buttonConfig;
-                        runner.ExecuteReadOut = false;
-                        runner.UserInterfaceMode = _buttonConfig.UserInterfaceMode;
 
                         _buttonsVm.RunSmartButton(runner);
 

@@ -20,16 +20,16 @@ namespace SmartButtons.ProcessingLogic
     internal class RunCommand
     {
         private readonly SmartButtons.Models.ButtonConfig _buttonConfig;
-        private readonly SmartButtons.ViewModels.ConfigContainer _configContainer;
+        private readonly SmartButtons.Models.ConfigContainer _configContainer;
         private SessionedCommunicationFactory _galConnection;
 
-        public RunCommand(SmartButtons.Models.ButtonConfig buttonConfig, SmartButtons.ViewModels.ConfigContainer configContainer)
+        public RunCommand(SmartButtons.Models.ButtonConfig buttonConfig, SmartButtons.Models.ConfigContainer configContainer)
         {
             _buttonConfig = buttonConfig;
             _configContainer = configContainer;
         }
 
-        internal bool ProcessRunCommand(List<SmartButtons.ViewModels.ConfigContainer> allConfigElements, out ReadOnlyCollection<string> allLinesFromTeControl)
+        internal bool ProcessRunCommand(List<SmartButtons.Models.ConfigContainer> allConfigElements, out ReadOnlyCollection<string> allLinesFromTeControl)
         {
             allLinesFromTeControl = null;
             bool isInFlexWindow = SmartButtons.Classes.Helper.IsSmartPointFlexStyle();

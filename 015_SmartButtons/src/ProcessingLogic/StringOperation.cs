@@ -15,9 +15,9 @@ namespace SmartButtons.ProcessingLogic
     internal class StringOperation
     {
         private readonly SmartButtons.Models.ButtonConfig _buttonConfig;
-        private readonly SmartButtons.ViewModels.ConfigContainer _configContainer;
+        private readonly SmartButtons.Models.ConfigContainer _configContainer;
 
-        public StringOperation(SmartButtons.Models.ButtonConfig buttonConfig, SmartButtons.ViewModels.ConfigContainer configContainer)
+        public StringOperation(SmartButtons.Models.ButtonConfig buttonConfig, SmartButtons.Models.ConfigContainer configContainer)
         {
             _buttonConfig = buttonConfig;
             _configContainer = configContainer;

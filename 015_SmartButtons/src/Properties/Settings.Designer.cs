@@ -48,5 +48,23 @@ namespace SmartButtons.Properties {
                 return ((bool)(this["EnableTelemetry"]));
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost:7071/SmartButtons/LatestVersion.json")]
+        public string LatestVersionUrl {
+            get {
+                return ((string)(this["LatestVersionUrl"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://localhost:7071/")]
+        public string AzureFunctionBaseUrl {
+            get {
+                return ((string)(this["AzureFunctionBaseUrl"]));
+            }
+        }
     }
 }

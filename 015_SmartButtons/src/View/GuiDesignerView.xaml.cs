@@ -17,6 +17,7 @@ using SmartButtons.Controls;
 using SmartButtons.Controls.MagicButtonsDialogs;
 using SmartButtons.Models;
 using SmartButtons.Models.DynamicWindow;
+using DynamicWindow = SmartButtons.Models.DynamicWindow;
 using SmartButtons.ViewModels;
 using Telerik.Windows.Controls;
 using Fenvato.Smartpoint.Common;
@@ -181,7 +182,7 @@ public partial class GuiDesignerView
         var height = double.IsNaN(CanvasSv.Height) ? CanvasSv.ActualHeight : CanvasSv.Height;
         var canvasRect = new Rect(new Point(0, 0), new Size(width, height));
 
-        var childrenRect = (from UIElement a in uiElements
+        var childrenRect = (from FrameworkElement a in uiElements
                             let yPosition = Canvas.GetTop(a)
                             let intYPosition = yPosition
                             let xPosition = Canvas.GetLeft(a)

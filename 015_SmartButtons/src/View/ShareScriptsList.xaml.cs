@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Fenvato.MvvmHelper;
+using RelayCommand = SmartButtons.Classes.RelayCommand;
 
 namespace SmartButtons.View
 {

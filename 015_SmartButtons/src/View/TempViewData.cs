@@ -1,4 +1,3 @@
-using SmartButtons.ViewModel;
 using System;
 using System.Collections.Generic;
 

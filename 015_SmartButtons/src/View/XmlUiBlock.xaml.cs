@@ -10,6 +10,7 @@ using System.Xml.Linq;
 using SmartButtons.Classes;
 using SmartButtons.Controls;
 using Fenvato.MvvmHelper;
+using RelayCommand = SmartButtons.Classes.RelayCommand;
 using Fenvato.Smartpoint.Helpers.UI;
 
 namespace SmartButtons.View

@@ -1124,7 +1124,7 @@ namespace SmartButtons.ViewModels
             }
 
             _te = UIHelper.Instance.CurrentTEControl;
-            config.InsertVariableFunct = (input, isList, removeMatch) => Helper.InsertVariableToString(input, isList, config, removeMatch);
+            config.InsertVariableFunct = (input, isList, removeMatch, _) => Helper.InsertVariableToString(input, isList, config, removeMatch);
             if (config.EasyMode)
             {
                 ProcessEasyButton.ProcessEasyMode(config, this, out var easyButtonWindow);

@@ -11,6 +11,7 @@ using SmartButtons.Telemetry;
 using SmartButtonsCommon;
 using Fenvato.Logging;
 using Fenvato.MvvmHelper;
+using RelayCommand = SmartButtons.Classes.RelayCommand;
 using Fenvato.MvvmHelper.ViewModels;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.Core;

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using Microsoft.Win32;
 using SmartButtons.Classes;
 using Fenvato.MvvmHelper;
+using RelayCommand = SmartButtons.Classes.RelayCommand;
 using Fenvato.MvvmHelper.ViewModels;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.UI;

@@ -3,5 +3,5 @@ namespace SmartButtons.ViewModels
     /// <summary>
     /// How Excel data is read.
     /// </summary>
-    public enum ReadExcelBy { Row, Column, Cell }
+    public enum ReadExcelBy { Row, Column, Cell, Range = Row, ColumnAndRow = Row }
 }

@@ -18,11 +18,11 @@ using SmartButtons.Models;
 using SmartButtons.Telemetry;
 using SmartButtonsCommon;
 using Fenvato.MvvmHelper;
+using RelayCommand = SmartButtons.Classes.RelayCommand;
 using Fenvato.MvvmHelper.ViewModels;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.UI;
-using Fenvato.Smartpoint.Helpers.WPF2;
 
 namespace SmartButtons.ViewModels
 {
@@ -349,7 +349,7 @@ namespace SmartButtons.ViewModels
                 ScriptName = ButtonConfig.ButtonName,
                 Description = ButtonConfig.Description,
                 Script = CompressStringHelper.Compress(ButtonConfig.Xml.ToString()),
-                Pcc = ViewModelBase.Plugin.CurrentPcc,
+                Pcc = Plugin.CurrentPcc,
                 ShareOption = SelectedShareOption,
                 ShareSecurityCode = ShareSecurityCode
             };

@@ -11,8 +11,6 @@ using System.Linq;
 using System.Xml.Linq;
 using ICSharpCode.AvalonEdit.Document;
 using Telerik.Windows.Controls;
-using Fenvato.MvvmHelper.Events;
-using Fenvato.Smartpoint.Events;
 using SmartButtonsCommon;
 using System.Windows.Media.Animation;
 using Fenvato.Smartpoint.Helpers;

@@ -6,8 +6,6 @@ using Fenvato.MvvmHelper.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 
-using Fenvato.MvvmHelper.Events;
-using Fenvato.Smartpoint.Events;
 
 namespace SmartButtons.ViewModels
 {

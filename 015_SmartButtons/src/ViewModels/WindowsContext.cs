@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using SmartButtons.Classes;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Controls;
 

@@ -6,6 +6,8 @@ using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.PNR;
+using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.SmartpointPro.Business.Services;
 using Fenvato.SmartpointPro.Container;
 using Fenvato.SmartpointPro.Framework.Services;
@@ -44,6 +46,9 @@ namespace Fenvato.Smartpoint.StandIn
             CoreService = new SmartpointCoreService();
             EntriesBlockerService = new EntriesBlockerService();
             CoreHelper.Instance = new CoreHelper();
+            CoreHelper.LastTerminalCommand = null;
+            UIHelper.Instance = new UIHelper();
+            PnrHelper.Instance = new PnrHelper();
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
@@ -84,14 +89,22 @@ namespace Fenvato.Smartpoint.StandIn
             CoreHelper.Instance.RaiseSmartpointReady();
         }
 
-        /// <summary>An agent's entry: the pre-send event first; where no plug-in handled it, it goes to the host.</summary>
+        /// <summary>An agent's entry: the pre-send events first; where no plug-in handled it, it goes to the host and the reply event follows.</summary>
         public static TerminalEventArgs Enter(string entry)
         {
-            var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = new TEControl() };
+            var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = UIHelper.Instance.CurrentTEControl };
             CoreService.RaiseTerminalPreSend(args);
+            if (!args.Handled)
+            {
+                CoreHelper.Instance.TerminalCommunication.RaiseTerminalPreSend(args);
+            }
             if (!args.Handled && !string.IsNullOrEmpty(args.TerminalEntry))
             {
-                HostTerminal.Output.Add(HostTerminal.Send(args.TerminalEntry));
+                string reply = HostTerminal.Send(args.TerminalEntry);
+                HostTerminal.Output.Add(reply);
+                CoreHelper.LastTerminalCommand = args.TerminalEntry;
+                args.TerminalResponse = new System.Collections.ObjectModel.ReadOnlyCollection<string>(reply.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));
+                CoreHelper.Instance.TerminalCommunication.RaiseTerminalResponse(args);
             }
             return args;
         }

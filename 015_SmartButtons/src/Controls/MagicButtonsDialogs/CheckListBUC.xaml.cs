@@ -302,7 +302,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
         {
             // Without a config, the defaults stay: width 200 and 5 display items.
             if (DesignerXmlConfig == null) return;
-            ConfigContainer containers = ReadXmlUIElements.ReadCheckListBoxXml(DesignerXmlConfig);
+            ConfigContainer containers = ReadXmlUIElements.ReadCheckListBoxXml(DesignerXmlConfig, -1, null, true);
             // A missing or unparsable value leaves 0 or false through TryParse, not the field's
             // default.
             double.TryParse(containers.CustomAttributes["Width"], out _widthValue);

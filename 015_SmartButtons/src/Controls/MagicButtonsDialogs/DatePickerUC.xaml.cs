@@ -499,7 +499,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs {
             // <DatePicker VarName="PDate1" Question="Departure date?" DateFormat="dd/MM/yyyy" ToolTip="Hit return when ready!" FixedDate="" AddDays="" Language="en" NullAsDefault="False">#HOST#</DatePicker>
             if (DesignerXmlConfig == null) return;
             var controlCollection = ReadXmlUIElements.ReadDatePickerXml(DesignerXmlConfig, -1, null, true);
-            var datePickerData = controlCollection.UIControl as ViewModels.DatePickerCollection;
+            var datePickerData = controlCollection.UIControl as Models.DatePickerCollection;
             if (datePickerData == null) return;
             VarName = controlCollection.Name;
             if (datePickerData.DatePickerControl.ToolTip != null)

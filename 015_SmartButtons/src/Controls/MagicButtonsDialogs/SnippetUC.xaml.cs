@@ -15,10 +15,10 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using ICSharpCode.AvalonEdit.Folding;
 using SmartButtons.Classes;
-using SmartButtons.Classes.Types;
 using SmartButtons.JsRuntime;
 using SmartButtons.Models;
 using Fenvato.MvvmHelper;
+using RelayCommand = SmartButtons.Classes.RelayCommand;
 using Fenvato.Smartpoint.Helpers.UI;
 
 namespace SmartButtons.Controls.MagicButtonsDialogs

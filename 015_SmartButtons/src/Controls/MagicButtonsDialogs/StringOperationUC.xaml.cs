@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using SmartButtons.Views;
 using Fenvato.MvvmHelper;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.UI;

@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using SmartButtons.Classes;
 using SmartButtons.Models;
-using Xceed.Wpf.Toolkit.Primitives;
 using System.Diagnostics.CodeAnalysis;
 using SmartButtons.ViewModels;
 

@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Fenvato.MvvmHelper;
-using Fenvato.Smartpoint.CommonLibrary.ExtensionMethods;
+using RelayCommand = SmartButtons.Classes.RelayCommand;
 using Fenvato.Smartpoint.Helpers.UI;
 using SmartButtons.Classes;
 using SmartButtons.Models;

@@ -7,6 +7,7 @@ namespace SmartButtons.Models.DynamicWindow
     {
         Blank,
         And,
+        AND = And,
         Or
     }
 }

@@ -6,6 +6,8 @@ namespace SmartButtons.Models.DynamicWindow
     public enum EnumFieldProperty
     {
         Value,
+        Default = Value,
+        Content = Value,
         Comment,
         Element
     }
