@@ -47,6 +47,11 @@ namespace PluginHost
                     assembly.GetTypes();
                     assemblies.Add(assembly);
                 }
+                catch (ReflectionTypeLoadException)
+                {
+                    // Some types need WPF; the plug-ins among the others are started (and report their own failure).
+                    assemblies.Add(Assembly.LoadFrom(dll));
+                }
                 catch (Exception)
                 {
                     // Libraries whose types cannot all load here (WPF, Windows-only) hold no plug-in we can start.

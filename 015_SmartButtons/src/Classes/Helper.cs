@@ -132,7 +132,7 @@ namespace SmartButtons.Classes
             }
         }
 
-        /// <summary>The script elements the editor offers, from XmlPossibleElements.xml.</summary>
+        /// <summary>The script elements the editor offers, from XmlPossibleElements.xml (each child element names one of the element's attributes).</summary>
         internal static List<PossibleXmlElements> GetPossibleXmlElements()
         {
             if (string.IsNullOrEmpty(Plugin.PossibleXmlElementsFilePath) || !File.Exists(Plugin.PossibleXmlElementsFilePath))
@@ -142,16 +142,15 @@ namespace SmartButtons.Classes
 
             return XDocument.Load(Plugin.PossibleXmlElementsFilePath).Root?.Elements().Select(e => new PossibleXmlElements
             {
-                ElementName = e.AttributeValueIc("ElementName") ?? e.Name.LocalName,
+                ElementName = e.Name.LocalName,
                 DisplayName = e.AttributeValueIc("DisplayName"),
                 Description = e.AttributeValueIc("Description"),
                 ControlName = e.AttributeValueIc("ControlName"),
-                Template = e.ElementIC("Template")?.Value ?? e.AttributeValueIc("Template"),
+                Template = e.AttributeValueIc("Template"),
                 ShowButton = e.AttributeToBool("ShowButton"),
                 IsSectionElement = e.AttributeToBool("IsSectionElement"),
                 IsForEasyMode = e.AttributeToBool("IsForEasyMode"),
-                PossibleAttributes = e.Elements().Where(a => string.Equals(a.Name.LocalName, "Attribute", StringComparison.OrdinalIgnoreCase))
-                    .Select(a => new PossibleAttributesData { Atribute = a.AttributeValueIc("Name"), Value = a.AttributeValueIc("Value") }).ToList()
+                PossibleAttributes = e.Elements().Select(a => new PossibleAttributesData { Atribute = a.Name.LocalName, Value = a.AttributeValueIc("Value") }).ToList()
             }).ToList() ?? new List<PossibleXmlElements>();
         }
 

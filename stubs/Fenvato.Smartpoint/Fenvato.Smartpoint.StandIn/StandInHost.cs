@@ -61,14 +61,19 @@ namespace Fenvato.Smartpoint.StandIn
         public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
         {
             var loaded = new List<HostPlugin>();
-            foreach (Type type in assemblies.SelectMany(a => a.GetTypes()))
+            foreach (Type type in assemblies.SelectMany(LoadableTypes))
             {
-                if (!typeof(HostPlugin).IsAssignableFrom(type) || type.IsAbstract || type.GetCustomAttribute<SmartPointPluginAttribute>() == null)
+                if (type.GetCustomAttribute<SmartPointPluginAttribute>() == null)
                 {
                     continue;
                 }
                 try
                 {
+                    // A plug-in class whose fields need WPF cannot even be looked at here: that is reported as its failure.
+                    if (!typeof(HostPlugin).IsAssignableFrom(type) || type.IsAbstract)
+                    {
+                        continue;
+                    }
                     var plugin = (HostPlugin)Activator.CreateInstance(type);
                     plugin.Execute();
                     CoreHelper.Instance.Plugins.Add(plugin);
@@ -80,6 +85,19 @@ namespace Fenvato.Smartpoint.StandIn
                 }
             }
             return loaded;
+        }
+
+        /// <summary>The types of the assembly that can be loaded (here, those that need no WPF in their signatures).</summary>
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException error)
+            {
+                return error.Types.Where(t => t != null);
+            }
         }
 
         /// <summary>The host has loaded every plug-in and its window is ready.</summary>
