@@ -14,7 +14,6 @@ using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.HybridCommonModule.Interfaces;
 using Fenvato.Smartpoint.Plugins.FocalpointShopping;
-using Fenvato.Smartpoint.Plugins.FocalpointShopping.Helpers;
 using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Common;
 using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Extensions;
 using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Interfaces;

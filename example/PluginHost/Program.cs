@@ -44,12 +44,13 @@ namespace PluginHost
                 try
                 {
                     Assembly assembly = Assembly.LoadFrom(dll);
-                    assembly.GetTypes();
+                    // Types deriving from WPF types do not load here; the others of the assembly still do.
+                    StandInHost.LoadableTypes(assembly).ToList();
                     assemblies.Add(assembly);
                 }
                 catch (Exception)
                 {
-                    // Libraries whose types cannot all load here (WPF, Windows-only) hold no plug-in we can start.
+                    // Libraries that cannot be loaded here hold no plug-in we can start.
                 }
             }
 

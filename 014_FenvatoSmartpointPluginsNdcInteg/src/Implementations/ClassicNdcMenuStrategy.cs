@@ -150,7 +150,7 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Implementations
             items.ForEach(menuItem => searchMenuClassic.Items.Insert(items.IndexOf(menuItem), menuItem));
         }
 
-        private void ShowRoute(string route)
+        internal static void ShowRoute(string route)
         {
             // Rail opens through a plugin command after the login check; every other route opens
             // in the shop window.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Documents;
 using Fenvato.Smartpoint.Controls;
+using TEControl = Fenvato.Smartpoint.Common.TEControl;
 using Fenvato.Smartpoint.Helpers;
 using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.Helpers.UI;

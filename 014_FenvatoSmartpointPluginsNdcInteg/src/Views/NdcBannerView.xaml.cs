@@ -3,13 +3,11 @@ using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.HybridCommonModule.Interfaces;
 using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Common;
-using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Panels;
 using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Interfaces;
 using System.Net;
 using System.Windows;
 using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Properties;
 using Fenvato.Smartpoint.HybridCommonModule.Enums;
-using Fenvato.Smartpoint.HybridCommonModule.Constants;
 using static System.Net.WebRequestMethods;
 
 namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Views

@@ -1,14 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Fenvato.Smartpoint.Args;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Container;
-using Fenvato.Smartpoint.Controls.Common;
 using Fenvato.Smartpoint.Controls.MultiWindow;
-using Fenvato.Smartpoint.Helpers.Extensions;
 using Fenvato.Smartpoint.Helpers.UI;
-using Fenvato.Smartpoint.HybridCommonModule.Constants;
 using Fenvato.Smartpoint.HybridCommonModule.Interfaces;
 using Fenvato.Smartpoint.HybridCommonModule.Wrappers;
 using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Interfaces;

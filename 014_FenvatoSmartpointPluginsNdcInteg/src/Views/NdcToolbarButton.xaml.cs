@@ -3,7 +3,6 @@ using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Container;
 using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.Helpers.UI;
-using Fenvato.Smartpoint.HybridCommonModule.Constants;
 using Fenvato.Smartpoint.HybridCommonModule.Enums;
 using Fenvato.Smartpoint.HybridCommonModule.Interfaces;
 using Fenvato.Smartpoint.HybridCommonModule.Wrappers;

@@ -21,6 +21,19 @@ namespace Fenvato.Smartpoint.Helpers.Core
 
         public event EventHandler<CoreHelperEventArgs> OnSmartpointReady;
 
+        public event EventHandler<CoreHelperEventArgs> OnUserSignedOn;
+
+        public event EventHandler<CoreHelperEventArgs> OnUserEmulated;
+
+        /// <summary>The terminal's entry events.</summary>
+        public TerminalCommunication TerminalCommunication { get; } = new TerminalCommunication();
+
+        /// <summary>Values plug-ins keep for the whole host session.</summary>
+        private readonly Dictionary<string, object> generalStorage = new Dictionary<string, object>();
+
+        /// <summary>Set when a plug-in asked the host to restart.</summary>
+        public bool RestartRequested { get; private set; }
+
         /// <summary>The plug-ins the host loaded, in load order.</summary>
         public List<HostPlugin> Plugins { get; } = new List<HostPlugin>();
 
@@ -30,6 +43,12 @@ namespace Fenvato.Smartpoint.Helpers.Core
         public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
 
         public void RaiseSmartpointReady() => StandInHost.Raise(OnSmartpointReady, this, new CoreHelperEventArgs());
+
+        public object GetObjectFromGeneralStorage(string key) => generalStorage.TryGetValue(key, out object value) ? value : null;
+
+        public void StoreValueInGeneralStorage(string key, object value) => generalStorage[key] = value;
+
+        public void RestartSmartpoint() => RestartRequested = true;
 
         public Dictionary<string, object> InvokePluginCommand(string command, Dictionary<string, object> parameters = null, IPlugin sender = null)
         {

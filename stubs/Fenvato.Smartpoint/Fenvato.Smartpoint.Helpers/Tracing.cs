@@ -9,5 +9,11 @@ namespace Fenvato.Smartpoint.Helpers
         {
             Console.Error.WriteLine($"ERROR {message}: {exception?.Message}");
         }
+
+        public static void LogWarning(string message) => Console.Error.WriteLine($"WARNING {message}");
+
+        public static void LogInformation(string message)
+        {
+        }
     }
 }

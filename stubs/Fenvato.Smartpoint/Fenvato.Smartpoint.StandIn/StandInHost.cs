@@ -5,7 +5,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Container;
+using Fenvato.Smartpoint.Helpers.AgentAlerts;
 using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.PNR;
+using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.SmartpointPro.Business.Services;
 using Fenvato.SmartpointPro.Container;
 using Fenvato.SmartpointPro.Framework.Services;
@@ -47,6 +51,11 @@ namespace Fenvato.Smartpoint.StandIn
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
+            SmartpointContainer.Reset();
+            HostSession.Reset();
+            UIHelper.Instance = new UIHelper();
+            PnrHelper.Instance = new PnrHelper();
+            AgentAlertsHelper.Instance = new AgentAlertsHelper();
         }
 
         /// <summary>
@@ -56,7 +65,7 @@ namespace Fenvato.Smartpoint.StandIn
         public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
         {
             var loaded = new List<HostPlugin>();
-            foreach (Type type in assemblies.SelectMany(a => a.GetTypes()))
+            foreach (Type type in assemblies.SelectMany(LoadableTypes))
             {
                 if (!typeof(HostPlugin).IsAssignableFrom(type) || type.IsAbstract || type.GetCustomAttribute<SmartPointPluginAttribute>() == null)
                 {
@@ -77,6 +86,31 @@ namespace Fenvato.Smartpoint.StandIn
             return loaded;
         }
 
+        /// <summary>The types of an assembly that load here (those deriving from WPF types do not).</summary>
+        public static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException error)
+            {
+                return error.Types.Where(t => t != null && Loads(t));
+            }
+        }
+
+        private static bool Loads(Type type)
+        {
+            try
+            {
+                return typeof(object).IsAssignableFrom(type);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
+        }
+
         /// <summary>The host has loaded every plug-in and its window is ready.</summary>
         public static void Start()
         {
@@ -89,6 +123,7 @@ namespace Fenvato.Smartpoint.StandIn
         {
             var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = new TEControl() };
             CoreService.RaiseTerminalPreSend(args);
+            CoreHelper.Instance.TerminalCommunication.RaiseTerminalPreSend(args);
             if (!args.Handled && !string.IsNullOrEmpty(args.TerminalEntry))
             {
                 HostTerminal.Output.Add(HostTerminal.Send(args.TerminalEntry));

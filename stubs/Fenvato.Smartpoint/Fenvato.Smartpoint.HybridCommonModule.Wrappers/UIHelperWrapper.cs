@@ -1,0 +1,93 @@
+// Stand-in for the host's hybrid (web) plug-in module: the host's UI, terminal and agent session. Messages go
+// to the stand-in terminal, commands to the host terminal, session facts come from the host's session. The
+// plain host has no windows, so the window members find none and no agent answers a question.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Helpers;
+using Fenvato.Smartpoint.Helpers.UI;
+using Fenvato.Smartpoint.HybridCommonModule.Interfaces;
+using Fenvato.Smartpoint.StandIn;
+using Fenvato.TravelData.Helpers;
+
+namespace Fenvato.Smartpoint.HybridCommonModule.Wrappers
+{
+    public class UIHelperWrapper : IUIHelperWrapper
+    {
+        private readonly ObservableCollection<object> commandToolbar = new ObservableCollection<object>();
+        private readonly ObservableCollection<object> headerToolbar = new ObservableCollection<object>();
+
+        public ObservableCollection<object> GetCommandToolbar() => commandToolbar;
+
+        public ObservableCollection<object> GetHeaderToolbar() => headerToolbar;
+
+        public void ShowMessageInTerminal(string message) => HostTerminal.Output.Add(message);
+
+        public void ShowMessage(string message) => HostTerminal.Output.Add(message);
+
+        public object ShowResultMessageWithIcon(string message, Enum buttons, Enum icon)
+        {
+            HostTerminal.Output.Add(message);
+            return null;
+        }
+
+        public ISmartpointWindow GetSmartBrowserWindow() => null;
+
+        public void ShowBrowserWindow()
+        {
+        }
+
+        public void HideBrowserWindow()
+        {
+        }
+
+        public IWpfWebBrowserAdapter GetSmartChromiumWebBrowser() => null;
+
+        public bool IsPricing() => HostSession.IsPricing;
+
+        public bool IsFareShop() => HostSession.IsFareShop;
+
+        public string GetLastEntry() => HostTerminal.SentEntries.LastOrDefault() ?? string.Empty;
+
+        public IReadOnlyCollection<string> SendTerminalCommand(string command)
+        {
+            if (string.IsNullOrEmpty(HostSession.AgentSignOn))
+            {
+                throw new DesktopUserNotSignedOnException();
+            }
+            return HostTerminal.Send(command).Split('\n').Select(line => line.TrimEnd('\r')).ToList();
+        }
+
+        public string GetAgentSignOnInformation() => HostSession.AgentSignOn;
+
+        public string GetCurrentPcc() => HostSession.Pcc;
+
+        public string GetCurrentGds() => UIHelper.Instance.CurrentTEControl?.Gds.ToCode();
+
+        public string GetWorkflowId() => HostSession.WorkflowId;
+
+        public string GetGtid() => HostSession.Gtid;
+
+        public string GetAgencyCountry() => HostSession.AgencyCountry;
+
+        public string GetAgencyCity() => HostSession.AgencyCity;
+
+        public string GetAgencyState() => HostSession.AgencyState;
+
+        public string GetCurrentWorkArea() => HostSession.WorkArea;
+
+        public string GetEnvironment() => HostSession.Environment;
+
+        public ISmartTerminalWindow GetCurrentSmartTerminalWindow() => UIHelper.Instance.CurrentTEControl?.SmartTerminalWindow;
+
+        public IEnumerable<ISmartTerminalWindow> GetSmartTerminalWindows() => UIHelper.Instance.TerminalWindows;
+
+        public void SuscribeOnCreateSmartpointWindow(EventHandler handler) => UIHelper.Instance.OnCreateSmartpointWindow += handler;
+
+        public void SubscribeOnGridViewOpen(EventHandler<UIHelperArgs> handler) => UIHelper.Instance.OnGridViewOpen += handler;
+
+        public void SubscribeOnGridViewClosed(EventHandler<UIHelperArgs> handler) => UIHelper.Instance.OnGridViewClosed += handler;
+    }
+}
