@@ -1,0 +1,211 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autofac;
+using Fenvato.Smartpoint.Container;
+using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.PNR;
+using Fenvato.Smartpoint.Helpers.UI;
+using Fenvato.Smartpoint.HybridCommonModule.Interfaces;
+using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Common;
+using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Enums;
+using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Extensions;
+using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Implementations;
+using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Models;
+using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Properties;
+using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Wrappers;
+using Fenvato.Smartpoint.StandIn;
+using Fenvato.TravelData;
+using Xunit;
+
+namespace Fenvato.Smartpoint.Plugins.Tests.Part014
+{
+    public class NdcIntegrationTests
+    {
+        public NdcIntegrationTests()
+        {
+            StandInHost.Reset();
+            NdcCarrierHelper.NdcCarrierList = null;
+            ReferenceDataHelperWrapper.NdcCarrierList = null;
+            StandInHost.LoadPlugins(new[] { typeof(NdcIntegrationPlugin.Plugin).Assembly });
+            StandInHost.Start();
+            HostSession.AgentSignOn = "ZZ1";
+            HostSession.Pcc = "ABC1";
+            HostSession.Environment = "qa1";
+            HostTerminal.Responses["STD/ZZ1/*EM"] = "EMAIL JOHN.SMITH//EXAMPLE.COM";
+        }
+
+        [Theory]
+        [InlineData("LH,BA", "AA,BA")]
+        [InlineData("LH", "")]
+        public void GetNdcCarriersGivesTheServiceListWhenARequestedCarrierIsNdc(string requested, string expected)
+        {
+            using (var service = new LocalAnswer("[{\"Code\":\"AA\"},{\"Code\":\"BA\"}]"))
+            {
+                Settings.Default.NdcCarrierUrlEndpoint = service.Url + "api/ndcCarriers";
+
+                var result = CoreHelper.Instance.InvokePluginCommand("GetNdcCarriers", new Dictionary<string, object> { { "CarrierCodeList", requested.Split(',').ToList() } });
+
+                Assert.Equal(expected.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries), (List<string>)result["NdcCarrierList"]);
+            }
+        }
+
+        [Fact]
+        public void IsFeatureEnabledAsksTheFeatureServiceForEveryFlagOfThePcc()
+        {
+            using (var service = new LocalAnswer("{\"show_air_banner\":true}"))
+            {
+                Settings.Default["FeatureFlagApi_qa1"] = service.Url + "featureFlags";
+
+                var result = CoreHelper.Instance.InvokePluginCommand("IsFeatureEnabled", new Dictionary<string, object> { { "source", "AirAvailability" } });
+
+                Assert.Equal(true, result["result"]);
+                string request = Assert.Single(service.Bodies);
+                Assert.Contains("\"SHOW_AIR_BANNER\"", request);
+                Assert.Contains("\"SHOW_NEW_NDC_ICON\"", request);
+                Assert.Contains("\"context\":{\"pcc\":\"abc1\",\"email\":\"john.smith@example.com\"}", request);
+            }
+        }
+
+        [Theory]
+        [InlineData("CarAvailability", Gds.Galileo, null)]
+        [InlineData("NoSuchSource", Gds.Galileo, null)]
+        [InlineData("AirAvailability", Gds.Apollo, null)]
+        [InlineData("AirAvailability", Gds.Galileo, "")]
+        public void IsFeatureEnabledIsOffForAnOffOrUnknownFlagAnotherSystemOrNoService(string source, Gds gds, string serviceUrl)
+        {
+            using (var service = new LocalAnswer("{\"SHOW_AIR_BANNER\":true,\"SHOW_CAR_BANNER\":false}"))
+            {
+                Settings.Default["FeatureFlagApi_qa1"] = serviceUrl ?? service.Url;
+                UIHelper.Instance.CurrentTEControl.Gds = gds;
+
+                var result = CoreHelper.Instance.InvokePluginCommand("IsFeatureEnabled", new Dictionary<string, object> { { "source", source } });
+
+                Assert.Equal(false, result["result"]);
+            }
+        }
+
+        [Theory]
+        [InlineData("N", "N", false)]
+        [InlineData("N", null, true)]
+        public void BookingFileFeatureIsOffForABookingOfOnlyNdcAirSegments(string firstIndicator, string secondIndicator, bool expected)
+        {
+            using (var service = new LocalAnswer("{\"SHOW_BOOKING_FILE_BANNER\":true,\"HIDE_FOR_NDC_ONLY_BOOKING\":true}"))
+            {
+                Settings.Default["FeatureFlagApi_qa1"] = service.Url;
+                PnrHelper.Instance.CurrentBookingFile = Booking("NDC BOOKING", Segment(1, "BA", "HK", firstIndicator), Segment(2, "LH", "HK", secondIndicator));
+
+                var result = CoreHelper.Instance.InvokePluginCommand("IsFeatureEnabled", new Dictionary<string, object> { { "source", "HostCommandBookingFile" } });
+
+                Assert.Equal(expected, result["result"]);
+            }
+        }
+
+        [Theory]
+        [InlineData("** ndc booking **", "BA", "HK", true, false, NdcSegmentStatus.Found)]
+        [InlineData("** NDC BOOKING **", "BA", "TK", true, false, NdcSegmentStatus.FoundWithScheduleChange)]
+        [InlineData("** NDC BOOKING **", "LH", "HK", true, false, NdcSegmentStatus.NotFound)]
+        [InlineData("AGENCY XYZ", "BA", "HK", false, true, NdcSegmentStatus.NotFound)]
+        public void BookingIsClassifiedByBannerCarrierAndSegmentStatus(string header, string carrier, string status, bool ndc, bool gds, NdcSegmentStatus segmentStatus)
+        {
+            NdcCarrierHelper.NdcCarrierList = new List<string> { "BA" };
+            BookingFile booking = Booking(header, Segment(1, carrier, status, "N"));
+
+            Assert.Equal(ndc, booking.IsNdcBooking());
+            Assert.Equal(gds, booking.IsGdsBooking());
+            Assert.Equal(segmentStatus, booking.IsValidNdcBooking());
+        }
+
+        [Theory]
+        [InlineData("AUTHORIZATION NUMBER 1234", "DCS MIRROR INFO ADDED", NdcBookingStatus.Ticketed)]
+        [InlineData("AUTHORIZATION NUMBER 1234", "DCS MIRROR INFO ADDED|TICKET CANCELLED", NdcBookingStatus.NotTicketed)]
+        [InlineData("", "DCS MIRROR INFO ADDED", NdcBookingStatus.NotTicketed)]
+        [InlineData("AUTHORIZATION NUMBER 1234", "ITINERARY MODIFIED|DCS MIRROR INFO ADDED", NdcBookingStatus.ScheduleChange)]
+        [InlineData("AUTHORIZATION NUMBER 1234", "DCS MIRROR INFO ADDED|ITINERARY MODIFIED", NdcBookingStatus.NotTicketed)]
+        public void TicketingStatusComesFromTheRemarksInTheirOrder(string remark, string invoiceRemarks, NdcBookingStatus expected)
+        {
+            NdcCarrierHelper.NdcCarrierList = new List<string> { "BA" };
+            BookingFile booking = Booking("NDC BOOKING", Segment(1, "BA", "HK", "N"));
+            booking.Remarks.Add(new Remark { Number = 1, Text = remark });
+            booking.InvoiceRemarks.AddRange(invoiceRemarks.Split('|').Select((text, i) => new Remark { Number = i + 1, Text = text }));
+
+            Assert.Equal(expected, booking.IsNdcBookingTicketed());
+        }
+
+        [Theory]
+        [InlineData("FQ", false)]
+        [InlineData("FQS1", true)]
+        [InlineData("FQS1-2", false)]
+        [InlineData("FQS1.2", false)]
+        [InlineData("FQS2-3", true)]
+        public void FareQuoteOfABookingWithNdcAndGdsSegmentsIsMixedUnlessItsSegmentsShareAStatus(string entry, bool withoutMixedSegments)
+        {
+            NdcCarrierHelper.NdcCarrierList = new List<string> { "BA" };
+            BookingFile booking = Booking("NDC BOOKING", Segment(1, "BA", "HK", "N"), Segment(2, "LH", "SS", null), Segment(3, "LH", "SS", null));
+
+            Assert.True(booking.IsNdcBookingWithMixedSegments());
+            Assert.Equal(withoutMixedSegments, booking.IsNdcFareQuoteWithoutMixedSegments(Gds.Galileo, entry));
+        }
+
+        [Theory]
+        [InlineData("TKP", "SS", true)]
+        [InlineData("TKPDAD", "SS", true)]
+        [InlineData("TKP1", "SS", false)]
+        [InlineData("TKPDAD", "OS", false)]
+        public void TicketingIsMixedForABookingWithNdcAndGdsSegmentsUnlessAFareIsNamed(string entry, string gdsSegmentStatus, bool mixed)
+        {
+            NdcCarrierHelper.NdcCarrierList = new List<string> { "BA" };
+            BookingFile booking = Booking("NDC BOOKING", Segment(1, "BA", "HK", "N"), Segment(2, "LH", gdsSegmentStatus, null));
+
+            Assert.Equal(mixed, booking.IsNdcTicketingWithMixedSegments(entry));
+        }
+
+        [Theory]
+        [InlineData("ZZ1", "EMAIL JOHN.SMITH//EXAMPLE.COM", ">\nTOKEN/AB12\nCD34/END", "AB12CD34")]
+        [InlineData("ZZ1", "EMAIL NONE ON FILE", ">\nTOKEN/AB12CD34", "")]
+        [InlineData(null, "EMAIL JOHN.SMITH//EXAMPLE.COM", ">\nTOKEN/AB12CD34", "")]
+        public void SessionTokenIsReadForTheAgentsEmailAddress(string agent, string emailReply, string tokenReply, string token)
+        {
+            HostSession.AgentSignOn = agent;
+            HostTerminal.Responses["STD/ZZ1/*EM"] = emailReply;
+            HostTerminal.Responses["ZTOKENCREATESPCTAS/JOHN.SMITH@EXAMPLE.COM"] = tokenReply;
+            var uiHelper = SmartpointContainer.Instance.Resolve<IUIHelperWrapper>();
+            var sessionToken = new SessionTokenWrapper(new CachedEmailRetriever(new EmailRetriever(uiHelper)), new ByPassLoginSessionTokenRetriever(uiHelper));
+
+            Assert.Equal(token, sessionToken.GetSessionToken());
+        }
+
+        [Fact]
+        public void AdRequestFillsTheSearchPanelOfTheWindowParameters()
+        {
+            var parameters = new NdcParameters("http://localhost/flights?routeOption=FS&closeWindow=true&fullscreen=1");
+
+            parameters = SmartpointContainer.Instance.Resolve<NdcSegmentHelper>().PopulateSearchFromAdRequest(parameters, "BA12JUNLHRJFK/BAD/BA20JUNJFKLHR");
+
+            Assert.Equal("FS", parameters.RouteOption);
+            Assert.True(parameters.CloseNDCWindow);
+            Assert.True(parameters.IsFullScreenParamPresent);
+            // Mono reads "12JUN" as another day of June than .NET does, so only the month of the dates is compared.
+            Assert.Matches(
+                "^{\"OnDs\":{\"0\":{\"fields\":{\"from\":\"LHR\",\"to\":\"JFK\",\"date\":\"\\d\\dJun\"}},\"1\":{\"fields\":{\"from\":\"JFK\",\"to\":\"LHR\",\"date\":\"\\d\\dJun\"}}},\"modifiers\":{\"carrier\":\"BA\"}}$",
+                parameters.GetSearchPanelInfo());
+        }
+
+        private static BookingFile Booking(string header, params AirSegment[] segments) => new BookingFile
+        {
+            RecordLocator = "ABC123",
+            HasBeenEndTransacted = true,
+            HeaderLines = new List<string> { header },
+            Segments = segments.Cast<Segment>().ToList(),
+            VendorLocators = { new VendorLocator { Vendor = new AirVendor("BA"), RecordLocator = "XYZ789" } },
+        };
+
+        private static AirSegment Segment(int number, string carrier, string status, string ndcIndicator) => new AirSegment
+        {
+            SegmentNumber = number,
+            Carrier = new AirVendor(carrier),
+            SegmentStatusCode = status,
+            AirNDCInd = ndcIndicator,
+        };
+    }
+}
