@@ -12,7 +12,6 @@ using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.TravelData;
 using RequestTypeValue = Fenvato.TravelData.Advertisement.RequestTypeValue;
 using Fenvato.Smartpoint.Helpers.Core;
-using Fenvato.Smartpoint.Interfaces.TM;
 
 namespace Fenvato.Smartpoint.Advertisement
 {

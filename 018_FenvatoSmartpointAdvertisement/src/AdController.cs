@@ -6,8 +6,6 @@ using Fenvato.Logging;
 using Fenvato.Smartpoint.Advertisement.Properties;
 using Fenvato.Smartpoint.Advertisement.Search;
 using Fenvato.Smartpoint.Common;
-using Fenvato.Smartpoint.Common.Events;
-using Fenvato.Smartpoint.Common.TM;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.TravelData;
 using Fenvato.TravelData.Advertisement;

@@ -1,7 +1,5 @@
 using Fenvato.Smartpoint.Advertisement.Search;
 using Fenvato.Smartpoint.Common;
-using Fenvato.Smartpoint.Common.Events;
-using Fenvato.Smartpoint.Common.TM;
 using Fenvato.Smartpoint.Helpers.UI;
 
 namespace Fenvato.Smartpoint.Advertisement

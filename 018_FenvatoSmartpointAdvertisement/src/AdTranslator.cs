@@ -2,6 +2,7 @@ using System;
 using Fenvato.Logging;
 using Fenvato.Smartpoint.Advertisement.Search;
 using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Service.Data.WCF;
 using Fenvato.TravelData.Advertisement;
 using DayOfWeekType = Fenvato.TravelData.Advertisement.DayOfWeekType;
 
@@ -57,6 +58,17 @@ namespace Fenvato.Smartpoint.Advertisement
             }
 
             return ToLocalActivityName(vendorType) + " Shop";
+        }
+
+        /// <summary>
+        /// Builds the service request for one transmission: the per-transmission criteria are added to
+        /// the parameters, which are then sent as the request's last item.
+        /// </summary>
+        internal AdServiceRequest ToServiceRequest(AdSearchParameters searchParameters)
+        {
+            AdServiceRequest request = new AdServiceRequest();
+            request.Items.Add(ToRemoteAdData(AdContextInterpreter.AddPreTransmissionParameters(searchParameters)));
+            return request;
         }
 
         internal static AdDataInfoType ToRemoteAdData(AdSearchParameters searchParameters)

@@ -43,13 +43,11 @@ namespace PluginHost
             {
                 try
                 {
-                    Assembly assembly = Assembly.LoadFrom(dll);
-                    assembly.GetTypes();
-                    assemblies.Add(assembly);
+                    assemblies.Add(Assembly.LoadFrom(dll));
                 }
-                catch (Exception)
+                catch (BadImageFormatException)
                 {
-                    // Libraries whose types cannot all load here (WPF, Windows-only) hold no plug-in we can start.
+                    // Not a .NET assembly.
                 }
             }
 
@@ -66,7 +64,8 @@ namespace PluginHost
                 Console.WriteLine("host: part 008 not loaded; its PnrAssistCoreService registration is made as 008 makes it");
             }
             StandInHost.Start();
-            Console.WriteLine("host: plug-ins loaded, Smartpoint ready");
+            StandInHost.Connect();
+            Console.WriteLine("host: plug-ins loaded, Smartpoint ready, terminal connected");
             if (PnrAssistContainer.IsInitialized && PnrAssistContainer.Instance.TryResolve(out IPnrAssistCoreService pnrAssist))
             {
                 Console.WriteLine($"host: PnrAssist product authorized: {(pnrAssist.IsAuthorizedPNRAssit ? "yes" : "no (entitlements answer not authorized here, so PnrAssist rules do not apply)")}");

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Input;
 using Fenvato.Smartpoint.Helpers.PNR;
-using Fenvato.Smartpoint.Plugin.Logging;
 using Fenvato.Smartpoint.Common;
 using System.Collections.ObjectModel;
 using System.Linq;

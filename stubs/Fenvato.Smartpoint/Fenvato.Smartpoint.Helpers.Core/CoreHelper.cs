@@ -13,6 +13,11 @@ namespace Fenvato.Smartpoint.Helpers.Core
     {
     }
 
+    public class GtidInformation
+    {
+        public string Gtid { get; set; }
+    }
+
     public class CoreHelper
     {
         public static CoreHelper Instance { get; internal set; } = new CoreHelper();
@@ -26,6 +31,26 @@ namespace Fenvato.Smartpoint.Helpers.Core
 
         /// <summary>Every plug-in command invoked, in order.</summary>
         public List<string> InvokedCommands { get; } = new List<string>();
+
+        /// <summary>The host's build version.</summary>
+        public static string SmartpoinBuildVersion => typeof(CoreHelper).Assembly.GetName().Version.ToString();
+
+        /// <summary>The host's terminal events.</summary>
+        public TerminalCommunication TerminalCommunication { get; } = new TerminalCommunication();
+
+        private readonly Dictionary<string, object> generalStorage = new Dictionary<string, object>();
+
+        public void StoreValueInGeneralStorage(string key, object value) => generalStorage[key] = value;
+
+        public object GetObjectFromGeneralStorage(string key) => generalStorage.TryGetValue(key, out object value) ? value : null;
+
+        /// <summary>Runs an entry in the terminal as if the agent had typed it.</summary>
+        public void SendHostCommand(string entry, TEControl control, bool showInTerminal) => StandInHost.Enter(entry);
+
+        /// <summary>The terminal's GTID as the host read it at sign-on (none until the example or a test sets it).</summary>
+        public GtidInformation GetGtidInformation(TEControl control) => Gtid == null ? null : new GtidInformation { Gtid = Gtid };
+
+        public string Gtid { get; set; }
 
         public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
 

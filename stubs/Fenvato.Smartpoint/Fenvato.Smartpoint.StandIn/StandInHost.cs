@@ -5,7 +5,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Helpers.AgentAlerts;
 using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.PNR;
+using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.SmartpointPro.Business.Services;
 using Fenvato.SmartpointPro.Container;
 using Fenvato.SmartpointPro.Framework.Services;
@@ -44,6 +47,9 @@ namespace Fenvato.Smartpoint.StandIn
             CoreService = new SmartpointCoreService();
             EntriesBlockerService = new EntriesBlockerService();
             CoreHelper.Instance = new CoreHelper();
+            UIHelper.Instance = new UIHelper();
+            AgentAlertsHelper.Instance = new AgentAlertsHelper();
+            PnrHelper.Instance = new PnrHelper();
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
@@ -56,12 +62,8 @@ namespace Fenvato.Smartpoint.StandIn
         public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
         {
             var loaded = new List<HostPlugin>();
-            foreach (Type type in assemblies.SelectMany(a => a.GetTypes()))
+            foreach (Type type in assemblies.SelectMany(LoadableTypes).Where(IsPluginClass))
             {
-                if (!typeof(HostPlugin).IsAssignableFrom(type) || type.IsAbstract || type.GetCustomAttribute<SmartPointPluginAttribute>() == null)
-                {
-                    continue;
-                }
                 try
                 {
                     var plugin = (HostPlugin)Activator.CreateInstance(type);
@@ -77,6 +79,44 @@ namespace Fenvato.Smartpoint.StandIn
             return loaded;
         }
 
+        /// <summary>The types of an assembly that load here (those that need WPF do not), one by one.</summary>
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            var types = new List<Type>();
+            foreach (Module module in assembly.GetModules())
+            {
+                for (int row = 1; ; row++)
+                {
+                    try
+                    {
+                        types.Add(module.ResolveType(0x02000000 | row));
+                    }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                        break;
+                    }
+                    catch (Exception)
+                    {
+                        // A type that needs WPF does not load here.
+                    }
+                }
+            }
+            return types;
+        }
+
+        private static bool IsPluginClass(Type type)
+        {
+            try
+            {
+                return typeof(HostPlugin).IsAssignableFrom(type) && !type.IsAbstract && type.GetCustomAttribute<SmartPointPluginAttribute>() != null;
+            }
+            catch (Exception)
+            {
+                // A type that derives from a WPF type does not load here.
+                return false;
+            }
+        }
+
         /// <summary>The host has loaded every plug-in and its window is ready.</summary>
         public static void Start()
         {
@@ -84,14 +124,23 @@ namespace Fenvato.Smartpoint.StandIn
             CoreHelper.Instance.RaiseSmartpointReady();
         }
 
+        /// <summary>The current terminal has connected to its host.</summary>
+        public static void Connect() =>
+            CoreHelper.Instance.TerminalCommunication.RaiseTerminalConnectionSuccessful(new TerminalEventArgs { TEControl = UIHelper.Instance.CurrentTEControl });
+
         /// <summary>An agent's entry: the pre-send event first; where no plug-in handled it, it goes to the host.</summary>
         public static TerminalEventArgs Enter(string entry)
         {
-            var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = new TEControl() };
+            var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = UIHelper.Instance.CurrentTEControl };
             CoreService.RaiseTerminalPreSend(args);
+            if (!args.Handled)
+            {
+                CoreHelper.Instance.TerminalCommunication.RaiseTerminalPreSend(args);
+            }
             if (!args.Handled && !string.IsNullOrEmpty(args.TerminalEntry))
             {
                 HostTerminal.Output.Add(HostTerminal.Send(args.TerminalEntry));
+                CoreHelper.Instance.TerminalCommunication.RaiseTerminalResponse(new TerminalEventArgs { TerminalEntry = args.TerminalEntry, TEControl = args.TEControl });
             }
             return args;
         }

@@ -1,0 +1,34 @@
+// Stand-in for the host's terminal connection: entries go to the stand-in terminal; the agent's sign-on settings.
+using System;
+using System.Collections.ObjectModel;
+using Fenvato.Smartpoint.StandIn;
+using Fenvato.TravelData;
+
+namespace Fenvato.Smartpoint.Common
+{
+    public class Connection
+    {
+        public ConnectionType ConnectionType { get; set; } = new ConnectionType();
+
+        public HostUserSettings HostUserSettings { get; set; } = new HostUserSettings();
+
+        /// <summary>Sends the entry to the host and returns the reply's lines.</summary>
+        public ReadOnlyCollection<string> SendEntry(string entry) =>
+            Array.AsReadOnly(HostTerminal.Send(entry).Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));
+    }
+
+    public class ConnectionType
+    {
+        public Gds Gds { get; set; } = Gds.Galileo;
+    }
+
+    /// <summary>The signed-on agent's settings.</summary>
+    public class HostUserSettings
+    {
+        public string CurrentPcc { get; set; }
+
+        public AgencyInformation CurrentAgencyInformation { get; set; } = new AgencyInformation();
+
+        public IataLocation LocalCity { get; set; }
+    }
+}

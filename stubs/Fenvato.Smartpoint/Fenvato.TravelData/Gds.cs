@@ -1,0 +1,16 @@
+// Stand-in for the host's GDS enumeration and the not-signed-on error.
+using System;
+
+namespace Fenvato.TravelData
+{
+    public enum Gds
+    {
+        Galileo,
+        Apollo,
+        Worldspan
+    }
+
+    public class DesktopUserNotSignedOnException : Exception
+    {
+    }
+}

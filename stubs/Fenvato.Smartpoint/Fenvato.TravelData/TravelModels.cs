@@ -1,0 +1,43 @@
+// Stand-in for the host's small travel models: carriers, vendors, class of service, car segments.
+using System;
+
+namespace Fenvato.TravelData
+{
+    public enum ClassOfService
+    {
+        Unknown,
+        Economy,
+        PremiumEconomy,
+        Business,
+        First
+    }
+
+    public class Carrier
+    {
+        public string Code { get; set; }
+    }
+
+    public class CarRentalVendor
+    {
+        public string Code { get; set; }
+    }
+
+    public class HotelChain
+    {
+        public string Code { get; set; }
+    }
+
+    public class CarRentalSegment
+    {
+        public IataLocation Location { get; set; }
+        public DateTime StartDateTime { get; set; }
+        public DateTime EndDateTime { get; set; }
+        public CarRentalVendor Vendor { get; set; }
+    }
+
+    public static class StringExtensions
+    {
+        /// <summary>Case-insensitive comparison that accepts null.</summary>
+        public static bool IsEqual(this string value, string other) => string.Equals(value, other, StringComparison.OrdinalIgnoreCase);
+    }
+}
