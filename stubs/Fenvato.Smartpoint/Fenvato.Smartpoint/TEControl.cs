@@ -2,18 +2,11 @@
 // A DependencyObject (WindowsBase) so that it loads without WPF's PresentationFramework.
 using System.Windows;
 using System.Windows.Controls;
+using Fenvato.Smartpoint.Common;
 using Fenvato.TravelData;
 
-namespace Fenvato.Smartpoint.Common
+namespace Fenvato.Smartpoint
 {
-    public enum TerminalMode
-    {
-        Cryptic,
-        AA,
-        HoteOne,
-        CarOne
-    }
-
     public class TEControl : DependencyObject
     {
         private object terminalRtb;
@@ -32,15 +25,5 @@ namespace Fenvato.Smartpoint.Common
             get { return (RichTextBox)terminalRtb; }
             set { terminalRtb = value; }
         }
-    }
-
-    /// <summary>The window that holds a terminal: its busy/ready state.</summary>
-    public class SmartTerminalWindow
-    {
-        public bool IsProcessing { get; private set; }
-
-        public void ShowProcessing() => IsProcessing = true;
-
-        public void ShowReady() => IsProcessing = false;
     }
 }
