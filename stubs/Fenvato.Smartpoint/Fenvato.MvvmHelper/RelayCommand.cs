@@ -1,4 +1,4 @@
-// Stand-in for the host's MVVM command: runs the action it was given.
+// Stand-in for the host's MVVM relay command.
 using System;
 using System.Windows.Input;
 
@@ -7,15 +7,17 @@ namespace Fenvato.MvvmHelper
     public class RelayCommand : ICommand
     {
         private readonly Action<object> execute;
+        private readonly Predicate<object> canExecute;
 
-        public RelayCommand(Action<object> execute)
+        public RelayCommand(Action<object> execute, Predicate<object> canExecute = null)
         {
             this.execute = execute;
+            this.canExecute = canExecute;
         }
 
         public event EventHandler CanExecuteChanged;
 
-        public bool CanExecute(object parameter) => true;
+        public bool CanExecute(object parameter) => canExecute == null || canExecute(parameter);
 
         public void Execute(object parameter) => execute(parameter);
     }

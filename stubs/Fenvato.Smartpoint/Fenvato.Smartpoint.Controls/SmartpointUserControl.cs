@@ -1,5 +1,4 @@
 // Stand-in for the host's terminal user control (a WPF user control), shown in a window or in grid view.
-using Fenvato.Smartpoint.Common;
 
 namespace Fenvato.Smartpoint.Controls
 {

@@ -6,10 +6,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Fenvato.Smartpoint.Common;
-using Fenvato.Smartpoint.Helpers;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.HybridCommonModule.Interfaces;
 using Fenvato.Smartpoint.StandIn;
+using Fenvato.TravelData;
 using Fenvato.TravelData.Helpers;
 
 namespace Fenvato.Smartpoint.HybridCommonModule.Wrappers
@@ -62,7 +62,7 @@ namespace Fenvato.Smartpoint.HybridCommonModule.Wrappers
 
         public string GetAgentSignOnInformation() => HostSession.AgentSignOn;
 
-        public string GetCurrentPcc() => HostSession.Pcc;
+        public string GetCurrentPcc() => UIHelper.Instance.CurrentTEControl?.Connection.HostUserSettings.CurrentPcc;
 
         public string GetCurrentGds() => UIHelper.Instance.CurrentTEControl?.Gds.ToCode();
 
@@ -70,17 +70,17 @@ namespace Fenvato.Smartpoint.HybridCommonModule.Wrappers
 
         public string GetGtid() => HostSession.Gtid;
 
-        public string GetAgencyCountry() => HostSession.AgencyCountry;
+        public string GetAgencyCountry() => UIHelper.Instance.CurrentTEControl?.Connection.HostUserSettings.CurrentAgencyInformation?.IsoCountryCode;
 
-        public string GetAgencyCity() => HostSession.AgencyCity;
+        public string GetAgencyCity() => UIHelper.Instance.CurrentTEControl?.Connection.HostUserSettings.CurrentAgencyInformation?.City;
 
-        public string GetAgencyState() => HostSession.AgencyState;
+        public string GetAgencyState() => UIHelper.Instance.CurrentTEControl?.Connection.HostUserSettings.CurrentAgencyInformation?.State;
 
         public string GetCurrentWorkArea() => HostSession.WorkArea;
 
         public string GetEnvironment() => HostSession.Environment;
 
-        public ISmartTerminalWindow GetCurrentSmartTerminalWindow() => UIHelper.Instance.CurrentTEControl?.SmartTerminalWindow;
+        public ISmartTerminalWindow GetCurrentSmartTerminalWindow() => UIHelper.Instance.TerminalWindows.FirstOrDefault();
 
         public IEnumerable<ISmartTerminalWindow> GetSmartTerminalWindows() => UIHelper.Instance.TerminalWindows;
 

@@ -1,16 +1,12 @@
-// Stand-in for the host's signed-on agent session: what the host knows of the agent and the agency. Empty
+// Stand-in for the host's signed-on agent session (beside the connection's PCC and agency settings). Empty
 // until the host part (example or test) signs an agent on.
 namespace Fenvato.Smartpoint.StandIn
 {
     public static class HostSession
     {
         public static string AgentSignOn { get; set; }
-        public static string Pcc { get; set; }
         public static string WorkflowId { get; set; }
         public static string Gtid { get; set; }
-        public static string AgencyCountry { get; set; }
-        public static string AgencyCity { get; set; }
-        public static string AgencyState { get; set; }
         public static string WorkArea { get; set; }
 
         /// <summary>The host environment (dev, qa1, prod …) the desktop is connected to.</summary>
@@ -22,7 +18,7 @@ namespace Fenvato.Smartpoint.StandIn
 
         internal static void Reset()
         {
-            AgentSignOn = Pcc = WorkflowId = Gtid = AgencyCountry = AgencyCity = AgencyState = WorkArea = Environment = null;
+            AgentSignOn = WorkflowId = Gtid = WorkArea = Environment = null;
             IsPricing = IsFareShop = false;
         }
     }

@@ -48,14 +48,14 @@ namespace Fenvato.Smartpoint.StandIn
             CoreService = new SmartpointCoreService();
             EntriesBlockerService = new EntriesBlockerService();
             CoreHelper.Instance = new CoreHelper();
+            UIHelper.Instance = new UIHelper();
+            AgentAlertsHelper.Instance = new AgentAlertsHelper();
+            PnrHelper.Instance = new PnrHelper();
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
             SmartpointContainer.Reset();
             HostSession.Reset();
-            UIHelper.Instance = new UIHelper();
-            PnrHelper.Instance = new PnrHelper();
-            AgentAlertsHelper.Instance = new AgentAlertsHelper();
         }
 
         /// <summary>
@@ -65,12 +65,8 @@ namespace Fenvato.Smartpoint.StandIn
         public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
         {
             var loaded = new List<HostPlugin>();
-            foreach (Type type in assemblies.SelectMany(LoadableTypes))
+            foreach (Type type in assemblies.SelectMany(LoadableTypes).Where(IsPluginClass))
             {
-                if (!typeof(HostPlugin).IsAssignableFrom(type) || type.IsAbstract || type.GetCustomAttribute<SmartPointPluginAttribute>() == null)
-                {
-                    continue;
-                }
                 try
                 {
                     var plugin = (HostPlugin)Activator.CreateInstance(type);
@@ -86,27 +82,40 @@ namespace Fenvato.Smartpoint.StandIn
             return loaded;
         }
 
-        /// <summary>The types of an assembly that load here (those deriving from WPF types do not).</summary>
-        public static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        /// <summary>The types of an assembly that load here (those that need WPF do not), one by one.</summary>
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
         {
-            try
+            var types = new List<Type>();
+            foreach (Module module in assembly.GetModules())
             {
-                return assembly.GetTypes();
+                for (int row = 1; ; row++)
+                {
+                    try
+                    {
+                        types.Add(module.ResolveType(0x02000000 | row));
+                    }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                        break;
+                    }
+                    catch (Exception)
+                    {
+                        // A type that needs WPF does not load here.
+                    }
+                }
             }
-            catch (ReflectionTypeLoadException error)
-            {
-                return error.Types.Where(t => t != null && Loads(t));
-            }
+            return types;
         }
 
-        private static bool Loads(Type type)
+        private static bool IsPluginClass(Type type)
         {
             try
             {
-                return typeof(object).IsAssignableFrom(type);
+                return typeof(HostPlugin).IsAssignableFrom(type) && !type.IsAbstract && type.GetCustomAttribute<SmartPointPluginAttribute>() != null;
             }
-            catch (TypeLoadException)
+            catch (Exception)
             {
+                // A type that derives from a WPF type does not load here.
                 return false;
             }
         }
@@ -118,15 +127,23 @@ namespace Fenvato.Smartpoint.StandIn
             CoreHelper.Instance.RaiseSmartpointReady();
         }
 
+        /// <summary>The current terminal has connected to its host.</summary>
+        public static void Connect() =>
+            CoreHelper.Instance.TerminalCommunication.RaiseTerminalConnectionSuccessful(new TerminalEventArgs { TEControl = UIHelper.Instance.CurrentTEControl });
+
         /// <summary>An agent's entry: the pre-send event first; where no plug-in handled it, it goes to the host.</summary>
         public static TerminalEventArgs Enter(string entry)
         {
-            var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = new TEControl() };
+            var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = UIHelper.Instance.CurrentTEControl };
             CoreService.RaiseTerminalPreSend(args);
-            CoreHelper.Instance.TerminalCommunication.RaiseTerminalPreSend(args);
+            if (!args.Handled)
+            {
+                CoreHelper.Instance.TerminalCommunication.RaiseTerminalPreSend(args);
+            }
             if (!args.Handled && !string.IsNullOrEmpty(args.TerminalEntry))
             {
                 HostTerminal.Output.Add(HostTerminal.Send(args.TerminalEntry));
+                CoreHelper.Instance.TerminalCommunication.RaiseTerminalResponse(new TerminalEventArgs { TerminalEntry = args.TerminalEntry, TEControl = args.TEControl });
             }
             return args;
         }

@@ -5,13 +5,12 @@ namespace Fenvato.TravelData
 {
     public class AirSegment : Segment
     {
-        public AirVendor Carrier { get; set; }
-
-        public string Origin { get; set; }
-
-        public string Destination { get; set; }
-
+        public IataLocation Origin { get; set; }
+        public IataLocation Destination { get; set; }
         public DateTime StartDateTime { get; set; }
+        public DateTime EndDateTime { get; set; }
+        public ClassOfService ClassOfService { get; set; }
+        public Carrier Carrier { get; set; }
 
         /// <summary>The segment's status code as the reservation system shows it.</summary>
         public string SegmentStatusCode { get; set; }

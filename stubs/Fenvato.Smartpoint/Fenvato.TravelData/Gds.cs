@@ -1,4 +1,6 @@
-// Stand-in for the host's reservation systems.
+// Stand-in for the host's GDS enumeration and the not-signed-on error.
+using System;
+
 namespace Fenvato.TravelData
 {
     public enum Gds
@@ -8,5 +10,9 @@ namespace Fenvato.TravelData
         Worldspan,
         Sabre,
         Amadeus,
+    }
+
+    public class DesktopUserNotSignedOnException : Exception
+    {
     }
 }

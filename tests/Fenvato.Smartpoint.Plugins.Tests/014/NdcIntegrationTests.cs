@@ -30,7 +30,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part014
             StandInHost.LoadPlugins(new[] { typeof(NdcIntegrationPlugin.Plugin).Assembly });
             StandInHost.Start();
             HostSession.AgentSignOn = "ZZ1";
-            HostSession.Pcc = "ABC1";
+            UIHelper.Instance.CurrentTEControl.Connection.HostUserSettings.CurrentPcc = "ABC1";
             HostSession.Environment = "qa1";
             HostTerminal.Responses["STD/ZZ1/*EM"] = "EMAIL JOHN.SMITH//EXAMPLE.COM";
         }
@@ -77,7 +77,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part014
             using (var service = new LocalAnswer("{\"SHOW_AIR_BANNER\":true,\"SHOW_CAR_BANNER\":false}"))
             {
                 Settings.Default["FeatureFlagApi_qa1"] = serviceUrl ?? service.Url;
-                UIHelper.Instance.CurrentTEControl.Gds = gds;
+                UIHelper.Instance.CurrentTEControl.Connection.ConnectionType.Gds = gds;
 
                 var result = CoreHelper.Instance.InvokePluginCommand("IsFeatureEnabled", new Dictionary<string, object> { { "source", source } });
 
@@ -203,7 +203,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part014
         private static AirSegment Segment(int number, string carrier, string status, string ndcIndicator) => new AirSegment
         {
             SegmentNumber = number,
-            Carrier = new AirVendor(carrier),
+            Carrier = new Carrier { Code = carrier },
             SegmentStatusCode = status,
             AirNDCInd = ndcIndicator,
         };
