@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
-using Fenvato.Smartpoint.WiX.CustomActions.Operations.GeneralConfiguration;
 using Microsoft.Deployment.WindowsInstaller;
 
 namespace Fenvato.Smartpoint.WiX.CustomActions

@@ -117,7 +117,7 @@ namespace Fenvato.Smartpoint.WiX.CustomActions
                 // Turns the folder found for the running account into the matching folders of
                 // other Windows users, based on the installing USERNAME.
                 List<string> visibleUserPaths = CustomActionHelper.GetWindowsUsersPaths(session, installingUserName, currentFolder,
-                    string.Empty, ref username, ref userFolder);
+                    string.Empty, out username, out userFolder);
 
                 foreach (string path in visibleUserPaths)
                 {

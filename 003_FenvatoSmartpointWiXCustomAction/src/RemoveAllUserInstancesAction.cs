@@ -207,7 +207,7 @@ namespace Fenvato.Smartpoint.WiX.CustomActions
             return smartpointDirectories;
         }
 
-        private static string GetUsersFolderPath(Session session)
+        internal static string GetUsersFolderPath(Session session)
         {
             session.Log("Reading the users mapped folder");
 
