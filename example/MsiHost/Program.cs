@@ -1,7 +1,7 @@
 // The start for the installer's custom actions: it does the Windows Installer's part and no more. Like the
 // installer, it runs the action in its own application domain whose configuration is the action's
 // CustomAction.config, gives it a session holding the properties and CustomActionData passed on the command
-// line, and prints the action's result, its log, the messages it showed and the properties it set.
+// line, and prints the action's result, its log, the messages it showed and its properties (those it changed as "set").
 //
 // usage: mono MsiHost.exe <ActionName> [PROPERTY=value]... [--data KEY=value]...
 using System;
@@ -68,9 +68,9 @@ namespace MsiHost
                 Console.WriteLine($"message ({message.Key}): {message.Value}");
             }
 
-            foreach (var property in session.Properties.Where(p => !before.TryGetValue(p.Key, out var old) || old != p.Value))
+            foreach (var property in session.Properties)
             {
-                Console.WriteLine($"property set: {property.Key}={property.Value}");
+                Console.WriteLine($"property{(before.TryGetValue(property.Key, out var old) && old == property.Value ? "" : " set")}: {property.Key}={property.Value}");
             }
 
             return 0;
