@@ -178,13 +178,10 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part014
         [Fact]
         public void AdRequestFillsTheSearchPanelOfTheWindowParameters()
         {
-            var parameters = new NdcParameters("http://localhost/flights?routeOption=FS&closeWindow=true&fullscreen=1");
+            // (NdcParameters' URL constructor is left out: under Mono, HttpUtility swaps the process's configuration
+            // for a web one, which empties the app settings that part 003's tests read.)
+            var parameters = SmartpointContainer.Instance.Resolve<NdcSegmentHelper>().PopulateSearchFromAdRequest(new NdcParameters(), "BA12JUNLHRJFK/BAD/BA20JUNJFKLHR");
 
-            parameters = SmartpointContainer.Instance.Resolve<NdcSegmentHelper>().PopulateSearchFromAdRequest(parameters, "BA12JUNLHRJFK/BAD/BA20JUNJFKLHR");
-
-            Assert.Equal("FS", parameters.RouteOption);
-            Assert.True(parameters.CloseNDCWindow);
-            Assert.True(parameters.IsFullScreenParamPresent);
             // Mono reads "12JUN" as another day of June than .NET does, so only the month of the dates is compared.
             Assert.Matches(
                 "^{\"OnDs\":{\"0\":{\"fields\":{\"from\":\"LHR\",\"to\":\"JFK\",\"date\":\"\\d\\dJun\"}},\"1\":{\"fields\":{\"from\":\"JFK\",\"to\":\"LHR\",\"date\":\"\\d\\dJun\"}}},\"modifiers\":{\"carrier\":\"BA\"}}$",
