@@ -24,51 +24,30 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Banner
         configs[flag] = new NdcBannerConfig { FeatureFlag = flag };
       }
 
-      configs["AirAvailability"] = new NdcBannerConfig
-      {
-        FeatureFlag = "SHOW_AIR_BANNER",
-        LaunchRouteKey = "/flights",
-        LaunchRouteOption = Settings.Default.RouteOptionShop,
-        EventName = "NdcAirBanner",
-        BeforeText = Resources.NdcBannerText,
-        ClickText = Resources.NdcBannerHyperlinkText,
-        AfterText = Resources.NdcBannerMoreText,
-      };
-      configs["HotelAvailability"] = new NdcBannerConfig
-      {
-        FeatureFlag = "SHOW_HOTEL_BANNER",
-        LaunchRouteKey = "/hotels",
-        LaunchRouteOption = Settings.Default.RouteOptionShop,
-        EventName = "NdcHotelBanner",
-        BeforeText = Resources.NdcHotelBannerText,
-        ClickText = Resources.NdcHotelBannerHyperLinkText,
-        AfterText = string.Empty,
-        LineBreakBeforeLink = true,
-      };
-      configs["CarAvailability"] = new NdcBannerConfig
-      {
-        FeatureFlag = "SHOW_CAR_BANNER",
-        LaunchRouteKey = "/cars",
-        LaunchRouteOption = Settings.Default.RouteOptionShop,
-        EventName = "NdcCarBanner",
-        BeforeText = Resources.NdcCarBannerText,
-        ClickText = Resources.NdcCarBannerHyperLinkText,
-        AfterText = string.Empty,
-        LineBreakBeforeLink = true,
-      };
-      configs[Resources.HostCommand + "BookingFile"] = new NdcBannerConfig
-      {
-        FeatureFlag = "SHOW_BOOKING_FILE_BANNER",
-        BookingFileDisplayFeatureFlag = BookingFileNdcOnlyFeatureFlag,
-        LaunchRouteKey = "/trip-summary/{recordLocator}",
-        LaunchRouteOption = Settings.Default.RouteOptionPnr,
-        EventName = "NdcBookingFileBanner",
-        BeforeText = Resources.NdcBannerText,
-        ClickText = Resources.NdcBannerHyperlinkText,
-        AfterText = string.Empty,
-        NoLineBreaks = true,
-      };
+      configs["AirAvailability"] = Banner("SHOW_AIR_BANNER", "/flights", "NdcAirBanner", Resources.NdcBannerText, Resources.NdcBannerHyperlinkText, Resources.NdcBannerMoreText);
+      configs["HotelAvailability"] = Banner("SHOW_HOTEL_BANNER", "/hotels", "NdcHotelBanner", Resources.NdcHotelBannerText, Resources.NdcHotelBannerHyperLinkText, string.Empty);
+      configs["CarAvailability"] = Banner("SHOW_CAR_BANNER", "/cars", "NdcCarBanner", Resources.NdcCarBannerText, Resources.NdcCarBannerHyperLinkText, string.Empty);
+      configs["HotelAvailability"].LineBreakBeforeLink = configs["CarAvailability"].LineBreakBeforeLink = true;
+
+      // The booking file banner opens the booking's trip summary; it is off for bookings of only airline-direct
+      // air segments when the booking-file flag is on.
+      NdcBannerConfig bookingFile = Banner("SHOW_BOOKING_FILE_BANNER", "/trip-summary/{recordLocator}", "NdcBookingFileBanner", Resources.NdcBannerText, Resources.NdcBannerHyperlinkText, string.Empty);
+      bookingFile.LaunchRouteOption = Settings.Default.RouteOptionPnr;
+      bookingFile.BookingFileDisplayFeatureFlag = BookingFileNdcOnlyFeatureFlag;
+      bookingFile.NoLineBreaks = true;
+      configs[Resources.HostCommand + "BookingFile"] = bookingFile;
     }
+
+    private static NdcBannerConfig Banner(string featureFlag, string route, string eventName, string beforeText, string clickText, string afterText) => new NdcBannerConfig
+    {
+      FeatureFlag = featureFlag,
+      LaunchRouteKey = route,
+      LaunchRouteOption = Settings.Default.RouteOptionShop,
+      EventName = eventName,
+      BeforeText = beforeText,
+      ClickText = clickText,
+      AfterText = afterText,
+    };
 
     public static NdcBannerConfigFactory Instance { get; } = new NdcBannerConfigFactory();
 
