@@ -7,6 +7,7 @@ using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.HybridCommonModule.Interfaces;
+using Fenvato.Smartpoint.HybridCommonModule.Wrappers;
 using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Common;
 using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Enums;
 using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Extensions;
@@ -173,6 +174,16 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part014
             var sessionToken = new SessionTokenWrapper(new CachedEmailRetriever(new EmailRetriever(uiHelper)), new ByPassLoginSessionTokenRetriever(uiHelper));
 
             Assert.Equal(token, sessionToken.GetSessionToken());
+        }
+
+        [Fact]
+        public void OpenSpcSearchWithoutAWorkflowShowsTheEmulationMessageAndOpensNoWindow()
+        {
+            var result = CoreHelper.Instance.InvokePluginCommand("OpenSPCSearch", new Dictionary<string, object>());
+
+            Assert.Null(result);
+            Assert.Equal(new[] { Resources.NdcEmulationMessage }, HostTerminal.Output);
+            Assert.Null(((BrowserHelperWrapper)SmartpointContainer.Instance.ResolveKeyed<IBrowserHelperWrapper>("BrowserHelper")).OpenedModel);
         }
 
         [Fact]
