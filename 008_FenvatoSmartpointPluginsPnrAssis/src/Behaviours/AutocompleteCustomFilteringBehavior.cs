@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using System.Windows.Threading;
 using Telerik.Windows.Controls;
 using Fenvato.Smartpoint.Common;
-using Fenvato.Smartpoint.CommonLibrary.Validation;
 
 namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Behaviours
 {

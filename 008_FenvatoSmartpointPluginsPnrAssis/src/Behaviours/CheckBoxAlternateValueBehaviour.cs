@@ -1,7 +1,5 @@
 using Telerik.Windows.Controls;
 using System.Windows.Controls;
-using Fenvato.Smartpoint.CommonLibrary.BaseInterface;
-using Fenvato.Smartpoint.CommonLibrary.Validation;
 using System.Windows;
 
 namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Behaviours

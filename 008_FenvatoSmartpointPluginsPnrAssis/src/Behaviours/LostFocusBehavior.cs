@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Fenvato.Smartpoint.Common;
-using Fenvato.Smartpoint.CommonLibrary.BaseInterface;
-using Fenvato.Smartpoint.CommonLibrary.Validation;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Control;
 
 namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Behaviours

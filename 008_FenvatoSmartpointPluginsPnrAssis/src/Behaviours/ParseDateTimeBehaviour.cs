@@ -1,7 +1,5 @@
 using System;
 using Telerik.Windows.Controls;
-using Fenvato.Smartpoint.CommonLibrary.BaseInterface;
-using Fenvato.Smartpoint.CommonLibrary.Validation;
 
 namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Behaviours
 {

@@ -6,8 +6,6 @@ using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Form;
 using Telerik.Windows.Controls;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Control;
-using Fenvato.Smartpoint.CommonLibrary.Validation;
-using Fenvato.Smartpoint.Common.Helpers;
 using System.Windows.Interactivity;
 
 namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Behaviours

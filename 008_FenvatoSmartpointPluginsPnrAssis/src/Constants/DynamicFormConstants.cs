@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Constants
+namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation
 {
     public static class DynamicFormConstants
     {

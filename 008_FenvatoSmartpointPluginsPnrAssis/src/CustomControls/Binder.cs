@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
-using Fenvato.MvvmHelper.Validations;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Interfaces;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Control;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Form;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using Fenvato.Smartpoint.Enterprise.Utilities.Helper;
 using Fenvato.Smartpoint.Helpers;
 using Fenvato.Smartpoint.Helpers.Compiler;
 using Fenvato.TravelData;

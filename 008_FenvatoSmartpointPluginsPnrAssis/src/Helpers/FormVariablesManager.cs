@@ -468,7 +468,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Helpers
                     // If any placeholder maps to a missing or not fully visible control, or one in
                     // a group whose visibility is overridden to less than Full, the form is not
                     // filled from this command at all.
-                    if (viewModel == null || viewModel.Visibility != eControlVisibility.Full || ((parentGroup.GroupVisibilityViewModel.OverridenVisibility.HasValue && parentGroup.GroupVisibilityViewModel.OverridenVisibility.Value != eControlVisibility.Full)))
+                    if (viewModel == null || viewModel.Visibility != System.Windows.Visibility.Visible || ((parentGroup.GroupVisibilityViewModel.OverridenVisibility.HasValue && parentGroup.GroupVisibilityViewModel.OverridenVisibility.Value != System.Windows.Visibility.Visible)))
                     {
                         return false;
                     }

@@ -1,4 +1,3 @@
-using Fenvato.Smartpoint.CommonLibrary.Bookings;
 using Fenvato.Smartpoint.Enterprise.Model;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Form;
 

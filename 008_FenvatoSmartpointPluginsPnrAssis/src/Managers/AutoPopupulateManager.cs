@@ -325,13 +325,13 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
             // booking entries first. Commands marked editable are left out of both passes.
             commands = actions
                .Where(a => a.Condition.Equals("ALWAYS", StringComparison.InvariantCultureIgnoreCase))
-               .SelectMany(a => a.AccountActivityActionCommand.Where(c => c.IsEditable != IsEditable.Yes))
+               .SelectMany(a => a.AccountActivityActionCommand.Where(c => c.IsEditable != eEditable.Editable))
                .ToList();
             this.PrepopulateCommandList(dynamicFormViewModel, commands, processedPnrCommands);
 
             commands = actions
                .Where(a => !a.Condition.Equals("ALWAYS", StringComparison.InvariantCultureIgnoreCase))
-               .SelectMany(a => a.AccountActivityActionCommand.Where(c => c.IsEditable != IsEditable.Yes))
+               .SelectMany(a => a.AccountActivityActionCommand.Where(c => c.IsEditable != eEditable.Editable))
                .ToList();
             // Conflicting commands must run before the general list so that condition-chosen
             // commands take their entries first. The later pass then skips those entries through

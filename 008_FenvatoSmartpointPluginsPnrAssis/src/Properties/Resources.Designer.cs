@@ -88,6 +88,15 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to A form is already open and minimized. Restore it and finish it first.
+        /// </summary>
+        public static string FormAlreadyOpenMinimizedError {
+            get {
+                return ResourceManager.GetString("FormAlreadyOpenMinimizedError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Activity &apos;{0}&apos; not found for flow &apos;{1}&apos;
         ///The flow will not execute this activity.
         ///.

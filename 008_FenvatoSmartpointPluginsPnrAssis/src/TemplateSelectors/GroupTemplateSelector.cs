@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Fenvato.Smartpoint.Enterprise.Model;
 using Fenvato.Smartpoint.Enterprise.Utilities.Enums.Designer;
-using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Services;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Control;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Group;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Views.Group;

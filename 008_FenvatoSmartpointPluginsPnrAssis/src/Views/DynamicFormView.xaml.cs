@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using Autofac;
 using Telerik.Windows.Controls;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels;
-using Fenvato.SmartpointPro.Business.Extensions;
 using Fenvato.SmartpointPro.Container;
 
 namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Views

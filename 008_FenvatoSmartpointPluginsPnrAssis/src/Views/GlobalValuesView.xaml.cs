@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
-using Fenvato.SmartpointPro.Business.Extensions;
 
 namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Views
 {

@@ -3,5 +3,6 @@ namespace Fenvato.Smartpoint.Common
 {
     public class TEControl
     {
+        public HostConnection Connection { get; set; } = new HostConnection();
     }
 }

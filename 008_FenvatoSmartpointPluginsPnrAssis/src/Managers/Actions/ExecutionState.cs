@@ -33,6 +33,11 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers.Actions
         /// <summary>
         /// Resumed execution
         /// </summary>
-        Resumed
+        Resumed,
+
+        /// <summary>
+        /// Resumed while more than one form is minimized
+        /// </summary>
+        Resume
     }
 }

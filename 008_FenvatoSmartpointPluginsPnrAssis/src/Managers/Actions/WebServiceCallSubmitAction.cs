@@ -8,13 +8,11 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers.Actions
 
     using Fenvato.Smartpoint.Enterprise.Model;
     using Fenvato.Smartpoint.Enterprise.Utilities.Enums.Designer;
-    using Fenvato.Smartpoint.Enterprise.Utilities.Helper;
     using Fenvato.Smartpoint.Helpers;
     using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Helpers;
     using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Interfaces;
     using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers.Host;
     using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Properties;
-    using Fenvato.Smartpoint.PNRBuilderCustomLibrary;
     using Fenvato.SmartpointPro.Business.Interfaces;
     using Fenvato.SmartpointPro.Framework.Interfaces;
 

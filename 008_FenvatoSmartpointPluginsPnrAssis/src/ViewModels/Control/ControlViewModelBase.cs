@@ -4,16 +4,11 @@ using System.Windows;
 using System.Windows.Controls;
 using Fenvato.MvvmHelper.ViewModels;
 using Fenvato.Smartpoint.Enterprise.Model;
-using Fenvato.Smartpoint.Enterprise.Model.Pnr;
 using Fenvato.Smartpoint.Enterprise.Utilities.Enums.Designer;
-using Fenvato.Smartpoint.Enterprise.Utilities.Enums.DomainModel;
-using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Events;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Interfaces;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Properties;
 using Fenvato.SmartpointPro.Business.Interfaces;
-using Fenvato.SmartpointPro.Framework.Interfaces.NotificationEvents;
 using Fenvato.SmartpointPro.Utils.Constants;
-using Fenvato.SmartpointPro.Utils.EnumDescriptionHelpers;
 
 namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Control
 {

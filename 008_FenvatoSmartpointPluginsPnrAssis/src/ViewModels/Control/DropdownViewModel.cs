@@ -8,7 +8,6 @@ using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Interfaces;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Properties;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Group;
 using Fenvato.SmartpointPro.Business.Interfaces;
-using Fenvato.SmartpointPro.Utils.EnumDescriptionHelpers;
 
 namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Control
 {

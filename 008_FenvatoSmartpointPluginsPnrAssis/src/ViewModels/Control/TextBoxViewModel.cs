@@ -6,7 +6,6 @@ using Fenvato.Smartpoint.Enterprise.Model;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Properties;
 using Fenvato.SmartpointPro.Business.Interfaces;
 using Fenvato.SmartpointPro.Utils.Constants;
-using Fenvato.Smartpoint.Enterprise.Model.Pnr;
 
 namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Control
 {

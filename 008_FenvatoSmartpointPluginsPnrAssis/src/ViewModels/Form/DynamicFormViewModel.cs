@@ -487,7 +487,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Form
             {
                 if (accountActivityGroup.IsContextualGroup())
                 {
-                    object context = accountActivityGroup.GetGroupContext();
+                    object context = GroupHelper.GetGroupContext(accountActivityGroup);
 
                     // A contextual group whose context is a sequence gets one view model per
                     // element, e.g. a list of 3 entries gives 3 groups; an empty sequence gives
@@ -507,7 +507,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Form
                 }
                 else
                 {
-                    this.groupViewModels.Add(accountActivityGroup.GetGroupViewModel());
+                    this.groupViewModels.Add(GroupHelper.GetGroupViewModel(accountActivityGroup));
                 }
             }
 
