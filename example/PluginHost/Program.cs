@@ -41,10 +41,16 @@ namespace PluginHost
             var assemblies = new List<Assembly>();
             foreach (string dll in dlls)
             {
+                Assembly assembly = null;
                 try
                 {
-                    Assembly assembly = Assembly.LoadFrom(dll);
+                    assembly = Assembly.LoadFrom(dll);
                     assembly.GetTypes();
+                    assemblies.Add(assembly);
+                }
+                catch (ReflectionTypeLoadException)
+                {
+                    // Some of its types need WPF; the others (its plug-in class among them) may still start.
                     assemblies.Add(assembly);
                 }
                 catch (Exception)

@@ -56,7 +56,7 @@ namespace Fenvato.Smartpoint.StandIn
         public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
         {
             var loaded = new List<HostPlugin>();
-            foreach (Type type in assemblies.SelectMany(a => a.GetTypes()))
+            foreach (Type type in assemblies.SelectMany(LoadableTypes))
             {
                 if (!typeof(HostPlugin).IsAssignableFrom(type) || type.IsAbstract || type.GetCustomAttribute<SmartPointPluginAttribute>() == null)
                 {
@@ -77,11 +77,35 @@ namespace Fenvato.Smartpoint.StandIn
             return loaded;
         }
 
+        /// <summary>The types of the assembly that load here (those that need WPF do not).</summary>
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException error)
+            {
+                return error.Types.Where(t =>
+                {
+                    try
+                    {
+                        return t != null && typeof(HostPlugin).IsAssignableFrom(t);
+                    }
+                    catch (TypeLoadException)
+                    {
+                        return false;
+                    }
+                });
+            }
+        }
+
         /// <summary>The host has loaded every plug-in and its window is ready.</summary>
         public static void Start()
         {
             CoreHelper.Instance.RaisePluginsLoaded();
             CoreHelper.Instance.RaiseSmartpointReady();
+            CoreService.RaiseSmartpointReady();
         }
 
         /// <summary>An agent's entry: the pre-send event first; where no plug-in handled it, it goes to the host.</summary>

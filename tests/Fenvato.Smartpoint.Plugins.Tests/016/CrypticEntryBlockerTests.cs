@@ -15,9 +15,8 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part016
         public CrypticEntryBlockerTests()
         {
             StandInHost.Reset();
-            // Part 008's plug-in makes this registration in the real host.
-            PnrAssistContainer.Builder.RegisterType<PnrAssistCoreService>().As<IPnrAssistCoreService>().SingleInstance().PropertiesAutowired(PropertyWiringOptions.AllowCircularDependencies);
-            StandInHost.LoadPlugins(new[] { typeof(CrypticEntryBlocker.Plugin).Assembly });
+            // Part 008's plug-in registers the host's PnrAssist core service that this plug-in resolves.
+            StandInHost.LoadPlugins(new[] { typeof(PnrAssist.PnrCreation.Plugin).Assembly, typeof(CrypticEntryBlocker.Plugin).Assembly });
             StandInHost.Start();
             pnrAssist = (PnrAssistCoreService)PnrAssistContainer.Instance.Resolve<IPnrAssistCoreService>();
             StandInHost.EntriesBlockerService.Rules.Add(new HostEntryBlocker { Command = "TKPDAD", Pattern = "BeginsWith", Message = "ticketing is not allowed" });
