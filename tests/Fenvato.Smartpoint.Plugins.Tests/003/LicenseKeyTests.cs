@@ -22,8 +22,8 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part003
                 // On Windows one file. Under Mono the backslashes stay in the name for File.Exists and Save,
                 // while XmlDocument.Load reads the path as a URI with slashes: the file is put at both.
                 string content = UserConfig("Fenvato.Smartpoint.Enterprise.Properties.Settings", ("OverridedLicenseKey", userConfigKey));
-                File.WriteAllText(userConfig, content);
                 File.WriteAllText(Path.Combine(Dir("appdata", "Fenvato", "Fenvato.Smartpoint.Enterprise"), "user.config"), content);
+                File.WriteAllText(userConfig, content);
             }
             var session = new Session { ["LICENSEKEY"] = licenseKey, ["PREVIOUSLICENSEKEY"] = previousKey, ["GLOBALLICENSEKEY"] = CryptoHelper.EncryptPlainTextToCipherText("GLOBAL-KEY") };
 
