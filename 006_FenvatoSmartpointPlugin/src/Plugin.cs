@@ -4,15 +4,12 @@ using Fenvato.Controls.Bootstrapping;
 using Fenvato.Core;
 using Fenvato.Core.Domain;
 using Fenvato.Core.Domain.HotelRetailCommands;
-using Fenvato.Core.Domain.Tracking;
 using Fenvato.Core.Helpers;
 using Fenvato.Core.Interfaces.Models;
 using Fenvato.Core.Services;
 using Fenvato.Core.Services.Interfaces;
 using Fenvato.Core.Settings;
 using Fenvato.Core.Settings.Interfaces;
-using Fenvato.Core.Tracking.Events.Shopping;
-using Fenvato.Hri.Exceptions;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.UI;
@@ -265,7 +262,7 @@ namespace Fenvato.Smartpoint.Plugin
                 {
                     // Spaces are removed before the toggle pattern is matched, so the command with
                     // or without spaces gives the same result.
-                    var inputCommand = (e.Parameters.GetValueOrDefault(CommandKey) as string)?.Replace(" ", string.Empty);
+                    var inputCommand = (e.Parameters[CommandKey] as string)?.Replace(" ", string.Empty);
                     stateManager.CheckHashCommand(inputCommand);
                 }
             }
@@ -379,7 +376,7 @@ namespace Fenvato.Smartpoint.Plugin
 
             gdlHelper.OnTmcGuiCLosed();
             CurrentUIHelper.CurrentTEControl.TerminalRTB.Focus();
-            Fenvato.Tracking.Telemetry.Tracker?.Dispose();
+            Fenvato.Tracking.Telemetry.Tracker.Dispose();
             testProviderMode = null;
             sessionId = Guid.NewGuid();
         }

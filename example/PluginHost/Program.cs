@@ -43,13 +43,12 @@ namespace PluginHost
             {
                 try
                 {
-                    Assembly assembly = Assembly.LoadFrom(dll);
-                    assembly.GetTypes();
-                    assemblies.Add(assembly);
+                    // Types that need WPF do not load here; the plug-ins among the others are still started.
+                    assemblies.Add(Assembly.LoadFrom(dll));
                 }
                 catch (Exception)
                 {
-                    // Libraries whose types cannot all load here (WPF, Windows-only) hold no plug-in we can start.
+                    // Files that are no .NET assemblies hold no plug-in.
                 }
             }
 

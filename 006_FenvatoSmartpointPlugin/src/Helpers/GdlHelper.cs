@@ -163,7 +163,7 @@ namespace Fenvato.Smartpoint.Plugin.Helpers
             bus?.Subscribe<GdTerminalEntryMessage>(msg => OnGdTerminalEntryMessage(msg, bus));
             bus?.Subscribe<TmcGuiBookingMessage>(OnTmcGuiBookingMessage);
             bus?.Subscribe<TmcGuiToggleViewMessage>(OnTmcGuiToggleViewMessage);
-            bus?.Subscribe<GdHriPluginStateChanged>(msg => AppDispatcherRun(() => stateManager.ToggleHotelRetailPlugin(msg.EnabledState)));
+            bus?.Subscribe<GdHriPluginStateChanged>(msg => AppDispatcherRun(() => stateManager.ToggleHotelRetailPlugin(msg.EnabledState, PluginSwitchMethod.GalileoDesktop)));
         }
 
         /// <summary>

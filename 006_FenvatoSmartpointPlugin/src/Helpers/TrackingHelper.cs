@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Microsoft.ApplicationInsights.DataContracts;
 using Fenvato.Core.Tracking;
+using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.SmartpointClient.Factories.Interfaces;
 using Fenvato.Tracking.Telemetry;
@@ -26,6 +27,18 @@ namespace Fenvato.Smartpoint.Plugin.Helpers
 		public static void UpdateCurrentPcc(string newPcc)
 		{
 			TrackingContext.CurrentPcc = newPcc ?? String.Empty;
+		}
+
+		/// <summary>
+		/// Sets the session, the start source, the GTID (read through the command processor when one is given,
+		/// else the one read before) and, last as it throws for an agent who is not signed on, the terminal's PCC.
+		/// </summary>
+		public static void TelemetryInitialSet(TEControl teControl, StartedFrom startedFrom, Guid sessionId, IDesktopFactory commandProcessor)
+		{
+			TrackingContext.SessionId = sessionId.ToString();
+			TrackingContext.StartedFrom = startedFrom.ToString();
+			TrackingContext.Gtid = commandProcessor != null ? GetGtid(commandProcessor) : gtid;
+			UpdateCurrentPcc(teControl?.Connection?.HostUserSettings?.CurrentPcc);
 		}
 
 		#region Private functions

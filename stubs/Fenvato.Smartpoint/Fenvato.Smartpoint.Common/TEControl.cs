@@ -3,5 +3,9 @@ namespace Fenvato.Smartpoint.Common
 {
     public class TEControl
     {
+        /// <summary>The terminal's host connection; null while the terminal is not connected.</summary>
+        public HostConnection Connection { get; set; }
+
+        public TerminalRichTextBox TerminalRTB { get; } = new TerminalRichTextBox();
     }
 }

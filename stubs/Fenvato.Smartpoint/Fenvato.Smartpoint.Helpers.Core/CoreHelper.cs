@@ -11,6 +11,7 @@ namespace Fenvato.Smartpoint.Helpers.Core
 {
     public class CoreHelperEventArgs : EventArgs
     {
+        public bool Handled { get; set; }
     }
 
     public class CoreHelper
@@ -21,11 +22,30 @@ namespace Fenvato.Smartpoint.Helpers.Core
 
         public event EventHandler<CoreHelperEventArgs> OnSmartpointReady;
 
+        public event EventHandler<CoreHelperEventArgs> OnUserEmulated;
+
+        public event EventHandler<CoreHelperEventArgs> OnSignOnWindowOpening;
+
+        public event EventHandler<InvokePluginCommandEventArgs> OnInvokePluginCommand;
+
+        /// <summary>The agent's latest terminal entry.</summary>
+        public static string LastTerminalCommand { get; internal set; }
+
+        public TerminalCommunication TerminalCommunication { get; } = new TerminalCommunication();
+
+        /// <summary>The host's storage shared by plug-ins.</summary>
+        public Dictionary<string, object> GeneralStorage { get; } = new Dictionary<string, object>();
+
         /// <summary>The plug-ins the host loaded, in load order.</summary>
         public List<HostPlugin> Plugins { get; } = new List<HostPlugin>();
 
         /// <summary>Every plug-in command invoked, in order.</summary>
         public List<string> InvokedCommands { get; } = new List<string>();
+
+        public void StoreValueInGeneralStorage(string key, object value) => GeneralStorage[key] = value;
+
+        /// <summary>The host's debug output: standard error here.</summary>
+        public void DebugWrite(string message) => Console.Error.WriteLine(message);
 
         public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
 

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.SmartpointPro.Business.Services;
 using Fenvato.SmartpointPro.Container;
 using Fenvato.SmartpointPro.Framework.Services;
@@ -21,11 +22,18 @@ namespace Fenvato.Smartpoint.StandIn
         /// <summary>Plug-in handlers of host events that threw (a plug-in that needs WPF fails here), as the host logs them.</summary>
         public static List<string> Failures { get; } = new List<string>();
 
-        /// <summary>Calls each handler on its own, as the host does, so that one failing plug-in does not stop the others.</summary>
+        /// <summary>
+        /// Calls each handler on its own, as the host does, so that one failing plug-in does not stop the others;
+        /// a plug-in that the host has disabled gets no events.
+        /// </summary>
         public static void Raise<T>(EventHandler<T> handlers, object sender, T args)
         {
             foreach (EventHandler<T> handler in handlers?.GetInvocationList() ?? new Delegate[0])
             {
+                if (handler.Target is HostPlugin plugin && !plugin.IsEnabled)
+                {
+                    continue;
+                }
                 try
                 {
                     handler(sender, args);
@@ -44,6 +52,9 @@ namespace Fenvato.Smartpoint.StandIn
             CoreService = new SmartpointCoreService();
             EntriesBlockerService = new EntriesBlockerService();
             CoreHelper.Instance = new CoreHelper();
+            CoreHelper.LastTerminalCommand = null;
+            UIHelper.Instance = new UIHelper();
+            Helpers.PNR.PnrHelper.Instance = new Helpers.PNR.PnrHelper();
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
@@ -56,12 +67,8 @@ namespace Fenvato.Smartpoint.StandIn
         public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
         {
             var loaded = new List<HostPlugin>();
-            foreach (Type type in assemblies.SelectMany(a => a.GetTypes()))
+            foreach (Type type in assemblies.SelectMany(LoadableTypes).Where(IsPluginClass))
             {
-                if (!typeof(HostPlugin).IsAssignableFrom(type) || type.IsAbstract || type.GetCustomAttribute<SmartPointPluginAttribute>() == null)
-                {
-                    continue;
-                }
                 try
                 {
                     var plugin = (HostPlugin)Activator.CreateInstance(type);
@@ -77,6 +84,31 @@ namespace Fenvato.Smartpoint.StandIn
             return loaded;
         }
 
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException error)
+            {
+                return error.Types.Where(t => t != null);
+            }
+        }
+
+        private static bool IsPluginClass(Type type)
+        {
+            try
+            {
+                return typeof(HostPlugin).IsAssignableFrom(type) && !type.IsAbstract && type.GetCustomAttribute<SmartPointPluginAttribute>() != null;
+            }
+            catch (TypeLoadException)
+            {
+                // A type that derives from a WPF type does not load here.
+                return false;
+            }
+        }
+
         /// <summary>The host has loaded every plug-in and its window is ready.</summary>
         public static void Start()
         {
@@ -87,8 +119,10 @@ namespace Fenvato.Smartpoint.StandIn
         /// <summary>An agent's entry: the pre-send event first; where no plug-in handled it, it goes to the host.</summary>
         public static TerminalEventArgs Enter(string entry)
         {
-            var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = new TEControl() };
+            var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = UIHelper.Instance.CurrentTEControl };
+            CoreHelper.LastTerminalCommand = entry;
             CoreService.RaiseTerminalPreSend(args);
+            CoreHelper.Instance.TerminalCommunication.RaiseTerminalPreSend(args);
             if (!args.Handled && !string.IsNullOrEmpty(args.TerminalEntry))
             {
                 HostTerminal.Output.Add(HostTerminal.Send(args.TerminalEntry));

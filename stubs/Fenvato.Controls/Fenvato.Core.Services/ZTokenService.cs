@@ -1,0 +1,18 @@
+// Stand-in for the Hotel Retail library's token service (a sign-in server): it issues a token for the PCC of
+// the agent signed on in the host's current terminal.
+using System;
+using Fenvato.Core.Services.Interfaces;
+using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.UI;
+
+namespace Fenvato.Core.Services
+{
+    public class ZTokenService : IZTokenService
+    {
+        public string GetZToken()
+        {
+            var user = UIHelper.Instance.CurrentTEControl?.Connection?.HostUserSettings ?? throw new DesktopUserNotSignedOnException();
+            return $"{user.CurrentPcc}-{Guid.NewGuid():N}";
+        }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the Hotel Retail library's deployment environments.
+namespace Fenvato.Core
+{
+    public enum EnvironmentConfiguration
+    {
+        Development,
+        Production
+    }
+}

@@ -1,0 +1,39 @@
+// Stand-in for the Hotel Retail library's message bus to Galileo Desktop (another program, not here): it records
+// the messages sent and holds the handlers of the messages that Galileo Desktop would send.
+using System;
+using System.Collections.Generic;
+using Fenvato.Core.Plugin.Domain;
+using Fenvato.Core.Services;
+
+namespace Fenvato.MessageExchange
+{
+    public class MessageBus
+    {
+        private readonly Dictionary<Type, List<Delegate>> handlers = new Dictionary<Type, List<Delegate>>();
+
+        public List<object> Sent { get; } = new List<object>();
+
+        public void Notify<T>(T message) => Sent.Add(message);
+
+        public void Subscribe<T>(Action<T> handler)
+        {
+            if (!handlers.TryGetValue(typeof(T), out var list)) handlers[typeof(T)] = list = new List<Delegate>();
+            list.Add(handler);
+        }
+    }
+
+    public static class TcpSocketMessageBusFactory
+    {
+        private static readonly Dictionary<(MessageBusHost, MessageBusHost), MessageBus> buses = new Dictionary<(MessageBusHost, MessageBusHost), MessageBus>();
+
+        public static MessageBus GetInstance(MessageBusHost local, MessageBusHost remote, ILoggingService loggingService)
+        {
+            if (!buses.TryGetValue((local, remote), out var bus))
+            {
+                buses[(local, remote)] = bus = new MessageBus();
+                loggingService?.LogInfo($"Message bus {local} to {remote} opened");
+            }
+            return bus;
+        }
+    }
+}
