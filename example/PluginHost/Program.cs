@@ -43,12 +43,11 @@ namespace PluginHost
             {
                 try
                 {
-                    // Types that need WPF do not load here; the plug-ins among the others are still started.
                     assemblies.Add(Assembly.LoadFrom(dll));
                 }
-                catch (Exception)
+                catch (BadImageFormatException)
                 {
-                    // Files that are no .NET assemblies hold no plug-in.
+                    // Not a .NET assembly.
                 }
             }
 
@@ -65,7 +64,8 @@ namespace PluginHost
                 Console.WriteLine("host: part 008 not loaded; its PnrAssistCoreService registration is made as 008 makes it");
             }
             StandInHost.Start();
-            Console.WriteLine("host: plug-ins loaded, Smartpoint ready");
+            StandInHost.Connect();
+            Console.WriteLine("host: plug-ins loaded, Smartpoint ready, terminal connected");
             if (PnrAssistContainer.IsInitialized && PnrAssistContainer.Instance.TryResolve(out IPnrAssistCoreService pnrAssist))
             {
                 Console.WriteLine($"host: PnrAssist product authorized: {(pnrAssist.IsAuthorizedPNRAssit ? "yes" : "no (entitlements answer not authorized here, so PnrAssist rules do not apply)")}");

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Microsoft.ApplicationInsights.DataContracts;
 using Fenvato.Core.Tracking;
-using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.SmartpointClient.Factories.Interfaces;
 using Fenvato.Tracking.Telemetry;

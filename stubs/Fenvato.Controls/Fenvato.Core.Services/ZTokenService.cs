@@ -2,8 +2,8 @@
 // the agent signed on in the host's current terminal.
 using System;
 using Fenvato.Core.Services.Interfaces;
-using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.UI;
+using Fenvato.TravelData;
 
 namespace Fenvato.Core.Services
 {
@@ -11,8 +11,8 @@ namespace Fenvato.Core.Services
     {
         public string GetZToken()
         {
-            var user = UIHelper.Instance.CurrentTEControl?.Connection?.HostUserSettings ?? throw new DesktopUserNotSignedOnException();
-            return $"{user.CurrentPcc}-{Guid.NewGuid():N}";
+            string pcc = UIHelper.Instance.CurrentTEControl?.Connection?.HostUserSettings?.CurrentPcc ?? throw new DesktopUserNotSignedOnException();
+            return $"{pcc}-{Guid.NewGuid():N}";
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host's errors: a failed host request and an agent who is not signed on.
+// Stand-in for the host's error of a failed host request.
 using System;
 
 namespace Fenvato.Smartpoint.Helpers.Core
@@ -6,13 +6,6 @@ namespace Fenvato.Smartpoint.Helpers.Core
     public class CoreHelperException : Exception
     {
         public CoreHelperException(string message) : base(message)
-        {
-        }
-    }
-
-    public class DesktopUserNotSignedOnException : Exception
-    {
-        public DesktopUserNotSignedOnException() : base("NO AGENT SIGNED ON")
         {
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the host's booking file (PNR) helper: it answers with the booking file the example or a test set.
+// Stand-in for the host's booking-file (PNR) helper: its viewer, and the booking file the example or a test set.
 using Fenvato.TravelData;
 
 namespace Fenvato.Smartpoint.Helpers.PNR
@@ -7,6 +7,8 @@ namespace Fenvato.Smartpoint.Helpers.PNR
     {
         public static PnrHelper Instance { get; internal set; } = new PnrHelper();
 
+        public PnrViewerControl CurrentPnrViewerControl { get; set; } = new PnrViewerControl();
+
         /// <summary>The booking file open in the host; null when none is open.</summary>
         public BookingFile CurrentBookingFile { get; set; }
 
@@ -14,5 +16,18 @@ namespace Fenvato.Smartpoint.Helpers.PNR
         public BookingFile RefreshCurrentBookingFile() => CurrentBookingFile;
 
         public BookingFile RetrieveCurrentBookingFileInfo() => CurrentBookingFile;
+    }
+
+    /// <summary>The booking-file viewer beside the terminal, with its agent alerts panel.</summary>
+    public class PnrViewerControl
+    {
+        public bool AgentAlertControlIsChecked { get; set; }
+
+        public AgentAlertsPanel AgentAlerts { get; } = new AgentAlertsPanel();
+    }
+
+    public class AgentAlertsPanel
+    {
+        public object DataContext { get; set; }
     }
 }

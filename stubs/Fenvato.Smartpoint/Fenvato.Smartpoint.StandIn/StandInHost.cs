@@ -5,7 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Helpers.AgentAlerts;
 using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.SmartpointPro.Business.Services;
 using Fenvato.SmartpointPro.Container;
@@ -54,7 +56,8 @@ namespace Fenvato.Smartpoint.StandIn
             CoreHelper.Instance = new CoreHelper();
             CoreHelper.LastTerminalCommand = null;
             UIHelper.Instance = new UIHelper();
-            Helpers.PNR.PnrHelper.Instance = new Helpers.PNR.PnrHelper();
+            AgentAlertsHelper.Instance = new AgentAlertsHelper();
+            PnrHelper.Instance = new PnrHelper();
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
@@ -84,16 +87,29 @@ namespace Fenvato.Smartpoint.StandIn
             return loaded;
         }
 
+        /// <summary>The types of an assembly that load here (those that need WPF do not), one by one.</summary>
         private static IEnumerable<Type> LoadableTypes(Assembly assembly)
         {
-            try
+            var types = new List<Type>();
+            foreach (Module module in assembly.GetModules())
             {
-                return assembly.GetTypes();
+                for (int row = 1; ; row++)
+                {
+                    try
+                    {
+                        types.Add(module.ResolveType(0x02000000 | row));
+                    }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                        break;
+                    }
+                    catch (Exception)
+                    {
+                        // A type that needs WPF does not load here.
+                    }
+                }
             }
-            catch (ReflectionTypeLoadException error)
-            {
-                return error.Types.Where(t => t != null);
-            }
+            return types;
         }
 
         private static bool IsPluginClass(Type type)
@@ -102,7 +118,7 @@ namespace Fenvato.Smartpoint.StandIn
             {
                 return typeof(HostPlugin).IsAssignableFrom(type) && !type.IsAbstract && type.GetCustomAttribute<SmartPointPluginAttribute>() != null;
             }
-            catch (TypeLoadException)
+            catch (Exception)
             {
                 // A type that derives from a WPF type does not load here.
                 return false;
@@ -116,16 +132,24 @@ namespace Fenvato.Smartpoint.StandIn
             CoreHelper.Instance.RaiseSmartpointReady();
         }
 
+        /// <summary>The current terminal has connected to its host.</summary>
+        public static void Connect() =>
+            CoreHelper.Instance.TerminalCommunication.RaiseTerminalConnectionSuccessful(new TerminalEventArgs { TEControl = UIHelper.Instance.CurrentTEControl });
+
         /// <summary>An agent's entry: the pre-send event first; where no plug-in handled it, it goes to the host.</summary>
         public static TerminalEventArgs Enter(string entry)
         {
             var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = UIHelper.Instance.CurrentTEControl };
             CoreHelper.LastTerminalCommand = entry;
             CoreService.RaiseTerminalPreSend(args);
-            CoreHelper.Instance.TerminalCommunication.RaiseTerminalPreSend(args);
+            if (!args.Handled)
+            {
+                CoreHelper.Instance.TerminalCommunication.RaiseTerminalPreSend(args);
+            }
             if (!args.Handled && !string.IsNullOrEmpty(args.TerminalEntry))
             {
                 HostTerminal.Output.Add(HostTerminal.Send(args.TerminalEntry));
+                CoreHelper.Instance.TerminalCommunication.RaiseTerminalResponse(new TerminalEventArgs { TerminalEntry = args.TerminalEntry, TEControl = args.TEControl });
             }
             return args;
         }
