@@ -1,8 +1,6 @@
-// Stand-in for the Hotel Retail library's terminal access: entries go to the host's terminal.
-using System;
+// Stand-in for the Hotel Retail library's terminal access: entries go through the host's current terminal connection.
 using System.Collections.ObjectModel;
-using System.Linq;
-using Fenvato.Smartpoint.StandIn;
+using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.SmartpointClient.Factories.Interfaces;
 
 namespace Fenvato.SmartpointClient.Factories
@@ -16,7 +14,7 @@ namespace Fenvato.SmartpointClient.Factories
             IsTransactionInProgress = true;
             try
             {
-                return HostTerminal.Send(entry).Split(new[] { "\r\n", "\n" }, StringSplitOptions.None).ToList().AsReadOnly();
+                return UIHelper.Instance.CurrentTEControl.Connection.SendEntry(entry);
             }
             finally
             {
