@@ -30,5 +30,10 @@ namespace Fenvato.Smartpoint.Common
         public AgencyInformation CurrentAgencyInformation { get; set; } = new AgencyInformation();
 
         public IataLocation LocalCity { get; set; }
+
+        /// <summary>The host re-reads the PCC from the host system; here the PCC set is the current one.</summary>
+        public void RefreshCurrentPcc()
+        {
+        }
     }
 }

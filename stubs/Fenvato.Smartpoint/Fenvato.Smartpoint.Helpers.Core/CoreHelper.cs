@@ -11,6 +11,7 @@ namespace Fenvato.Smartpoint.Helpers.Core
 {
     public class CoreHelperEventArgs : EventArgs
     {
+        public bool Handled { get; set; }
     }
 
     public class GtidInformation
@@ -25,6 +26,15 @@ namespace Fenvato.Smartpoint.Helpers.Core
         public event EventHandler<CoreHelperEventArgs> OnPluginsLoaded;
 
         public event EventHandler<CoreHelperEventArgs> OnSmartpointReady;
+
+        public event EventHandler<CoreHelperEventArgs> OnUserEmulated;
+
+        public event EventHandler<CoreHelperEventArgs> OnSignOnWindowOpening;
+
+        public event EventHandler<InvokePluginCommandEventArgs> OnInvokePluginCommand;
+
+        /// <summary>The agent's latest terminal entry.</summary>
+        public static string LastTerminalCommand { get; internal set; }
 
         /// <summary>The plug-ins the host loaded, in load order.</summary>
         public List<HostPlugin> Plugins { get; } = new List<HostPlugin>();
@@ -51,6 +61,9 @@ namespace Fenvato.Smartpoint.Helpers.Core
         public GtidInformation GetGtidInformation(TEControl control) => Gtid == null ? null : new GtidInformation { Gtid = Gtid };
 
         public string Gtid { get; set; }
+
+        /// <summary>The host's debug output: standard error here.</summary>
+        public void DebugWrite(string message) => Console.Error.WriteLine(message);
 
         public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
 

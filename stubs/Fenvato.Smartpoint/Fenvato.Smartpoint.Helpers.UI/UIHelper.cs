@@ -10,6 +10,10 @@ using Fenvato.TravelData;
 
 namespace Fenvato.Smartpoint.Helpers.UI
 {
+    public class TerminalConnectionChangedArgs : EventArgs
+    {
+    }
+
     public class UIHelper
     {
         public static UIHelper Instance { get; internal set; } = new UIHelper();
@@ -17,7 +21,18 @@ namespace Fenvato.Smartpoint.Helpers.UI
         /// <summary>The terminal that has the focus.</summary>
         public TEControl CurrentTEControl { get; set; } = new TEControl();
 
+        public event EventHandler<TerminalConnectionChangedArgs> OnTerminalConnectionChanged;
+
         public SmartpointUserControl CurrentSmartpointUserControl { get; set; } = new SmartpointUserControl();
+
+        public SmartTerminalWindow CurrentSmartTerminalWindow => CurrentTEControl.SmartTerminalWindow;
+
+        public void AddMessageInTerminal(string message, TEControl teControl, bool newLine) => HostTerminal.Output.Add(message);
+
+        /// <summary>The host's splash screen does not exist here.</summary>
+        public void HideSplashScreen()
+        {
+        }
 
         /// <summary>The cryptic language of the terminal's host: "1V" for Apollo, "1G" otherwise.</summary>
         public string GetPrimaryCrypticLanguage(TEControl control) => control?.Gds == Gds.Apollo ? "1V" : "1G";
