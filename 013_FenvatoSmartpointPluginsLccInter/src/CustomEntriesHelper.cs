@@ -12,7 +12,6 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
     using System.Linq;
     using Fenvato.TravelData;
     using Fenvato.Smartpoint.Helpers.UI;
-    using Fenvato.DesktopHelper;
     
     #endregion
 

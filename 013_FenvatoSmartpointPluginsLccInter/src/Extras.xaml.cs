@@ -9,15 +9,11 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
     using System.Windows.Controls;
     using System.Windows.Documents;
     using System.Windows.Media;
-    using Fenvato.Desktop.Helpers;
-    using Fenvato.Desktop.Helpers.Core;
     using Fenvato.SharedServicesHelper;
     using Fenvato.Smartpoint.Helpers;
     using Fenvato.Smartpoint.Helpers.Core;
-    using Fenvato.Smartpoint.Helpers.Data;
     using Fenvato.Smartpoint.Helpers.UI;
     using Fenvato.TravelData.Factory;
-    using WPF.Framework.ControlHelpers;
     
     /// <summary>
     /// Interaction logic for Extras.xaml

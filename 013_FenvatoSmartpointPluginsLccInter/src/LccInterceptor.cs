@@ -12,22 +12,13 @@ using System.Text.RegularExpressions;
 //Smartpoint references
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers;
-using Fenvato.Smartpoint.Controls;
-using Fenvato.Smartpoint.Production.Helpers;
 
 //Fenvato references
 using Fenvato.TravelData;
-using Fenvato.TravelData.Entities;
 using Fenvato.TravelData.Factory;
-using Fenvato.TravelData.Model;
-using Fenvato.TravelData.Parsers.PnrElements;
-using Fenvato.TravelData.Model.History;
-using Fenvato.DesktopHelper;
-using Fenvato.TravelData.Exceptions;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.Helpers.UI;
-using Fenvato.Smartpoint.Production.Logging;
 using Fenvato.SharedServicesHelper.ValidationHelper;
 using Fenvato.Smartpoint.Plugins.LccInterceptor.Properties;
 

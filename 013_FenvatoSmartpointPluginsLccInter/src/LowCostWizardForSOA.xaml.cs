@@ -16,12 +16,7 @@ using Fenvato.SharedServicesHelper.Cache;
 using Fenvato.SharedServicesHelper.ValidationHelper;
 using Fenvato.SmartPoint.SharedServices;
 using Fenvato.TravelData;
-using Fenvato.TravelData.Domain.Common;
-using Fenvato.TravelData.Domain.Constants;
-using Fenvato.TravelData.Domain.Enumerations;
-using Fenvato.TravelData.Domain.VendorSpecific;
 using Fenvato.TravelData.Factory;
-using Fenvato.TravelData.Helpers;
 using Fenvato.Smartpoint.CommonLibrary.ExtensionMethods;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -444,7 +439,7 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
         /// <param name="nameRemark"> Name Remark</param>
         /// <param name="dateOfBirth">Extracted Date Of Birth</param>
         /// <returns>result</returns>
-        private static bool GetDOBFromNameRemark(string nameRemark, out string dateOfBirth)
+        private bool GetDOBFromNameRemark(string nameRemark, out string dateOfBirth)
         {
             dateOfBirth = null;
 

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Fenvato.TravelData;
 using System.Globalization;
-using Fenvato.DesktopHelper;
 using Fenvato.Smartpoint.Plugins.LccInterceptor.Properties;
 
 namespace Fenvato.Smartpoint.Plugins.LccInterceptor

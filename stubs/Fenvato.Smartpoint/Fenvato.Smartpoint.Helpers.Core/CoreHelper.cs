@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.StandIn;
+using Fenvato.SmartpointPro.Framework.Services;
 
 namespace Fenvato.Smartpoint.Helpers.Core
 {
@@ -26,6 +27,25 @@ namespace Fenvato.Smartpoint.Helpers.Core
 
         /// <summary>Every plug-in command invoked, in order.</summary>
         public List<string> InvokedCommands { get; } = new List<string>();
+
+        /// <summary>The host's terminal communication, whose pre-send event every entry goes through.</summary>
+        public SmartpointCoreService TerminalCommunication => StandInHost.CoreService;
+
+        /// <summary>The host's start-of-message and tab-stop characters in terminal output.</summary>
+        public string SOM => ">";
+
+        public string TabStopCharacter => "\u00B7";
+
+        /// <summary>Values plug-ins share through the host's general storage.</summary>
+        public Dictionary<string, object> GeneralStorage { get; } = new Dictionary<string, object>();
+
+        public void StoreValueInGeneralStorage(string key, object value) => GeneralStorage[key] = value;
+
+        public static void Log(string message) => System.Diagnostics.Trace.WriteLine(message);
+
+        /// <summary>Sends an entry to the host as if typed in the terminal; the reply goes to the terminal.</summary>
+        public void SendHostCommand(string command, TEControl terminal, bool showInTerminal, bool waitForOutput) =>
+            HostTerminal.Output.Add(HostTerminal.Send(command));
 
         public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
 

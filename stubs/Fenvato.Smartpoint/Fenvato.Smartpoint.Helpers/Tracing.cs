@@ -1,4 +1,4 @@
-// Stand-in for the host's trace log: writes to standard error.
+// Stand-in for the host's trace log: errors go to standard error, verbose lines to the trace listeners.
 using System;
 
 namespace Fenvato.Smartpoint.Helpers
@@ -9,5 +9,7 @@ namespace Fenvato.Smartpoint.Helpers
         {
             Console.Error.WriteLine($"ERROR {message}: {exception?.Message}");
         }
+
+        public static void LogVerbose(string message) => System.Diagnostics.Trace.WriteLine(message);
     }
 }

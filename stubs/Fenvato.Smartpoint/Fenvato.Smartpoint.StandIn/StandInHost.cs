@@ -6,6 +6,8 @@ using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.PNR;
+using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.SmartpointPro.Business.Services;
 using Fenvato.SmartpointPro.Container;
 using Fenvato.SmartpointPro.Framework.Services;
@@ -44,6 +46,9 @@ namespace Fenvato.Smartpoint.StandIn
             CoreService = new SmartpointCoreService();
             EntriesBlockerService = new EntriesBlockerService();
             CoreHelper.Instance = new CoreHelper();
+            UIHelper.Instance = new UIHelper();
+            PnrHelper.Instance = new PnrHelper();
+            Properties.Settings.Default = new Properties.Settings();
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
@@ -87,7 +92,7 @@ namespace Fenvato.Smartpoint.StandIn
         /// <summary>An agent's entry: the pre-send event first; where no plug-in handled it, it goes to the host.</summary>
         public static TerminalEventArgs Enter(string entry)
         {
-            var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = new TEControl() };
+            var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = UIHelper.Instance.CurrentTEControl };
             CoreService.RaiseTerminalPreSend(args);
             if (!args.Handled && !string.IsNullOrEmpty(args.TerminalEntry))
             {

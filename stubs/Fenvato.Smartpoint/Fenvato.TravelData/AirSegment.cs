@@ -1,7 +1,63 @@
-// Stand-in for the host's air segment model.
+// Stand-in for the host's booking segment models: a segment of a booking file, an air segment and an open air segment.
+using System;
+
 namespace Fenvato.TravelData
 {
-    public class AirSegment
+    public class Segment
     {
+        public int SegmentNumber { get; set; }
+    }
+
+    public class AirSegment : Segment
+    {
+        public Carrier Carrier { get; set; }
+
+        public Carrier OperatedBy { get; set; }
+
+        public int FlightNumber { get; set; }
+
+        public string BookingClass { get; set; }
+
+        public DateTime StartDateTime { get; set; }
+
+        public Airport Origin { get; set; }
+
+        public Airport Destination { get; set; }
+
+        public string OriginTerminal { get; set; }
+
+        public string DestinationTerminal { get; set; }
+
+        public TimeSpan Duration { get; set; }
+
+        public Equipment EquipmentType { get; set; }
+
+        public int NumberOfSeats { get; set; }
+    }
+
+    public class OpenAirSegment : Segment
+    {
+        public Carrier Carrier { get; set; }
+    }
+
+    public class Carrier
+    {
+        public string Code { get; set; }
+
+        public string Name { get; set; }
+    }
+
+    public class Airport
+    {
+        public string Code { get; set; }
+
+        public string Name { get; set; }
+
+        public string CityName { get; set; }
+    }
+
+    public class Equipment
+    {
+        public string Name { get; set; }
     }
 }

@@ -8,10 +8,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-using Fenvato.Quavanor.Plugins.LccInterceptor.Properties;
 using Fenvato.TravelData;
 
-namespace Fenvato.Quavanor.Plugins.LccInterceptor
+namespace Fenvato.Smartpoint.Plugins.LccInterceptor
 {
     /// <summary>
     /// Interaction logic for PassengerNamesForSOA.xaml

@@ -1,0 +1,98 @@
+// Stand-in for the host's booking file (PNR) model and its elements, holding what the example or a test put in.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+
+namespace Fenvato.TravelData
+{
+    public class BookingFile
+    {
+        public List<Segment> Segments { get; set; } = new List<Segment>();
+
+        public List<AirSegment> AirSegments => Segments.OfType<AirSegment>().ToList();
+
+        public List<Person> Passengers { get; set; } = new List<Person>();
+
+        public List<Person> PassengerList => Passengers;
+
+        public Address CustomerAddress { get; set; }
+
+        public Address DeliveryAddress { get; set; }
+
+        public List<BookingFileEmail> EmailAddresses { get; set; } = new List<BookingFileEmail>();
+
+        public ReadOnlyCollection<BookingFilePhone> PhoneNumbers { get; set; }
+
+        public List<VendorLocator> VendorLocators { get; set; } = new List<VendorLocator>();
+
+        public ReadOnlyCollection<BookingFileManualSsr> ManualSsrs { get; set; } = new List<BookingFileManualSsr>().AsReadOnly();
+    }
+
+    public class Person
+    {
+        public int PassengerNumber { get; set; }
+        public string LastName { get; set; }
+        public string FirstName { get; set; }
+        public string Prefix { get; set; }
+        public int FirstNameNumber { get; set; }
+        public int LastNameNumber { get; set; }
+        public PassengerType PassengerType { get; set; }
+        public string NameRemark { get; set; }
+        public DateTime? DateOfBirth { get; set; }
+        public GenderType? Gender { get; set; }
+        public string PassportNumber { get; set; }
+        public string Nationality { get; set; }
+        public DateTime? PassportExpiryDate { get; set; }
+        public string PassportIssuingCountry { get; set; }
+    }
+
+    public enum PassengerType
+    {
+        NA,
+        ADT,
+        CHD,
+        INF
+    }
+
+    public enum GenderType
+    {
+        U,
+        M,
+        F
+    }
+
+    public class Address
+    {
+        public string Name { get; set; }
+        public string Street { get; set; }
+        public string CityAndCountry { get; set; }
+        public string State { get; set; }
+        public string PostalCode { get; set; }
+        public string OptionalLine1 { get; set; }
+        public string OptionalLine2 { get; set; }
+    }
+
+    public class BookingFileEmail
+    {
+        public int Number { get; set; }
+        public string Address { get; set; }
+        public bool IsToAddress { get; set; }
+    }
+
+    public class BookingFilePhone
+    {
+        public string TypeCode { get; set; }
+    }
+
+    public class VendorLocator
+    {
+        public string RecordLocator { get; set; }
+    }
+
+    public class BookingFileManualSsr
+    {
+        public string Code { get; set; }
+        public string Text { get; set; }
+    }
+}
