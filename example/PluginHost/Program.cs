@@ -44,12 +44,11 @@ namespace PluginHost
                 try
                 {
                     Assembly assembly = Assembly.LoadFrom(dll);
-                    assembly.GetTypes();
-                    assemblies.Add(assembly);
+                    if (StandInHost.LoadableTypes(assembly).Any()) assemblies.Add(assembly);
                 }
                 catch (Exception)
                 {
-                    // Libraries whose types cannot all load here (WPF, Windows-only) hold no plug-in we can start.
+                    // Libraries that cannot load here (Windows-only) hold no plug-in we can start.
                 }
             }
 

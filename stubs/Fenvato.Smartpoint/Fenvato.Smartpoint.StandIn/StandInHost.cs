@@ -35,7 +35,7 @@ namespace Fenvato.Smartpoint.StandIn
                 catch (Exception error)
                 {
                     Failures.Add($"{handler.Method.DeclaringType?.FullName}.{handler.Method.Name}: {error.GetType().Name}: {error.Message}" +
-                        (error is System.IO.FileNotFoundException ? " (it needs WPF, which does not run here)" : ""));
+                        (error is System.IO.FileNotFoundException || error is TypeLoadException ? " (it needs WPF, which does not run here)" : ""));
                 }
             }
         }
@@ -61,7 +61,7 @@ namespace Fenvato.Smartpoint.StandIn
         public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
         {
             var loaded = new List<HostPlugin>();
-            foreach (Type type in assemblies.SelectMany(a => a.GetTypes()))
+            foreach (Type type in assemblies.SelectMany(LoadableTypes))
             {
                 if (!typeof(HostPlugin).IsAssignableFrom(type) || type.IsAbstract || type.GetCustomAttribute<SmartPointPluginAttribute>() == null)
                 {
@@ -80,6 +80,31 @@ namespace Fenvato.Smartpoint.StandIn
                 }
             }
             return loaded;
+        }
+
+        /// <summary>The types of an assembly that load here (those deriving from WPF types do not under Mono).</summary>
+        public static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException error)
+            {
+                return error.Types.Where(type => type != null && Loads(type)).ToList();
+            }
+        }
+
+        private static bool Loads(Type type)
+        {
+            try
+            {
+                return typeof(object).IsAssignableFrom(type);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
         }
 
         /// <summary>The host has loaded every plug-in and its window is ready.</summary>
