@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reflection;
+using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.UI;
+using Fenvato.Smartpoint.StandIn;
+using Fenvato.TravelData;
+using Xunit;
+
+namespace Fenvato.Smartpoint.Plugins.Tests.Part013
+{
+    public class LccInterceptorTests
+    {
+        private static readonly Assembly Plugin = typeof(LccInterceptor.LccInterceptor).Assembly;
+
+        public LccInterceptorTests()
+        {
+            StandInHost.Reset();
+            StandInHost.LoadPlugins(new[] { Plugin });
+            StandInHost.Start();
+        }
+
+        private static Dictionary<string, object> Invoke(string command, params object[] keysAndValues)
+        {
+            var parameters = new Dictionary<string, object>();
+            for (int i = 0; i < keysAndValues.Length; i += 2) parameters[(string)keysAndValues[i]] = keysAndValues[i + 1];
+            return CoreHelper.Instance.InvokePluginCommand(command, parameters);
+        }
+
+        // The plug-in's internal helpers, called as its WPF screens and wizards call them.
+        private static object CallInternal(string type, string method, params object[] args) =>
+            Plugin.GetType("Fenvato.Smartpoint.Plugins.LccInterceptor." + type)
+                  .GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static, null, args.Select(a => a.GetType()).ToArray(), null)
+                  .Invoke(null, args);
+
+        private static bool IsApisNeeded() =>
+            (bool)typeof(LccInterceptor.LccInterceptor).GetProperty("IsApisNeeded", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+        private static AirSegment Segment(string carrier, int flight, string bookingClass, string from, string to) => new AirSegment
+        {
+            Carrier = new Carrier { Code = carrier },
+            FlightNumber = flight,
+            BookingClass = bookingClass,
+            StartDateTime = new DateTime(2027, 6, 12),
+            Origin = new Airport { Code = from },
+            Destination = new Airport { Code = to },
+        };
+
+        [Theory]
+        [InlineData("IsLowCostInterceptorCarrier", "Carrier", "FR", "IsLowCost", true)]
+        [InlineData("IsLowCostInterceptorCarrier", "Carrier", "BA", "IsLowCost", false)]
+        [InlineData("IsLowCostCarrierWithVisualSellEnabled", "Carrier", "U2", "IsLowCost", true)]
+        [InlineData("IsLowCostCarrierWithVisualSellEnabled", "Carrier", "FR", "IsLowCost", false)]
+        [InlineData("IsLowCostEntry", "Command", "A12JUNLGWBCN*U2/", "IsLowCostEntry", true)]
+        [InlineData("IsLowCostEntry", "Command", "A12JUNLGWBCN*BA/", "IsLowCostEntry", false)]
+        [InlineData("IsLowCostEntry", "Command", "*U2", "IsLowCostEntry", false)]
+        [InlineData("GetCarrierSpecificBookingClass", "CarrierCode", "U2", "BookingClass", "Y")]
+        [InlineData("IsLowCostInterceptorPlugginPressent", "Carrier", "U2", "IsPressent", true)]
+        public void PluginCommandAnswersFromLowCostConfig(string command, string key, string value, string resultKey, object expected)
+        {
+            Assert.Equal(expected, Invoke(command, key, value)[resultKey]);
+            Assert.Equal(true, CoreHelper.Instance.GeneralStorage["IsLowCostInterceptorPlugginPressent"]);
+        }
+
+        [Fact]
+        public void CarrierWithoutOverrideHasNoSpecificClassAndMissingCodeGivesNull()
+        {
+            Assert.Empty(Invoke("GetCarrierSpecificBookingClass", "CarrierCode", "FR"));
+            Assert.Null(Invoke("GetCarrierSpecificBookingClass"));
+        }
+
+        [Theory]
+        [InlineData(false, DirectConnectCarrierSource.Speedgate, Gds.Galileo, false)]
+        [InlineData(true, DirectConnectCarrierSource.Speedgate, Gds.Galileo, true)]
+        [InlineData(true, DirectConnectCarrierSource.None, Gds.Nipponia, false)]
+        public void VisualSellDependsOnSharedServicesSpeedgateAndGds(bool sharedServices, DirectConnectCarrierSource source, Gds gds, bool expected)
+        {
+            Properties.Settings.Default.UseSharedServices = sharedServices;
+            UIHelper.Instance.CurrentTEControl.Connection.HostUserSettings.DirectConnectSource = source;
+            UIHelper.Instance.CurrentTEControl.Connection.ConnectionType.Gds = gds;
+
+            Assert.Equal(expected, Invoke("IsLowCostCarrierWithVisualSellEnabled", "Carrier", "U2")["IsLowCost"]);
+        }
+
+        [Theory]
+        [InlineData("UpdateLastLowCostNeutralEntry", "IsLowCostNeutralEntry", "ISLASTENTRYLOWCOSTNEUTRALAVAILABILITY")]
+        [InlineData("UpdateLastLowCostLinkEntry", "IsLowCostLinkEntry", "ISLASTENTRYLOWCOSTLINKAVAILABILITY")]
+        public void UpdateLastLowCostEntryStoresTheFlagInTheTerminal(string command, string key, string storageKey)
+        {
+            var terminal = UIHelper.Instance.CurrentTEControl;
+
+            Invoke(command, "Terminal", terminal, key, true);
+
+            Assert.Equal(true, terminal.GetObjectFromTerminalStorage(storageKey));
+        }
+
+        [Theory]
+        [InlineData("FR 1234 K 13JUN BCNLGW HK2", false)]
+        [InlineData(">ZAPIS/P1S2/", true)]
+        public void SellLowCostSegmentsSendsLongSellsWithClassOverrideAndSetsApisFlag(string lastReply, bool apisNeeded)
+        {
+            HostTerminal.Responses["0FR1234K12JUNBCNLGWNN2"] = lastReply;
+            var segments = new Collection<AirSegment> { Segment("U2", 8001, "M", "LGW", "BCN"), Segment("FR", 1234, "K", "BCN", "LGW") };
+
+            var result = Invoke("SellLowCostCarrierSegments", "Segments", segments, "NumberOfSeats", 2);
+
+            Assert.Equal(new[] { "0U28001Y12JUNLGWBCNNN2", "0FR1234K12JUNBCNLGWNN2" }, HostTerminal.SentEntries);
+            Assert.Equal(new[] { lastReply }, (ReadOnlyCollection<string>)result["SellLowCostCarrierSegments"]);
+            Assert.Equal(apisNeeded, IsApisNeeded());
+        }
+
+        [Theory]
+        [InlineData("U2", "M", 2027, "0U28001Y12JUNLGWBCNNN1")]
+        [InlineData("FR", "K", 2027, "0FR8001K12JUNLGWBCNNN1")]
+        [InlineData("FR", "K", 1, "")]
+        public void LongSellFromAnAvailabilityLine(string carrier, string bookingClass, int year, string expected)
+        {
+            var flight = new LccInterceptor.LccInterceptorFlight
+            {
+                CarrierCode = carrier, FlightNumber = "8001", OriginCode = "LGW", DestinationCode = "BCN",
+                DepartureDate = year == 1 ? DateTime.MinValue : new DateTime(year, 6, 12),
+            };
+
+            Assert.Equal(expected, CallInternal("Helper", "BuildLongSellCommand", flight, bookingClass, 1));
+        }
+
+        [Theory]
+        [InlineData("ABC123", "CURRENCY EUR", "DI.FT-LCC U2 LOC ABC123 TO BCN", "DI.FT-LCC TOTAL EUR 99.50 TAX 12.30")]
+        [InlineData(null, "CURRENCY: EUR", "DI.FT-LCC U2 LOC  TO BCN", "DI.FT-LCC TOTAL  99.50 TAX 12.30")]
+        public void ConfiguredEntriesAreFilledFromBookingAndTotalScreen(string locator, string currencyLine, string first, string second)
+        {
+            var booking = new BookingFile { Segments = { Segment("U2", 8001, "Y", "LGW", "BCN") } };
+            if (locator != null) booking.VendorLocators.Add(new VendorLocator { RecordLocator = locator });
+            var screen = new ReadOnlyCollection<string>(new[] { ">Z*FF1", "TOTAL AMOUNT EUR 99.50", currencyLine, "TOTAL FEES·12.30" });
+
+            CallInternal("CustomEntriesHelper", "AddEntries", screen, booking);
+
+            Assert.Equal(new[] { first, second }, HostTerminal.SentEntries);
+        }
+
+        [Theory]
+        [InlineData("[0-9]{3,4}", false, "x123y", true, "")]
+        [InlineData("[0-9]{3,4}", true, "", false, "Mandatory field error")]
+        [InlineData("[a-zA-Z]{2,}/[a-zA-Z]{1,}", true, "SMITH JOHN", false, "Wrong format. Example: X")]
+        [InlineData("MMyy", true, "0427", true, "")]
+        [InlineData("MMyy", true, "1327", false, "Wrong format. Example: X")]
+        public void WizardFieldRules(string rule, bool mandatory, string value, bool valid, string message)
+        {
+            Type validatorType = Plugin.GetType("Fenvato.Smartpoint.Plugins.LccInterceptor.CustomControlValidator");
+            object validator = Activator.CreateInstance(validatorType, rule, mandatory, "X");
+            var args = new object[] { value, null };
+
+            object result = validatorType.GetMethod(rule.Contains("yy") ? "IsValiDate" : "IsValid").Invoke(validator, args);
+
+            Assert.Equal(valid, result);
+            Assert.Equal(message, args[1]);
+        }
+    }
+}
