@@ -1,8 +1,12 @@
-// Stand-in for the host's UI helper: the current terminal, what plug-ins put in it, and the host's windows and message boxes.
+// Stand-in for the host's UI helper: the current terminal (and its split-display sibling), terminal content and the host's dialogs.
+using System;
+using System.Diagnostics;
 using System.Windows;
 using System.Windows.Documents;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.StandIn;
+using Fenvato.TravelData;
 
 namespace Fenvato.Smartpoint.Helpers.UI
 {
@@ -10,18 +14,48 @@ namespace Fenvato.Smartpoint.Helpers.UI
     {
         public static UIHelper Instance { get; internal set; } = new UIHelper();
 
-        /// <summary>The terminal window the agent types in.</summary>
+        /// <summary>The terminal that has the focus.</summary>
         public TEControl CurrentTEControl { get; set; } = new TEControl();
+
+        public SmartpointUserControl CurrentSmartpointUserControl { get; set; } = new SmartpointUserControl();
+
+        /// <summary>The cryptic language of the terminal's host: "1V" for Apollo, "1G" otherwise.</summary>
+        public string GetPrimaryCrypticLanguage(TEControl control) => control?.Gds == Gds.Apollo ? "1V" : "1G";
+
+        public void LaunchWebBrowser(Uri uri, bool external, string title = null, string windowName = null) => HostTerminal.Output.Add($"browser: {uri}");
+
+        public MessageBoxResult ShowMessageBox(string message, MessageBoxImage image) => MessageBox.Show(message, string.Empty, MessageBoxButton.OK, image);
+
+        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons) => MessageBox.Show(message, string.Empty, buttons);
+
+        public void UpdateHistoryAndClearContent(TEControl control, bool clear)
+        {
+        }
+
+        public void ClearTextAfterActiveSOM(TEControl control)
+        {
+        }
+
+        public void SetTerminalContent(TEControl control, Paragraph content, bool append) =>
+            HostTerminal.Output.Add(new TextRange(content.ContentStart, content.ContentEnd).Text);
+
+        public void AutoHighlight(FlowDocument document)
+        {
+        }
+
+        public Window GetOwnerWindow(SmartTerminalWindow window) => Application.Current?.MainWindow;
+
+        public Window GetOwnerWindow(ISmartpointWindow window) => window as Window ?? Application.Current?.MainWindow;
+
+        public ISmartpointWindow GetParentWindow(DependencyObject element) => Window.GetWindow(element) as ISmartpointWindow;
+
+        public ISmartDialogWindow CreateNewSmartDialogWindow(string name) => new SmartDialogWindow { Title = name };
 
         public void SetBusyState()
         {
         }
 
         public void ShowMessageInTerminal(string message, TEControl terminal, bool isError = false) => HostTerminal.Output.Add(message);
-
-        /// <summary>Shows a document in the terminal; the stand-in terminal records its text.</summary>
-        public void SetTerminalContent(TEControl terminal, Block content, bool clear) =>
-            HostTerminal.Output.Add(new TextRange(content.ContentStart, content.ContentEnd).Text);
 
         public void EnsureTEControlIsVisible(TEControl terminal)
         {
@@ -33,13 +67,11 @@ namespace Fenvato.Smartpoint.Helpers.UI
             first = source;
             second = source.Sibling ?? (source.Sibling = new TEControl { Connection = source.Connection });
         }
+    }
 
-        public void ShowMessageBox(string message, MessageBoxImage image) => MessageBox.Show(message, string.Empty, MessageBoxButton.OK, image);
-
-        public ISmartDialogWindow CreateNewSmartDialogWindow(string title) => new SmartDialogWindow { Title = title };
-
-        public Window GetOwnerWindow(ISmartpointWindow window) => window as Window ?? Application.Current?.MainWindow;
-
-        public ISmartpointWindow GetParentWindow(DependencyObject element) => Window.GetWindow(element) as ISmartpointWindow;
+    /// <summary>The host's screen area that holds the terminals.</summary>
+    public class SmartpointUserControl
+    {
+        public bool IsInGridView { get; set; }
     }
 }

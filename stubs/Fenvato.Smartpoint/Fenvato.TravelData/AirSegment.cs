@@ -10,50 +10,25 @@ namespace Fenvato.TravelData
 
     public class AirSegment : Segment
     {
+        public IataLocation Origin { get; set; }
+        public IataLocation Destination { get; set; }
+        public DateTime EndDateTime { get; set; }
+        public ClassOfService ClassOfService { get; set; }
         public Carrier Carrier { get; set; }
-
         public Carrier OperatedBy { get; set; }
-
         public int FlightNumber { get; set; }
-
         public string BookingClass { get; set; }
-
         public DateTime StartDateTime { get; set; }
-
-        public Airport Origin { get; set; }
-
-        public Airport Destination { get; set; }
-
         public string OriginTerminal { get; set; }
-
         public string DestinationTerminal { get; set; }
-
         public TimeSpan Duration { get; set; }
-
         public Equipment EquipmentType { get; set; }
-
         public int NumberOfSeats { get; set; }
     }
 
     public class OpenAirSegment : Segment
     {
         public Carrier Carrier { get; set; }
-    }
-
-    public class Carrier
-    {
-        public string Code { get; set; }
-
-        public string Name { get; set; }
-    }
-
-    public class Airport
-    {
-        public string Code { get; set; }
-
-        public string Name { get; set; }
-
-        public string CityName { get; set; }
     }
 
     public class Equipment

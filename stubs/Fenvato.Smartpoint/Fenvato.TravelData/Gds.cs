@@ -1,4 +1,6 @@
-// Stand-in for the host's enumerations of reservation systems and of direct-connect carrier sources.
+// Stand-in for the host's GDS and direct-connect source enumerations and the not-signed-on error.
+using System;
+
 namespace Fenvato.TravelData
 {
     public enum Gds
@@ -15,5 +17,9 @@ namespace Fenvato.TravelData
     {
         None,
         Speedgate
+    }
+
+    public class DesktopUserNotSignedOnException : Exception
+    {
     }
 }

@@ -44,8 +44,8 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part013
             FlightNumber = flight,
             BookingClass = bookingClass,
             StartDateTime = new DateTime(2027, 6, 12),
-            Origin = new Airport { Code = from },
-            Destination = new Airport { Code = to },
+            Origin = new IataLocation { Code = from },
+            Destination = new IataLocation { Code = to },
         };
 
         [Theory]
@@ -61,7 +61,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part013
         public void PluginCommandAnswersFromLowCostConfig(string command, string key, string value, string resultKey, object expected)
         {
             Assert.Equal(expected, Invoke(command, key, value)[resultKey]);
-            Assert.Equal(true, CoreHelper.Instance.GeneralStorage["IsLowCostInterceptorPlugginPressent"]);
+            Assert.Equal(true, CoreHelper.Instance.GetObjectFromGeneralStorage("IsLowCostInterceptorPlugginPressent"));
         }
 
         [Fact]
