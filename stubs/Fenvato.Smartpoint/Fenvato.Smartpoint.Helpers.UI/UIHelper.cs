@@ -49,7 +49,8 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         public ISmartpointWindow GetParentWindow(DependencyObject element) => Window.GetWindow(element) as ISmartpointWindow;
 
-        public ISmartDialogWindow CreateNewSmartDialogWindow(string name) => new SmartDialogWindow { Title = name };
+        /// <summary>The window id is kept in Tag: ids such as "LowCost Window" are no valid WPF element name.</summary>
+        public ISmartDialogWindow CreateNewSmartDialogWindow(string name) => new SmartDialogWindow { Tag = name };
 
         public void SetBusyState()
         {
