@@ -3,12 +3,15 @@ using System;
 using System.Collections.ObjectModel;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.TravelData;
+using Fenvato.TravelData.Factory;
 
 namespace Fenvato.Smartpoint.Common
 {
     public class Connection
     {
         public ConnectionType ConnectionType { get; set; } = new ConnectionType();
+
+        public SessionedCommunicationFactory CommunicationFactory { get; set; } = new SessionedCommunicationFactory();
 
         public HostUserSettings HostUserSettings { get; set; } = new HostUserSettings();
 
@@ -35,5 +38,6 @@ namespace Fenvato.Smartpoint.Common
         public void RefreshCurrentPcc()
         {
         }
+        public DirectConnectCarrierSource DirectConnectSource { get; set; }
     }
 }

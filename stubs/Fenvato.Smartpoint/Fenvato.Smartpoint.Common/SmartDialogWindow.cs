@@ -3,7 +3,7 @@ using System.Windows;
 
 namespace Fenvato.Smartpoint.Common
 {
-    public interface ISmartDialogWindow
+    public interface ISmartDialogWindow : ISmartpointWindow
     {
         ResizeMode ResizeMode { get; set; }
         string Title { get; set; }
@@ -12,10 +12,13 @@ namespace Fenvato.Smartpoint.Common
         Window Owner { get; set; }
         WindowStartupLocation WindowStartupLocation { get; set; }
         bool? ShowDialog();
-        void Close();
+        void HideFooter();
     }
 
     public class SmartDialogWindow : Window, ISmartDialogWindow
     {
+        public void HideFooter()
+        {
+        }
     }
 }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.StandIn;
+using Fenvato.SmartpointPro.Framework.Services;
 
 namespace Fenvato.Smartpoint.Helpers.Core
 {
@@ -55,7 +56,7 @@ namespace Fenvato.Smartpoint.Helpers.Core
         public object GetObjectFromGeneralStorage(string key) => generalStorage.TryGetValue(key, out object value) ? value : null;
 
         /// <summary>Runs an entry in the terminal as if the agent had typed it.</summary>
-        public void SendHostCommand(string entry, TEControl control, bool showInTerminal) => StandInHost.Enter(entry);
+        public void SendHostCommand(string entry, TEControl control, bool showInTerminal, bool waitForOutput = false) => StandInHost.Enter(entry);
 
         /// <summary>The terminal's GTID as the host read it at sign-on (none until the example or a test sets it).</summary>
         public GtidInformation GetGtidInformation(TEControl control) => Gtid == null ? null : new GtidInformation { Gtid = Gtid };
@@ -64,6 +65,12 @@ namespace Fenvato.Smartpoint.Helpers.Core
 
         /// <summary>The host's debug output: standard error here.</summary>
         public void DebugWrite(string message) => Console.Error.WriteLine(message);
+        /// <summary>The host's start-of-message and tab-stop characters in terminal output.</summary>
+        public string SOM => ">";
+
+        public string TabStopCharacter => "\u00B7";
+
+        public static void Log(string message) => System.Diagnostics.Trace.WriteLine(message);
 
         public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
 

@@ -43,7 +43,7 @@ namespace Fenvato.Smartpoint.StandIn
                 catch (Exception error)
                 {
                     Failures.Add($"{handler.Method.DeclaringType?.FullName}.{handler.Method.Name}: {error.GetType().Name}: {error.Message}" +
-                        (error is System.IO.FileNotFoundException ? " (it needs WPF, which does not run here)" : ""));
+                        (error is System.IO.FileNotFoundException || error is TypeLoadException ? " (it needs WPF, which does not run here)" : ""));
                 }
             }
         }
@@ -58,6 +58,7 @@ namespace Fenvato.Smartpoint.StandIn
             UIHelper.Instance = new UIHelper();
             AgentAlertsHelper.Instance = new AgentAlertsHelper();
             PnrHelper.Instance = new PnrHelper();
+            Properties.Settings.Default = new Properties.Settings();
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();

@@ -1,10 +1,14 @@
-// Stand-in for the host's terminal text elements: paragraphs and clickable runs of the terminal screen.
+// Stand-in for the host's terminal text elements: paragraphs, hyperlinks and clickable runs of the terminal screen.
 using System.Windows.Documents;
 using System.Windows.Input;
 
 namespace Fenvato.Smartpoint
 {
     public class SmartParagraph : Paragraph
+    {
+    }
+
+    public class SmartHyperlink : Hyperlink
     {
     }
 

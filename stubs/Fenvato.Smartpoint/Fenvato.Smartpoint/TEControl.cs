@@ -1,5 +1,6 @@
-// Stand-in for the host's terminal control: the terminal window an entry came from, its connection and mode.
+// Stand-in for the host's terminal control: the terminal window an entry came from, its connection, mode and storage.
 // A DependencyObject (WindowsBase) so that it loads without WPF's PresentationFramework.
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Fenvato.Smartpoint.Common;
@@ -9,6 +10,8 @@ namespace Fenvato.Smartpoint
 {
     public class TEControl : DependencyObject
     {
+        private readonly Dictionary<string, object> storage = new Dictionary<string, object>();
+
         private object terminalRtb;
 
         public Connection Connection { get; set; } = new Connection();
@@ -19,11 +22,22 @@ namespace Fenvato.Smartpoint
 
         public SmartTerminalWindow SmartTerminalWindow { get; set; } = new SmartTerminalWindow();
 
+        public bool IsApolloSpecialCharactersModeEnabled { get; set; }
+
+        /// <summary>The second terminal window of a split display.</summary>
+        public TEControl Sibling { get; set; }
+
         /// <summary>The terminal's rich text box (WPF; none here).</summary>
         public RichTextBox TerminalRTB
         {
             get { return (RichTextBox)terminalRtb; }
             set { terminalRtb = value; }
         }
+
+        public void StoreValueInTerminalStorage(string key, object value) => storage[key] = value;
+
+        public object GetObjectFromTerminalStorage(string key) => storage.TryGetValue(key, out object value) ? value : null;
+
+        public bool KeyExistsInTerminalStorage(string key) => storage.ContainsKey(key);
     }
 }

@@ -15,8 +15,14 @@ namespace Fenvato.TravelData
 
         public string Name { get; set; }
 
+        public string CityName { get; set; }
+
+        public string CountryCode { get; set; }
+
+        public string CountryName { get; set; }
+
         public static IEnumerable<IataLocation> Search(string text, bool exact) =>
-            Locations.Where(l => exact ? string.Equals(l.Name, text, StringComparison.OrdinalIgnoreCase)
-                : (l.Name ?? string.Empty).StartsWith(text ?? string.Empty, StringComparison.OrdinalIgnoreCase)).ToList();
+            Locations.Where(l => string.IsNullOrEmpty(text) || (exact ? string.Equals(l.Name, text, StringComparison.OrdinalIgnoreCase)
+                : (l.Name ?? string.Empty).StartsWith(text, StringComparison.OrdinalIgnoreCase))).ToList();
     }
 }

@@ -15,6 +15,8 @@ namespace Fenvato.TravelData
     public class Carrier
     {
         public string Code { get; set; }
+
+        public string Name { get; set; }
     }
 
     public class CarRentalVendor
