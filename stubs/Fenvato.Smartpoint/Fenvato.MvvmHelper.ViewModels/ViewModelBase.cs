@@ -1,4 +1,4 @@
-// Stand-in for the host's MVVM base view model: property change notification.
+// Stand-in for the host's MVVM view model base.
 using System.ComponentModel;
 
 namespace Fenvato.MvvmHelper.ViewModels
@@ -7,6 +7,6 @@ namespace Fenvato.MvvmHelper.ViewModels
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        protected void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        protected virtual void OnPropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host's MVVM relay command: runs the given action.
+// Stand-in for the host's MVVM relay command.
 using System;
 using System.Windows.Input;
 

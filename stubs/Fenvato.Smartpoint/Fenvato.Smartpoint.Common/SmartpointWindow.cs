@@ -1,19 +1,9 @@
-// Stand-in for the host's window contracts: a Smartpoint window, the terminal window and its toolbars.
+// Stand-in for the host's windows: the terminal window contract with its toolbars, and a window the host created.
 using System;
 using System.Collections.Generic;
 
 namespace Fenvato.Smartpoint.Common
 {
-    public interface ISmartpointWindow
-    {
-        string Name { get; }
-        object Content { get; }
-        bool IsActive { get; }
-        event EventHandler ContentRendered;
-        void Activate();
-        void Close();
-    }
-
     public interface ISmartTerminalWindow : ISmartpointWindow
     {
         List<object> LeftToolbar { get; }
@@ -32,14 +22,9 @@ namespace Fenvato.Smartpoint.Common
         public List<object> LeftToolbar { get; } = new List<object>();
         public List<object> PnrCustomToolbar { get; } = new List<object>();
         public event EventHandler ContentRendered;
-        public void Activate() => IsActive = true;
+        public bool Activate() => IsActive = true;
         public void Close() => IsClosed = true;
         public void RaiseContentRendered() => ContentRendered?.Invoke(this, EventArgs.Empty);
     }
 
-    /// <summary>The host's window commands.</summary>
-    public static class SmartpointCommands
-    {
-        public static readonly System.Windows.Input.RoutedCommand CloseWindow = new System.Windows.Input.RoutedCommand("CloseWindow", typeof(SmartpointCommands));
-    }
 }

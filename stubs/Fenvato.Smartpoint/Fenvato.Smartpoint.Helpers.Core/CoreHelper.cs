@@ -6,11 +6,18 @@ using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.StandIn;
+using Fenvato.SmartpointPro.Framework.Services;
 
 namespace Fenvato.Smartpoint.Helpers.Core
 {
     public class CoreHelperEventArgs : EventArgs
     {
+        public bool Handled { get; set; }
+    }
+
+    public class GtidInformation
+    {
+        public string Gtid { get; set; }
     }
 
     public class CoreHelper
@@ -21,11 +28,49 @@ namespace Fenvato.Smartpoint.Helpers.Core
 
         public event EventHandler<CoreHelperEventArgs> OnSmartpointReady;
 
+        public event EventHandler<CoreHelperEventArgs> OnUserEmulated;
+
+        public event EventHandler<CoreHelperEventArgs> OnSignOnWindowOpening;
+
+        public event EventHandler<InvokePluginCommandEventArgs> OnInvokePluginCommand;
+
+        /// <summary>The agent's latest terminal entry.</summary>
+        public static string LastTerminalCommand { get; internal set; }
+
         /// <summary>The plug-ins the host loaded, in load order.</summary>
         public List<HostPlugin> Plugins { get; } = new List<HostPlugin>();
 
         /// <summary>Every plug-in command invoked, in order.</summary>
         public List<string> InvokedCommands { get; } = new List<string>();
+
+        /// <summary>The host's build version.</summary>
+        public static string SmartpoinBuildVersion => typeof(CoreHelper).Assembly.GetName().Version.ToString();
+
+        /// <summary>The host's terminal events.</summary>
+        public TerminalCommunication TerminalCommunication { get; } = new TerminalCommunication();
+
+        private readonly Dictionary<string, object> generalStorage = new Dictionary<string, object>();
+
+        public void StoreValueInGeneralStorage(string key, object value) => generalStorage[key] = value;
+
+        public object GetObjectFromGeneralStorage(string key) => generalStorage.TryGetValue(key, out object value) ? value : null;
+
+        /// <summary>Runs an entry in the terminal as if the agent had typed it.</summary>
+        public void SendHostCommand(string entry, TEControl control, bool showInTerminal, bool waitForOutput = false) => StandInHost.Enter(entry);
+
+        /// <summary>The terminal's GTID as the host read it at sign-on (none until the example or a test sets it).</summary>
+        public GtidInformation GetGtidInformation(TEControl control) => Gtid == null ? null : new GtidInformation { Gtid = Gtid };
+
+        public string Gtid { get; set; }
+
+        /// <summary>The host's debug output: standard error here.</summary>
+        public void DebugWrite(string message) => Console.Error.WriteLine(message);
+        /// <summary>The host's start-of-message and tab-stop characters in terminal output.</summary>
+        public string SOM => ">";
+
+        public string TabStopCharacter => "\u00B7";
+
+        public static void Log(string message) => System.Diagnostics.Trace.WriteLine(message);
 
         public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
 

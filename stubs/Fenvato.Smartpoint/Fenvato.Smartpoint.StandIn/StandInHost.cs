@@ -5,7 +5,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Helpers.AgentAlerts;
 using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.PNR;
+using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.SmartpointPro.Business.Services;
 using Fenvato.SmartpointPro.Container;
 using Fenvato.SmartpointPro.Framework.Services;
@@ -21,11 +24,18 @@ namespace Fenvato.Smartpoint.StandIn
         /// <summary>Plug-in handlers of host events that threw (a plug-in that needs WPF fails here), as the host logs them.</summary>
         public static List<string> Failures { get; } = new List<string>();
 
-        /// <summary>Calls each handler on its own, as the host does, so that one failing plug-in does not stop the others.</summary>
+        /// <summary>
+        /// Calls each handler on its own, as the host does, so that one failing plug-in does not stop the others;
+        /// a plug-in that the host has disabled gets no events.
+        /// </summary>
         public static void Raise<T>(EventHandler<T> handlers, object sender, T args)
         {
             foreach (EventHandler<T> handler in handlers?.GetInvocationList() ?? new Delegate[0])
             {
+                if (handler.Target is HostPlugin plugin && !plugin.IsEnabled)
+                {
+                    continue;
+                }
                 try
                 {
                     handler(sender, args);
@@ -44,6 +54,11 @@ namespace Fenvato.Smartpoint.StandIn
             CoreService = new SmartpointCoreService();
             EntriesBlockerService = new EntriesBlockerService();
             CoreHelper.Instance = new CoreHelper();
+            CoreHelper.LastTerminalCommand = null;
+            UIHelper.Instance = new UIHelper();
+            AgentAlertsHelper.Instance = new AgentAlertsHelper();
+            PnrHelper.Instance = new PnrHelper();
+            Properties.Settings.Default = new Properties.Settings();
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
@@ -56,12 +71,8 @@ namespace Fenvato.Smartpoint.StandIn
         public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
         {
             var loaded = new List<HostPlugin>();
-            foreach (Type type in assemblies.SelectMany(LoadableTypes))
+            foreach (Type type in assemblies.SelectMany(LoadableTypes).Where(IsPluginClass))
             {
-                if (!typeof(HostPlugin).IsAssignableFrom(type) || type.IsAbstract || type.GetCustomAttribute<SmartPointPluginAttribute>() == null)
-                {
-                    continue;
-                }
                 try
                 {
                     var plugin = (HostPlugin)Activator.CreateInstance(type);
@@ -77,26 +88,41 @@ namespace Fenvato.Smartpoint.StandIn
             return loaded;
         }
 
-        /// <summary>The types of the assembly that load here (those that need WPF do not).</summary>
+        /// <summary>The types of an assembly that load here (those that need WPF do not), one by one.</summary>
         private static IEnumerable<Type> LoadableTypes(Assembly assembly)
         {
-            try
+            var types = new List<Type>();
+            foreach (Module module in assembly.GetModules())
             {
-                return assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException error)
-            {
-                return error.Types.Where(t =>
+                for (int row = 1; ; row++)
                 {
                     try
                     {
-                        return t != null && typeof(HostPlugin).IsAssignableFrom(t);
+                        types.Add(module.ResolveType(0x02000000 | row));
                     }
-                    catch (TypeLoadException)
+                    catch (ArgumentOutOfRangeException)
                     {
-                        return false;
+                        break;
                     }
-                });
+                    catch (Exception)
+                    {
+                        // A type that needs WPF does not load here.
+                    }
+                }
+            }
+            return types;
+        }
+
+        private static bool IsPluginClass(Type type)
+        {
+            try
+            {
+                return typeof(HostPlugin).IsAssignableFrom(type) && !type.IsAbstract && type.GetCustomAttribute<SmartPointPluginAttribute>() != null;
+            }
+            catch (Exception)
+            {
+                // A type that derives from a WPF type does not load here.
+                return false;
             }
         }
 
@@ -108,14 +134,24 @@ namespace Fenvato.Smartpoint.StandIn
             CoreService.RaiseSmartpointReady();
         }
 
+        /// <summary>The current terminal has connected to its host.</summary>
+        public static void Connect() =>
+            CoreHelper.Instance.TerminalCommunication.RaiseTerminalConnectionSuccessful(new TerminalEventArgs { TEControl = UIHelper.Instance.CurrentTEControl });
+
         /// <summary>An agent's entry: the pre-send event first; where no plug-in handled it, it goes to the host.</summary>
         public static TerminalEventArgs Enter(string entry)
         {
-            var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = new TEControl() };
+            var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = UIHelper.Instance.CurrentTEControl };
+            CoreHelper.LastTerminalCommand = entry;
             CoreService.RaiseTerminalPreSend(args);
+            if (!args.Handled)
+            {
+                CoreHelper.Instance.TerminalCommunication.RaiseTerminalPreSend(args);
+            }
             if (!args.Handled && !string.IsNullOrEmpty(args.TerminalEntry))
             {
                 HostTerminal.Output.Add(HostTerminal.Send(args.TerminalEntry));
+                CoreHelper.Instance.TerminalCommunication.RaiseTerminalResponse(new TerminalEventArgs { TerminalEntry = args.TerminalEntry, TEControl = args.TEControl });
             }
             return args;
         }

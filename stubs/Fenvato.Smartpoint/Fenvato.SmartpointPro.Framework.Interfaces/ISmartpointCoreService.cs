@@ -1,5 +1,6 @@
 // Stand-in for the host's Smartpoint core service contract.
 using System;
+using Fenvato.Smartpoint;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.SmartpointPro.Framework;
@@ -21,7 +22,7 @@ namespace Fenvato.SmartpointPro.Framework.Interfaces
 
         event EventHandler<CoreHelperEventArgs> OnSmartpointReady;
 
-        HostConnection CurrentConnection { get; }
+        Connection CurrentConnection { get; }
 
         TEControl CurrentTEControl { get; }
 

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Fenvato.Smartpoint;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.SmartpointPro.Framework;
@@ -26,7 +27,7 @@ namespace Fenvato.SmartpointPro.Framework.Services
 
         public event EventHandler<CoreHelperEventArgs> OnSmartpointReady;
 
-        public HostConnection CurrentConnection => CurrentTEControl.Connection;
+        public Connection CurrentConnection => CurrentTEControl.Connection;
 
         public TEControl CurrentTEControl { get; set; } = new TEControl();
 

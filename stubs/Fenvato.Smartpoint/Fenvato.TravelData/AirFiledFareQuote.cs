@@ -12,12 +12,6 @@ namespace Fenvato.TravelData
         public List<AirFiledFare> Fares { get; set; } = new List<AirFiledFare>();
     }
 
-    public class Carrier
-    {
-        public string Code { get; set; }
-        public string Name { get; set; }
-    }
-
     public class AdditionalPassengerInformation
     {
         public Person Passenger { get; set; }

@@ -1,11 +1,25 @@
-// Stand-in for the host's GDS enumeration.
+// Stand-in for the host's GDS and direct-connect source enumerations and the not-signed-on error.
+using System;
+
 namespace Fenvato.TravelData
 {
     public enum Gds
     {
-        Apollo,
         Galileo,
+        Apollo,
         Worldspan,
-        Amadeus
+        Sabre,
+        Amadeus,
+        Nipponia
+    }
+
+    public enum DirectConnectCarrierSource
+    {
+        None,
+        Speedgate
+    }
+
+    public class DesktopUserNotSignedOnException : Exception
+    {
     }
 }

@@ -1,0 +1,24 @@
+// Stand-in for the host's dialog window and its contract.
+using System.Windows;
+
+namespace Fenvato.Smartpoint.Common
+{
+    public interface ISmartDialogWindow : ISmartpointWindow
+    {
+        ResizeMode ResizeMode { get; set; }
+        string Title { get; set; }
+        object Content { get; set; }
+        SizeToContent SizeToContent { get; set; }
+        Window Owner { get; set; }
+        WindowStartupLocation WindowStartupLocation { get; set; }
+        bool? ShowDialog();
+        void HideFooter();
+    }
+
+    public class SmartDialogWindow : Window, ISmartDialogWindow
+    {
+        public void HideFooter()
+        {
+        }
+    }
+}
