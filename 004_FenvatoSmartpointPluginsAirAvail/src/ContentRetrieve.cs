@@ -179,7 +179,7 @@ namespace Fenvato.Smartpoint.Plugins.AirAvailability.Module.Highlighting
 
                 PolicyRequestModel policyRequest = new PolicyRequestModel
                 {
-                    GdsCode = Helpers.UI.UIHelper.Instance.CurrentTEControl.Connection.ConnectionType.Gds,
+                    GdsCode = UIHelper.Instance.CurrentTEControl.Connection.ConnectionType.Gds,
                     Itinerary = new List<RoutingModel> { routing },
                     BookingDate = DateTime.Now,
                     BARIdentifier = cfa != null ? cfa.BusinessTitle : string.Empty,

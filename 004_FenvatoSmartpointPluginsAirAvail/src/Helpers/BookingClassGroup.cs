@@ -1,8 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using Fenvato.Smartpoint.Plugins.AirAvailability.Module.Highlighting.Controls;
-using Fenvato.Smartpoint.Utilities.Layouts.Helpers;
-using Fenvato.Smartpoint.Utilities.Layouts.ViewModels;
 using Fenvato.TravelData;
 using Fenvato.Smartpoint.AirAvailability.Module.Std.Models;
 using Fenvato.Smartpoint.AirAvailability.Module.Std.ViewModels;

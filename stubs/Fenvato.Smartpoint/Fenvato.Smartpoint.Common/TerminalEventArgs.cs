@@ -1,5 +1,6 @@
 // Stand-in for the host's terminal entry event arguments.
 using System;
+using Fenvato.Smartpoint.Controls;
 
 namespace Fenvato.Smartpoint.Common
 {

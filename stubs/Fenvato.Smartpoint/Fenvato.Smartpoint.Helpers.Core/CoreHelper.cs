@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.StandIn;
 
 namespace Fenvato.Smartpoint.Helpers.Core
@@ -21,6 +22,9 @@ namespace Fenvato.Smartpoint.Helpers.Core
 
         public event EventHandler<CoreHelperEventArgs> OnSmartpointReady;
 
+        /// <summary>A reply was shown in a terminal window (the sender).</summary>
+        public event EventHandler<CoreHelperEventArgs> OnReceiveResponseInTE;
+
         /// <summary>The plug-ins the host loaded, in load order.</summary>
         public List<HostPlugin> Plugins { get; } = new List<HostPlugin>();
 
@@ -30,6 +34,8 @@ namespace Fenvato.Smartpoint.Helpers.Core
         public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
 
         public void RaiseSmartpointReady() => StandInHost.Raise(OnSmartpointReady, this, new CoreHelperEventArgs());
+
+        public void RaiseReceiveResponseInTE(TEControl terminal) => StandInHost.Raise(OnReceiveResponseInTE, terminal, new CoreHelperEventArgs());
 
         public Dictionary<string, object> InvokePluginCommand(string command, Dictionary<string, object> parameters = null, IPlugin sender = null)
         {

@@ -9,5 +9,15 @@ namespace Fenvato.Smartpoint.Helpers
         {
             Console.Error.WriteLine($"ERROR {message}: {exception?.Message}");
         }
+
+        public static void LogInformation(string message)
+        {
+            Console.Error.WriteLine($"INFO {message}");
+        }
+
+        public static void LogVerbose(string message)
+        {
+            Console.Error.WriteLine($"VERBOSE {message}");
+        }
     }
 }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.SmartpointPro.Business.Services;
 using Fenvato.SmartpointPro.Container;
@@ -47,6 +48,11 @@ namespace Fenvato.Smartpoint.StandIn
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
+            PolicyGateway.PolicyGateway.Instance = new PolicyGateway.PolicyGateway();
+            Enterprise.Highlighting.Properties.Settings.Default = new Enterprise.Highlighting.Properties.Settings();
+            Helpers.AgentAlerts.AgentAlertsHelper.Instance = new Helpers.AgentAlerts.AgentAlertsHelper();
+            Helpers.UI.UIHelper.Instance = new Helpers.UI.UIHelper();
+            Enterprise.Helpers.BookingFileHelper.Instance = new Enterprise.Helpers.BookingFileHelper();
         }
 
         /// <summary>

@@ -1,0 +1,9 @@
+// Stand-in for the host's list of reservation systems.
+namespace Fenvato.TravelData
+{
+    public enum Gds
+    {
+        Galileo,
+        Apollo
+    }
+}
