@@ -15,8 +15,7 @@ namespace Fenvato.Smartpoint.Plugins.AirAvailability.Module.Highlighting.Views
         /// </summary>
         public AvailabilityLine()
         {
-            // Loads the XAML root Span, which declares no content of its own; content is added by
-            // code that uses this view.
+            // Loads the line's content declared in the XAML, bound to the line's view model.
             InitializeComponent();
         }
         #endregion

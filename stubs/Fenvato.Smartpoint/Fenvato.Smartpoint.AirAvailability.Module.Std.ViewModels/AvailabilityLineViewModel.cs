@@ -17,7 +17,7 @@ namespace Fenvato.Smartpoint.AirAvailability.Module.Std.ViewModels
             Model = model;
             ScreenViewModel = viewModel;
             Segment = model.Segment;
-            FlightStatusSmartRun = model.Segment.FlightStatus.ToString().ToUpper();
+            FlightStatusSmartRun = model.Segment.FlightStatus == FlightStatus.UseAvailability ? string.Empty : model.Segment.FlightStatus.ToString().ToUpper();
         }
 
         public string FactoryName { get; set; }
