@@ -4,6 +4,7 @@
 //
 // usage: mono PluginHost.exe <plug-in folder or .dll>... [--entries FILE] [--responses FILE]
 //        (entries are read from stdin when no file is given; one entry per line)
+//        mono PluginHost.exe --module <module .dll> --request FILE --policies FILE   (see ModuleHost)
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,6 +23,10 @@ namespace PluginHost
     {
         public static int Main(string[] args)
         {
+            if (args.Length == 6 && args[0] == "--module")
+            {
+                return ModuleHost.Run(args[1], args[Array.IndexOf(args, "--request") + 1], args[Array.IndexOf(args, "--policies") + 1]);
+            }
             var paths = new List<string>();
             string entriesFile = null;
             for (int i = 0; i < args.Length; i++)
