@@ -1,15 +1,7 @@
-// Stand-in for the host's view model base: property change notification.
-using System.ComponentModel;
-
+// Stand-in for the host's simple view model base (a parent view model of result lines).
 namespace Fenvato.MvvmHelper.ViewModels
 {
-    public class SimpleViewModelBase : INotifyPropertyChanged
+    public class SimpleViewModelBase : ViewModelBase
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-
-        protected void OnPropertyChanged(string propertyName)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Fenvato.PolicyGateway.Models;
-using Fenvato.Smartpoint.CommonLibrary.Interfaces;
 using Fenvato.Smartpoint.Enterprise.Highlighting.Properties;
 using Fenvato.Smartpoint.Helpers.AgentAlerts;
 

@@ -3,8 +3,6 @@ using System;
 
 namespace Fenvato.TravelData
 {
-    public class DesktopUserNotSignedOnException : Exception { }
-
     public class DesktopGeneralException : Exception { }
 
     public class DesktopKeyboardLockedException : Exception { }

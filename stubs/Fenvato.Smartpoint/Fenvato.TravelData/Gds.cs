@@ -1,9 +1,16 @@
-// Stand-in for the host's list of reservation systems.
+// Stand-in for the host's GDS enumeration and the not-signed-on error.
+using System;
+
 namespace Fenvato.TravelData
 {
     public enum Gds
     {
         Galileo,
-        Apollo
+        Apollo,
+        Worldspan
+    }
+
+    public class DesktopUserNotSignedOnException : Exception
+    {
     }
 }

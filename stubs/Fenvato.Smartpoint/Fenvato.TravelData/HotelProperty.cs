@@ -3,7 +3,7 @@ namespace Fenvato.TravelData
 {
     public class HotelProperty
     {
-        public Vendor Vendor { get; set; }
+        public HotelChain Vendor { get; set; }
         public IataLocation Location { get; set; }
         public string Name { get; set; }
 
@@ -19,10 +19,5 @@ namespace Fenvato.TravelData
     {
         public HotelProperty Property { get; set; }
         public HotelRoom Room { get; set; }
-    }
-
-    public class Vendor
-    {
-        public string Code { get; set; }
     }
 }

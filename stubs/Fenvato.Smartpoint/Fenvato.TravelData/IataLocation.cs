@@ -1,4 +1,9 @@
-// Stand-in for the host's location model (a city or an airport).
+// Stand-in for the host's IATA location reference data (a city or an airport): searched in the locations the
+// example or a test gave it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Fenvato.TravelData
 {
     public class IataLocation
@@ -13,12 +18,25 @@ namespace Fenvato.TravelData
             Type = type;
         }
 
+        public static List<IataLocation> Locations { get; } = new List<IataLocation>();
+
         public string Code { get; set; }
-        public LocationType Type { get; set; }
-        public bool IsAirport => Type == LocationType.Airport;
+
         public string CityCode { get; set; }
+
+        public string Name { get; set; }
+
+        public LocationType Type { get; set; }
+
+        public bool IsAirport => Type == LocationType.Airport;
+
         public string CityName { get; set; }
+
         public string CountryCode { get; set; }
+
+        public static IEnumerable<IataLocation> Search(string text, bool exact) =>
+            Locations.Where(l => exact ? string.Equals(l.Name, text, StringComparison.OrdinalIgnoreCase)
+                : (l.Name ?? string.Empty).StartsWith(text ?? string.Empty, StringComparison.OrdinalIgnoreCase)).ToList();
     }
 
     public enum LocationType

@@ -99,7 +99,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part004
         [InlineData("A10MARLONFRA++A15MARFRALON", true)]
         public void WithoutMessagesTheAgencysAlertsAreClearedExceptOnTheReturnLeg(string lastEntry, bool kept)
         {
-            AgentAlertsHelper.Instance.MessagesCollection.Add(new CommonLibrary.Interfaces.AgentAlertMessage { Category = "AGY", Message = "OUTBOUND POLICY" });
+            AgentAlertsHelper.Instance.MessagesCollection.Add(new AgentAlertMessage { Category = "AGY", Message = "OUTBOUND POLICY" });
             UIHelper.Instance.CurrentTEControl.LastEntry = lastEntry;
             var module = new ContentRetrieve { Request = new AirAvailabilitySearch { Origin = new IataLocation { Code = "FRA" }, Destination = new IataLocation { Code = "LON" } } };
 

@@ -1,6 +1,5 @@
 using Fenvato.PolicyGateway.Models;
 using Fenvato.PolicyGateway.Models.Highlighting;
-using Fenvato.Smartpoint.CommonLibrary.Interfaces;
 using Fenvato.Smartpoint.Helpers.AgentAlerts;
 using Fenvato.Smartpoint.Plugins.HotelAvailability.Module.Highlighting;
 using Fenvato.Smartpoint.Plugins.HotelAvailability.Module.Highlighting.ViewModels;
@@ -20,7 +19,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part007
         }
 
         private static HotelProperty Property(string location = "PAR", LocationType type = LocationType.City) =>
-            new HotelProperty { Vendor = new Vendor { Code = "HI" }, Name = "OPERA", Location = new IataLocation(location, type) { CountryCode = "FR" } };
+            new HotelProperty { Vendor = new HotelChain { Code = "HI" }, Name = "OPERA", Location = new IataLocation(location, type) { CountryCode = "FR" } };
 
         [Fact]
         public void LinesGetTheVendorsPoliciesAndMessagesReachTheAgentAlerts()

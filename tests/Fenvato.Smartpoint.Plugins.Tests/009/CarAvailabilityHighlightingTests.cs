@@ -22,7 +22,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part009
         private static IataLocation Place(string code, LocationType type) => new IataLocation(code, type) { CityCode = code, CountryCode = "FR" };
 
         private static CarAvailabilityLineModel Line(IataLocation dropOff = null) =>
-            new CarAvailabilityLineModel { Segment = new CarRentalSegment { Vendor = new Vendor { Code = "ZE" }, Location = Place("LYS", LocationType.Airport), DropLocation = dropOff } };
+            new CarAvailabilityLineModel { Segment = new CarRentalSegment { Vendor = new CarRentalVendor { Code = "ZE" }, Location = Place("LYS", LocationType.Airport), DropLocation = dropOff } };
 
         [Fact]
         public void LinesGetTheVendorsPoliciesAndMessagesReachTheAgentAlerts()
@@ -32,7 +32,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part009
 
             module.Search();
             var line = (CarAvailabilityPolicyLineViewModel)module.GetSpanAvailLine(Line());
-            var index = (CarIndexPolicyLineViewModel)module.GetSpanIndexLine(new CarVendorLocation { Vendor = new Vendor { Code = "ZE" } }, 1, module.Request, null);
+            var index = (CarIndexPolicyLineViewModel)module.GetSpanIndexLine(new CarVendorLocation { Vendor = new CarRentalVendor { Code = "ZE" } }, 1, module.Request, null);
 
             Assert.Equal(" 2 - -", line.PolicyIndicatorViewModel.Indicators);
             Assert.Equal(" 2 - -", index.PolicyIndicatorViewModel.Indicators);
@@ -63,7 +63,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part009
             Response.HighlightingRulesCollection.Add(Risk("ZE", status: WarningStatus.Inactive));
             module.Search();
 
-            var index = (CarIndexPolicyLineViewModel)module.GetSpanIndexLine(new CarVendorLocation { Vendor = new Vendor { Code = "ZE" } }, 1, module.Request, null);
+            var index = (CarIndexPolicyLineViewModel)module.GetSpanIndexLine(new CarVendorLocation { Vendor = new CarRentalVendor { Code = "ZE" } }, 1, module.Request, null);
 
             Assert.Equal(string.Empty, index.RiskIndicatorViewModel.Indicator);
             Assert.Equal(" - - -", index.PolicyIndicatorViewModel.Indicators);
