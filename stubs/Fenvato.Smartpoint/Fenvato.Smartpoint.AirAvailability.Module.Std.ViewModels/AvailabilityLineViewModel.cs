@@ -48,7 +48,7 @@ namespace Fenvato.Smartpoint.AirAvailability.Module.Std.ViewModels
         public static void EquipmentCommandExecute(DecodeSectionModel decodeSection, ref AirSegment segment, System.Action<string> addLine)
         {
             decodeSection.IsVisible = true;
-            addLine(segment.Equipment);
+            addLine(segment.EquipmentType?.Name);
         }
     }
 }

@@ -3,12 +3,15 @@ using System;
 using System.Collections.ObjectModel;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.TravelData;
+using Fenvato.TravelData.Factory;
 
 namespace Fenvato.Smartpoint.Common
 {
     public class Connection
     {
         public ConnectionType ConnectionType { get; set; } = new ConnectionType();
+
+        public SessionedCommunicationFactory CommunicationFactory { get; set; } = new SessionedCommunicationFactory();
 
         public HostUserSettings HostUserSettings { get; set; } = new HostUserSettings();
 
@@ -30,5 +33,11 @@ namespace Fenvato.Smartpoint.Common
         public AgencyInformation CurrentAgencyInformation { get; set; } = new AgencyInformation();
 
         public IataLocation LocalCity { get; set; }
+
+        /// <summary>The host re-reads the PCC from the host system; here the PCC set is the current one.</summary>
+        public void RefreshCurrentPcc()
+        {
+        }
+        public DirectConnectCarrierSource DirectConnectSource { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for the host's terminal modes and terminal window.
+using System.Windows;
 
 namespace Fenvato.Smartpoint.Common
 {
@@ -10,10 +11,19 @@ namespace Fenvato.Smartpoint.Common
         CarOne
     }
 
-    /// <summary>The window that holds a terminal: its busy/ready state.</summary>
+    /// <summary>The window that holds a terminal: its busy/ready state and window state.</summary>
     public class SmartTerminalWindow
     {
+        private int windowState;
+
         public bool IsProcessing { get; private set; }
+
+        /// <summary>WPF's window state, held as a number so that the window loads without WPF.</summary>
+        public WindowState WindowState
+        {
+            get => (WindowState)windowState;
+            set => windowState = (int)value;
+        }
 
         public void ShowProcessing() => IsProcessing = true;
 

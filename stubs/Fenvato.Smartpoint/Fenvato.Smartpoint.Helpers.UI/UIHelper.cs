@@ -1,4 +1,4 @@
-// Stand-in for the host's UI helper: the current terminal, terminal content and the host's dialogs.
+// Stand-in for the host's UI helper: the current terminal (and its split-display sibling), terminal content and the host's dialogs.
 using System;
 using System.Diagnostics;
 using System.Windows;
@@ -10,6 +10,10 @@ using Fenvato.TravelData;
 
 namespace Fenvato.Smartpoint.Helpers.UI
 {
+    public class TerminalConnectionChangedArgs : EventArgs
+    {
+    }
+
     public class UIHelper
     {
         public static UIHelper Instance { get; internal set; } = new UIHelper();
@@ -17,7 +21,18 @@ namespace Fenvato.Smartpoint.Helpers.UI
         /// <summary>The terminal that has the focus.</summary>
         public TEControl CurrentTEControl { get; set; } = new TEControl();
 
+        public event EventHandler<TerminalConnectionChangedArgs> OnTerminalConnectionChanged;
+
         public SmartpointUserControl CurrentSmartpointUserControl { get; set; } = new SmartpointUserControl();
+
+        public SmartTerminalWindow CurrentSmartTerminalWindow => CurrentTEControl.SmartTerminalWindow;
+
+        public void AddMessageInTerminal(string message, TEControl teControl, bool newLine) => HostTerminal.Output.Add(message);
+
+        /// <summary>The host's splash screen does not exist here.</summary>
+        public void HideSplashScreen()
+        {
+        }
 
         /// <summary>The cryptic language of the terminal's host: "1V" for Apollo, "1G" otherwise.</summary>
         public string GetPrimaryCrypticLanguage(TEControl control) => control?.Gds == Gds.Apollo ? "1V" : "1G";
@@ -45,9 +60,30 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         public Window GetOwnerWindow(SmartTerminalWindow window) => Application.Current?.MainWindow;
 
-        public ISmartDialogWindow CreateNewSmartDialogWindow(string name) => new SmartDialogWindow { Name = name };
-
         public void ShowExceptionDialog(Exception exception) => Tracing.LogError(exception, "exception dialog");
+        public Window GetOwnerWindow(ISmartpointWindow window) => window as Window ?? Application.Current?.MainWindow;
+
+        public ISmartpointWindow GetParentWindow(DependencyObject element) => Window.GetWindow(element) as ISmartpointWindow;
+
+        /// <summary>The window id is kept in Tag: ids such as "LowCost Window" are no valid WPF element name.</summary>
+        public ISmartDialogWindow CreateNewSmartDialogWindow(string name) => new SmartDialogWindow { Tag = name };
+
+        public void SetBusyState()
+        {
+        }
+
+        public void ShowMessageInTerminal(string message, TEControl terminal, bool isError = false) => HostTerminal.Output.Add(message);
+
+        public void EnsureTEControlIsVisible(TEControl terminal)
+        {
+        }
+
+        /// <summary>The two terminals of a split display: the entry's own and its sibling (opened when missing).</summary>
+        public void SetSiblingForTEControl(TEControl source, ref TEControl first, ref TEControl second)
+        {
+            first = source;
+            second = source.Sibling ?? (source.Sibling = new TEControl { Connection = source.Connection });
+        }
     }
 
     /// <summary>The host's screen area that holds the terminals.</summary>

@@ -24,11 +24,18 @@ namespace Fenvato.Smartpoint.StandIn
         /// <summary>Plug-in handlers of host events that threw (a plug-in that needs WPF fails here), as the host logs them.</summary>
         public static List<string> Failures { get; } = new List<string>();
 
-        /// <summary>Calls each handler on its own, as the host does, so that one failing plug-in does not stop the others.</summary>
+        /// <summary>
+        /// Calls each handler on its own, as the host does, so that one failing plug-in does not stop the others;
+        /// a plug-in that the host has disabled gets no events.
+        /// </summary>
         public static void Raise<T>(EventHandler<T> handlers, object sender, T args)
         {
             foreach (EventHandler<T> handler in handlers?.GetInvocationList() ?? new Delegate[0])
             {
+                if (handler.Target is HostPlugin plugin && !plugin.IsEnabled)
+                {
+                    continue;
+                }
                 try
                 {
                     handler(sender, args);
@@ -47,9 +54,11 @@ namespace Fenvato.Smartpoint.StandIn
             CoreService = new SmartpointCoreService();
             EntriesBlockerService = new EntriesBlockerService();
             CoreHelper.Instance = new CoreHelper();
+            CoreHelper.LastTerminalCommand = null;
             UIHelper.Instance = new UIHelper();
             AgentAlertsHelper.Instance = new AgentAlertsHelper();
             PnrHelper.Instance = new PnrHelper();
+            Properties.Settings.Default = new Properties.Settings();
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
@@ -135,6 +144,7 @@ namespace Fenvato.Smartpoint.StandIn
         public static TerminalEventArgs Enter(string entry)
         {
             var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = UIHelper.Instance.CurrentTEControl };
+            CoreHelper.LastTerminalCommand = entry;
             CoreService.RaiseTerminalPreSend(args);
             if (!args.Handled)
             {

@@ -1,4 +1,4 @@
-// Stand-in for the host's terminal text elements: paragraphs and clickable runs of the terminal screen.
+// Stand-in for the host's terminal text elements: paragraphs, hyperlinks and clickable runs of the terminal screen.
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Input;
@@ -6,6 +6,10 @@ using System.Windows.Input;
 namespace Fenvato.Smartpoint
 {
     public class SmartParagraph : Paragraph
+    {
+    }
+
+    public class SmartHyperlink : Hyperlink
     {
     }
 
