@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.SmartpointPro.Framework.Services;
 
@@ -28,6 +29,8 @@ namespace Fenvato.Smartpoint.Helpers.Core
 
         public event EventHandler<CoreHelperEventArgs> OnSmartpointReady;
 
+        /// <summary>A reply was shown in a terminal window (the sender).</summary>
+        public event EventHandler<CoreHelperEventArgs> OnReceiveResponseInTE;
         public event EventHandler<CoreHelperEventArgs> OnUserEmulated;
 
         public event EventHandler<CoreHelperEventArgs> OnSignOnWindowOpening;
@@ -75,6 +78,8 @@ namespace Fenvato.Smartpoint.Helpers.Core
         public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
 
         public void RaiseSmartpointReady() => StandInHost.Raise(OnSmartpointReady, this, new CoreHelperEventArgs());
+
+        public void RaiseReceiveResponseInTE(TEControl terminal) => StandInHost.Raise(OnReceiveResponseInTE, terminal, new CoreHelperEventArgs());
 
         public Dictionary<string, object> InvokePluginCommand(string command, Dictionary<string, object> parameters = null, IPlugin sender = null)
         {

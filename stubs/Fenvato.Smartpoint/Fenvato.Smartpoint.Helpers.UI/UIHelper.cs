@@ -65,6 +65,7 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         public Window GetOwnerWindow(SmartTerminalWindow window) => Application.Current?.MainWindow;
 
+        public void ShowExceptionDialog(Exception exception) => Tracing.LogError(exception, "exception dialog");
         public Window GetOwnerWindow(ISmartpointWindow window) => window as Window ?? Application.Current?.MainWindow;
 
         public ISmartpointWindow GetParentWindow(DependencyObject element) => Window.GetWindow(element) as ISmartpointWindow;

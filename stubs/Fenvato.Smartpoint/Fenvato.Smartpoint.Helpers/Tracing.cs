@@ -10,6 +10,11 @@ namespace Fenvato.Smartpoint.Helpers
             Console.Error.WriteLine($"ERROR {message}: {exception?.Message}");
         }
 
+        public static void LogInformation(string message)
+        {
+            Console.Error.WriteLine($"INFO {message}");
+        }
+
         public static void LogVerbose(string message) => System.Diagnostics.Trace.WriteLine(message);
     }
 }

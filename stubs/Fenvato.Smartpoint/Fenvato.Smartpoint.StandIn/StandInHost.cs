@@ -62,6 +62,9 @@ namespace Fenvato.Smartpoint.StandIn
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
+            PolicyGateway.PolicyGateway.Instance = new PolicyGateway.PolicyGateway();
+            Enterprise.Highlighting.Properties.Settings.Default = new Enterprise.Highlighting.Properties.Settings();
+            Enterprise.Helpers.BookingFileHelper.Instance = new Enterprise.Helpers.BookingFileHelper();
         }
 
         /// <summary>

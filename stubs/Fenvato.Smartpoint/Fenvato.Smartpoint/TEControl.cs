@@ -20,6 +20,8 @@ namespace Fenvato.Smartpoint
 
         public TerminalMode TerminalMode { get; set; }
 
+        public string LastEntry { get; set; }
+
         public SmartTerminalWindow SmartTerminalWindow { get; set; } = new SmartTerminalWindow();
 
         public bool IsApolloSpecialCharactersModeEnabled { get; set; }

@@ -1,5 +1,6 @@
 // Stand-in for the host's booking segment models: a segment of a booking file, an air segment and an open air segment.
 using System;
+using System.Collections.ObjectModel;
 
 namespace Fenvato.TravelData
 {
@@ -10,6 +11,9 @@ namespace Fenvato.TravelData
         public DateTime EndDateTime { get; set; }
         public ClassOfService ClassOfService { get; set; }
         public Carrier Carrier { get; set; }
+        public FlightStatus FlightStatus { get; set; }
+        public bool IsSponsoredFlight { get; set; }
+        public ReadOnlyCollection<AirBookingClass> BookingClassAvailability { get; set; }
         public Carrier OperatedBy { get; set; }
         public int FlightNumber { get; set; }
         public string BookingClass { get; set; }
@@ -29,5 +33,17 @@ namespace Fenvato.TravelData
     public class Equipment
     {
         public string Name { get; set; }
+    }
+
+    public class AirBookingClass
+    {
+        public string Code { get; set; }
+        public int Seats { get; set; }
+    }
+
+    public enum FlightStatus
+    {
+        UseAvailability,
+        Cancelled
     }
 }

@@ -12,13 +12,6 @@ namespace Fenvato.TravelData
         PAR
     }
 
-    public class ClientFileAssociation
-    {
-        public ClientFileType FileType { get; set; }
-        public string BusinessTitle { get; set; }
-        public string AgencyTitle { get; set; }
-    }
-
     public class BookingFile
     {
         public string RecordLocator { get; set; }

@@ -35,6 +35,10 @@ namespace Fenvato.TravelData
         public DateTime StartDateTime { get; set; }
         public DateTime EndDateTime { get; set; }
         public CarRentalVendor Vendor { get; set; }
+        public IataLocation DropLocation { get; set; }
+        public string CarType { get; set; }
+
+        public override string ToString() => $"{Vendor?.Code} {Location?.Code} {CarType}";
     }
 
     public static class StringExtensions
