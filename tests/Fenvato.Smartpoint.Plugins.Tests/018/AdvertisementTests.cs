@@ -31,6 +31,8 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part018
             UIHelper.Instance.CurrentTEControl.Connection.HostUserSettings.CurrentPcc = "AB12";
             // The host's sign-off: clears what an earlier session cached for this host.
             CoreHelper.Instance.InvokePluginCommand("REFERSHADVERTISEMENTSIGNOFF", new Dictionary<string, object>());
+            // The ad controller lives for the process: no landing-page booking is pending in a new session.
+            AdControllerFactory.GetController().IsLandingPageAvailability = false;
         }
 
         private static string Day(DateTime date) => date.ToString("ddMMM", CultureInfo.InvariantCulture).ToUpper();
@@ -114,6 +116,34 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part018
             Assert.Empty(AdViewLoader.PccSignonStatus);
         }
 
+        private static AdDataInfoType WaitForRequest(int count)
+        {
+            // Requests go out on their own task, as the host's ad controller dispatches them.
+            for (int wait = 0; wait < 100 && AdvertisingServiceTranslator.Requests.Count < count; wait++)
+            {
+                System.Threading.Thread.Sleep(50);
+            }
+            Assert.Equal(count, AdvertisingServiceTranslator.Requests.Count);
+            return (AdDataInfoType)AdvertisingServiceTranslator.Requests.Last().Items.Last();
+        }
+
+        [Fact]
+        public void SignOnAndThenAnAirSearchReachTheAdServiceWithTheirCriteria()
+        {
+            UIHelper.Instance.CurrentTEControl.Connection.HostUserSettings.CurrentAgencyInformation.AAAandAATInformation.HotelBookerOptimizationIndicator = "N";
+
+            StandInHost.Connect();
+
+            AdDataInfoType signOn = WaitForRequest(1);
+            Assert.Equal(("AB12", "AG2", "", "A"), (signOn.PosPCC, signOn.ParamStyle, signOn.OrgCity, signOn.TransType));
+
+            CoreHelper.Instance.InvokePluginCommand("GETADVERTISEMENTS", new AirAvailabilityCrypticRequestHolder().Parameters);
+
+            AdDataInfoType air = WaitForRequest(2);
+            Assert.Equal(("ATL", "LON", "BA", "A", "A"), (air.OrgCity, air.DesCity, air.Airline, air.VendorType, air.TransType));
+            Assert.Equal((true, Start.Date, "AB12"), (air.DepartureDateSpecified, air.DepartureDate, air.PosPCC));
+        }
+
         [Fact]
         public void ServiceBureauGetsNoContextAds()
         {
@@ -130,7 +160,11 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part018
         {
             public Dictionary<string, object> Parameters { get; } = new Dictionary<string, object>
             {
-                { "AirSearchOutBound", new CrypticConverter.AirAvailabilityCrypticRequest { SearchRequest = new AirAvailabilitySearch { Origin = new IataLocation { Code = "ATL" } } } },
+                { "AirSearchOutBound", new CrypticConverter.AirAvailabilityCrypticRequest { SearchRequest = new AirAvailabilitySearch
+                    {
+                        Origin = new IataLocation { Code = "ATL" }, Destination = new IataLocation { CityCode = "LON" }, DepartureDate = Start,
+                        CarrierSearchItems = { new CarrierSearchItem { Carriers = { new Carrier { Code = "BA" } } } }
+                    } } },
                 { "AirSearchInBound", null }
             };
         }
