@@ -7,7 +7,7 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Common
 
   using Fenvato.Smartpoint.Common;
   using Fenvato.Smartpoint.Container;
-  using Fenvato.Smartpoint.Controls;
+  using Fenvato.Smartpoint.Helpers.UI;
   using Fenvato.Smartpoint.Helpers;
   using Fenvato.Smartpoint.HybridCommonModule.Interfaces;
   using Fenvato.Smartpoint.HybridCommonModule.Wrappers;

@@ -1,4 +1,4 @@
-using Fenvato.Smartpoint.Controls;
+using Fenvato.Smartpoint.Helpers.UI;
 
 namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Interfaces
 {

@@ -1,36 +1,24 @@
-// Stand-in for the host's window contracts: a host window, a terminal window and a browser window.
-using System.Windows;
-using System.Windows.Threading;
-using Fenvato.Smartpoint.Controls;
+// Stand-in for the host's window contracts: any Smartpoint window, and a browser window. Members of WPF types
+// (visibility, window style, owner) are typed dynamic, so that a plain window implements them without WPF.
+using System;
 
 namespace Fenvato.Smartpoint.Common
 {
     public interface ISmartpointWindow
     {
-        Visibility Visibility { get; set; }
-
-        WindowStyle WindowStyle { get; set; }
-
+        string Name { get; }
         string Title { get; set; }
-
         object Content { get; set; }
-
-        Window Owner { get; set; }
-
-        event RoutedEventHandler Loaded;
-
+        bool IsActive { get; }
+        dynamic Visibility { get; }
+        dynamic WindowStyle { get; set; }
+        dynamic Owner { get; set; }
+        event EventHandler ContentRendered;
+        event EventHandler Loaded;
+        bool Activate();
         bool Focus();
-
         void Show();
-
         void Close();
-    }
-
-    public interface ISmartTerminalWindow
-    {
-        SmartpointUserControl SmartpointUserControl { get; }
-
-        Dispatcher Dispatcher { get; }
     }
 
     public interface ISmartBrowserWindow

@@ -1,9 +1,10 @@
 // Stand-in for the host's dialog window and its contract.
+using System;
 using System.Windows;
 
 namespace Fenvato.Smartpoint.Common
 {
-    public interface ISmartDialogWindow
+    public interface ISmartDialogWindow : ISmartpointWindow
     {
         ResizeMode ResizeMode { get; set; }
         string Title { get; set; }
@@ -12,10 +13,25 @@ namespace Fenvato.Smartpoint.Common
         Window Owner { get; set; }
         WindowStartupLocation WindowStartupLocation { get; set; }
         bool? ShowDialog();
-        void Close();
+        void HideFooter();
     }
 
     public class SmartDialogWindow : Window, ISmartDialogWindow
     {
+        dynamic ISmartpointWindow.Visibility => Visibility;
+
+        dynamic ISmartpointWindow.WindowStyle { get => WindowStyle; set => WindowStyle = value; }
+
+        dynamic ISmartpointWindow.Owner { get => Owner; set => Owner = value; }
+
+        event EventHandler ISmartpointWindow.Loaded
+        {
+            add => Loaded += value.Invoke;
+            remove => Loaded -= value.Invoke;
+        }
+
+        public void HideFooter()
+        {
+        }
     }
 }

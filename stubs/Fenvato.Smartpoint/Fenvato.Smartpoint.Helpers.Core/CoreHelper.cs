@@ -5,12 +5,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.StandIn;
+using Fenvato.SmartpointPro.Framework.Services;
 
 namespace Fenvato.Smartpoint.Helpers.Core
 {
     public class CoreHelperEventArgs : EventArgs
     {
+        public bool Handled { get; set; }
     }
 
     public class GtidInformation
@@ -28,10 +31,19 @@ namespace Fenvato.Smartpoint.Helpers.Core
 
         public event EventHandler<CoreHelperEventArgs> OnUserSignedOn;
 
-        public event EventHandler<CoreHelperEventArgs> OnUserEmulated;
-
         /// <summary>Set when a plug-in asked the host to restart.</summary>
         public bool RestartRequested { get; private set; }
+
+        /// <summary>A reply was shown in a terminal window (the sender).</summary>
+        public event EventHandler<CoreHelperEventArgs> OnReceiveResponseInTE;
+        public event EventHandler<CoreHelperEventArgs> OnUserEmulated;
+
+        public event EventHandler<CoreHelperEventArgs> OnSignOnWindowOpening;
+
+        public event EventHandler<InvokePluginCommandEventArgs> OnInvokePluginCommand;
+
+        /// <summary>The agent's latest terminal entry.</summary>
+        public static string LastTerminalCommand { get; internal set; }
 
         /// <summary>The plug-ins the host loaded, in load order.</summary>
         public List<HostPlugin> Plugins { get; } = new List<HostPlugin>();
@@ -52,18 +64,29 @@ namespace Fenvato.Smartpoint.Helpers.Core
         public object GetObjectFromGeneralStorage(string key) => generalStorage.TryGetValue(key, out object value) ? value : null;
 
         /// <summary>Runs an entry in the terminal as if the agent had typed it.</summary>
-        public void SendHostCommand(string entry, TEControl control, bool showInTerminal) => StandInHost.Enter(entry);
+        public void SendHostCommand(string entry, TEControl control, bool showInTerminal, bool waitForOutput = false) => StandInHost.Enter(entry);
 
         /// <summary>The terminal's GTID as the host read it at sign-on (none until the example or a test sets it).</summary>
         public GtidInformation GetGtidInformation(TEControl control) => Gtid == null ? null : new GtidInformation { Gtid = Gtid };
 
         public string Gtid { get; set; }
 
+        /// <summary>The host's debug output: standard error here.</summary>
+        public void DebugWrite(string message) => Console.Error.WriteLine(message);
+        /// <summary>The host's start-of-message and tab-stop characters in terminal output.</summary>
+        public string SOM => ">";
+
+        public string TabStopCharacter => "\u00B7";
+
+        public static void Log(string message) => System.Diagnostics.Trace.WriteLine(message);
+
         public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
 
         public void RaiseSmartpointReady() => StandInHost.Raise(OnSmartpointReady, this, new CoreHelperEventArgs());
 
         public void RestartSmartpoint() => RestartRequested = true;
+
+        public void RaiseReceiveResponseInTE(TEControl terminal) => StandInHost.Raise(OnReceiveResponseInTE, terminal, new CoreHelperEventArgs());
 
         public Dictionary<string, object> InvokePluginCommand(string command, Dictionary<string, object> parameters = null, IPlugin sender = null)
         {

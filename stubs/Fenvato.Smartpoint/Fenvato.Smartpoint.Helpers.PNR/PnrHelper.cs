@@ -1,5 +1,5 @@
-// Stand-in for the host's booking-file (PNR) viewer helper: the booking file the viewer shows (set by the host
-// part), its contextual toolbar, the booking-displayed event and the viewer control.
+// Stand-in for the host's booking-file (PNR) viewer helper: the booking file the example or a test set
+// (null when none is open), its contextual toolbar, the booking-displayed event and the viewer control.
 using System;
 using System.Collections.ObjectModel;
 using Fenvato.Smartpoint.Controls.Pnr;
@@ -13,8 +13,6 @@ namespace Fenvato.Smartpoint.Helpers.PNR
 
         public event EventHandler<BookingFileDisplayedEventArgs> OnBookingFileDisplayed;
 
-        public BookingFile CurrentBookingFile { get; set; } = new BookingFile { BookingFileContainsNoData = true };
-
         public string LastRecordLocator { get; set; }
 
         /// <summary>The buttons of the booking viewer's toolbar; typed dynamic so that no WPF type is named here.</summary>
@@ -22,10 +20,13 @@ namespace Fenvato.Smartpoint.Helpers.PNR
 
         public PnrViewerControl CurrentPnrViewerControl { get; set; } = new PnrViewerControl();
 
-        /// <summary>Reads the booking again from the host: the stand-in's booking is the one the host part set.</summary>
-        public void RefreshCurrentBookingFile()
-        {
-        }
+        /// <summary>The booking file open in the host; null when none is open.</summary>
+        public BookingFile CurrentBookingFile { get; set; }
+
+        /// <summary>The host retrieves the booking file again from the host system; here the one set is current.</summary>
+        public BookingFile RefreshCurrentBookingFile() => CurrentBookingFile;
+
+        public BookingFile RetrieveCurrentBookingFileInfo() => CurrentBookingFile;
     }
 
     /// <summary>The booking-file viewer beside the terminal, with its agent alerts panel.</summary>

@@ -1,10 +1,12 @@
-// Stand-in for the host's UI helper: the current terminal, terminal content, the host's dialogs, the terminal
-// windows and their events. The plain host has no windows, so the window and menu members find none.
+// Stand-in for the host's UI helper: the current terminal (and its split-display sibling), terminal content, the host's dialogs, the terminal-window-activated event,
+// the terminal windows and their events. The plain host has no windows, so the window and menu members find none.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Input;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.StandIn;
@@ -12,21 +14,24 @@ using Fenvato.TravelData;
 
 namespace Fenvato.Smartpoint.Helpers.UI
 {
-    public class UIHelperArgs : EventArgs
+    public class TerminalConnectionChangedArgs : EventArgs
     {
     }
 
-    public class TerminalConnectionChangedArgs : EventArgs
+    public class UIHelperArgs : EventArgs
     {
     }
 
     public class UIHelper
     {
-        private object currentSmartpointUserControl;
-
         public static UIHelper Instance { get; internal set; } = new UIHelper();
 
+        /// <summary>The terminal that has the focus.</summary>
+        public TEControl CurrentTEControl { get; set; } = new TEControl();
+
         public event EventHandler<TerminalConnectionChangedArgs> OnTerminalConnectionChanged;
+
+        public SmartpointUserControl CurrentSmartpointUserControl { get; set; } = new SmartpointUserControl();
 
         public event EventHandler OnCreateSmartpointWindow;
 
@@ -34,18 +39,22 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         public event EventHandler<UIHelperArgs> OnGridViewClosed;
 
-        /// <summary>The terminal that has the focus.</summary>
-        public TEControl CurrentTEControl { get; set; } = new TEControl();
-
-        /// <summary>The host's screen area that holds the terminals (a WPF control, made when first asked for).</summary>
-        public SmartpointUserControl CurrentSmartpointUserControl
-        {
-            get { return (SmartpointUserControl)(currentSmartpointUserControl ?? (currentSmartpointUserControl = new SmartpointUserControl())); }
-            set { currentSmartpointUserControl = value; }
-        }
-
         /// <summary>The host's terminal windows (none in the plain host).</summary>
         public List<ISmartTerminalWindow> TerminalWindows { get; } = new List<ISmartTerminalWindow>();
+
+        /// <summary>Raised by the host when its terminal window is activated.</summary>
+        public event EventHandler OnTerminalWindowActivated;
+
+        public void RaiseTerminalWindowActivated() => OnTerminalWindowActivated?.Invoke(this, EventArgs.Empty);
+
+        public SmartTerminalWindow CurrentSmartTerminalWindow => CurrentTEControl.SmartTerminalWindow;
+
+        public void AddMessageInTerminal(string message, TEControl teControl, bool newLine) => HostTerminal.Output.Add(message);
+
+        /// <summary>The host's splash screen does not exist here.</summary>
+        public void HideSplashScreen()
+        {
+        }
 
         /// <summary>The cryptic language of the terminal's host: "1V" for Apollo, "1G" otherwise.</summary>
         public string GetPrimaryCrypticLanguage(TEControl control) => control?.Gds == Gds.Apollo ? "1V" : "1G";
@@ -76,12 +85,64 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         public Window GetOwnerWindow(SmartTerminalWindow window) => Application.Current?.MainWindow;
 
-        public ISmartDialogWindow CreateNewSmartDialogWindow(string name) => new SmartDialogWindow { Name = name };
+        public void ShowExceptionDialog(Exception exception) => Tracing.LogError(exception, "exception dialog");
+        public Window GetOwnerWindow(ISmartpointWindow window) => window as Window ?? Application.Current?.MainWindow;
+
+        public ISmartpointWindow GetParentWindow(DependencyObject element) => Window.GetWindow(element) as ISmartpointWindow;
+
+        /// <summary>The window id is kept in Tag: ids such as "LowCost Window" are no valid WPF element name.</summary>
+        public ISmartDialogWindow CreateNewSmartDialogWindow(string name) => new SmartDialogWindow { Tag = name };
 
         public ISmartBrowserWindow CreateNewSmartBrowserWindow(string name) => null;
 
         public MenuItem GetSearchMenu(SmartpointUserControl smartpointUserControl) => null;
 
         public MenuItem GetSearchGridViewMenu(SmartpointUserControl smartpointUserControl) => null;
+
+        public void SetBusyState()
+        {
+        }
+
+        public void ShowMessageInTerminal(string message, TEControl terminal, bool isError = false) => HostTerminal.Output.Add(message);
+
+        public void EnsureTEControlIsVisible(TEControl terminal)
+        {
+        }
+
+        /// <summary>The two terminals of a split display: the entry's own and its sibling (opened when missing).</summary>
+        public void SetSiblingForTEControl(TEControl source, ref TEControl first, ref TEControl second)
+        {
+            first = source;
+            second = source.Sibling ?? (source.Sibling = new TEControl { Connection = source.Connection });
+        }
+    }
+
+    /// <summary>The host's screen area that holds the terminals, with the WPF key events of the control (held as objects,
+    /// so that the control loads without WPF).</summary>
+    public class SmartpointUserControl
+    {
+        private object previewKeyDown, previewKeyUp, keyDown;
+
+        public bool IsInGridView { get; set; }
+
+        public TEControl CurrentTEControl { get; set; }
+
+        public event KeyEventHandler PreviewKeyDown
+        {
+            add => previewKeyDown = Delegate.Combine((Delegate)previewKeyDown, value);
+            remove => previewKeyDown = Delegate.Remove((Delegate)previewKeyDown, value);
+        }
+
+        public event KeyEventHandler PreviewKeyUp
+        {
+            add => previewKeyUp = Delegate.Combine((Delegate)previewKeyUp, value);
+            remove => previewKeyUp = Delegate.Remove((Delegate)previewKeyUp, value);
+        }
+
+        public event KeyEventHandler KeyDown
+        {
+            add => keyDown = Delegate.Combine((Delegate)keyDown, value);
+            remove => keyDown = Delegate.Remove((Delegate)keyDown, value);
+        }
     }
 }

@@ -25,11 +25,18 @@ namespace Fenvato.Smartpoint.StandIn
         /// <summary>Plug-in handlers of host events that threw (a plug-in that needs WPF fails here), as the host logs them.</summary>
         public static List<string> Failures { get; } = new List<string>();
 
-        /// <summary>Calls each handler on its own, as the host does, so that one failing plug-in does not stop the others.</summary>
+        /// <summary>
+        /// Calls each handler on its own, as the host does, so that one failing plug-in does not stop the others;
+        /// a plug-in that the host has disabled gets no events.
+        /// </summary>
         public static void Raise<T>(EventHandler<T> handlers, object sender, T args)
         {
             foreach (EventHandler<T> handler in handlers?.GetInvocationList() ?? new Delegate[0])
             {
+                if (handler.Target is HostPlugin plugin && !plugin.IsEnabled)
+                {
+                    continue;
+                }
                 try
                 {
                     handler(sender, args);
@@ -37,7 +44,7 @@ namespace Fenvato.Smartpoint.StandIn
                 catch (Exception error)
                 {
                     Failures.Add($"{handler.Method.DeclaringType?.FullName}.{handler.Method.Name}: {error.GetType().Name}: {error.Message}" +
-                        (error is System.IO.FileNotFoundException ? " (it needs WPF, which does not run here)" : ""));
+                        (error is System.IO.FileNotFoundException || error is TypeLoadException ? " (it needs WPF, which does not run here)" : ""));
                 }
             }
         }
@@ -48,14 +55,19 @@ namespace Fenvato.Smartpoint.StandIn
             CoreService = new SmartpointCoreService();
             EntriesBlockerService = new EntriesBlockerService();
             CoreHelper.Instance = new CoreHelper();
+            CoreHelper.LastTerminalCommand = null;
             UIHelper.Instance = new UIHelper();
             AgentAlertsHelper.Instance = new AgentAlertsHelper();
             PnrHelper.Instance = new PnrHelper();
+            Properties.Settings.Default = new Properties.Settings();
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
             SmartpointContainer.Reset();
             HostSession.Reset();
+            PolicyGateway.PolicyGateway.Instance = new PolicyGateway.PolicyGateway();
+            Enterprise.Highlighting.Properties.Settings.Default = new Enterprise.Highlighting.Properties.Settings();
+            Enterprise.Helpers.BookingFileHelper.Instance = new Enterprise.Helpers.BookingFileHelper();
         }
 
         /// <summary>
@@ -125,6 +137,7 @@ namespace Fenvato.Smartpoint.StandIn
         {
             CoreHelper.Instance.RaisePluginsLoaded();
             CoreHelper.Instance.RaiseSmartpointReady();
+            CoreService.RaiseSmartpointReady();
         }
 
         /// <summary>The current terminal has connected to its host.</summary>
@@ -135,6 +148,7 @@ namespace Fenvato.Smartpoint.StandIn
         public static TerminalEventArgs Enter(string entry)
         {
             var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = UIHelper.Instance.CurrentTEControl };
+            CoreHelper.LastTerminalCommand = entry;
             CoreService.RaiseTerminalPreSend(args);
             if (!args.Handled)
             {

@@ -1,10 +1,15 @@
-// Stand-in for the host's terminal text elements: paragraphs and clickable runs of the terminal screen.
+// Stand-in for the host's terminal text elements: paragraphs, hyperlinks and clickable runs of the terminal screen.
+using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Input;
 
 namespace Fenvato.Smartpoint
 {
     public class SmartParagraph : Paragraph
+    {
+    }
+
+    public class SmartHyperlink : Hyperlink
     {
     }
 
@@ -19,8 +24,22 @@ namespace Fenvato.Smartpoint
         }
     }
 
+    /// <summary>A run the agent clicks to run its command.</summary>
     public class SmartRunHyperlink : SmartRun
     {
+        public static readonly DependencyProperty CommandProperty = DependencyProperty.Register(nameof(Command), typeof(ICommand), typeof(SmartRunHyperlink));
+
+        public ICommand Command
+        {
+            get { return (ICommand)GetValue(CommandProperty); }
+            set { SetValue(CommandProperty, value); }
+        }
+
+        protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            base.OnPreviewMouseLeftButtonDown(e);
+            Command?.Execute(this);
+        }
     }
 
     public class SmartRunBackLink : SmartRun

@@ -1,6 +1,7 @@
 // Stand-in for the host's search request models (air, hotel and car availability).
 using System;
 using System.Collections.Generic;
+using Fenvato.Smartpoint.Plugins.AirAvailability.Enums;
 
 namespace Fenvato.TravelData.Search
 {
@@ -23,6 +24,7 @@ namespace Fenvato.TravelData.Search
         public ClassOfService ClassOfService { get; set; }
         public List<CarrierSearchItem> CarrierSearchItems { get; set; } = new List<CarrierSearchItem>();
         public AirVendor SpecificAirline { get; set; }
+        public ResultSortOrder SortOrder { get; set; }
     }
 
     public class CarrierSearchItem
@@ -32,6 +34,7 @@ namespace Fenvato.TravelData.Search
 
     public class HotelSearch
     {
+        public IataLocation Location { get; set; }
         public DateTime CheckInDate { get; set; }
         public DateTime CheckOutDate { get; set; }
         public List<HotelChain> Chains { get; set; } = new List<HotelChain>();
@@ -44,8 +47,10 @@ namespace Fenvato.TravelData.Search
     public class CarAvailabilitySearch
     {
         public IataLocation Location { get; set; }
+        public IataLocation DropOffLocation { get; set; }
         public DateTime PickupDateTime { get; set; }
         public DateTime DropOffDateTime { get; set; }
         public List<CarRentalVendor> CarRentalVendors { get; set; } = new List<CarRentalVendor>();
+        public List<CarVendorLocation> SpecificLocations { get; set; } = new List<CarVendorLocation>();
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host's GDS enumeration and the not-signed-on error.
+// Stand-in for the host's GDS and direct-connect source enumerations and the not-signed-on error.
 using System;
 
 namespace Fenvato.TravelData
@@ -10,6 +10,13 @@ namespace Fenvato.TravelData
         Worldspan,
         Sabre,
         Amadeus,
+        Nipponia
+    }
+
+    public enum DirectConnectCarrierSource
+    {
+        None,
+        Speedgate
     }
 
     public class DesktopUserNotSignedOnException : Exception

@@ -1,4 +1,5 @@
-// Stand-in for the host's IATA location reference data: searched in the locations the example or a test gave it.
+// Stand-in for the host's IATA location reference data (a city or an airport): searched in the locations the
+// example or a test gave it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,6 +8,16 @@ namespace Fenvato.TravelData
 {
     public class IataLocation
     {
+        public IataLocation()
+        {
+        }
+
+        public IataLocation(string code, LocationType type)
+        {
+            Code = code;
+            Type = type;
+        }
+
         public static List<IataLocation> Locations { get; } = new List<IataLocation>();
 
         public string Code { get; set; }
@@ -15,10 +26,26 @@ namespace Fenvato.TravelData
 
         public string Name { get; set; }
 
+        public LocationType Type { get; set; }
+
+        public bool IsAirport => Type == LocationType.Airport;
+
+        public string CityName { get; set; }
+
+        public string CountryCode { get; set; }
+
+        public string CountryName { get; set; }
+
         public override string ToString() => Code;
 
         public static IEnumerable<IataLocation> Search(string text, bool exact) =>
-            Locations.Where(l => exact ? string.Equals(l.Name, text, StringComparison.OrdinalIgnoreCase)
-                : (l.Name ?? string.Empty).StartsWith(text ?? string.Empty, StringComparison.OrdinalIgnoreCase)).ToList();
+            Locations.Where(l => string.IsNullOrEmpty(text) || (exact ? string.Equals(l.Name, text, StringComparison.OrdinalIgnoreCase)
+                : (l.Name ?? string.Empty).StartsWith(text, StringComparison.OrdinalIgnoreCase))).ToList();
+    }
+
+    public enum LocationType
+    {
+        City,
+        Airport
     }
 }

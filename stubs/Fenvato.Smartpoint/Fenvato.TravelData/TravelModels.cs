@@ -15,6 +15,8 @@ namespace Fenvato.TravelData
     public class Carrier
     {
         public string Code { get; set; }
+
+        public string Name { get; set; }
     }
 
     public class CarRentalVendor
@@ -33,6 +35,10 @@ namespace Fenvato.TravelData
         public DateTime StartDateTime { get; set; }
         public DateTime EndDateTime { get; set; }
         public CarRentalVendor Vendor { get; set; }
+        public IataLocation DropLocation { get; set; }
+        public string CarType { get; set; }
+
+        public override string ToString() => $"{Vendor?.Code} {Location?.Code} {CarType}";
     }
 
     public static class StringExtensions
