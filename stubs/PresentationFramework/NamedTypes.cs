@@ -1,5 +1,5 @@
 // Stand-in for WPF types that non-visual code names without using them: the message box options in the
-// signature of a helper that a search calls only on error, and the text run in the cached delegates of
+// signature of a helper that a search calls only on error (and of part 014's restart prompt, with its answer), and the text run in the cached delegates of
 // lambdas that share a class with non-visual ones. They hold no members: code that uses them still fails.
 namespace System.Windows
 {
@@ -8,6 +8,10 @@ namespace System.Windows
     }
 
     public enum MessageBoxImage
+    {
+    }
+
+    public enum MessageBoxResult
     {
     }
 }

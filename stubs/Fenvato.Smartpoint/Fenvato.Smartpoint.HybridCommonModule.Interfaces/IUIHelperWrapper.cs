@@ -1,8 +1,9 @@
-// Stand-in for the host's hybrid (web) plug-in module: the host's UI, terminal and agent session. Its
-// members name no WPF type, so that the jobs that need no WPF run where WPF does not.
+// Stand-in for the host's hybrid (web) plug-in module: the host's UI, terminal and agent session. Its members name
+// no WPF type but the message box's (which stubs/PresentationFramework holds for Mono), so that it loads without WPF.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Windows;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.UI;
 
@@ -18,8 +19,7 @@ namespace Fenvato.Smartpoint.HybridCommonModule.Interfaces
 
         void ShowMessage(string message);
 
-        /// <summary>Asks the agent; the buttons, icon and answer are the host's message box values.</summary>
-        object ShowResultMessageWithIcon(string message, Enum buttons, Enum icon);
+        MessageBoxResult ShowResultMessageWithIcon(string message, MessageBoxButton buttons, MessageBoxImage icon);
 
         ISmartpointWindow GetSmartBrowserWindow();
 

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Windows;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.HybridCommonModule.Interfaces;
@@ -27,10 +28,11 @@ namespace Fenvato.Smartpoint.HybridCommonModule.Wrappers
 
         public void ShowMessage(string message) => HostTerminal.Output.Add(message);
 
-        public object ShowResultMessageWithIcon(string message, Enum buttons, Enum icon)
+        /// <summary>No agent answers here: the question is shown and the answer is none.</summary>
+        public MessageBoxResult ShowResultMessageWithIcon(string message, MessageBoxButton buttons, MessageBoxImage icon)
         {
             HostTerminal.Output.Add(message);
-            return null;
+            return MessageBoxResult.None;
         }
 
         public ISmartpointWindow GetSmartBrowserWindow() => null;

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autofac;
+using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Container;
+using Fenvato.Smartpoint.Helpers.AgentAlerts;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.Helpers.UI;
@@ -103,6 +105,27 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part014
         }
 
         [Theory]
+        [InlineData("ABC123", "/trip-summary/ABC123")]
+        [InlineData(null, null)]
+        public void LaunchSpcOpensTheRouteOfItsSourceWhenItsFeatureIsOn(string recordLocator, string route)
+        {
+            using (var service = new LocalAnswer("{\"SHOW_BOOKING_FILE_BANNER\":true}"))
+            {
+                Settings.Default["FeatureFlagApi_qa1"] = service.Url;
+                HostSession.WorkflowId = "WF1";
+                UIHelper.Instance.TerminalWindows.Add(new SmartpointWindow());
+                var parameters = new Dictionary<string, object> { { "source", "HostCommandBookingFile" }, { "recordLocator", recordLocator } };
+
+                var result = CoreHelper.Instance.InvokePluginCommand("LaunchSPC", parameters);
+
+                Assert.Equal(route != null, result["result"]);
+                var opened = ((BrowserHelperWrapper)SmartpointContainer.Instance.ResolveKeyed<IBrowserHelperWrapper>("BrowserHelper")).OpenedModel;
+                Assert.Equal(route, opened?.CompanionPath);
+                Assert.Equal(route == null ? null : "*R", opened?.RouteOption);
+            }
+        }
+
+        [Theory]
         [InlineData("** ndc booking **", "BA", "HK", true, false, NdcSegmentStatus.Found)]
         [InlineData("** NDC BOOKING **", "BA", "TK", true, false, NdcSegmentStatus.FoundWithScheduleChange)]
         [InlineData("** NDC BOOKING **", "LH", "HK", true, false, NdcSegmentStatus.NotFound)]
@@ -134,31 +157,58 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part014
         }
 
         [Theory]
-        [InlineData("FQ", false)]
-        [InlineData("FQS1", true)]
-        [InlineData("FQS1-2", false)]
-        [InlineData("FQS1.2", false)]
-        [InlineData("FQS2-3", true)]
-        public void FareQuoteOfABookingWithNdcAndGdsSegmentsIsMixedUnlessItsSegmentsShareAStatus(string entry, bool withoutMixedSegments)
+        [InlineData("FQ", "SS", "NdcPricingMessage")]
+        [InlineData("FQS1-2", "SS", "NdcPricingMessage")]
+        [InlineData("FQS1.2", "SS", "NdcPricingMessage")]
+        [InlineData("TKPDAD", "SS", "NdcTicketingMessage")]
+        [InlineData("FQ*", "SS", null)]
+        [InlineData("FQS1", "SS", null)]
+        [InlineData("FQS2-3", "SS", null)]
+        [InlineData("TKP1", "SS", null)]
+        [InlineData("FQ", "OS", null)]
+        [InlineData("TKPDAD", "OS", null)]
+        public void PricingAndTicketingOfABookingWithNdcAndGdsSegmentsAreBlocked(string entry, string gdsSegmentStatus, string message)
         {
             NdcCarrierHelper.NdcCarrierList = new List<string> { "BA" };
-            BookingFile booking = Booking("NDC BOOKING", Segment(1, "BA", "HK", "N"), Segment(2, "LH", "SS", null), Segment(3, "LH", "SS", null));
+            PnrHelper.Instance.CurrentBookingFile = Booking("NDC BOOKING", Segment(1, "BA", "HK", "N"), Segment(2, "LH", gdsSegmentStatus, null), Segment(3, "LH", gdsSegmentStatus, null));
 
-            Assert.True(booking.IsNdcBookingWithMixedSegments());
-            Assert.Equal(withoutMixedSegments, booking.IsNdcFareQuoteWithoutMixedSegments(Gds.Galileo, entry));
+            var result = StandInHost.Enter(entry);
+
+            Assert.Equal(message != null, result.Handled);
+            Assert.Equal(message == null ? new[] { entry } : new string[0], HostTerminal.SentEntries);
+            if (message != null)
+            {
+                Assert.Equal(new[] { UnlocalizableResources.ResourceManager.GetString(message) }, HostTerminal.Output);
+            }
         }
 
         [Theory]
-        [InlineData("TKP", "SS", true)]
-        [InlineData("TKPDAD", "SS", true)]
-        [InlineData("TKP1", "SS", false)]
-        [InlineData("TKPDAD", "OS", false)]
-        public void TicketingIsMixedForABookingWithNdcAndGdsSegmentsUnlessAFareIsNamed(string entry, string gdsSegmentStatus, bool mixed)
+        [InlineData("#ndc", "NdcEmulationMessage")]
+        [InlineData("#ENVON", "NdcSmartpointRestartPrompt")]
+        public void LaunchAndEnvironmentEntriesAreTakenByThePlugin(string entry, string message)
         {
-            NdcCarrierHelper.NdcCarrierList = new List<string> { "BA" };
-            BookingFile booking = Booking("NDC BOOKING", Segment(1, "BA", "HK", "N"), Segment(2, "LH", gdsSegmentStatus, null));
+            var result = StandInHost.Enter(entry);
 
-            Assert.Equal(mixed, booking.IsNdcTicketingWithMixedSegments(entry));
+            Assert.True(result.Handled);
+            Assert.Empty(HostTerminal.SentEntries);
+            Assert.Equal(Resources.ResourceManager.GetString(message), HostTerminal.Output.First());
+            Assert.False(CoreHelper.Instance.RestartRequested);
+        }
+
+        [Fact]
+        public void NdcAgentAlertOpensTheAirlineDirectWindowOnTheAdvertisedFlight()
+        {
+            HostSession.WorkflowId = "WF1";
+            UIHelper.Instance.TerminalWindows.Add(new SmartpointWindow());
+            var alert = new AgentAlertMessage { ExtUrl = "https://#NDCAPP-BA12JUNLHRJFK" };
+            AgentAlertsHelper.Instance.MessagesCollection.Add(alert);
+
+            alert.RcbAction();
+
+            var parameters = Assert.IsType<NdcParameters>(((BrowserHelperWrapper)SmartpointContainer.Instance.ResolveKeyed<IBrowserHelperWrapper>("BrowserHelper")).OpenedModel);
+            Assert.Equal("/flights", parameters.CompanionPath);
+            Assert.Equal("ABC1", parameters.Pcc);
+            Assert.Matches("\"from\":\"LHR\",\"to\":\"JFK\".*\"carrier\":\"BA\"", parameters.GetSearchPanelInfo());
         }
 
         [Theory]
