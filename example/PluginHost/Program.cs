@@ -58,7 +58,7 @@ namespace PluginHost
 
             foreach (var plugin in StandInHost.LoadPlugins(assemblies, (type, error) =>
                 Console.WriteLine($"plug-in {type.FullName} did not start: {error.GetType().Name}: {error.Message}" +
-                    (error is FileNotFoundException || error is TypeLoadException ? " (it needs WPF, which does not run here)" : ""))))
+                    (error is FileNotFoundException || error is TypeLoadException || error is MissingMemberException ? " (it needs WPF, which does not run here)" : ""))))
             {
                 Console.WriteLine($"plug-in {plugin.GetType().FullName} loaded and executed");
             }

@@ -1,6 +1,8 @@
 // Stand-in for WPF types that non-visual code names without using them: the message box options in the
-// signature of a helper that a search calls only on error, and the text run in the cached delegates of
-// lambdas that share a class with non-visual ones. They hold no members: code that uses them still fails.
+// signature of a helper that a search calls only on error, the text run in the cached delegates of
+// lambdas that share a class with non-visual ones, and (part 008) the element types of locals, signatures,
+// cached delegates and window options of its form dispatcher and view models. They hold no members (a
+// paragraph only its data context): code that uses them as WPF still fails.
 namespace System.Windows
 {
     public enum MessageBoxButton
@@ -10,11 +12,43 @@ namespace System.Windows
     public enum MessageBoxImage
     {
     }
+
+    public enum ResizeMode
+    {
+        NoResize,
+        CanMinimize,
+        CanResize,
+        CanResizeWithGrip
+    }
+
+    public class FrameworkElement
+    {
+    }
+
+    public class FrameworkContentElement
+    {
+        public object DataContext { get; set; }
+    }
+}
+
+namespace System.Windows.Controls
+{
+    public class UserControl
+    {
+    }
+
+    public class Grid
+    {
+    }
 }
 
 namespace System.Windows.Documents
 {
     public class Run
+    {
+    }
+
+    public class Paragraph : FrameworkContentElement
     {
     }
 }

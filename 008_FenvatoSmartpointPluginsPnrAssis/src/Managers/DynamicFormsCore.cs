@@ -541,7 +541,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
             {
                 // When the current flow has no matching activity, the agent gets a terminal
                 // message and callers get null.
-                string message = string.Format(Resources.Activity_not_found_for_flow_warning.ToUpper(), activity.ActivityName);
+                string message = string.Format(Resources.Activity_not_found_for_flow_warning.ToUpper(), activity.ActivityName, this.flowService.CurrentFlow.AccountName);
                 this.smartpointCoreService.SetMessageInCurrentTerminal(message);
             }
 

@@ -43,7 +43,7 @@ namespace Fenvato.Smartpoint.StandIn
                 catch (Exception error)
                 {
                     Failures.Add($"{handler.Method.DeclaringType?.FullName}.{handler.Method.Name}: {error.GetType().Name}: {error.Message}" +
-                        (error is System.IO.FileNotFoundException || error is TypeLoadException ? " (it needs WPF, which does not run here)" : ""));
+                        (error is System.IO.FileNotFoundException || error is TypeLoadException || error is MissingMemberException ? " (it needs WPF, which does not run here)" : ""));
                 }
             }
         }

@@ -15,9 +15,7 @@ using Xunit;
 
 namespace Fenvato.Smartpoint.Plugins.Tests.Part008
 {
-    // The forms, their submit actions (SubmitActionExecution checks for AddHostEntrySubmitAction, whose field is a
-    // form view model) and the quality check rest on view models whose fields are WPF types, which do not load
-    // here; these tests cover the plug-in's start, its command and the rules that need no WPF.
+    // The plug-in's start, its command and the mandatory rules; the form jobs are in the other Part008 classes.
     public class PnrCreationTests
     {
         public PnrCreationTests()

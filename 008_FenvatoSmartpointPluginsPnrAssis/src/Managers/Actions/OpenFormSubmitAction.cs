@@ -121,7 +121,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers.Actions
             var childAccountActivity = activityService.GetCurrentFlowtActivity(activity);
             if (childAccountActivity == null)
             {
-                string message = string.Format(Properties.Resources.Activity_not_found_for_flow_warning.ToUpper(), activity.ActivityName);
+                string message = string.Format(Properties.Resources.Activity_not_found_for_flow_warning.ToUpper(), activity.ActivityName, flowService.CurrentFlow.AccountName);
                 smartpointCoreService.SetMessageInCurrentTerminal(message);
             }
 

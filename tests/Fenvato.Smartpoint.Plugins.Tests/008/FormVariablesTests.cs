@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using Fenvato.Smartpoint.Enterprise.Model;
+using Fenvato.Smartpoint.Enterprise.Utilities.Enums.Designer;
+using Fenvato.Smartpoint.StandIn;
+using Xunit;
+
+namespace Fenvato.Smartpoint.Plugins.Tests.Part008
+{
+    // FormVariablesManager: [NAME], [NAME.DESCRIPTION|VALUE], empty-field rules, e-mail mappings, and filling a new
+    // form from the booking's entries (FillFormFromCommand, run by the form's prepopulation).
+    public class FormVariablesTests : PnrAssistSession
+    {
+        private static Control Dropdown(string name) =>
+            new Control
+            {
+                Id = 900, UniqueName = name, Type = eControlType.Dropdown, IsVisible = true,
+                ControlSourceItems = new List<ControlSourceItem> { new ControlSourceItem { Value = "AC", Text = "ACME CORP" }, new ControlSourceItem { Value = "BE", Text = "BETA" } }
+            };
+
+        [Fact]
+        public void NewFormIsFilledFromTheBookingEntriesItsCommandsWouldWrite()
+        {
+            Booking.Entries[1] = "NP.SMITH";
+            Booking.Entries[2] = "RM.CC-ACME CORP";
+
+            var form = Open(Form(new[] { TextBox("NAME"), Dropdown("CC") },
+                Action("A", Command("NP.[NAME]", eEditable.ExistingNotEditable), Command("RM.CC-[CC.DESCRIPTION]", eEditable.ExistingNotEditable))));
+
+            Assert.Equal("SMITH", Field(form, "NAME").Value);
+            Assert.Equal("AC", Field(form, "CC").Value);
+        }
+
+        [Fact]
+        public void PlaceholdersTakeTheValueOrTheDescription()
+        {
+            Booking.Entries[2] = "RM.CC-ACME CORP";
+            var form = Open(Form(new[] { Dropdown("CC") },
+                Action("A", Command("RM.CC-[CC.DESCRIPTION]", eEditable.ExistingNotEditable), Command("RM.X-[CC]/[CC.VALUE]/[CC.DESCRIPTION]"))));
+
+            Submit(form);
+
+            Assert.Equal(new[] { "RM.X-AC/AC/ACME CORP" }, HostTerminal.SentEntries);
+        }
+
+        [Theory]
+        [InlineData(null, "SMITH", "NP.SMITH//123")]
+        [InlineData("FULLCOMMAND", null, null)]
+        [InlineData("CONCATTOFIRST", "SMITH", "NP.SMITH/")]
+        [InlineData("CONCATTOLAST", "SMITH", "NP.SMITH")]
+        [InlineData("CONCATTOLAST", null, null)]
+        public void EmptyFieldRuleShapesTheEntry(string emptyFieldAction, string name, string sent)
+        {
+            string zip = name == null ? null : "123";
+            var form = Open(Form(new[] { TextBox("NAME", name), TextBox("CITY"), TextBox("ZIP", zip) },
+                Action("A", Command("NP.[NAME]/[CITY]/[ZIP]", emptyFieldAction: emptyFieldAction))));
+
+            Submit(form);
+
+            Assert.Equal(sent == null ? new string[0] : new[] { sent }, HostTerminal.SentEntries);
+        }
+
+        [Fact]
+        public void EmptyFieldThatMustBePopulatedBecomesMandatoryAndNothingIsSent()
+        {
+            var form = Open(Form(new[] { TextBox("NAME", "SMITH"), TextBox("CITY") },
+                Action("A", Command("NP.[NAME]/[CITY]", emptyFieldAction: "NONPOPULATEDMANDATORY"))));
+
+            Submit(form);
+
+            Assert.Empty(HostTerminal.SentEntries);
+            Assert.True(Field(form, "CITY").IsMandatory);
+            Assert.False(string.IsNullOrEmpty(form.ErrorMessage));
+        }
+
+        [Fact]
+        public void EmailFieldCharactersAreMappedForTheHostAndBackWhenFilling()
+        {
+            PnrAssistHost.TenantService.EmailFieldsMappings.Add(new EmailFieldsMapping { Gds = 0, Character = "@", Mapping = "//" });
+            Booking.Entries[1] = "MT.A//B.COM";
+            var email = TextBox("MAIL");
+            email.ValueType = "E";
+            var other = TextBox("COPY", "C@D.COM");
+            other.ValueType = "E";
+
+            var form = Open(Form(new[] { email, other }, Action("A", Command("MT.[MAIL]", eEditable.ExistingNotEditable), Command("MT.[COPY]"))));
+            Submit(form);
+
+            Assert.Equal("A@B.COM", Field(form, "MAIL").Value);
+            Assert.Equal(new[] { "MT.C//D.COM" }, HostTerminal.SentEntries);
+        }
+    }
+}
