@@ -17,6 +17,15 @@ namespace Fenvato.Smartpoint.Plugins.Notifier
 		{
 			InitializeComponent();
 			Loaded += NotificationControl_Loaded;
+			Click += NotificationControl_Click;
+		}
+
+		private void NotificationControl_Click(object sender, RoutedEventArgs e)
+		{
+			// The balloon shows today's last notifications under the button.
+			popupWindow.Child = new ListNotifications(popupWindow);
+			popupWindow.PlacementTarget = this;
+			popupWindow.IsOpen = true;
 		}
 
 		private void NotificationControl_Loaded(object sender, RoutedEventArgs e)

@@ -44,12 +44,12 @@ namespace PluginHost
                 try
                 {
                     Assembly assembly = Assembly.LoadFrom(dll);
-                    assembly.GetTypes();
-                    assemblies.Add(assembly);
+                    // Types that need WPF (or Windows-only libraries) do not load here; the plug-in classes among the others can start.
+                    if (StandInHost.LoadableTypes(assembly).Any()) assemblies.Add(assembly);
                 }
                 catch (Exception)
                 {
-                    // Libraries whose types cannot all load here (WPF, Windows-only) hold no plug-in we can start.
+                    // Not a .NET assembly.
                 }
             }
 

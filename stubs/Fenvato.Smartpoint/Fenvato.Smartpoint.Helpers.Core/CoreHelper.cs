@@ -21,8 +21,8 @@ namespace Fenvato.Smartpoint.Helpers.Core
 
         public event EventHandler<CoreHelperEventArgs> OnSmartpointReady;
 
-        /// <summary>The plug-ins the host loaded, in load order.</summary>
-        public List<HostPlugin> Plugins { get; } = new List<HostPlugin>();
+        /// <summary>The plug-ins the host loaded, in load order (its own built-in plug-in first).</summary>
+        public List<HostPlugin> Plugins { get; } = new List<HostPlugin> { new AuthorizedProductsPlugin() };
 
         /// <summary>Every plug-in command invoked, in order.</summary>
         public List<string> InvokedCommands { get; } = new List<string>();

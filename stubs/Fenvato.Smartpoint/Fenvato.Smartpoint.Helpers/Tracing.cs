@@ -5,9 +5,14 @@ namespace Fenvato.Smartpoint.Helpers
 {
     public static class Tracing
     {
-        public static void LogError(Exception exception, string message)
+        public static void LogError(Exception exception, string message, params object[] details)
         {
             Console.Error.WriteLine($"ERROR {message}: {exception?.Message}");
+        }
+
+        public static void LogInformation(string message)
+        {
+            Console.Error.WriteLine($"INFO {message}");
         }
     }
 }

@@ -5,7 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Enterprise.Helpers;
 using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.SmartpointPro.Business.Services;
 using Fenvato.SmartpointPro.Container;
 using Fenvato.SmartpointPro.Framework.Services;
@@ -44,6 +46,8 @@ namespace Fenvato.Smartpoint.StandIn
             CoreService = new SmartpointCoreService();
             EntriesBlockerService = new EntriesBlockerService();
             CoreHelper.Instance = new CoreHelper();
+            UIHelper.Instance = new UIHelper();
+            TenantHelper.Instance = new TenantHelper();
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
@@ -56,12 +60,8 @@ namespace Fenvato.Smartpoint.StandIn
         public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
         {
             var loaded = new List<HostPlugin>();
-            foreach (Type type in assemblies.SelectMany(a => a.GetTypes()))
+            foreach (Type type in assemblies.SelectMany(LoadableTypes).Where(IsPluginClass))
             {
-                if (!typeof(HostPlugin).IsAssignableFrom(type) || type.IsAbstract || type.GetCustomAttribute<SmartPointPluginAttribute>() == null)
-                {
-                    continue;
-                }
                 try
                 {
                     var plugin = (HostPlugin)Activator.CreateInstance(type);
@@ -77,10 +77,39 @@ namespace Fenvato.Smartpoint.StandIn
             return loaded;
         }
 
-        /// <summary>The host has loaded every plug-in and its window is ready.</summary>
+        /// <summary>The types of an assembly that load here (those that need WPF do not).</summary>
+        public static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException error)
+            {
+                return error.Types.Where(t => t != null);
+            }
+        }
+
+        private static bool IsPluginClass(Type type)
+        {
+            try
+            {
+                return typeof(HostPlugin).IsAssignableFrom(type) && !type.IsAbstract && type.GetCustomAttribute<SmartPointPluginAttribute>() != null;
+            }
+            catch (TypeLoadException)
+            {
+                return false; // a type that needs WPF
+            }
+        }
+
+        /// <summary>The host has loaded every plug-in, built its container (where no plug-in did) and its window is ready.</summary>
         public static void Start()
         {
             CoreHelper.Instance.RaisePluginsLoaded();
+            if (!PnrAssistContainer.IsInitialized)
+            {
+                PnrAssistContainer.Initialize();
+            }
             CoreHelper.Instance.RaiseSmartpointReady();
         }
 

@@ -12,5 +12,7 @@ namespace Fenvato.SmartpointPro.Framework.Interfaces
         event EventHandler<EntriesBlockerStatusChangedEventArgs> OnEntriesBlockerStatusChanged;
 
         void SetMessageInCurrentTerminal(string message);
+
+        bool IsMultiWindowLayout { get; }
     }
 }

@@ -16,6 +16,8 @@ namespace Fenvato.SmartpointPro.Framework.Services
 
         public void SetMessageInCurrentTerminal(string message) => HostTerminal.Output.Add(message);
 
+        public bool IsMultiWindowLayout { get; set; }
+
         public void RaiseTerminalPreSend(TerminalEventArgs args) => StandInHost.Raise(OnTerminalPreSend, this, args);
 
         public void RaiseEntriesBlockerStatusChanged(bool isEnabled) =>
