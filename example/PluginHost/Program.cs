@@ -43,11 +43,9 @@ namespace PluginHost
             {
                 try
                 {
-                    Assembly assembly = Assembly.LoadFrom(dll);
-                    // Types that need WPF (or Windows-only libraries) do not load here; the plug-in classes among the others can start.
-                    if (StandInHost.LoadableTypes(assembly).Any()) assemblies.Add(assembly);
+                    assemblies.Add(Assembly.LoadFrom(dll));
                 }
-                catch (Exception)
+                catch (BadImageFormatException)
                 {
                     // Not a .NET assembly.
                 }
@@ -66,7 +64,8 @@ namespace PluginHost
                 Console.WriteLine("host: part 008 not loaded; its PnrAssistCoreService registration is made as 008 makes it");
             }
             StandInHost.Start();
-            Console.WriteLine("host: plug-ins loaded, Smartpoint ready");
+            StandInHost.Connect();
+            Console.WriteLine("host: plug-ins loaded, Smartpoint ready, terminal connected");
             if (PnrAssistContainer.IsInitialized && PnrAssistContainer.Instance.TryResolve(out IPnrAssistCoreService pnrAssist))
             {
                 Console.WriteLine($"host: PnrAssist product authorized: {(pnrAssist.IsAuthorizedPNRAssit ? "yes" : "no (entitlements answer not authorized here, so PnrAssist rules do not apply)")}");

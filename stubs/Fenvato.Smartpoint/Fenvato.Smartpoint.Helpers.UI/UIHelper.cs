@@ -1,11 +1,16 @@
-// Stand-in for the host's UI helper: the host's windows, toolbars, menus and folders. It holds what the
-// host (example or test) and the plug-ins put in it; the host shows nothing here.
+// Stand-in for the host's UI helper: the current terminal, terminal content, the host's dialogs, windows,
+// toolbars, menus and folders. It holds what the host (example or test) and the plug-ins put in it.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Controls;
+using Fenvato.Smartpoint.StandIn;
+using Fenvato.TravelData;
 
 namespace Fenvato.Smartpoint.Helpers.UI
 {
@@ -15,12 +20,15 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         public static UIHelper Instance { get; internal set; } = new UIHelper();
 
+        /// <summary>The terminal that has the focus.</summary>
+        public TEControl CurrentTEControl { get; set; } = new TEControl();
+
+        public SmartpointUserControl CurrentSmartpointUserControl { get; set; } = new SmartpointUserControl();
+
         /// <summary>Raised by the host when it opens a new Smartpoint window (the window is the sender).</summary>
         public event EventHandler OnCreateSmartpointWindow;
 
         public List<ISmartTerminalWindow> SmartTerminalWindows { get; } = new List<ISmartTerminalWindow>();
-
-        public TEControl CurrentTEControl { get; set; } = new TEControl();
 
         /// <summary>Buttons plug-ins added to the draggable toolbar, and menu items to the Tools menu.</summary>
         public List<object> DraggableToolbarButtons { get; } = new List<object>();
@@ -35,11 +43,43 @@ namespace Fenvato.Smartpoint.Helpers.UI
             set => localAppDataFolder = value;
         }
 
+        /// <summary>The cryptic language of the terminal's host: "1V" for Apollo, "1G" otherwise.</summary>
+        public string GetPrimaryCrypticLanguage(TEControl control) => control?.Gds == Gds.Apollo ? "1V" : "1G";
+
+        public void LaunchWebBrowser(Uri uri, bool external, string title = null, string windowName = null) => HostTerminal.Output.Add($"browser: {uri}");
+
+        public MessageBoxResult ShowMessageBox(string message, MessageBoxImage image) => MessageBox.Show(message, string.Empty, MessageBoxButton.OK, image);
+
+        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons) => MessageBox.Show(message, string.Empty, buttons);
+
+        public void UpdateHistoryAndClearContent(TEControl control, bool clear)
+        {
+        }
+
+        public void ClearTextAfterActiveSOM(TEControl control)
+        {
+        }
+
+        public void SetTerminalContent(TEControl control, Paragraph content, bool append) =>
+            HostTerminal.Output.Add(new TextRange(content.ContentStart, content.ContentEnd).Text);
+
+        public void AutoHighlight(FlowDocument document)
+        {
+        }
+
+        public Window GetOwnerWindow(SmartTerminalWindow window) => Application.Current?.MainWindow;
+
+        public ISmartDialogWindow CreateNewSmartDialogWindow(string name) => new SmartDialogWindow { Name = name };
+
         public void AddButtonToDraggableToolbar(ISmartTerminalWindow window, SmartCustomToolbarButton button, bool isSeparatorNeeded) =>
             DraggableToolbarButtons.Add(button);
 
         public void SetMenuItemInToolsMenu(SmartMenuItem menuItem, UserControl smartpointUserControl) => ToolsMenuItems.Add(menuItem);
+    }
 
-        public ISmartDialogWindow CreateNewSmartDialogWindow(string windowId) => new SmartDialogWindow { SmartWindowID = windowId };
+    /// <summary>The host's screen area that holds the terminals.</summary>
+    public class SmartpointUserControl
+    {
+        public bool IsInGridView { get; set; }
     }
 }

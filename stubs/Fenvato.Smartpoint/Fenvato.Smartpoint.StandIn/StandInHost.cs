@@ -6,7 +6,9 @@ using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Enterprise.Helpers;
+using Fenvato.Smartpoint.Helpers.AgentAlerts;
 using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.SmartpointPro.Business.Services;
 using Fenvato.SmartpointPro.Container;
@@ -47,6 +49,8 @@ namespace Fenvato.Smartpoint.StandIn
             EntriesBlockerService = new EntriesBlockerService();
             CoreHelper.Instance = new CoreHelper();
             UIHelper.Instance = new UIHelper();
+            AgentAlertsHelper.Instance = new AgentAlertsHelper();
+            PnrHelper.Instance = new PnrHelper();
             TenantHelper.Instance = new TenantHelper();
             HostTerminal.Clear();
             Failures.Clear();
@@ -77,17 +81,29 @@ namespace Fenvato.Smartpoint.StandIn
             return loaded;
         }
 
-        /// <summary>The types of an assembly that load here (those that need WPF do not).</summary>
-        public static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        /// <summary>The types of an assembly that load here (those that need WPF do not), one by one.</summary>
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
         {
-            try
+            var types = new List<Type>();
+            foreach (Module module in assembly.GetModules())
             {
-                return assembly.GetTypes();
+                for (int row = 1; ; row++)
+                {
+                    try
+                    {
+                        types.Add(module.ResolveType(0x02000000 | row));
+                    }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                        break;
+                    }
+                    catch (Exception)
+                    {
+                        // A type that needs WPF does not load here.
+                    }
+                }
             }
-            catch (ReflectionTypeLoadException error)
-            {
-                return error.Types.Where(t => t != null);
-            }
+            return types;
         }
 
         private static bool IsPluginClass(Type type)
@@ -96,9 +112,10 @@ namespace Fenvato.Smartpoint.StandIn
             {
                 return typeof(HostPlugin).IsAssignableFrom(type) && !type.IsAbstract && type.GetCustomAttribute<SmartPointPluginAttribute>() != null;
             }
-            catch (TypeLoadException)
+            catch (Exception)
             {
-                return false; // a type that needs WPF
+                // A type that derives from a WPF type does not load here.
+                return false;
             }
         }
 
@@ -113,14 +130,23 @@ namespace Fenvato.Smartpoint.StandIn
             CoreHelper.Instance.RaiseSmartpointReady();
         }
 
+        /// <summary>The current terminal has connected to its host.</summary>
+        public static void Connect() =>
+            CoreHelper.Instance.TerminalCommunication.RaiseTerminalConnectionSuccessful(new TerminalEventArgs { TEControl = UIHelper.Instance.CurrentTEControl });
+
         /// <summary>An agent's entry: the pre-send event first; where no plug-in handled it, it goes to the host.</summary>
         public static TerminalEventArgs Enter(string entry)
         {
-            var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = new TEControl() };
+            var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = UIHelper.Instance.CurrentTEControl };
             CoreService.RaiseTerminalPreSend(args);
+            if (!args.Handled)
+            {
+                CoreHelper.Instance.TerminalCommunication.RaiseTerminalPreSend(args);
+            }
             if (!args.Handled && !string.IsNullOrEmpty(args.TerminalEntry))
             {
                 HostTerminal.Output.Add(HostTerminal.Send(args.TerminalEntry));
+                CoreHelper.Instance.TerminalCommunication.RaiseTerminalResponse(new TerminalEventArgs { TerminalEntry = args.TerminalEntry, TEControl = args.TEControl });
             }
             return args;
         }

@@ -1,0 +1,28 @@
+// Stand-in for the host's dialog window and its contract.
+using System.Windows;
+
+namespace Fenvato.Smartpoint.Common
+{
+    public interface ISmartDialogWindow
+    {
+        ResizeMode ResizeMode { get; set; }
+        string Title { get; set; }
+        object Content { get; set; }
+        SizeToContent SizeToContent { get; set; }
+        Window Owner { get; set; }
+        WindowStartupLocation WindowStartupLocation { get; set; }
+        double Width { get; set; }
+        double Height { get; set; }
+        double MaxWidth { get; set; }
+        double MaxHeight { get; set; }
+        double MinWidth { get; set; }
+        double MinHeight { get; set; }
+        void Show();
+        bool? ShowDialog();
+        void Close();
+    }
+
+    public class SmartDialogWindow : Window, ISmartDialogWindow
+    {
+    }
+}
