@@ -8,7 +8,6 @@ namespace Fenvato.Smartpoint.Plugins.FareQuoteDisplayDocumentOptions
     using System.Windows.Input;
 
     using Fenvato.DocumentationLibrary;
-    using Fenvato.Smartpoint.CommonLibrary.Helpers;
     using Fenvato.Smartpoint.CommonLibrary.Shopping;
     using Fenvato.Smartpoint.Common;
     using Fenvato.Smartpoint.Controls;

@@ -23,9 +23,7 @@ using System.Collections.Generic;
 using Fenvato.Smartpoint.Helpers.UI;
 using System.Runtime.InteropServices;
 using System.Windows.Input;
-using Fenvato.Smartpoint.UWP.UI;
 using System.Text.RegularExpressions;
-using Fenvato.CrypticConverter.Entries;
 
 namespace Fenvato.Smartpoint.Plugins.FareQuoteDisplayDocumentOptions
 {
@@ -133,14 +131,14 @@ namespace Fenvato.Smartpoint.Plugins.FareQuoteDisplayDocumentOptions
         /// </summary>
         private void OnPluginsLoaded(object sender, CoreHelperEventArgs e)
         {
-            // Retrieve the PnrAssist core service.
-            this.pnrAssistCoreService = PnrAssistContainer.Instance.Resolve<IPnrAssistCoreService>();
             if (!PnrAssistContainer.IsInitialized)
             {
-                // Initialize runs only once; the provider and facade resolves below need the
-                // initialized container.
+                // Initialize runs only once; the resolves below need the initialized container.
                 PnrAssistContainer.Initialize();
             }
+
+            // Retrieve the PnrAssist core service.
+            this.pnrAssistCoreService = PnrAssistContainer.Instance.Resolve<IPnrAssistCoreService>();
 
             // Retrieve the documentation provider and documentation facade.
             this.documentOptionsProvider = PnrAssistContainer.Instance.Resolve<PnrAssistDocumentationProvider>();
@@ -374,12 +372,12 @@ namespace Fenvato.Smartpoint.Plugins.FareQuoteDisplayDocumentOptions
             // The entry is stored on the current terminal's Tag, which both link handlers read.
             // FQBBK on Galileo and $BBQ on Amadeus are not stored, so the Tag keeps the previous
             // quote entry. On any other GDS nothing is stored.
-            if (this.smartpointCoreService.CurrentConnection.ConnectionType.Gds.Equals(Gds.galileo) && entry != "FQBBK")
+            if (this.smartpointCoreService.CurrentConnection.ConnectionType.Gds.Equals(Gds.Galileo) && entry != "FQBBK")
             {
                 this.smartpointCoreService.CurrentTEControl.Tag = entry;
                 return true;
             }
-            else if (this.smartpointCoreService.CurrentConnection.ConnectionType.Gds.Equals(Gds.amadeus) && entry != "$BBQ")
+            else if (this.smartpointCoreService.CurrentConnection.ConnectionType.Gds.Equals(Gds.Amadeus) && entry != "$BBQ")
             {
                 this.smartpointCoreService.CurrentTEControl.Tag = entry;
                 return true;

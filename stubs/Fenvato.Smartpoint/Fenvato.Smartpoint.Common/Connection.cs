@@ -1,8 +1,8 @@
 // Stand-in for the host's terminal connection: entries go to the stand-in terminal; the agent's sign-on settings.
-using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Fenvato.Smartpoint.StandIn;
 using Fenvato.TravelData;
+using Fenvato.TravelData.Factory;
 
 namespace Fenvato.Smartpoint.Common
 {
@@ -12,9 +12,10 @@ namespace Fenvato.Smartpoint.Common
 
         public HostUserSettings HostUserSettings { get; set; } = new HostUserSettings();
 
+        public CommunicationFactory CommunicationFactory { get; set; } = new GalileoFactory();
+
         /// <summary>Sends the entry to the host and returns the reply's lines.</summary>
-        public ReadOnlyCollection<string> SendEntry(string entry) =>
-            Array.AsReadOnly(HostTerminal.Send(entry).Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));
+        public ReadOnlyCollection<string> SendEntry(string entry) => CommunicationFactory.SendTerminalCommand(entry);
     }
 
     public class ConnectionType
@@ -26,6 +27,8 @@ namespace Fenvato.Smartpoint.Common
     public class HostUserSettings
     {
         public string CurrentPcc { get; set; }
+
+        public List<string> PrivateFaresPccList { get; set; } = new List<string>();
 
         public AgencyInformation CurrentAgencyInformation { get; set; } = new AgencyInformation();
 

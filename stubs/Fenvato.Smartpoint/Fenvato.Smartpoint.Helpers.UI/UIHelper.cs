@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -66,6 +67,12 @@ namespace Fenvato.Smartpoint.Helpers.UI
         public void AutoHighlight(FlowDocument document)
         {
         }
+
+        /// <summary>The lines the terminal shows.</summary>
+        public IEnumerable<string> GetLinesFromTerminal(TEControl control) =>
+            HostTerminal.Output.SelectMany(text => text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));
+
+        public RichTextBox GetTerminalRTB(TEControl control) => control.TerminalRTB;
 
         public Window GetOwnerWindow(SmartTerminalWindow window) => Application.Current?.MainWindow;
 

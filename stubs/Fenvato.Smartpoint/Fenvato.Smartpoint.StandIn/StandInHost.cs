@@ -22,6 +22,8 @@ namespace Fenvato.Smartpoint.StandIn
 
         public static EntriesBlockerService EntriesBlockerService { get; private set; } = new EntriesBlockerService();
 
+        public static TenantService TenantService { get; private set; } = new TenantService();
+
         /// <summary>Plug-in handlers of host events that threw (a plug-in that needs WPF fails here), as the host logs them.</summary>
         public static List<string> Failures { get; } = new List<string>();
 
@@ -47,6 +49,8 @@ namespace Fenvato.Smartpoint.StandIn
         {
             CoreService = new SmartpointCoreService();
             EntriesBlockerService = new EntriesBlockerService();
+            TenantService = new TenantService();
+            Plugins.FareQuoteDisplay.Plugin.Reset();
             CoreHelper.Instance = new CoreHelper();
             UIHelper.Instance = new UIHelper();
             AgentAlertsHelper.Instance = new AgentAlertsHelper();
@@ -147,6 +151,7 @@ namespace Fenvato.Smartpoint.StandIn
             {
                 HostTerminal.Output.Add(HostTerminal.Send(args.TerminalEntry));
                 CoreHelper.Instance.TerminalCommunication.RaiseTerminalResponse(new TerminalEventArgs { TerminalEntry = args.TerminalEntry, TEControl = args.TEControl });
+                Plugins.FareQuoteDisplay.Plugin.HandleResponse(args);
             }
             return args;
         }

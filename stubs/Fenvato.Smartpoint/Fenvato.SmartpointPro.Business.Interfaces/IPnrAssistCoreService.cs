@@ -8,6 +8,8 @@ namespace Fenvato.SmartpointPro.Business.Interfaces
     {
         bool IsAuthorizedPNRAssit { get; }
 
+        bool IsPnrAssistProductAuthorized();
+
         event EventHandler<TenantChangedEventArgs> OnTenantChanged;
     }
 }

@@ -10,6 +10,8 @@ namespace Fenvato.SmartpointPro.Business.Services
     {
         public bool IsAuthorizedPNRAssit { get; set; }
 
+        public bool IsPnrAssistProductAuthorized() => IsAuthorizedPNRAssit;
+
         public event EventHandler<TenantChangedEventArgs> OnTenantChanged;
 
         /// <summary>The host raises this when the agent's organisation changes.</summary>

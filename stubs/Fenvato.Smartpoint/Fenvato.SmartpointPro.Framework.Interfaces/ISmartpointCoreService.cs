@@ -1,5 +1,6 @@
 // Stand-in for the host's Smartpoint core service contract.
 using System;
+using Fenvato.Smartpoint;
 using Fenvato.Smartpoint.Common;
 using Fenvato.SmartpointPro.Utils;
 
@@ -14,5 +15,9 @@ namespace Fenvato.SmartpointPro.Framework.Interfaces
         void SetMessageInCurrentTerminal(string message);
 
         bool IsMultiWindowLayout { get; }
+
+        TEControl CurrentTEControl { get; }
+
+        Connection CurrentConnection { get; }
     }
 }

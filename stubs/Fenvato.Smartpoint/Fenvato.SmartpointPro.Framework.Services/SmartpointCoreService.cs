@@ -1,7 +1,9 @@
 // Stand-in for the host's Smartpoint core service: raises the host's terminal events and writes into the
 // stand-in terminal.
 using System;
+using Fenvato.Smartpoint;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.SmartpointPro.Framework.Interfaces;
 using Fenvato.SmartpointPro.Utils;
@@ -17,6 +19,10 @@ namespace Fenvato.SmartpointPro.Framework.Services
         public void SetMessageInCurrentTerminal(string message) => HostTerminal.Output.Add(message);
 
         public bool IsMultiWindowLayout { get; set; }
+
+        public TEControl CurrentTEControl => UIHelper.Instance.CurrentTEControl;
+
+        public Connection CurrentConnection => CurrentTEControl.Connection;
 
         public void RaiseTerminalPreSend(TerminalEventArgs args) => StandInHost.Raise(OnTerminalPreSend, this, args);
 

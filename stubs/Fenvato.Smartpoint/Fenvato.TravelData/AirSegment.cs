@@ -3,8 +3,12 @@ using System;
 
 namespace Fenvato.TravelData
 {
-    public class AirSegment
+    public class AirSegment : ICloneable
     {
+        public string SegmentStatusCode { get; set; }
+
+        public object Clone() => MemberwiseClone();
+
         public IataLocation Origin { get; set; }
         public IataLocation Destination { get; set; }
         public DateTime EndDateTime { get; set; }

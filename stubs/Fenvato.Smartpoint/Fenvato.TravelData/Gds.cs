@@ -7,6 +7,7 @@ namespace Fenvato.TravelData
     {
         Galileo,
         Apollo,
+        Amadeus,
         Worldspan
     }
 

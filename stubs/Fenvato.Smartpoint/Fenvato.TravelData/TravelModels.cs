@@ -1,5 +1,6 @@
 // Stand-in for the host's small travel models: carriers, vendors, class of service, car segments.
 using System;
+using System.Collections.Generic;
 
 namespace Fenvato.TravelData
 {
@@ -39,5 +40,7 @@ namespace Fenvato.TravelData
     {
         /// <summary>Case-insensitive comparison that accepts null.</summary>
         public static bool IsEqual(this string value, string other) => string.Equals(value, other, StringComparison.OrdinalIgnoreCase);
+
+        public static string ToStringWithLineBreaks(this IEnumerable<string> lines) => string.Join(Environment.NewLine, lines);
     }
 }

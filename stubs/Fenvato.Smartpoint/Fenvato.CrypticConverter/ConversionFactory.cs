@@ -1,0 +1,34 @@
+// Stand-in for the host's cryptic converter: a fare quote entry converted to the fare search of the booked
+// air segments.
+using System.Collections.ObjectModel;
+using System.Linq;
+using Fenvato.TravelData;
+using Fenvato.TravelData.Factory;
+using Fenvato.TravelData.Search;
+using FareQuoteDisplayPlugin = Fenvato.Smartpoint.Plugins.FareQuoteDisplay.Plugin;
+
+namespace Fenvato.CrypticConverter
+{
+    public class ConversionFactory
+    {
+        private ConversionFactory(string crypticLanguage)
+        {
+            CrypticLanguage = crypticLanguage;
+        }
+
+        public string CrypticLanguage { get; }
+
+        public static ConversionFactory CreateFactory(string crypticLanguage) => new ConversionFactory(crypticLanguage);
+
+        /// <summary>The search for the booking's air segments; null when the entry is no fare quote or nothing is booked.</summary>
+        public LowCostFareSearch GetFareQuoteAirFareSearchCriteria(string entry, BookingFile bookingFile, out Collection<AirSegment> segments, GalileoFactory factory, bool fromCalculator)
+        {
+            segments = new Collection<AirSegment>(bookingFile?.AirSegments.ToList() ?? new System.Collections.Generic.List<AirSegment>());
+            if (!FareQuoteDisplayPlugin.IsFareQuoteEntry(entry) || segments.Count == 0)
+            {
+                return null;
+            }
+            return new LowCostFareSearch { AirSegments = new Collection<AirSegment>(segments.ToList()), Passengers = bookingFile.Passengers };
+        }
+    }
+}

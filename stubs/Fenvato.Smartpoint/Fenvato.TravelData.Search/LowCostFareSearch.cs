@@ -1,0 +1,16 @@
+// Stand-in for the host's fare search request: the segments and passengers to price and where to price them.
+using System.Collections.ObjectModel;
+
+namespace Fenvato.TravelData.Search
+{
+    public class LowCostFareSearch
+    {
+        public Collection<AirSegment> AirSegments { get; set; } = new Collection<AirSegment>();
+
+        public Collection<Person> Passengers { get; set; } = new Collection<Person>();
+
+        public string PrivateFarePcc { get; set; }
+
+        public ClassOfService PreferredClassOfService { get; set; }
+    }
+}
