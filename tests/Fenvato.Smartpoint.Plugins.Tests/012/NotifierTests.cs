@@ -79,6 +79,16 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part012
         }
 
         [Fact]
+        public void NotificationWithCharactersXmlCannotHoldIsNotSaved()
+        {
+            StartNotifier(authorized: true);
+
+            CoreHelper.Instance.InvokePluginCommand("NOTIFYEVENT", Notify("fare\u0001changed"));
+
+            Assert.Empty(Saved());
+        }
+
+        [Fact]
         public void HistoryFileRestartsWhenItReachesMaxFileSize()
         {
             StartNotifier(authorized: true);
