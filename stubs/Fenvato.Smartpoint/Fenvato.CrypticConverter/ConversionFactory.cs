@@ -23,12 +23,12 @@ namespace Fenvato.CrypticConverter
         /// <summary>The search for the booking's air segments; null when the entry is no fare quote or nothing is booked.</summary>
         public LowCostFareSearch GetFareQuoteAirFareSearchCriteria(string entry, BookingFile bookingFile, out Collection<AirSegment> segments, GalileoFactory factory, bool fromCalculator)
         {
-            segments = new Collection<AirSegment>(bookingFile?.AirSegments.ToList() ?? new System.Collections.Generic.List<AirSegment>());
+            segments = new Collection<AirSegment>(bookingFile?.AirSegments ?? new System.Collections.Generic.List<AirSegment>());
             if (!FareQuoteDisplayPlugin.IsFareQuoteEntry(entry) || segments.Count == 0)
             {
                 return null;
             }
-            return new LowCostFareSearch { AirSegments = new Collection<AirSegment>(segments.ToList()), Passengers = bookingFile.Passengers };
+            return new LowCostFareSearch { AirSegments = new Collection<AirSegment>(segments.ToList()), Passengers = new Collection<Person>(bookingFile.Passengers) };
         }
     }
 }

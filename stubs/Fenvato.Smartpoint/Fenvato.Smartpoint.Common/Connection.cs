@@ -10,9 +10,9 @@ namespace Fenvato.Smartpoint.Common
     {
         public ConnectionType ConnectionType { get; set; } = new ConnectionType();
 
-        public HostUserSettings HostUserSettings { get; set; } = new HostUserSettings();
+        public SessionedCommunicationFactory CommunicationFactory { get; set; } = new GalileoFactory();
 
-        public CommunicationFactory CommunicationFactory { get; set; } = new GalileoFactory();
+        public HostUserSettings HostUserSettings { get; set; } = new HostUserSettings();
 
         /// <summary>Sends the entry to the host and returns the reply's lines.</summary>
         public ReadOnlyCollection<string> SendEntry(string entry) => CommunicationFactory.SendTerminalCommand(entry);
@@ -33,5 +33,11 @@ namespace Fenvato.Smartpoint.Common
         public AgencyInformation CurrentAgencyInformation { get; set; } = new AgencyInformation();
 
         public IataLocation LocalCity { get; set; }
+
+        /// <summary>The host re-reads the PCC from the host system; here the PCC set is the current one.</summary>
+        public void RefreshCurrentPcc()
+        {
+        }
+        public DirectConnectCarrierSource DirectConnectSource { get; set; }
     }
 }

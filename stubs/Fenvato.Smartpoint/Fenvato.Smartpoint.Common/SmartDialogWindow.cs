@@ -3,7 +3,7 @@ using System.Windows;
 
 namespace Fenvato.Smartpoint.Common
 {
-    public interface ISmartDialogWindow
+    public interface ISmartDialogWindow : ISmartpointWindow
     {
         ResizeMode ResizeMode { get; set; }
         string Title { get; set; }
@@ -19,10 +19,13 @@ namespace Fenvato.Smartpoint.Common
         double MinHeight { get; set; }
         void Show();
         bool? ShowDialog();
-        void Close();
+        void HideFooter();
     }
 
     public class SmartDialogWindow : Window, ISmartDialogWindow
     {
+        public void HideFooter()
+        {
+        }
     }
 }

@@ -29,6 +29,8 @@ namespace Fenvato.Smartpoint.Helpers.AgentAlerts
         public Action Action { get; set; }
         public CommonLibrary.Interfaces.MessageContentTypeEnum ContentType { get; set; }
         public string Source { get; set; }
+        public string Category { get; set; }
+        public string Message { get; set; }
     }
 
     public class AgentAlertsHelper

@@ -1,4 +1,4 @@
-// Stand-in for the host's booking-file (PNR) viewer helper.
+// Stand-in for the host's booking-file (PNR) helper: its viewer, and the booking file the example or a test set.
 using Fenvato.TravelData;
 
 namespace Fenvato.Smartpoint.Helpers.PNR
@@ -9,8 +9,11 @@ namespace Fenvato.Smartpoint.Helpers.PNR
 
         public PnrViewerControl CurrentPnrViewerControl { get; set; } = new PnrViewerControl();
 
-        /// <summary>The booking file open in the current terminal (none until the example or a test sets one).</summary>
+        /// <summary>The booking file open in the host; null when none is open.</summary>
         public BookingFile CurrentBookingFile { get; set; }
+
+        /// <summary>The host retrieves the booking file again from the host system; here the one set is current.</summary>
+        public BookingFile RefreshCurrentBookingFile() => CurrentBookingFile;
 
         public BookingFile RetrieveCurrentBookingFileInfo() => CurrentBookingFile;
     }

@@ -1,5 +1,5 @@
-// Stand-in for the host's UI helper: the current terminal, terminal content, the host's dialogs, windows,
-// toolbars, menus and folders. It holds what the host (example or test) and the plug-ins put in it.
+// Stand-in for the host's UI helper: the current terminal (and its split-display sibling), terminal content, the host's dialogs,
+// the terminal-window-activated event, windows, toolbars, menus and folders (holding what the host and the plug-ins put in them).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -15,6 +15,10 @@ using Fenvato.TravelData;
 
 namespace Fenvato.Smartpoint.Helpers.UI
 {
+    public class TerminalConnectionChangedArgs : EventArgs
+    {
+    }
+
     public class UIHelper
     {
         private DirectoryInfo localAppDataFolder;
@@ -23,6 +27,8 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         /// <summary>The terminal that has the focus.</summary>
         public TEControl CurrentTEControl { get; set; } = new TEControl();
+
+        public event EventHandler<TerminalConnectionChangedArgs> OnTerminalConnectionChanged;
 
         public SmartpointUserControl CurrentSmartpointUserControl { get; set; } = new SmartpointUserControl();
 
@@ -42,6 +48,20 @@ namespace Fenvato.Smartpoint.Helpers.UI
             get => localAppDataFolder ?? (localAppDataFolder = Directory.CreateDirectory(
                 Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Fenvato", "Smartpoint")));
             set => localAppDataFolder = value;
+        }
+
+        /// <summary>Raised by the host when its terminal window is activated.</summary>
+        public event EventHandler OnTerminalWindowActivated;
+
+        public void RaiseTerminalWindowActivated() => OnTerminalWindowActivated?.Invoke(this, EventArgs.Empty);
+
+        public SmartTerminalWindow CurrentSmartTerminalWindow => CurrentTEControl.SmartTerminalWindow;
+
+        public void AddMessageInTerminal(string message, TEControl teControl, bool newLine) => HostTerminal.Output.Add(message);
+
+        /// <summary>The host's splash screen does not exist here.</summary>
+        public void HideSplashScreen()
+        {
         }
 
         /// <summary>The cryptic language of the terminal's host: "1V" for Apollo, "1G" otherwise.</summary>
@@ -76,12 +96,35 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         public Window GetOwnerWindow(SmartTerminalWindow window) => Application.Current?.MainWindow;
 
-        public ISmartDialogWindow CreateNewSmartDialogWindow(string name) => new SmartDialogWindow { Name = name };
-
         public void AddButtonToDraggableToolbar(ISmartTerminalWindow window, SmartCustomToolbarButton button, bool isSeparatorNeeded) =>
             DraggableToolbarButtons.Add(button);
 
-        public void SetMenuItemInToolsMenu(SmartMenuItem menuItem, UserControl smartpointUserControl) => ToolsMenuItems.Add(menuItem);
+        public void SetMenuItemInToolsMenu(SmartMenuItem menuItem, SmartpointUserControl smartpointUserControl) => ToolsMenuItems.Add(menuItem);
+
+        public void ShowExceptionDialog(Exception exception) => Tracing.LogError(exception, "exception dialog");
+        public Window GetOwnerWindow(ISmartpointWindow window) => window as Window ?? Application.Current?.MainWindow;
+
+        public ISmartpointWindow GetParentWindow(DependencyObject element) => Window.GetWindow(element) as ISmartpointWindow;
+
+        /// <summary>The window id is kept in Tag: ids such as "LowCost Window" are no valid WPF element name.</summary>
+        public ISmartDialogWindow CreateNewSmartDialogWindow(string name) => new SmartDialogWindow { Tag = name };
+
+        public void SetBusyState()
+        {
+        }
+
+        public void ShowMessageInTerminal(string message, TEControl terminal, bool isError = false) => HostTerminal.Output.Add(message);
+
+        public void EnsureTEControlIsVisible(TEControl terminal)
+        {
+        }
+
+        /// <summary>The two terminals of a split display: the entry's own and its sibling (opened when missing).</summary>
+        public void SetSiblingForTEControl(TEControl source, ref TEControl first, ref TEControl second)
+        {
+            first = source;
+            second = source.Sibling ?? (source.Sibling = new TEControl { Connection = source.Connection });
+        }
     }
 
     /// <summary>The host's screen area that holds the terminals.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for the host's GDS enumeration and the not-signed-on error.
+// Stand-in for the host's GDS and direct-connect source enumerations and the not-signed-on error.
 using System;
 
 namespace Fenvato.TravelData
@@ -7,8 +7,16 @@ namespace Fenvato.TravelData
     {
         Galileo,
         Apollo,
+        Worldspan,
+        Sabre,
         Amadeus,
-        Worldspan
+        Nipponia
+    }
+
+    public enum DirectConnectCarrierSource
+    {
+        None,
+        Speedgate
     }
 
     public class DesktopUserNotSignedOnException : Exception
