@@ -10,6 +10,10 @@ namespace System.Windows
     public enum MessageBoxImage
     {
     }
+
+    public enum MessageBoxResult
+    {
+    }
 }
 
 namespace System.Windows.Documents

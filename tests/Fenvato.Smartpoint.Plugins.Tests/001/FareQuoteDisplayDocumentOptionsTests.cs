@@ -1,7 +1,19 @@
+using System.Collections.Generic;
+using System.Linq;
+using Autofac;
+using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.CommonLibrary.Shopping;
+using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.Plugins.FareQuoteDisplayDocumentOptions;
 using Fenvato.Smartpoint.StandIn;
+using Fenvato.SmartpointPro.Business.Interfaces;
+using Fenvato.SmartpointPro.Business.Services;
+using Fenvato.SmartpointPro.Container;
+using Fenvato.TravelData;
 using Fenvato.TravelData.Factory;
+using Fenvato.TravelData.Search;
+using FareQuotePlugin = Fenvato.Smartpoint.Plugins.FareQuoteDisplayDocumentOptions.Plugin;
 using Xunit;
 
 namespace Fenvato.Smartpoint.Plugins.Tests.Part001
@@ -26,6 +38,39 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part001
 
             Assert.Equal(expected.Split('|'), lines);
             Assert.Equal(sent.Split(' '), HostTerminal.SentEntries);
+        }
+
+        [Fact]
+        public void TripQuoteSendAddsTheQuotedOptionToTheWishlist()
+        {
+            // Part 008's plug-in makes this registration in the real host.
+            PnrAssistContainer.Builder.RegisterType<PnrAssistCoreService>().As<IPnrAssistCoreService>().SingleInstance();
+            var plugin = (FareQuotePlugin)StandInHost.LoadPlugins(new[] { typeof(FareQuotePlugin).Assembly }).Single();
+            var wishlist = new WishlistPlugin();
+            CoreHelper.Instance.Plugins.Add(wishlist);
+            StandInHost.Start();
+            var quote = new AirfareQuote();
+
+            plugin.SendToTripQuotes(quote, new LowCostFareSearch { PrivateFarePcc = "7X1A" });
+
+            var option = (FlightShopOption)wishlist.Received["ShopOption"];
+            Assert.Same(quote, option.FareQuote);
+            Assert.Equal("7X1A", option.OriginalSearchParameters.PrivateFarePcc);
+            Assert.Equal(0, wishlist.Received["ItineraryIndex"]);
+            Assert.Equal(true, wishlist.Received["IsFareQuoteCommand"]);
+        }
+
+        /// <summary>Stands where the Trip Quotes plug-in receives the command.</summary>
+        private class WishlistPlugin : HostPlugin
+        {
+            public Dictionary<string, object> Received { get; private set; }
+
+            [PluginInvokedMethod(Command = "AddFlightShopOptionToWhislistCommand")]
+            public Dictionary<string, object> Add(IPlugin sender, Dictionary<string, object> parameter)
+            {
+                Received = parameter;
+                return null;
+            }
         }
     }
 }
