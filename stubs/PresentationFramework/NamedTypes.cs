@@ -13,6 +13,10 @@ namespace System.Windows
     {
     }
 
+    public enum MessageBoxResult
+    {
+    }
+
     public enum ResizeMode
     {
         NoResize,

@@ -11,6 +11,13 @@ namespace Fenvato.Smartpoint.Common
         SizeToContent SizeToContent { get; set; }
         Window Owner { get; set; }
         WindowStartupLocation WindowStartupLocation { get; set; }
+        double Width { get; set; }
+        double Height { get; set; }
+        double MaxWidth { get; set; }
+        double MaxHeight { get; set; }
+        double MinWidth { get; set; }
+        double MinHeight { get; set; }
+        void Show();
         bool? ShowDialog();
         void HideFooter();
     }

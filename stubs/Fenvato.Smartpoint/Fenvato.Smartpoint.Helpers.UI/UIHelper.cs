@@ -1,7 +1,12 @@
-// Stand-in for the host's UI helper: the current terminal (and its split-display sibling), terminal content, the host's dialogs and the terminal-window-activated event.
+// Stand-in for the host's UI helper: the current terminal (and its split-display sibling), terminal content, the host's dialogs,
+// the terminal-window-activated event, windows, toolbars, menus and folders (holding what the host and the plug-ins put in them).
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Documents;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Controls;
@@ -16,6 +21,8 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
     public class UIHelper
     {
+        private DirectoryInfo localAppDataFolder;
+
         public static UIHelper Instance { get; internal set; } = new UIHelper();
 
         /// <summary>The terminal that has the focus.</summary>
@@ -24,6 +31,24 @@ namespace Fenvato.Smartpoint.Helpers.UI
         public event EventHandler<TerminalConnectionChangedArgs> OnTerminalConnectionChanged;
 
         public SmartpointUserControl CurrentSmartpointUserControl { get; set; } = new SmartpointUserControl();
+
+        /// <summary>Raised by the host when it opens a new Smartpoint window (the window is the sender).</summary>
+        public event EventHandler OnCreateSmartpointWindow;
+
+        public List<ISmartTerminalWindow> SmartTerminalWindows { get; } = new List<ISmartTerminalWindow>();
+
+        /// <summary>Buttons plug-ins added to the draggable toolbar, and menu items to the Tools menu.</summary>
+        public List<object> DraggableToolbarButtons { get; } = new List<object>();
+
+        public List<object> ToolsMenuItems { get; } = new List<object>();
+
+        /// <summary>The host's folder under the user's local application data (a test may point it elsewhere).</summary>
+        public DirectoryInfo LocalAppDataFolder
+        {
+            get => localAppDataFolder ?? (localAppDataFolder = Directory.CreateDirectory(
+                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Fenvato", "Smartpoint")));
+            set => localAppDataFolder = value;
+        }
 
         /// <summary>Raised by the host when its terminal window is activated.</summary>
         public event EventHandler OnTerminalWindowActivated;
@@ -63,7 +88,18 @@ namespace Fenvato.Smartpoint.Helpers.UI
         {
         }
 
+        /// <summary>The lines the terminal shows.</summary>
+        public IEnumerable<string> GetLinesFromTerminal(TEControl control) =>
+            HostTerminal.Output.SelectMany(text => text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));
+
+        public RichTextBox GetTerminalRTB(TEControl control) => control.TerminalRTB;
+
         public Window GetOwnerWindow(SmartTerminalWindow window) => Application.Current?.MainWindow;
+
+        public void AddButtonToDraggableToolbar(ISmartTerminalWindow window, SmartCustomToolbarButton button, bool isSeparatorNeeded) =>
+            DraggableToolbarButtons.Add(button);
+
+        public void SetMenuItemInToolsMenu(SmartMenuItem menuItem, SmartpointUserControl smartpointUserControl) => ToolsMenuItems.Add(menuItem);
 
         public void ShowExceptionDialog(Exception exception) => Tracing.LogError(exception, "exception dialog");
         public Window GetOwnerWindow(ISmartpointWindow window) => window as Window ?? Application.Current?.MainWindow;

@@ -5,7 +5,7 @@ namespace Fenvato.Smartpoint.Helpers
 {
     public static class Tracing
     {
-        public static void LogError(Exception exception, string message)
+        public static void LogError(Exception exception, string message, params object[] details)
         {
             Console.Error.WriteLine($"ERROR {message}: {exception?.Message}");
         }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Enterprise.Helpers;
 using Fenvato.Smartpoint.Helpers.AgentAlerts;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.PNR;
@@ -53,11 +54,13 @@ namespace Fenvato.Smartpoint.StandIn
         {
             CoreService = new SmartpointCoreService();
             EntriesBlockerService = new EntriesBlockerService();
+            Plugins.FareQuoteDisplay.Plugin.Reset();
             CoreHelper.Instance = new CoreHelper();
             CoreHelper.LastTerminalCommand = null;
             UIHelper.Instance = new UIHelper();
             AgentAlertsHelper.Instance = new AgentAlertsHelper();
             PnrHelper.Instance = new PnrHelper();
+            TenantHelper.Instance = new TenantHelper();
             Properties.Settings.Default = new Properties.Settings();
             HostTerminal.Clear();
             Failures.Clear();
@@ -129,10 +132,14 @@ namespace Fenvato.Smartpoint.StandIn
             }
         }
 
-        /// <summary>The host has loaded every plug-in and its window is ready.</summary>
+        /// <summary>The host has loaded every plug-in, built its container (where no plug-in did) and its window is ready.</summary>
         public static void Start()
         {
             CoreHelper.Instance.RaisePluginsLoaded();
+            if (!PnrAssistContainer.IsInitialized)
+            {
+                PnrAssistContainer.Initialize();
+            }
             CoreHelper.Instance.RaiseSmartpointReady();
             CoreService.RaiseSmartpointReady();
         }
@@ -155,6 +162,7 @@ namespace Fenvato.Smartpoint.StandIn
             {
                 HostTerminal.Output.Add(HostTerminal.Send(args.TerminalEntry));
                 CoreHelper.Instance.TerminalCommunication.RaiseTerminalResponse(new TerminalEventArgs { TerminalEntry = args.TerminalEntry, TEControl = args.TEControl });
+                Plugins.FareQuoteDisplay.Plugin.HandleResponse(args);
             }
             return args;
         }

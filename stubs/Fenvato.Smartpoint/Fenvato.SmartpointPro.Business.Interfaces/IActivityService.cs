@@ -24,6 +24,7 @@ namespace Fenvato.SmartpointPro.Business.Interfaces
         bool IsGlobalValuesDisplayed(string pcc, int gds);
         PnrBuilderSetting GetGlobalValuesOnEmulationSetting();
         List<EmailFieldsMapping> GetEmailFieldsMappingsForCurrentTenant();
+        bool IsTripQuoteProductAuthorized();
     }
 
     public static class TenantServiceExtensions

@@ -55,6 +55,11 @@ namespace Fenvato.SmartpointPro.Business.Services
         public PnrBuilderSetting GetGlobalValuesOnEmulationSetting() => GlobalValuesOnEmulationSetting;
 
         public List<EmailFieldsMapping> GetEmailFieldsMappingsForCurrentTenant() => new List<EmailFieldsMapping>(EmailFieldsMappings);
+
+        /// <summary>Trip Quote entitlement: not authorized unless a test's own call sets it.</summary>
+        public bool TripQuoteAuthorized { get; set; }
+
+        public bool IsTripQuoteProductAuthorized() => TripQuoteAuthorized;
     }
 
     public class GlobalValuesService : IGlobalValuesService

@@ -4,8 +4,12 @@ using System.Collections.ObjectModel;
 
 namespace Fenvato.TravelData
 {
-    public class AirSegment : Segment
+    public class AirSegment : Segment, ICloneable
     {
+        public string SegmentStatusCode { get; set; }
+
+        public object Clone() => MemberwiseClone();
+
         public IataLocation Origin { get; set; }
         public IataLocation Destination { get; set; }
         public DateTime EndDateTime { get; set; }
