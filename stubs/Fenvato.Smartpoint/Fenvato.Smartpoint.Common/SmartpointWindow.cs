@@ -10,6 +10,8 @@ namespace Fenvato.Smartpoint.Common
     {
         List<object> LeftToolbar { get; }
         List<object> PnrCustomToolbar { get; }
+        List<object> CustomToolbar { get; }
+        string SmartWindowID { get; }
         SmartpointUserControl SmartpointUserControl { get; }
         Dispatcher Dispatcher { get; }
     }
@@ -25,7 +27,9 @@ namespace Fenvato.Smartpoint.Common
         public bool IsClosed { get; private set; }
         public List<object> LeftToolbar { get; } = new List<object>();
         public List<object> PnrCustomToolbar { get; } = new List<object>();
-        public SmartpointUserControl SmartpointUserControl { get; } = new SmartpointUserControl();
+        public List<object> CustomToolbar { get; } = new List<object>();
+        public string SmartWindowID => Name;
+        public SmartpointUserControl SmartpointUserControl { get; set; } = new SmartpointUserControl();
         public Dispatcher Dispatcher => Dispatcher.CurrentDispatcher;
         public dynamic Visibility { get; set; }
         public dynamic WindowStyle { get; set; }

@@ -1,7 +1,9 @@
-// Stand-in for the host's menu item in its search menus (a WPF menu item).
+// Stand-in for the host's menu item control.
+using System.Windows.Controls;
+
 namespace Fenvato.Smartpoint.Controls
 {
-    public class SmartMenuItem : System.Windows.Controls.MenuItem
+    public class SmartMenuItem : MenuItem
     {
     }
 }

@@ -82,9 +82,9 @@ namespace Fenvato.Smartpoint.HybridCommonModule.Wrappers
 
         public string GetEnvironment() => HostSession.Environment;
 
-        public ISmartTerminalWindow GetCurrentSmartTerminalWindow() => UIHelper.Instance.TerminalWindows.FirstOrDefault();
+        public ISmartTerminalWindow GetCurrentSmartTerminalWindow() => UIHelper.Instance.SmartTerminalWindows.FirstOrDefault();
 
-        public IEnumerable<ISmartTerminalWindow> GetSmartTerminalWindows() => UIHelper.Instance.TerminalWindows;
+        public IEnumerable<ISmartTerminalWindow> GetSmartTerminalWindows() => UIHelper.Instance.SmartTerminalWindows;
 
         public void SuscribeOnCreateSmartpointWindow(EventHandler handler) => UIHelper.Instance.OnCreateSmartpointWindow += handler;
 

@@ -4,17 +4,18 @@ using System.Collections.ObjectModel;
 
 namespace Fenvato.TravelData
 {
-    public class AirSegment : Segment
+    public class AirSegment : Segment, ICloneable
     {
+        public string SegmentStatusCode { get; set; }
+
+        public object Clone() => MemberwiseClone();
+
         public IataLocation Origin { get; set; }
         public IataLocation Destination { get; set; }
         public DateTime StartDateTime { get; set; }
         public DateTime EndDateTime { get; set; }
         public ClassOfService ClassOfService { get; set; }
         public Carrier Carrier { get; set; }
-
-        /// <summary>The segment's status code as the reservation system shows it.</summary>
-        public string SegmentStatusCode { get; set; }
 
         public bool FlightHaveBeenFlown { get; set; }
 

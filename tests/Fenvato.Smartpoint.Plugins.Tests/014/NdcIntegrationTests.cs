@@ -113,7 +113,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part014
             {
                 Settings.Default["FeatureFlagApi_qa1"] = service.Url;
                 HostSession.WorkflowId = "WF1";
-                UIHelper.Instance.TerminalWindows.Add(new SmartpointWindow());
+                UIHelper.Instance.SmartTerminalWindows.Add(new SmartpointWindow());
                 var parameters = new Dictionary<string, object> { { "source", "HostCommandBookingFile" }, { "recordLocator", recordLocator } };
 
                 var result = CoreHelper.Instance.InvokePluginCommand("LaunchSPC", parameters);
@@ -199,7 +199,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part014
         public void NdcAgentAlertOpensTheAirlineDirectWindowOnTheAdvertisedFlight()
         {
             HostSession.WorkflowId = "WF1";
-            UIHelper.Instance.TerminalWindows.Add(new SmartpointWindow());
+            UIHelper.Instance.SmartTerminalWindows.Add(new SmartpointWindow());
             var alert = new AgentAlertMessage { ExtUrl = "https://#NDCAPP-BA12JUNLHRJFK" };
             AgentAlertsHelper.Instance.MessagesCollection.Add(alert);
 
