@@ -4,6 +4,7 @@
 //
 // usage: mono PluginHost.exe <plug-in folder or .dll>... [--entries FILE] [--responses FILE]
 //        (entries are read from stdin when no file is given; one entry per line)
+//        mono PluginHost.exe --module <module .dll> --request FILE --policies FILE   (see ModuleHost)
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,6 +23,10 @@ namespace PluginHost
     {
         public static int Main(string[] args)
         {
+            if (args.Length == 6 && args[0] == "--module")
+            {
+                return ModuleHost.Run(args[1], args[Array.IndexOf(args, "--request") + 1], args[Array.IndexOf(args, "--policies") + 1]);
+            }
             var paths = new List<string>();
             string entriesFile = null;
             for (int i = 0; i < args.Length; i++)
@@ -43,24 +48,17 @@ namespace PluginHost
             {
                 try
                 {
-                    Assembly assembly = Assembly.LoadFrom(dll);
-                    assembly.GetTypes();
-                    assemblies.Add(assembly);
-                }
-                catch (ReflectionTypeLoadException)
-                {
-                    // Some types need WPF; the plug-ins among the others are started (and report their own failure).
                     assemblies.Add(Assembly.LoadFrom(dll));
                 }
-                catch (Exception)
+                catch (BadImageFormatException)
                 {
-                    // Libraries whose types cannot all load here (WPF, Windows-only) hold no plug-in we can start.
+                    // Not a .NET assembly.
                 }
             }
 
             foreach (var plugin in StandInHost.LoadPlugins(assemblies, (type, error) =>
                 Console.WriteLine($"plug-in {type.FullName} did not start: {error.GetType().Name}: {error.Message}" +
-                    (error is FileNotFoundException || error is TypeLoadException ? " (it needs WPF, which does not run here)" : ""))))
+                    (error is FileNotFoundException || error is TypeLoadException || error is MissingMemberException ? " (it needs WPF, which does not run here)" : ""))))
             {
                 Console.WriteLine($"plug-in {plugin.GetType().FullName} loaded and executed");
             }
@@ -71,7 +69,8 @@ namespace PluginHost
                 Console.WriteLine("host: part 008 not loaded; its PnrAssistCoreService registration is made as 008 makes it");
             }
             StandInHost.Start();
-            Console.WriteLine("host: plug-ins loaded, Smartpoint ready");
+            StandInHost.Connect();
+            Console.WriteLine("host: plug-ins loaded, Smartpoint ready, terminal connected");
             if (PnrAssistContainer.IsInitialized && PnrAssistContainer.Instance.TryResolve(out IPnrAssistCoreService pnrAssist))
             {
                 Console.WriteLine($"host: PnrAssist product authorized: {(pnrAssist.IsAuthorizedPNRAssit ? "yes" : "no (entitlements answer not authorized here, so PnrAssist rules do not apply)")}");

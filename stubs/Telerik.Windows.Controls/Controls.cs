@@ -1,7 +1,6 @@
-// Stand-in for the Telerik UI for WPF controls that the SmartButtons views use: a watermark text box, a combo box,
-// a group box, a numeric box, a colour picker and an auto-complete box, each a plain WPF control.
+// Stand-in for the Telerik UI for WPF controls that the SmartButtons views use: a group box, a numeric box and a
+// colour picker, each a plain WPF control.
 using System;
-using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
@@ -11,23 +10,6 @@ using System.Windows.Media;
 
 namespace Telerik.Windows.Controls
 {
-    /// <summary>A text box that shows a hint while it is empty.</summary>
-    public class RadWatermarkTextBox : TextBox
-    {
-        public static readonly DependencyProperty WatermarkContentProperty =
-            DependencyProperty.Register(nameof(WatermarkContent), typeof(object), typeof(RadWatermarkTextBox));
-
-        public object WatermarkContent
-        {
-            get => GetValue(WatermarkContentProperty);
-            set => SetValue(WatermarkContentProperty, value);
-        }
-    }
-
-    public class RadComboBox : ComboBox
-    {
-    }
-
     public class GroupBox : System.Windows.Controls.GroupBox
     {
     }
@@ -103,26 +85,5 @@ namespace Telerik.Windows.Controls
         public bool IsDropDownOpen { get; set; }
 
         public event RoutedEventHandler Click;
-    }
-
-    public enum AutoCompleteSelectionMode { Single, Multiple }
-
-    /// <summary>A text box that offers the items that match what is typed.</summary>
-    public class RadAutoCompleteBox : Control
-    {
-        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(RadAutoCompleteBox),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
-
-        public AutoCompleteSelectionMode SelectionMode { get; set; }
-
-        public IEnumerable ItemsSource { get; set; }
-
-        public string SearchText { get; set; }
-
-        public object SelectedItem
-        {
-            get => GetValue(SelectedItemProperty);
-            set => SetValue(SelectedItemProperty, value);
-        }
     }
 }

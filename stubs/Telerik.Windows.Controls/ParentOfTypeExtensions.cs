@@ -1,6 +1,4 @@
-// Stand-in for Telerik's visual-tree extension methods (ParentOfType, ChildrenOfType, FindChildByType).
-using System.Collections.Generic;
-using System.Linq;
+// Stand-in for Telerik's ParentOfType extension method (the nearest ancestor of a type).
 using System.Windows;
 using System.Windows.Media;
 
@@ -18,26 +16,5 @@ namespace Telerik.Windows.Controls
             }
             return parent as T;
         }
-    }
-
-    public static class ChildrenOfTypeExtensions
-    {
-        /// <summary>Every descendant of the type, depth first.</summary>
-        public static IEnumerable<T> ChildrenOfType<T>(this DependencyObject element) where T : DependencyObject
-        {
-            var children = element is Visual ? Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(element)).Select(i => VisualTreeHelper.GetChild(element, i)).ToList()
-                : new List<DependencyObject>();
-            if (children.Count == 0 && element != null)
-            {
-                children = LogicalTreeHelper.GetChildren(element).OfType<DependencyObject>().ToList();
-            }
-            foreach (DependencyObject child in children)
-            {
-                if (child is T found) yield return found;
-                foreach (T inner in child.ChildrenOfType<T>()) yield return inner;
-            }
-        }
-
-        public static T FindChildByType<T>(this DependencyObject element) where T : DependencyObject => element.ChildrenOfType<T>().FirstOrDefault();
     }
 }

@@ -158,7 +158,7 @@ namespace SmartButtons.Classes
                     if (airFiledFares != null)
                     {
                         result = pnrInfo.FiledFares.First().Fares.Count > 0 ?
-                            ForMelsavel.GetVariableForMelsavel(pnrInfo.FiledFares.First().Fares) : string.Empty;
+                            ForMelsavel.GetVariableForMelsavel(pnrInfo.FiledFares.First().Fares.AsReadOnly()) : string.Empty;
                     }
                     else
                     {
@@ -326,7 +326,7 @@ namespace SmartButtons.Classes
                 try
                 {
                     var itemVariable = gdsVariable.Replace("%PassengersList(", string.Empty).Replace(")%", string.Empty);
-                    var passengers = GetFilteredList(pnrInfo.Passengers, itemVariable, out string temp);
+                    var passengers = GetFilteredList(pnrInfo.Passengers.AsReadOnly(), itemVariable, out string temp);
 
                     result = string.Join(";", passengers.Select(a => GetElementWithDataBasedOnTemplate(temp, PassengerVariables, a)));
                 }
@@ -344,7 +344,7 @@ namespace SmartButtons.Classes
                 try
                 {
                     var itemVariable = gdsVariable.Replace("%ListOfInvoiceRemarks(", string.Empty).Replace(")%", string.Empty);
-                    var remarks = GetFilteredList(pnrInfo.InvoiceRemarks, itemVariable, out string temp);
+                    var remarks = GetFilteredList(pnrInfo.InvoiceRemarks.AsReadOnly(), itemVariable, out string temp);
 
                     result = string.Join(";", remarks.Select(a => GetElementWithDataBasedOnTemplate(temp, InvoiceRemarkVariables, a)));
                 }

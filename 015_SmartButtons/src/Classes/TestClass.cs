@@ -52,8 +52,8 @@ namespace SmartButtons.Classes
             string baseCommand = "DI.FT-LF/";
             var gdsPnr = PnrHelper.Instance.RetrieveCurrentBookingFileInfo();
 
-            ReadOnlyCollection<Person> passengers = gdsPnr.Passengers;
-            ReadOnlyCollection<AirSegment> segments = gdsPnr.AirSegments;
+            ReadOnlyCollection<Person> passengers = gdsPnr.Passengers.AsReadOnly();
+            ReadOnlyCollection<AirSegment> segments = gdsPnr.AirSegments.AsReadOnly();
             try
             {
                 if (passengers.Count > 0 && segments.Count > 0)

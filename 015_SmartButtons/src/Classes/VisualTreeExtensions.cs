@@ -14,32 +14,9 @@ namespace SmartButtons.Classes
     /// </summary>
     public static class VisualTreeExtensions
     {
-        /// <summary>Every visual descendant of the type, depth first.</summary>
-        public static IEnumerable<T> FindVisualChildren<T>(this DependencyObject parent) where T : DependencyObject
-        {
-            if (parent == null)
-            {
-                yield break;
-            }
-
-            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
-            {
-                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
-                if (child is T found)
-                {
-                    yield return found;
-                }
-
-                foreach (T inner in child.FindVisualChildren<T>())
-                {
-                    yield return inner;
-                }
-            }
-        }
-
         /// <summary>The first visual descendant of the type with the name.</summary>
         public static T FindChild<T>(this DependencyObject parent, string name) where T : FrameworkElement =>
-            parent.FindVisualChildren<T>().FirstOrDefault(e => e.Name == name);
+            Fenvato.Smartpoint.Common.CommonExtensions.FindVisualChildren<T>(parent).FirstOrDefault(e => e.Name == name);
 
         /// <summary>The window the element is in.</summary>
         public static Window GetParentWindow(this DependencyObject element) => Window.GetWindow(element);

@@ -7,7 +7,6 @@ using SmartButtons.Classes;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.Helpers.UI;
-using Fenvato.Smartpoint.SmartpointCommands;
 using Fenvato.TravelData;
 using Fenvato.TravelData.Factory;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Fenvato.Logging;
-using Fenvato.Smartpoint.Logging;
 using SmartButtons.Classes;
 
 namespace SmartButtons.Telemetry

@@ -32,6 +32,7 @@ using SmartButtons.Telemetry;
 using SmartButtonsCommon;
 using Telerik.Windows.Controls;
 using Fenvato.Logging;
+using Fenvato.Smartpoint;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.Helpers.Core;

@@ -1,8 +1,20 @@
-// Stand-in for the host's telemetry event model: the kinds of event a plug-in logs.
+// Stand-in for the host's telemetry event description: the kinds of custom events.
 namespace Fenvato.Logging
 {
     public class TraceCustomEvent
     {
-        public enum EventType { Blank, Info, Event, KpiEvent, Warning, Error }
+        public enum EventType
+        {
+            Informational,
+            Click,
+            Custom,
+            User,
+            Error,
+            Blank,
+            Info,
+            Event,
+            KpiEvent,
+            Warning,
+        }
     }
 }

@@ -1,18 +1,12 @@
-// Stand-in for the host's MVVM view model bases: property-changed notification.
+// Stand-in for the host's MVVM view model base.
 using System.ComponentModel;
-using System.Runtime.CompilerServices;
 
 namespace Fenvato.MvvmHelper.ViewModels
 {
-    public class SimpleViewModelBase : INotifyPropertyChanged
+    public class ViewModelBase : INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null) =>
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-    }
-
-    public class ViewModelBase : SimpleViewModelBase
-    {
+        protected virtual void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host's MVVM helper command: runs the given action, enabled as the given predicate says.
+// Stand-in for the host's MVVM relay command.
 using System;
 using System.Windows.Input;
 
@@ -17,10 +17,8 @@ namespace Fenvato.MvvmHelper
 
         public event EventHandler CanExecuteChanged;
 
-        public bool CanExecute(object parameter) => canExecute?.Invoke(parameter) ?? true;
+        public bool CanExecute(object parameter) => canExecute == null || canExecute(parameter);
 
         public void Execute(object parameter) => execute(parameter);
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 }

@@ -1,15 +1,11 @@
-// Stand-in for the host's dialog window and ad pop-up: plain WPF windows.
+// Stand-in for the host's ad pop-up window and its window manager.
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using Fenvato.Smartpoint.Common;
 
 namespace Fenvato.Smartpoint.Controls
 {
-    public class SmartDialogWindow : Window, ISmartDialogWindow
-    {
-        public string SmartWindowID { get; set; }
-    }
-
     public class SmartAdsPopup : Window, ISmartAdsPopup
     {
         public TimeSpan Duration { get; set; }
@@ -20,7 +16,7 @@ namespace Fenvato.Smartpoint.Controls
     /// <summary>The host's window manager: its dialog windows and pop-ups.</summary>
     public class WindowsManager
     {
-        public System.Collections.Generic.IEnumerable<ISmartDialogWindow> SmartDialogWindows => Helpers.UI.UIHelper.Instance.SmartpointWindows;
+        public IEnumerable<ISmartDialogWindow> SmartDialogWindows => Fenvato.Smartpoint.Helpers.UI.UIHelper.Instance.SmartpointWindows;
 
         public ISmartAdsPopup CreateNewSmartAdsPopup() => new SmartAdsPopup();
     }

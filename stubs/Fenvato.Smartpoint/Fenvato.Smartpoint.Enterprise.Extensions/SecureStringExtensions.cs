@@ -1,5 +1,4 @@
-// Stand-in for the host's secure-string extension methods.
-using System;
+// Stand-in for the host's secure string helpers (card numbers kept out of plain strings).
 using System.Runtime.InteropServices;
 using System.Security;
 
@@ -10,17 +9,24 @@ namespace Fenvato.Smartpoint.Enterprise.Extensions
         public static SecureString ConvertToSecureString(this string text)
         {
             var secure = new SecureString();
-            foreach (char c in text ?? string.Empty) secure.AppendChar(c);
-            secure.MakeReadOnly();
+            foreach (char c in text ?? string.Empty)
+            {
+                secure.AppendChar(c);
+            }
             return secure;
         }
 
         public static string ConvertToUnSecureString(this SecureString secure)
         {
-            if (secure == null) return string.Empty;
-            IntPtr pointer = Marshal.SecureStringToGlobalAllocUnicode(secure);
-            try { return Marshal.PtrToStringUni(pointer); }
-            finally { Marshal.ZeroFreeGlobalAllocUnicode(pointer); }
+            System.IntPtr pointer = Marshal.SecureStringToGlobalAllocUnicode(secure);
+            try
+            {
+                return Marshal.PtrToStringUni(pointer);
+            }
+            finally
+            {
+                Marshal.ZeroFreeGlobalAllocUnicode(pointer);
+            }
         }
     }
 }

@@ -14,19 +14,20 @@ namespace Fenvato.Smartpoint.Helpers.Compiler
 {
     public class CompilerContext
     {
-        public List<string> UsingStatements { get; } = new List<string>();
+        public bool MultiLine { get; set; }
+        public List<string> UsingStatements { get; set; } = new List<string>();
         public List<string> TypeDeclarations { get; } = new List<string>();
         public List<string> MemberDeclarations { get; } = new List<string>();
     }
 
     public static class ExecutionContext
     {
-        internal static List<string> LoadedAssemblies { get; } = new List<string>();
+        public static List<string> Assemblies { get; set; } = new List<string>();
 
         public static void LoadAssembly(string path)
         {
             Assembly.LoadFrom(path);
-            if (!LoadedAssemblies.Contains(path)) LoadedAssemblies.Add(path);
+            if (!Assemblies.Contains(path)) Assemblies.Add(path);
         }
     }
 
@@ -34,7 +35,7 @@ namespace Fenvato.Smartpoint.Helpers.Compiler
     {
         public static CompilerContext Context { get; private set; } = new CompilerContext();
 
-        public static void Reset() => Context = new CompilerContext();
+        public static void Reset() => Context = new CompilerContext { MultiLine = Context.MultiLine };
 
         /// <summary>Compiles and runs the snippet; compile errors come back as the result text.</summary>
         public static object Interpret(string code)
@@ -45,7 +46,7 @@ namespace Fenvato.Smartpoint.Helpers.Compiler
                 "public static object Run() {" + Environment.NewLine + code + Environment.NewLine + "} }";
             var parameters = new CompilerParameters { GenerateInMemory = true };
             parameters.ReferencedAssemblies.AddRange(AppDomain.CurrentDomain.GetAssemblies()
-                .Where(a => !a.IsDynamic && !string.IsNullOrEmpty(a.Location)).Select(a => a.Location).Distinct().ToArray());
+                .Where(a => !a.IsDynamic && !string.IsNullOrEmpty(a.Location)).Select(a => a.Location).Concat(ExecutionContext.Assemblies).Distinct().ToArray());
             using (var provider = new CSharpCodeProvider())
             {
                 CompilerResults results = provider.CompileAssemblyFromSource(parameters, source);

@@ -5,93 +5,101 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.StandIn;
+using Fenvato.SmartpointPro.Framework.Services;
 
 namespace Fenvato.Smartpoint.Helpers.Core
 {
     public class CoreHelperEventArgs : EventArgs
     {
+        public bool Handled { get; set; }
     }
 
-    /// <summary>The host's terminal events: an entry before it is sent, and the reply after.</summary>
-    public class TerminalCommunication
+    public class GtidInformation
     {
-        public event EventHandler<TerminalEventArgs> OnTerminalPreSend;
-
-        public event EventHandler<TerminalEventArgs> OnTerminalResponse;
-
-        public void RaiseTerminalPreSend(TerminalEventArgs args) => StandInHost.Raise(OnTerminalPreSend, this, args);
-
-        public void RaiseTerminalResponse(TerminalEventArgs args) => StandInHost.Raise(OnTerminalResponse, this, args);
+        public string Gtid { get; set; }
     }
 
     public class CoreHelper
     {
-        private readonly Dictionary<object, object> generalStorage = new Dictionary<object, object>();
-
         public static CoreHelper Instance { get; internal set; } = new CoreHelper();
-
-        /// <summary>The last entry sent to the host.</summary>
-        public static string LastTerminalCommand { get; set; }
-
-        /// <summary>The host's main window (none here unless the host made one).</summary>
-        public static ISmartpointWindow CurrentSmartpointWindow { get; set; }
-
-        /// <summary>The host's start-of-message mark and tab stop.</summary>
-        public string SOM { get; } = ">";
-
-        public string TabStopCharacter { get; } = "\u00BB";
-
-        public TerminalCommunication TerminalCommunication { get; } = new TerminalCommunication();
-
-        public event EventHandler<CoreHelperEventArgs> OnReceiveResponseInTE;
-
-        /// <summary>The plug-in files the host loaded.</summary>
-        public List<string> CachedPluginReferences { get; } = new List<string>();
-
-        public bool RestartRequested { get; private set; }
-
-        public static void Log(string message) => Console.Error.WriteLine(message);
-
-        /// <summary>
-        /// Sends an entry to the host through the terminal control's connection and shows the reply on its screen
-        /// (cleared first unless told to keep it), then raises the host's reply events.
-        /// </summary>
-        public void SendHostCommand(string command, TEControl teControl, bool clearScreen = false, bool waitForResponse = false)
-        {
-            LastTerminalCommand = command;
-            var lines = teControl.Connection.SendEntry(command);
-            if (clearScreen) teControl.ScreenLines.Clear();
-            teControl.ScreenLines.AddRange(lines);
-            StandInHost.Raise(OnReceiveResponseInTE, this, new CoreHelperEventArgs());
-            TerminalCommunication.RaiseTerminalResponse(new TerminalEventArgs { TerminalEntry = command, TerminalResponse = lines, TEControl = teControl });
-        }
-
-        public void DoEvents()
-        {
-        }
-
-        public void RestartSmartpoint() => RestartRequested = true;
-
-        public void StoreValueInGeneralStorage(object key, object value) => generalStorage[key] = value;
-
-        public object GetObjectFromGeneralStorage(object key) => generalStorage.TryGetValue(key, out object value) ? value : null;
-
-        public List<object> GetAllKeysFromGeneralStorage() => generalStorage.Keys.ToList();
 
         public event EventHandler<CoreHelperEventArgs> OnPluginsLoaded;
 
         public event EventHandler<CoreHelperEventArgs> OnSmartpointReady;
 
-        /// <summary>The plug-ins the host loaded, in load order.</summary>
-        public List<HostPlugin> Plugins { get; } = new List<HostPlugin>();
+        public event EventHandler<CoreHelperEventArgs> OnUserSignedOn;
+
+        /// <summary>Set when a plug-in asked the host to restart.</summary>
+        public bool RestartRequested { get; private set; }
+
+        /// <summary>A reply was shown in a terminal window (the sender).</summary>
+        public event EventHandler<CoreHelperEventArgs> OnReceiveResponseInTE;
+        public event EventHandler<CoreHelperEventArgs> OnUserEmulated;
+
+        public event EventHandler<CoreHelperEventArgs> OnSignOnWindowOpening;
+
+        public event EventHandler<InvokePluginCommandEventArgs> OnInvokePluginCommand;
+
+        /// <summary>The agent's latest terminal entry.</summary>
+        public static string LastTerminalCommand { get; internal set; }
+
+        /// <summary>The plug-ins the host loaded, in load order (its own built-in plug-in first).</summary>
+        public List<HostPlugin> Plugins { get; } = new List<HostPlugin> { new AuthorizedProductsPlugin() };
 
         /// <summary>Every plug-in command invoked, in order.</summary>
         public List<string> InvokedCommands { get; } = new List<string>();
 
+        /// <summary>The host's build version.</summary>
+        public static string SmartpoinBuildVersion => typeof(CoreHelper).Assembly.GetName().Version.ToString();
+
+        /// <summary>The host's terminal events.</summary>
+        public TerminalCommunication TerminalCommunication { get; } = new TerminalCommunication();
+
+        private readonly Dictionary<string, object> generalStorage = new Dictionary<string, object>();
+
+        public void StoreValueInGeneralStorage(string key, object value) => generalStorage[key] = value;
+
+        public IEnumerable<string> GetAllKeysFromGeneralStorage() => generalStorage.Keys.ToList();
+
+        /// <summary>The host's main window (none here unless the host made one).</summary>
+        public static ISmartpointWindow CurrentSmartpointWindow { get; set; }
+
+        /// <summary>The plug-in files the host loaded.</summary>
+        public List<string> CachedPluginReferences { get; } = new List<string>();
+
+        /// <summary>The host lets its window handle pending messages; there is no window here.</summary>
+        public void DoEvents()
+        {
+        }
+
+        public object GetObjectFromGeneralStorage(string key) => generalStorage.TryGetValue(key, out object value) ? value : null;
+
+        /// <summary>Runs an entry in the terminal as if the agent had typed it.</summary>
+        public void SendHostCommand(string entry, TEControl control, bool showInTerminal = true, bool waitForOutput = false) => StandInHost.Enter(entry);
+
+        /// <summary>The terminal's GTID as the host read it at sign-on (none until the example or a test sets it).</summary>
+        public GtidInformation GetGtidInformation(TEControl control) => Gtid == null ? null : new GtidInformation { Gtid = Gtid };
+
+        public string Gtid { get; set; }
+
+        /// <summary>The host's debug output: standard error here.</summary>
+        public void DebugWrite(string message) => Console.Error.WriteLine(message);
+        /// <summary>The host's start-of-message and tab-stop characters in terminal output.</summary>
+        public string SOM => ">";
+
+        public string TabStopCharacter => "\u00B7";
+
+        public static void Log(string message) => System.Diagnostics.Trace.WriteLine(message);
+
         public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
 
         public void RaiseSmartpointReady() => StandInHost.Raise(OnSmartpointReady, this, new CoreHelperEventArgs());
+
+        public void RestartSmartpoint() => RestartRequested = true;
+
+        public void RaiseReceiveResponseInTE(TEControl terminal) => StandInHost.Raise(OnReceiveResponseInTE, terminal, new CoreHelperEventArgs());
 
         public Dictionary<string, object> InvokePluginCommand(string command, Dictionary<string, object> parameters = null, IPlugin sender = null)
         {

@@ -1,46 +1,76 @@
-// Stand-in for the host's PNR helper: the booking file the host has open (given by the example or a test),
-// read through the terminal connection, and the events raised when the host displays one.
+// Stand-in for the host's booking-file (PNR) viewer helper: the booking file the example or a test set
+// (null when none is open), its contextual toolbar, the booking-displayed event and the viewer control.
+using System;
+using System.Collections.ObjectModel;
+using Fenvato.Smartpoint.Controls.Pnr;
 using System;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Controls.Pnr;
-using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.TravelData;
 
 namespace Fenvato.Smartpoint.Helpers.PNR
 {
-    public class PnrCore
-    {
-        public BookingFile CurrentPnr => UIHelper.Instance.CurrentTEControl.Connection.CommunicationFactory.CurrentBookingFile;
-    }
-
     public class PnrHelper
     {
         public static PnrHelper Instance { get; internal set; } = new PnrHelper();
 
         public event EventHandler<BookingFileDisplayedEventArgs> OnBookingFileDisplayed;
 
+        public string LastRecordLocator { get; set; }
+
+        /// <summary>The buttons of the booking viewer's toolbar; typed dynamic so that no WPF type is named here.</summary>
+        public ObservableCollection<dynamic> ContextualToolbar { get; } = new ObservableCollection<dynamic>();
+
+        public PnrViewerControl CurrentPnrViewerControl { get; set; } = new PnrViewerControl();
+
+        /// <summary>The booking file open in the host; null when none is open.</summary>
+        public BookingFile CurrentBookingFile { get; set; }
+
+        /// <summary>The host retrieves the booking file again from the host system; here the one set is current.</summary>
+        public BookingFile RefreshCurrentBookingFile() => CurrentBookingFile;
+
+        public BookingFile RetrieveCurrentBookingFileInfo() => CurrentBookingFile;
+
         public event EventHandler<BookingFileDisplayedEventArgs> OnBookingFileDisplaying;
 
         public PnrCore Core { get; } = new PnrCore();
 
-        public PnrViewerControl CurrentPnrViewerControl => UIHelper.Instance.CurrentPnrViewerControl;
+        public BookingFile RetrieveCurrentBookingFile(Connection connection) => CurrentBookingFile;
 
-        public BookingFile RetrieveCurrentBookingFileInfo() => UIHelper.Instance.CurrentTEControl.Connection.CommunicationFactory.RetrieveCurrentBookingFile();
+        public BookingFile GetCurrentBookingFile(Connection connection) => CurrentBookingFile;
 
-        public BookingFile RetrieveCurrentBookingFile(TerminalConnection connection) => connection.CommunicationFactory.RetrieveCurrentBookingFile();
-
-        public BookingFile GetCurrentBookingFile(TerminalConnection connection) => connection.CommunicationFactory.CurrentBookingFile;
-
-        public BookingFile RefreshCurrentBookingFile(TerminalConnection connection) => RetrieveCurrentBookingFile(connection);
+        public BookingFile RefreshCurrentBookingFile(Connection connection) => CurrentBookingFile;
 
         /// <summary>The host displays a booking file: it is the current one from now on.</summary>
         public void RaiseBookingFileDisplayed(BookingFile bookingFile)
         {
             var args = new BookingFileDisplayedEventArgs { BookingFile = bookingFile };
             StandInHost.Raise(OnBookingFileDisplaying, this, args);
-            UIHelper.Instance.CurrentTEControl.Connection.CommunicationFactory.CurrentBookingFile = bookingFile;
+            CurrentBookingFile = bookingFile;
+            CurrentPnrViewerControl.BookingFile = bookingFile;
             StandInHost.Raise(OnBookingFileDisplayed, this, args);
         }
+    }
+
+    /// <summary>The booking-file viewer beside the terminal, with its agent alerts panel.</summary>
+    public class PnrCore
+    {
+        public BookingFile CurrentPnr => PnrHelper.Instance.CurrentBookingFile;
+    }
+
+    public class PnrViewerControl
+    {
+        /// <summary>The booking file the viewer shows.</summary>
+        public BookingFile BookingFile { get; set; }
+
+        public bool AgentAlertControlIsChecked { get; set; }
+
+        public AgentAlertsPanel AgentAlerts { get; } = new AgentAlertsPanel();
+    }
+
+    public class AgentAlertsPanel
+    {
+        public object DataContext { get; set; }
     }
 }

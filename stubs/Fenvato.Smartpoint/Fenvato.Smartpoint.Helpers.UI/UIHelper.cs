@@ -1,94 +1,114 @@
-// Stand-in for the host's UI helper: its windows, the current terminal control, the terminal screen and message
-// boxes. Terminal text goes to the stand-in terminal; windows are made only when asked for (they need WPF).
+// Stand-in for the host's UI helper: the current terminal (and its split-display sibling), terminal content, the host's dialogs,
+// the terminal-window-activated event, windows, toolbars, menus and folders (holding what the host and the plug-ins put in them).
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Input;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Controls;
-using Fenvato.Smartpoint.Controls.Pnr;
+using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.StandIn;
+using Fenvato.TravelData;
 
 namespace Fenvato.Smartpoint.Helpers.UI
 {
+    public class TerminalConnectionChangedArgs : EventArgs
+    {
+    }
+
+    public class UIHelperArgs : EventArgs
+    {
+    }
+
     public enum SmartTileViewItemType { SmartTerminal, SmartPnrViewer }
 
     public class UIHelper
     {
-        private object windowsManager;
+        private DirectoryInfo localAppDataFolder;
 
         public static UIHelper Instance { get; internal set; } = new UIHelper();
 
         /// <summary>The screen the host's window is on.</summary>
         public static System.Windows.Forms.Screen CurrentScreen => System.Windows.Forms.Screen.FromPoint(System.Windows.Forms.Cursor.Position);
 
-        public event EventHandler<EventArgs> OnCreateSmartpointWindow;
+        /// <summary>The host's open dialog windows (those it made for plug-ins).</summary>
+        public List<ISmartDialogWindow> SmartpointWindows { get; } = new List<ISmartDialogWindow>();
+
+        public PnrViewerControl CurrentPnrViewerControl => PnrHelper.Instance.CurrentPnrViewerControl;
+
+        public WindowsManager CurrentWindowsManager { get; } = new WindowsManager();
+
+        /// <summary>Terminal windows open in the host's flexible view, and how many it can hold.</summary>
+        public int MultiWindowCount { get; set; } = 1;
+
+        public int MaxMultiWindows { get; set; } = 4;
+
+        /// <summary>The terminal that has the focus.</summary>
+        public TEControl CurrentTEControl { get; set; } = new TEControl();
 
         public event EventHandler<TerminalConnectionChangedArgs> OnTerminalConnectionChanged;
 
-        public TEControl CurrentTEControl { get; set; } = new TEControl();
+        public SmartpointUserControl CurrentSmartpointUserControl { get; set; } = new SmartpointUserControl();
 
-        /// <summary>The host's main terminal window (a WPF window; none here unless the host made one).</summary>
-        public ISmartpointWindow CurrentSmartTerminalWindow { get; set; }
+        public event EventHandler<UIHelperArgs> OnGridViewOpen;
 
-        public PnrViewerControl CurrentPnrViewerControl { get; set; }
+        public event EventHandler<UIHelperArgs> OnGridViewClosed;
 
-        /// <summary>The host's open dialog windows.</summary>
-        public List<ISmartDialogWindow> SmartpointWindows { get; } = new List<ISmartDialogWindow>();
+        /// <summary>Raised by the host when it opens a new Smartpoint window (the window is the sender).</summary>
+        public event EventHandler OnCreateSmartpointWindow;
 
-        public WindowsManager CurrentWindowsManager => (WindowsManager)(windowsManager ?? (windowsManager = new WindowsManager()));
+        public List<ISmartTerminalWindow> SmartTerminalWindows { get; } = new List<ISmartTerminalWindow>();
 
-        /// <summary>Messages shown to the agent, as the host logs them.</summary>
-        public List<string> ShownMessages { get; } = new List<string>();
+        /// <summary>Buttons plug-ins added to the draggable toolbar, and menu items to the Tools menu.</summary>
+        public List<object> DraggableToolbarButtons { get; } = new List<object>();
 
-        public void RaiseCreateSmartpointWindow(object window) => StandInHost.Raise(OnCreateSmartpointWindow, window, EventArgs.Empty);
+        public List<object> ToolsMenuItems { get; } = new List<object>();
 
-        public void RaiseTerminalConnectionChanged(object window) => StandInHost.Raise(OnTerminalConnectionChanged, window, new TerminalConnectionChangedArgs());
-
-        public ReadOnlyCollection<string> GetLinesFromTerminal(TEControl teControl) => new ReadOnlyCollection<string>((teControl ?? CurrentTEControl).ScreenLines.ToList());
-
-        public string GetTextFromTerminal(FlowDocument document) => new TextRange(document.ContentStart, document.ContentEnd).Text;
-
-        public void ClearContent(TEControl teControl) => teControl?.ScreenLines.Clear();
-
-        /// <summary>Puts a line in the terminal.</summary>
-        public void AddMessageInTerminal(string message, TEControl teControl, bool newLine = false)
+        /// <summary>The host's folder under the user's local application data (a test may point it elsewhere).</summary>
+        public DirectoryInfo LocalAppDataFolder
         {
-            (teControl ?? CurrentTEControl).ScreenLines.Add(message);
+            get => localAppDataFolder ?? (localAppDataFolder = Directory.CreateDirectory(
+                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Fenvato", "Smartpoint")));
+            set => localAppDataFolder = value;
+        }
+
+        /// <summary>Raised by the host when its terminal window is activated.</summary>
+        public event EventHandler OnTerminalWindowActivated;
+
+        public void RaiseTerminalWindowActivated() => OnTerminalWindowActivated?.Invoke(this, EventArgs.Empty);
+
+        public SmartTerminalWindow CurrentSmartTerminalWindow => CurrentTEControl.SmartTerminalWindow;
+
+        public void AddMessageInTerminal(string message, TEControl teControl, bool newLine = false) => HostTerminal.Output.Add(message);
+
+        public void ShowMessageInTerminal(string message, TEControl terminal, bool clearScreen, bool appendSom)
+        {
+            if (clearScreen) ClearContent(terminal);
             HostTerminal.Output.Add(message);
         }
 
-        public void ShowMessageInTerminal(string message, TEControl teControl, bool clearScreen = false, bool appendSom = false)
+        public void ShowHostResponseLinesInTEControl(ReadOnlyCollection<string> lines, TEControl terminal, bool clearScreen = true)
         {
-            if (clearScreen) ClearContent(teControl ?? CurrentTEControl);
-            AddMessageInTerminal(message, teControl);
+            if (clearScreen) ClearContent(terminal);
+            HostTerminal.Output.AddRange(lines);
         }
 
-        public void ShowHostResponseLinesInTEControl(ReadOnlyCollection<string> lines, TEControl teControl, bool clearScreen = true)
-        {
-            if (clearScreen) ClearContent(teControl ?? CurrentTEControl);
-            foreach (string line in lines) AddMessageInTerminal(line, teControl);
-        }
+        /// <summary>The terminal's screen is cleared: what was shown so far is gone.</summary>
+        public void ClearContent(TEControl terminal) => HostTerminal.Output.Clear();
 
-        public void SetTerminalContent(TEControl teControl, FlowDocument document, bool appendSom) =>
-            ShowHostResponseLinesInTEControl(new ReadOnlyCollection<string>(GetTextFromTerminal(document).Split(new[] { "\r\n", "\n" }, StringSplitOptions.None)), teControl);
+        public string GetTextFromTerminal(FlowDocument document) => new TextRange(document.ContentStart, document.ContentEnd).Text;
 
-        /// <summary>Removes what the agent typed after the last start-of-message mark.</summary>
-        public void ClearTextAfterActiveSOM(TEControl teControl)
+        public void GoToLastSOM(TEControl control)
         {
         }
 
-        public void GoToLastSOM(TEControl teControl)
-        {
-        }
-
-        public void AutoHighlight(FlowDocument document)
-        {
-        }
-
-        public void SetFocusToTEControl(TEControl teControl)
+        public void SetFocusToTEControl(TEControl control)
         {
         }
 
@@ -100,56 +120,140 @@ namespace Fenvato.Smartpoint.Helpers.UI
         {
         }
 
-        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton button = MessageBoxButton.OK, MessageBoxImage image = MessageBoxImage.None) =>
-            Shown(message, button);
+        public MessageBoxResult ShowMessageBox(string message) => MessageBox.Show(message);
 
-        public MessageBoxResult ShowMessageBox(string message, MessageBoxImage image) => Shown(message, MessageBoxButton.OK);
+        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult = MessageBoxResult.None) =>
+            MessageBox.Show(message, string.Empty, buttons, image, defaultResult);
 
-        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton button, MessageBoxImage image, MessageBoxResult defaultResult) => Shown(message, button);
+        public MessageBoxResult ShowMessageBox(string message, string caption, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult = MessageBoxResult.None, object owner = null) =>
+            owner is Window window ? MessageBox.Show(window, message, caption, buttons, image, defaultResult) : MessageBox.Show(message, caption, buttons, image, defaultResult);
 
-        public MessageBoxResult ShowMessageBox(string message, string caption, MessageBoxButton button, MessageBoxImage image, MessageBoxResult defaultResult = MessageBoxResult.None, Window owner = null) =>
-            Shown(caption + ": " + message, button);
-
-        public MessageBoxResult ShowMessageBox(string caption, List<string> lines, MessageBoxImage image) => Shown(caption + ": " + string.Join(" ", lines), MessageBoxButton.OK);
-
-        public MessageBoxResult ShowMessageBox(string caption, List<string> lines, MessageBoxButton button, MessageBoxImage image) => Shown(caption + ": " + string.Join(" ", lines), button);
-
-        public void ShowExceptionDialog(Exception exception) => ShownMessages.Add(exception.ToString());
-
-        /// <summary>Nobody answers here: a question gets the host's default answer (No / Cancel / OK).</summary>
-        private MessageBoxResult Shown(string text, MessageBoxButton button)
-        {
-            ShownMessages.Add(text);
-            return button == MessageBoxButton.YesNo || button == MessageBoxButton.YesNoCancel ? MessageBoxResult.No
-                : button == MessageBoxButton.OKCancel ? MessageBoxResult.Cancel : MessageBoxResult.OK;
-        }
-
-        public ISmartDialogWindow CreateNewSmartDialogWindow(string windowId)
-        {
-            var window = new SmartDialogWindow { SmartWindowID = windowId };
-            SmartpointWindows.Add(window);
-            window.Closed += (s, e) => SmartpointWindows.Remove(window);
-            return window;
-        }
+        public MessageBoxResult ShowMessageBox(string caption, List<string> lines, MessageBoxImage image) =>
+            MessageBox.Show(string.Join(Environment.NewLine, lines), caption, MessageBoxButton.OK, image);
 
         public ISmartDialogWindow GetSmartDialogWindow(string windowId) => SmartpointWindows.FirstOrDefault(w => w.SmartWindowID == windowId);
 
-        public Window GetOwnerWindow(object window) => window as Window ?? Application.Current?.MainWindow;
+        public ISmartDialogWindow CreateNewSignOnWindow(Connection connection, ISmartpointWindow owner) => CreateNewSmartDialogWindow("SignOnWindow");
 
-        public ISmartDialogWindow CreateNewSignOnWindow(TerminalConnection connection, ISmartpointWindow owner) => CreateNewSmartDialogWindow("SignOnWindow");
+        public ISmartpointWindow GetCurrentWindowFromMultiWindowControl() => CurrentSmartpointUserControl.IsInGridView ? null : null;
 
-        public ISmartpointWindow GetCurrentWindowFromMultiWindowControl() => CurrentSmartTerminalWindow;
-
-        /// <summary>Terminal windows open in the host's flexible view, and how many it can hold.</summary>
-        public int MultiWindowCount { get; set; } = 1;
-
-        public int MaxMultiWindows { get; set; } = 4;
-
+        /// <summary>Opens one more terminal window in the flexible view; false when it is full.</summary>
         public bool AddWindowToMultiWindowControl(SmartTileViewItemType type, int index)
         {
             if (MultiWindowCount >= MaxMultiWindows) return false;
             MultiWindowCount++;
             return true;
+        }
+
+        /// <summary>The host's splash screen does not exist here.</summary>
+        public void HideSplashScreen()
+        {
+        }
+
+        /// <summary>The cryptic language of the terminal's host: "1V" for Apollo, "1G" otherwise.</summary>
+        public string GetPrimaryCrypticLanguage(TEControl control) => control?.Gds == Gds.Apollo ? "1V" : "1G";
+
+        public void LaunchWebBrowser(Uri uri, bool external, string title = null, string windowName = null) => HostTerminal.Output.Add($"browser: {uri}");
+
+        public MessageBoxResult ShowMessageBox(string message, MessageBoxImage image) => MessageBox.Show(message, string.Empty, MessageBoxButton.OK, image);
+
+        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons) => MessageBox.Show(message, string.Empty, buttons);
+
+        public void UpdateHistoryAndClearContent(TEControl control, bool clear)
+        {
+        }
+
+        public void ClearTextAfterActiveSOM(TEControl control)
+        {
+        }
+
+        public void SetTerminalContent(TEControl control, Paragraph content, bool append) =>
+            HostTerminal.Output.Add(new TextRange(content.ContentStart, content.ContentEnd).Text);
+
+        public void SetTerminalContent(TEControl control, FlowDocument document, bool clear) =>
+            HostTerminal.Output.Add(new TextRange(document.ContentStart, document.ContentEnd).Text);
+
+        public void AutoHighlight(FlowDocument document)
+        {
+        }
+
+        /// <summary>The lines the terminal shows.</summary>
+        public ReadOnlyCollection<string> GetLinesFromTerminal(TEControl control) =>
+            new ReadOnlyCollection<string>(HostTerminal.Output.SelectMany(text => text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None)).ToList());
+
+        public RichTextBox GetTerminalRTB(TEControl control) => control.TerminalRTB;
+
+        public Window GetOwnerWindow(SmartTerminalWindow window) => Application.Current?.MainWindow;
+
+        public void AddButtonToDraggableToolbar(ISmartTerminalWindow window, SmartCustomToolbarButton button, bool isSeparatorNeeded) =>
+            DraggableToolbarButtons.Add(button);
+
+        public void SetMenuItemInToolsMenu(SmartMenuItem menuItem, SmartpointUserControl smartpointUserControl) => ToolsMenuItems.Add(menuItem);
+
+        public void ShowExceptionDialog(Exception exception) => Tracing.LogError(exception, "exception dialog");
+        public Window GetOwnerWindow(ISmartpointWindow window) => window as Window ?? Application.Current?.MainWindow;
+
+        public ISmartpointWindow GetParentWindow(DependencyObject element) => Window.GetWindow(element) as ISmartpointWindow;
+
+        /// <summary>The window id is kept in Tag: ids such as "LowCost Window" are no valid WPF element name.</summary>
+        public ISmartDialogWindow CreateNewSmartDialogWindow(string name)
+        {
+            var window = new SmartDialogWindow { Tag = name };
+            SmartpointWindows.Add(window);
+            window.Closed += (s, e) => SmartpointWindows.Remove(window);
+            return window;
+        }
+
+        public ISmartBrowserWindow CreateNewSmartBrowserWindow(string name) => null;
+
+        public MenuItem GetSearchMenu(SmartpointUserControl smartpointUserControl) => null;
+
+        public MenuItem GetSearchGridViewMenu(SmartpointUserControl smartpointUserControl) => null;
+
+        public void SetBusyState()
+        {
+        }
+
+        public void ShowMessageInTerminal(string message, TEControl terminal, bool isError = false) => HostTerminal.Output.Add(message);
+
+        public void EnsureTEControlIsVisible(TEControl terminal)
+        {
+        }
+
+        /// <summary>The two terminals of a split display: the entry's own and its sibling (opened when missing).</summary>
+        public void SetSiblingForTEControl(TEControl source, ref TEControl first, ref TEControl second)
+        {
+            first = source;
+            second = source.Sibling ?? (source.Sibling = new TEControl { Connection = source.Connection });
+        }
+    }
+
+    /// <summary>The host's screen area that holds the terminals, with the WPF key events of the control (held as objects,
+    /// so that the control loads without WPF).</summary>
+    public class SmartpointUserControl
+    {
+        private object previewKeyDown, previewKeyUp, keyDown;
+
+        public bool IsInGridView { get; set; }
+
+        public TEControl CurrentTEControl { get; set; }
+
+        public event KeyEventHandler PreviewKeyDown
+        {
+            add => previewKeyDown = Delegate.Combine((Delegate)previewKeyDown, value);
+            remove => previewKeyDown = Delegate.Remove((Delegate)previewKeyDown, value);
+        }
+
+        public event KeyEventHandler PreviewKeyUp
+        {
+            add => previewKeyUp = Delegate.Combine((Delegate)previewKeyUp, value);
+            remove => previewKeyUp = Delegate.Remove((Delegate)previewKeyUp, value);
+        }
+
+        public event KeyEventHandler KeyDown
+        {
+            add => keyDown = Delegate.Combine((Delegate)keyDown, value);
+            remove => keyDown = Delegate.Remove((Delegate)keyDown, value);
         }
     }
 }

@@ -5,6 +5,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Container;
+using Fenvato.Smartpoint.Enterprise.Helpers;
+using Fenvato.Smartpoint.Helpers.AgentAlerts;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.Helpers.UI;
@@ -23,11 +26,18 @@ namespace Fenvato.Smartpoint.StandIn
         /// <summary>Plug-in handlers of host events that threw (a plug-in that needs WPF fails here), as the host logs them.</summary>
         public static List<string> Failures { get; } = new List<string>();
 
-        /// <summary>Calls each handler on its own, as the host does, so that one failing plug-in does not stop the others.</summary>
+        /// <summary>
+        /// Calls each handler on its own, as the host does, so that one failing plug-in does not stop the others;
+        /// a plug-in that the host has disabled gets no events.
+        /// </summary>
         public static void Raise<T>(EventHandler<T> handlers, object sender, T args)
         {
             foreach (EventHandler<T> handler in handlers?.GetInvocationList() ?? new Delegate[0])
             {
+                if (handler.Target is HostPlugin plugin && !plugin.IsEnabled)
+                {
+                    continue;
+                }
                 try
                 {
                     handler(sender, args);
@@ -35,7 +45,7 @@ namespace Fenvato.Smartpoint.StandIn
                 catch (Exception error)
                 {
                     Failures.Add($"{handler.Method.DeclaringType?.FullName}.{handler.Method.Name}: {error.GetType().Name}: {error.Message}" +
-                        (error is System.IO.FileNotFoundException ? " (it needs WPF, which does not run here)" : ""));
+                        (error is System.IO.FileNotFoundException || error is TypeLoadException || error is MissingMemberException ? " (it needs WPF, which does not run here)" : ""));
                 }
             }
         }
@@ -45,13 +55,22 @@ namespace Fenvato.Smartpoint.StandIn
         {
             CoreService = new SmartpointCoreService();
             EntriesBlockerService = new EntriesBlockerService();
+            Plugins.FareQuoteDisplay.Plugin.Reset();
             CoreHelper.Instance = new CoreHelper();
             CoreHelper.LastTerminalCommand = null;
             UIHelper.Instance = new UIHelper();
+            AgentAlertsHelper.Instance = new AgentAlertsHelper();
             PnrHelper.Instance = new PnrHelper();
+            TenantHelper.Instance = new TenantHelper();
+            Properties.Settings.Default = new Properties.Settings();
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
+            SmartpointContainer.Reset();
+            HostSession.Reset();
+            PolicyGateway.PolicyGateway.Instance = new PolicyGateway.PolicyGateway();
+            Enterprise.Highlighting.Properties.Settings.Default = new Enterprise.Highlighting.Properties.Settings();
+            Enterprise.Helpers.BookingFileHelper.Instance = new Enterprise.Helpers.BookingFileHelper();
         }
 
         /// <summary>
@@ -61,12 +80,8 @@ namespace Fenvato.Smartpoint.StandIn
         public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
         {
             var loaded = new List<HostPlugin>();
-            foreach (Type type in assemblies.SelectMany(LoadableTypes))
+            foreach (Type type in assemblies.SelectMany(LoadableTypes).Where(IsPluginClass))
             {
-                if (type.GetCustomAttribute<SmartPointPluginAttribute>() == null)
-                {
-                    continue;
-                }
                 try
                 {
                     // A plug-in class whose fields need WPF cannot even be looked at here: that is reported as its failure.
@@ -87,30 +102,65 @@ namespace Fenvato.Smartpoint.StandIn
             return loaded;
         }
 
-        /// <summary>The types of the assembly that can be loaded (here, those that need no WPF in their signatures).</summary>
+        /// <summary>The types of an assembly that load here (those that need WPF do not), one by one.</summary>
         private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            var types = new List<Type>();
+            foreach (Module module in assembly.GetModules())
+            {
+                for (int row = 1; ; row++)
+                {
+                    try
+                    {
+                        types.Add(module.ResolveType(0x02000000 | row));
+                    }
+                    catch (ArgumentOutOfRangeException)
+                    {
+                        break;
+                    }
+                    catch (Exception)
+                    {
+                        // A type that needs WPF does not load here.
+                    }
+                }
+            }
+            return types;
+        }
+
+        private static bool IsPluginClass(Type type)
         {
             try
             {
-                return assembly.GetTypes();
+                return type.GetCustomAttribute<SmartPointPluginAttribute>() != null;
             }
-            catch (ReflectionTypeLoadException error)
+            catch (Exception)
             {
-                return error.Types.Where(t => t != null);
+                // A type that derives from a WPF type does not load here.
+                return false;
             }
         }
 
-        /// <summary>The host has loaded every plug-in and its window is ready.</summary>
+        /// <summary>The host has loaded every plug-in, built its container (where no plug-in did) and its window is ready.</summary>
         public static void Start()
         {
             CoreHelper.Instance.RaisePluginsLoaded();
+            if (!PnrAssistContainer.IsInitialized)
+            {
+                PnrAssistContainer.Initialize();
+            }
             CoreHelper.Instance.RaiseSmartpointReady();
+            CoreService.RaiseSmartpointReady();
         }
 
-        /// <summary>An agent's entry: the pre-send events first; where no plug-in handled it, it goes to the host and the reply event follows.</summary>
+        /// <summary>The current terminal has connected to its host.</summary>
+        public static void Connect() =>
+            CoreHelper.Instance.TerminalCommunication.RaiseTerminalConnectionSuccessful(new TerminalEventArgs { TEControl = UIHelper.Instance.CurrentTEControl });
+
+        /// <summary>An agent's entry: the pre-send event first; where no plug-in handled it, it goes to the host.</summary>
         public static TerminalEventArgs Enter(string entry)
         {
             var args = new TerminalEventArgs { TerminalEntry = entry, TEControl = UIHelper.Instance.CurrentTEControl };
+            CoreHelper.LastTerminalCommand = entry;
             CoreService.RaiseTerminalPreSend(args);
             if (!args.Handled)
             {
@@ -120,9 +170,13 @@ namespace Fenvato.Smartpoint.StandIn
             {
                 string reply = HostTerminal.Send(args.TerminalEntry);
                 HostTerminal.Output.Add(reply);
-                CoreHelper.LastTerminalCommand = args.TerminalEntry;
-                args.TerminalResponse = new System.Collections.ObjectModel.ReadOnlyCollection<string>(reply.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));
-                CoreHelper.Instance.TerminalCommunication.RaiseTerminalResponse(args);
+                CoreHelper.Instance.TerminalCommunication.RaiseTerminalResponse(new TerminalEventArgs
+                {
+                    TerminalEntry = args.TerminalEntry,
+                    TEControl = args.TEControl,
+                    TerminalResponse = new System.Collections.ObjectModel.ReadOnlyCollection<string>(reply.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None))
+                });
+                Plugins.FareQuoteDisplay.Plugin.HandleResponse(args);
             }
             return args;
         }

@@ -1,5 +1,4 @@
 // Stand-in for the host's Galileo booking file reader: a PNRBFRetrieve reply to a booking file (locator, names, air segments).
-using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
@@ -17,25 +16,25 @@ namespace Fenvato.TravelData.Factory.Galileo
             {
                 RecordLocator = root.Descendants("RecLoc").FirstOrDefault()?.Value,
                 OwningAgencyPcc = root.Descendants("OwningPCC").FirstOrDefault()?.Value,
-                Passengers = new ReadOnlyCollection<Person>(root.Descendants("FNameInfo").Select(p => new Person
+                Passengers = root.Descendants("FNameInfo").Select(p => new Person
                 {
                     PassengerNumber = Number(p, "PsgrNum"),
                     LastNameNumber = Number(p, "LNameNum"),
                     LastName = Value(p, "LName"),
                     FirstName = Value(p, "FName"),
                     FirstNameAndPrefix = Value(p, "FName")
-                }).ToList()),
-                AirSegments = new ReadOnlyCollection<AirSegment>(root.Descendants("AirSeg").Select(a => new AirSegment
+                }).ToList(),
+                Segments = root.Descendants("AirSeg").Select(a => (Segment)new AirSegment
                 {
                     SegmentNumber = Number(a, "SegNum"),
-                    Carrier = new AirVendor(Value(a, "AirV")),
+                    Carrier = new Carrier { Code = Value(a, "AirV") },
                     FlightNumber = Number(a, "FltNum"),
                     BookingClass = Value(a, "BIC"),
                     Origin = new IataLocation(Value(a, "StartAirp"), LocationType.Airport),
                     Destination = new IataLocation(Value(a, "EndAirp"), LocationType.Airport),
                     SegmentStatusCode = Value(a, "Status"),
                     NumberOfSeats = Number(a, "NumPsgrs")
-                }).ToList())
+                }).ToList()
             };
         }
     }

@@ -1,11 +1,11 @@
-// Stand-in for the host's GDS communication factories: terminal entries go to the stand-in terminal, XML
-// requests and replies are raised as the host's events, and the booking file is the one the host holds.
+// Stand-in for the host's terminal communication factories: every command goes to the stand-in terminal,
+// whose reply comes back line by line; the current booking file is the one the example or a test set.
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Linq;
 using System.Xml;
+using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.StandIn;
+using Fenvato.TravelData;
 
 namespace Fenvato.TravelData.Factory
 {
@@ -28,28 +28,35 @@ namespace Fenvato.TravelData.Factory
 
     public class CommunicationFactory
     {
+        /// <summary>The host answered a terminal command (raised for every command sent through the factory).</summary>
+        public event EventHandler<ReceivedTerminalResponseEventArgs> ReceivedTerminalResponse;
+
         public string CurrentPcc { get; set; }
 
         public string GetCurrentPcc() => CurrentPcc;
 
-        public event EventHandler<ReceivedTerminalResponseEventArgs> ReceivedTerminalResponse;
-
-        /// <summary>Sends the entry to the host terminal and raises the received-response event with its reply lines.</summary>
         public ReadOnlyCollection<string> SendTerminalCommand(string command)
         {
-            string reply = HostTerminal.Send(command);
-            var lines = new ReadOnlyCollection<string>(reply.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None).ToList());
+            var lines = Array.AsReadOnly(HostTerminal.Send(command).Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));
             StandInHost.Raise(ReceivedTerminalResponse, this, new ReceivedTerminalResponseEventArgs { Command = command, Response = lines });
             return lines;
+        }
+
+        public ReadOnlyCollection<string> SendTerminalCommand(string command, string mode, string prefix, string endMarker, string suffix, bool waitForOutput)
+        {
+            return SendTerminalCommand(command);
         }
     }
 
     public class SessionedCommunicationFactory : CommunicationFactory
     {
+        public BookingFile RetrieveCurrentBookingFile() => PnrHelper.Instance.CurrentBookingFile;
+
+        public BookingFile RetrieveCurrentBookingFile(Collection<int> filedFareNumbers) => PnrHelper.Instance.CurrentBookingFile;
+
         public event EventHandler<SendingXmlRequestEventArgs> SendingXmlRequest;
+
         public event EventHandler<ReceivedXmlResponseEventArgs> ReceivedXmlResponse;
-        /// <summary>The booking file the host has open (given by the example or a test).</summary>
-        public BookingFile CurrentBookingFile { get; set; }
 
         /// <summary>The host sends an XML request (end of transaction and the like) and receives its reply.</summary>
         public void RaiseXmlExchange(XmlElement request, XmlElement response)
@@ -57,13 +64,5 @@ namespace Fenvato.TravelData.Factory
             StandInHost.Raise(SendingXmlRequest, this, new SendingXmlRequestEventArgs { Request = request });
             StandInHost.Raise(ReceivedXmlResponse, this, new ReceivedXmlResponseEventArgs { Request = request, Response = response });
         }
-
-        public BookingFile RetrieveCurrentBookingFile() => CurrentBookingFile;
-
-        public BookingFile RetrieveCurrentBookingFile(Collection<int> filedFareNumbers) => CurrentBookingFile;
-    }
-
-    public class GalileoFactory : SessionedCommunicationFactory
-    {
     }
 }

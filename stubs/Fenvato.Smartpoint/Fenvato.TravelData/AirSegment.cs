@@ -1,9 +1,10 @@
-// Stand-in for the host's air segment model.
+// Stand-in for the host's booking segment models: a segment of a booking file, an air segment and an open air segment.
 using System;
+using System.Collections.ObjectModel;
 
 namespace Fenvato.TravelData
 {
-    public class AirSegment : Segment
+    public class AirSegment : Segment, ICloneable
     {
         public AirSegment()
         {
@@ -12,7 +13,7 @@ namespace Fenvato.TravelData
         public AirSegment(AirVendor carrier, int flightNumber, IataLocation origin, IataLocation destination, string bookingClass,
             DateTime start, DateTime end, AirSegmentRequestStatus status, BookingFile bookingFile)
         {
-            Carrier = carrier;
+            Carrier = new Carrier { Code = carrier?.Code };
             FlightNumber = flightNumber;
             Origin = origin;
             Destination = destination;
@@ -22,16 +23,57 @@ namespace Fenvato.TravelData
             RequestStatus = status;
         }
 
-        public AirVendor Carrier { get; set; }
-        public int FlightNumber { get; set; }
+        public AirSegmentRequestStatus RequestStatus { get; set; }
+
+        public string SegmentStatusCode { get; set; }
+
+        public object Clone() => MemberwiseClone();
+
         public IataLocation Origin { get; set; }
         public IataLocation Destination { get; set; }
-        public string BookingClass { get; set; }
-        public AirSegmentRequestStatus RequestStatus { get; set; }
-        public string SegmentStatusCode { get; set; }
-        public int NumberOfSeats { get; set; }
+        public DateTime StartDateTime { get; set; }
+        public DateTime EndDateTime { get; set; }
+        public ClassOfService ClassOfService { get; set; }
+        public Carrier Carrier { get; set; }
+
         public bool FlightHaveBeenFlown { get; set; }
 
-        public override string ToString() => $"{Carrier}{FlightNumber} {Origin}{Destination} {StartDateTime:ddMMM}";
+        /// <summary>The airline-direct (NDC) content indicator of the segment.</summary>
+        public string AirNDCInd { get; set; }
+
+        public SegmentStatusCode GetAirNDCInd() => new SegmentStatusCode(AirNDCInd);
+        public FlightStatus FlightStatus { get; set; }
+        public bool IsSponsoredFlight { get; set; }
+        public ReadOnlyCollection<AirBookingClass> BookingClassAvailability { get; set; }
+        public Carrier OperatedBy { get; set; }
+        public int FlightNumber { get; set; }
+        public string BookingClass { get; set; }
+        public string OriginTerminal { get; set; }
+        public string DestinationTerminal { get; set; }
+        public TimeSpan Duration { get; set; }
+        public Equipment EquipmentType { get; set; }
+        public int NumberOfSeats { get; set; }
+    }
+
+    public class OpenAirSegment : Segment
+    {
+        public Carrier Carrier { get; set; }
+    }
+
+    public class Equipment
+    {
+        public string Name { get; set; }
+    }
+
+    public class AirBookingClass
+    {
+        public string Code { get; set; }
+        public int Seats { get; set; }
+    }
+
+    public enum FlightStatus
+    {
+        UseAvailability,
+        Cancelled
     }
 }

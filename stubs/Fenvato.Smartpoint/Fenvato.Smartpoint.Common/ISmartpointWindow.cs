@@ -1,0 +1,28 @@
+// Stand-in for the host's window contracts: any Smartpoint window, and a browser window. Members of WPF types
+// (visibility, window style, owner) are typed dynamic, so that a plain window implements them without WPF.
+using System;
+
+namespace Fenvato.Smartpoint.Common
+{
+    public interface ISmartpointWindow
+    {
+        string Name { get; }
+        string Title { get; set; }
+        object Content { get; set; }
+        bool IsActive { get; }
+        dynamic Visibility { get; }
+        dynamic WindowStyle { get; set; }
+        dynamic Owner { get; set; }
+        event EventHandler ContentRendered;
+        event EventHandler Loaded;
+        bool Activate();
+        bool Focus();
+        void Show();
+        void Close();
+        event System.Windows.Input.KeyEventHandler PreviewKeyDown;
+    }
+
+    public interface ISmartBrowserWindow
+    {
+    }
+}

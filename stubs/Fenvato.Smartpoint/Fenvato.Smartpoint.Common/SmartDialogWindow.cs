@@ -1,0 +1,64 @@
+// Stand-in for the host's dialog window and its contract.
+using System;
+using System.Windows;
+
+namespace Fenvato.Smartpoint.Common
+{
+    public interface ISmartDialogWindow : ISmartpointWindow
+    {
+        ResizeMode ResizeMode { get; set; }
+        string Title { get; set; }
+        object Content { get; set; }
+        SizeToContent SizeToContent { get; set; }
+        Window Owner { get; set; }
+        WindowStartupLocation WindowStartupLocation { get; set; }
+        double Width { get; set; }
+        double Height { get; set; }
+        double MaxWidth { get; set; }
+        double MaxHeight { get; set; }
+        double MinWidth { get; set; }
+        double MinHeight { get; set; }
+        void Show();
+        bool? ShowDialog();
+        void HideFooter();
+        string SmartWindowID { get; }
+        new string Name { get; set; }
+        WindowState WindowState { get; set; }
+        double Top { get; set; }
+        double Left { get; set; }
+        double ActualWidth { get; }
+        System.Windows.Threading.Dispatcher Dispatcher { get; }
+        System.Windows.Media.ImageSource Icon { get; set; }
+        bool? DialogResult { get; set; }
+        bool ShowInTaskbar { get; set; }
+        event EventHandler Closed;
+        event System.ComponentModel.CancelEventHandler Closing;
+        event System.Windows.Input.KeyEventHandler KeyDown;
+        event SizeChangedEventHandler SizeChanged;
+        object TryFindResource(object resourceKey);
+        bool MoveFocus(System.Windows.Input.TraversalRequest request);
+        void Hide();
+    }
+
+    public class SmartDialogWindow : Window, ISmartDialogWindow
+    {
+        /// <summary>The id the host made the window with (kept in Tag).</summary>
+        public string SmartWindowID => Tag as string;
+
+        dynamic ISmartpointWindow.Visibility => Visibility;
+
+        dynamic ISmartpointWindow.WindowStyle { get => WindowStyle; set => WindowStyle = value; }
+
+        dynamic ISmartpointWindow.Owner { get => Owner; set => Owner = value; }
+
+        event EventHandler ISmartpointWindow.Loaded
+        {
+            add => Loaded += value.Invoke;
+            remove => Loaded -= value.Invoke;
+        }
+
+        public void HideFooter()
+        {
+        }
+    }
+}

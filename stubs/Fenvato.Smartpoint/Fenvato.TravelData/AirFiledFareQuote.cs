@@ -1,0 +1,49 @@
+// Stand-in for the host's filed fare models.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+
+namespace Fenvato.TravelData
+{
+    public class AirFiledFareQuote
+    {
+        public int Number { get; set; }
+        public Carrier PlatingCarrier { get; set; }
+        public double? CommissionPercentage { get; set; }
+        public string EndorsementLine1 { get; set; }
+        public string EndorsementLine2 { get; set; }
+        public string EndorsementLine3 { get; set; }
+        public bool FareIsInvalid { get; set; }
+        public List<AdditionalPassengerInformation> AdditionalPassengerInformation { get; set; }
+        public List<int> SegmentNumbers { get; set; } = new List<int>();
+        public List<AirFiledFare> Fares { get; set; } = new List<AirFiledFare>();
+    }
+
+    public class AdditionalPassengerInformation
+    {
+        public Person Passenger { get; set; }
+    }
+
+    public class AirFiledFare
+    {
+        public string FareConstruction { get; set; }
+        public string BaseAmountCurrency { get; set; }
+        public double EquivalentAmount { get; set; }
+        public string EquivalentAmountCurrency { get; set; }
+        public DateTime TrueLastDateToTicket { get; set; }
+        public PassengerType PassengerType { get; set; }
+        public string SpecificPassengerTypeCode { get; set; }
+        public ReadOnlyCollection<Person> Passengers { get; set; } = new ReadOnlyCollection<Person>(new List<Person>());
+        public double TotalAmount { get; set; }
+        public string TotalAmountCurrency { get; set; }
+        public double BaseAmount { get; set; }
+        public double TaxAmount { get; set; }
+        public List<AirTax> Taxes { get; set; }
+    }
+
+    public class AirTax
+    {
+        public string Code { get; set; }
+        public double Amount { get; set; }
+    }
+}
