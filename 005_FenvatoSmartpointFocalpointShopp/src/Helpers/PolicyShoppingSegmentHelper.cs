@@ -8,7 +8,6 @@ using Fenvato.Smartpoint.Helpers;
 using Fenvato.Smartpoint.Helpers.AgentAlerts;
 using Fenvato.Smartpoint.Plugins.FocalpointShopping.Helpers;
 using Fenvato.TravelData;
-using Fenvato.TravelData.ShoppingRequestModifier;
 
 namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
 {

@@ -13,7 +13,6 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
     using Fenvato.PolicyGateway.Models.Highlighting;
     using Fenvato.Smartpoint.CommonLibrary.Helpers;
     using Fenvato.Smartpoint.CommonLibrary.Shopping;
-    using Fenvato.Smartpoint.CommonLibrary.Workflow.Models;
     using Fenvato.Smartpoint.Common;
     using Fenvato.Smartpoint.Enterprise.Highlighting.Properties;
     using Fenvato.Smartpoint.FocalpointShopping.Module.SharedServices;
@@ -28,6 +27,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
     using Fenvato.TravelData.Factory;
     using Fenvato.TravelData.Helpers;
     using Fenvato.TravelData.Search;
+    using NonLocalizableResources = Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Properties.NonLocalizableResources;
 
     /// <summary>
     /// Static helper for globally on shopping options UImanipulation
@@ -170,7 +170,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
             var filedFareSpan = new Span();
 
             SessionedCommunicationFactory commFactory = UIHelper.Instance.CurrentTEControl.Connection.CommunicationFactory;
-            BookingFile bookingFile = Common.GetCurrentBookingFile(commFactory);
+            BookingFile bookingFile = Plugins.FocalpointShopping.Helpers.Common.GetCurrentBookingFile(commFactory);
 
             // Stays empty when nothing is sold yet. The filing is then sent with no segment list.
             var segmentNumbers = new Collection<int>();

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using Fenvato.Smartpoint.CommonLibrary.Enums;
 using Fenvato.Smartpoint.CommonLibrary.Shopping;
 using Fenvato.Smartpoint.Enterprise.Helpers;
 using Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Extensions;

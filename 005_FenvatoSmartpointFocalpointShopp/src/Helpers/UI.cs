@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using Fenvato.DesktopHelper;
 
 namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
 {

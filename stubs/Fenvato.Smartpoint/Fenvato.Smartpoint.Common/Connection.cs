@@ -30,6 +30,12 @@ namespace Fenvato.Smartpoint.Common
     {
         public string CurrentPcc { get; set; }
 
+        /// <summary>The PCC whose private fares the agent may price.</summary>
+        public string PrivateFaresPcc { get; set; }
+
+        /// <summary>The host's 12-hour clock setting (none where the host has no such setting).</summary>
+        public bool? IsTwelveHoursTimeSetting { get; set; }
+
         public AgencyInformation CurrentAgencyInformation { get; set; } = new AgencyInformation();
 
         public IataLocation LocalCity { get; set; }

@@ -43,6 +43,8 @@ namespace Fenvato.Smartpoint.Helpers.AgentAlerts
 
         public bool HasMessages() => MessagesCollection.Any();
 
+        public void DeleteMessageFromList(AgentAlertMessage message) => MessagesCollection.Remove(message);
+
         public void RefreshAllWindows()
         {
         }

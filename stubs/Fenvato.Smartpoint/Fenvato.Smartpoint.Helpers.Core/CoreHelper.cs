@@ -58,6 +58,8 @@ namespace Fenvato.Smartpoint.Helpers.Core
 
         public object GetObjectFromGeneralStorage(string key) => generalStorage.TryGetValue(key, out object value) ? value : null;
 
+        public void RemoveGeneralStorageFor(string key) => generalStorage.Remove(key);
+
         /// <summary>Runs an entry in the terminal as if the agent had typed it.</summary>
         public void SendHostCommand(string entry, TEControl control, bool showInTerminal, bool waitForOutput = false) => StandInHost.Enter(entry);
 

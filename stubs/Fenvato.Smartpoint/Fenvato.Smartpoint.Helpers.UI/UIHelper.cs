@@ -43,6 +43,21 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons) => MessageBox.Show(message, string.Empty, buttons);
 
+        public MessageBoxResult ShowMessageBox(string message) => MessageBox.Show(message);
+
+        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage image) => MessageBox.Show(message, string.Empty, buttons, image);
+
+        public MessageBoxResult ShowMessageBox(string message, string title, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult) =>
+            MessageBox.Show(message, title, buttons, image, defaultResult);
+
+        /// <summary>A short message over the terminal for the given milliseconds.</summary>
+        public void ShowPopup(string message, int time) => HostTerminal.Output.Add(message);
+
+        /// <summary>Raised when a side panel of the terminal window opens.</summary>
+        public event EventHandler<UIHelperArgs> OnPanelOpened;
+
+        public void RaisePanelOpened(Panels panel) => StandInHost.Raise(OnPanelOpened, this, new UIHelperArgs { Panel = panel });
+
         public void UpdateHistoryAndClearContent(TEControl control, bool clear)
         {
         }
@@ -52,6 +67,9 @@ namespace Fenvato.Smartpoint.Helpers.UI
         }
 
         public void SetTerminalContent(TEControl control, Paragraph content, bool append) =>
+            HostTerminal.Output.Add(new TextRange(content.ContentStart, content.ContentEnd).Text);
+
+        public void SetTerminalContent(TEControl control, FlowDocument content, bool append) =>
             HostTerminal.Output.Add(new TextRange(content.ContentStart, content.ContentEnd).Text);
 
         public void AutoHighlight(FlowDocument document)
@@ -90,5 +108,13 @@ namespace Fenvato.Smartpoint.Helpers.UI
     public class SmartpointUserControl
     {
         public bool IsInGridView { get; set; }
+
+        public SidePanel LeftPanel { get; } = new SidePanel();
+    }
+
+    /// <summary>A side panel of the terminal window and what it shows.</summary>
+    public class SidePanel
+    {
+        public object Content { get; set; }
     }
 }

@@ -15,6 +15,8 @@ namespace Fenvato.Smartpoint.Helpers
             Console.Error.WriteLine($"INFO {message}");
         }
 
+        public static void LogWarning(string message) => Console.Error.WriteLine($"WARNING {message}");
+
         public static void LogVerbose(string message) => System.Diagnostics.Trace.WriteLine(message);
     }
 }

@@ -7,5 +7,8 @@ namespace Fenvato.Smartpoint.Properties
 
         /// <summary>The host books through its shared services instead of terminal entries.</summary>
         public bool UseSharedServices { get; set; }
+
+        /// <summary>Fare shopping goes through the shared services too.</summary>
+        public bool UseSharedServicesForFareShop { get; set; }
     }
 }

@@ -28,6 +28,13 @@ namespace Fenvato.TravelData
         public TimeSpan Duration { get; set; }
         public Equipment EquipmentType { get; set; }
         public int NumberOfSeats { get; set; }
+        public string FareBasis { get; set; }
+        public string FactoryProviderCode { get; set; }
+        public string Id { get; set; }
+
+        /// <summary>The segment as a sell line shows it: carrier, flight, class, date, route (e.g. "BA 117 Y 12JAN LHRJFK").</summary>
+        public override string ToString() =>
+            $"{Carrier?.Code} {FlightNumber} {BookingClass} {StartDateTime.ToString("ddMMMHHmm", System.Globalization.CultureInfo.InvariantCulture).ToUpperInvariant()} {Origin?.Code}{Destination?.Code}";
     }
 
     public class OpenAirSegment : Segment
@@ -49,6 +56,7 @@ namespace Fenvato.TravelData
     public enum FlightStatus
     {
         UseAvailability,
-        Cancelled
+        Cancelled,
+        None
     }
 }

@@ -27,6 +27,18 @@ namespace Fenvato.TravelData
         public List<VendorLocator> VendorLocators { get; set; } = new List<VendorLocator>();
 
         public ReadOnlyCollection<BookingFileManualSsr> ManualSsrs { get; set; } = new List<BookingFileManualSsr>().AsReadOnly();
+
+        public List<AirFiledFareQuote> FiledFares { get; set; } = new List<AirFiledFareQuote>();
+
+        public List<Remark> Remarks { get; set; } = new List<Remark>();
+
+        public List<Remark> InvoiceRemarks { get; set; } = new List<Remark>();
+    }
+
+    public class Remark
+    {
+        public int Number { get; set; }
+        public string Text { get; set; }
     }
 
     public class Person
@@ -45,6 +57,12 @@ namespace Fenvato.TravelData
         public string Nationality { get; set; }
         public DateTime? PassportExpiryDate { get; set; }
         public string PassportIssuingCountry { get; set; }
+        public string SpecificPassengerTypeCode { get; set; }
+        public int? Age { get; set; }
+        public bool AddAccompanyingAdult { get; set; }
+        public bool OnlyPriceThisPassengerTypeCode { get; set; }
+
+        public object Clone() => MemberwiseClone();
     }
 
     public enum PassengerType
@@ -52,7 +70,16 @@ namespace Fenvato.TravelData
         NA,
         ADT,
         CHD,
-        INF
+        INF,
+        Undefined,
+        None,
+        Unknown,
+        Adult,
+        Child,
+        Infant,
+        AdultPassengerType,
+        ChildPassengerType,
+        InfantPassengerType
     }
 
     public enum GenderType

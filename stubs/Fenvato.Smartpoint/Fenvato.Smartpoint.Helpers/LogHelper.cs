@@ -1,0 +1,28 @@
+// Stand-in for the host's log of the shopping services: lines go to standard error.
+using System;
+
+namespace Fenvato.Smartpoint.Helpers
+{
+    public class LogHelper
+    {
+        public static LogHelper Instance { get; } = new LogHelper();
+
+        public void LogInformation(string message) => Console.Error.WriteLine($"INFO {message}");
+
+        public void LogWarning(string message) => Console.Error.WriteLine($"WARNING {message}");
+
+        public void LogError(Exception exception, string message) => Console.Error.WriteLine($"ERROR {message}: {exception?.Message}");
+    }
+
+    /// <summary>The host's busy indicator.</summary>
+    public class CommonHelper
+    {
+        public static CommonHelper Instance { get; } = new CommonHelper();
+
+        public bool IsBusy { get; private set; }
+
+        public void ShowBusy() => IsBusy = true;
+
+        public void HideBusy() => IsBusy = false;
+    }
+}

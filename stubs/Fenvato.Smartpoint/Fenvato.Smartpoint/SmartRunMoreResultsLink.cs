@@ -1,0 +1,7 @@
+// Stand-in for the host's "more results" link run of a shopping option line.
+namespace Fenvato.Smartpoint
+{
+    public class SmartRunMoreResultsLink : SmartRunHyperlink
+    {
+    }
+}
