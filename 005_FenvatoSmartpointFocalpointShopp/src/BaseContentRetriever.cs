@@ -1,4 +1,3 @@
-using Fenvato.Smartpoint.Enterprise.Extensions.AvailabilitySearch;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.Enterprise.Highlighting.Controls;

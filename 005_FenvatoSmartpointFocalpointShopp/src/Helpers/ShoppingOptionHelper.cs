@@ -11,7 +11,6 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
     using System.Windows.Documents;
 
     using Fenvato.PolicyGateway.Models.Highlighting;
-    using Fenvato.Smartpoint.CommonLibrary.Helpers;
     using Fenvato.Smartpoint.CommonLibrary.Shopping;
     using Fenvato.Smartpoint.Common;
     using Fenvato.Smartpoint.Enterprise.Highlighting.Properties;

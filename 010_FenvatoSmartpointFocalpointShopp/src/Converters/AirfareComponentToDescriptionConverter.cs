@@ -5,7 +5,6 @@ using System.Windows.Data;
 using Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services;
 using Fenvato.TravelData;
 using Fenvato.TravelData.ContentBroker.Models;
-using Fenvato.TravelData.ContentBroker.Responses;
 
 namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Converters
 {

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Windows.Media;
 using Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services;
 using Fenvato.TravelData;
-using Fenvato.TravelData.ContentBroker.Responses;
 namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Converters
 {
     /// <summary>

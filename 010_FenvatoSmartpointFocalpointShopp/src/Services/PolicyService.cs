@@ -7,7 +7,6 @@ using Fenvato.Smartpoint.Helpers;
 using Fenvato.TravelData;
 using Fenvato.TravelData.Search;
 using Fenvato.Smartpoint.Helpers.UI;
-using Fenvato.Smartpoint.Helpers.Network;
 using TDCommon = Fenvato.TravelData.Domain.Common;
 using HighlightingResources = Fenvato.Smartpoint.Enterprise.Highlighting.Properties;
 using Fenvato.Smartpoint.Enterprise.Helpers;

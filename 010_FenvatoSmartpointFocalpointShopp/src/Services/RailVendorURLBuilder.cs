@@ -1,6 +1,5 @@
 using System;
 using System.Configuration;
-using Fenvato.Smartpoint.Enterprise.Helpers.Net;
 using Fenvato.Smartpoint.InstallationData.Helpers;
 
 namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Enterprise.Helpers;
 using Fenvato.Smartpoint.Helpers.Core;
-using Fenvato.Smartpoint.Helpers.Tracing;
+using Fenvato.Smartpoint.Helpers;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Models;
 using Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Properties;

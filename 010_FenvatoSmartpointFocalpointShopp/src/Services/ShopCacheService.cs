@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;
-using Fenvato.Smartpoint.Helpers.Tracing;
+using Fenvato.Smartpoint.Helpers;
 using Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Models;
 using Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Properties;
 using Fenvato.TravelData.ContentBroker.Helpers.Serialization;

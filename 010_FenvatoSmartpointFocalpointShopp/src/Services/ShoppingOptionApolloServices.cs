@@ -13,9 +13,7 @@ using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.TravelData;
-using Fenvato.TravelData.ContentBroker.Extensions;
 using Fenvato.TravelData.Factory;
-using Fenvato.TravelData.Factory.Galileo;
 using Fenvato.TravelData.Search;
 
 namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services

@@ -25,12 +25,12 @@ using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.Plugins.FocalpointShopping.Helpers;
-using Fenvato.Smartpoint.Plugins.FocalpointShopping.Models;
 using Fenvato.Smartpoint.Plugins.FocalpointShopping.ViewModels;
 using Fenvato.Smartpoint.Plugins.FocalpointShopping.Views;
 using Fenvato.Smartpoint.Plugins.MenuItemInjector.ViewModels;
+using ShoppingSegmentViewModel = Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.ViewModels.ShoppingSegmentViewModel;
+using ApolloShoppingHelper = Fenvato.Smartpoint.Helpers.Air.ApolloShoppingHelper;
 using Fenvato.TravelData;
-using Fenvato.TravelData.Air.Shopping;
 using Fenvato.TravelData.ContentBroker.Helpers;
 using Fenvato.TravelData.ContentBroker.Models;
 using Fenvato.TravelData.ContentBroker.Models.Rail;
@@ -651,7 +651,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
             {
                 // These are the distinct cabin classes across every segment of every solution. One
                 // value means a single-cabin itinerary.
-                var classOfServices = fareQuote.OriginDestinations.SelectMany(m => m.Solutions.SelectMany(y => y.Segments)).Select(s => s.ClassOfService).Distinct();
+                var classOfServices = fareQuote.OriginDestinations.SelectMany(m => m.Solutions.SelectMany(y => y.Segments)).Select(s => (ClassOfService?)s.ClassOfService).Distinct();
                 string flexibility = FareQuoteService.Instance.GetFlexibilityFromFareQuote(fareQuote);
 
                 ((ExtraDataContainer)fareQuote.Fares.First().ExtraDataContainer).OriginalFlexibility = FareQuoteService.Instance.GetMinFlexibilityFromFareQuote(fareQuote);

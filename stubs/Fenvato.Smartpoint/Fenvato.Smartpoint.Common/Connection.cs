@@ -36,6 +36,9 @@ namespace Fenvato.Smartpoint.Common
         /// <summary>The host's 12-hour clock setting (none where the host has no such setting).</summary>
         public bool? IsTwelveHoursTimeSetting { get; set; }
 
+        /// <summary>The agency's token data that the shared services ask for.</summary>
+        public object GetAgencyRelatedTokenInfoParameters() => CurrentAgencyInformation;
+
         public AgencyInformation CurrentAgencyInformation { get; set; } = new AgencyInformation();
 
         public IataLocation LocalCity { get; set; }

@@ -1,8 +1,6 @@
-// Stand-in for the host's enterprise extensions: the Galileo list form of numbers (1-3.5.7-9) and the
-// destination of an availability search.
+// Stand-in for the host's enterprise extensions: the Galileo list form of numbers (1-3.5.7-9).
 using System.Collections.Generic;
 using System.Linq;
-using Fenvato.TravelData.Search;
 
 namespace Fenvato.Smartpoint.Enterprise.Extensions
 {
@@ -24,14 +22,5 @@ namespace Fenvato.Smartpoint.Enterprise.Extensions
             }
             return string.Join(".", ranges.Select(r => r.Count == 1 ? r[0].ToString() : r[0] + "-" + r.Last()));
         }
-    }
-}
-
-namespace Fenvato.Smartpoint.Enterprise.Extensions.AvailabilitySearch
-{
-    public static class AvailabilitySearchExtensions
-    {
-        /// <summary>The destination of the first leg of the search.</summary>
-        public static string GetDestination(this LowCostFareSearch search) => search.Routing.First().Destination.Code;
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for the host's booking-file (PNR) helper: its viewer, and the booking file the example or a test set.
+using Fenvato.Smartpoint.Common;
 using Fenvato.TravelData;
 
 namespace Fenvato.Smartpoint.Helpers.PNR
@@ -14,6 +15,10 @@ namespace Fenvato.Smartpoint.Helpers.PNR
 
         /// <summary>The host retrieves the booking file again from the host system; here the one set is current.</summary>
         public BookingFile RefreshCurrentBookingFile() => CurrentBookingFile;
+
+        public BookingFile RetrieveCurrentBookingFile() => CurrentBookingFile;
+
+        public BookingFile RetrieveCurrentBookingFile(Connection connection) => CurrentBookingFile;
 
         public BookingFile RetrieveCurrentBookingFileInfo() => CurrentBookingFile;
     }

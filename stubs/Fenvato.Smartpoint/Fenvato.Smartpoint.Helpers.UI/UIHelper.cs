@@ -47,7 +47,10 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage image) => MessageBox.Show(message, string.Empty, buttons, image);
 
-        public MessageBoxResult ShowMessageBox(string message, string title, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult) =>
+        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult) =>
+            MessageBox.Show(message, string.Empty, buttons, image, defaultResult);
+
+        public MessageBoxResult ShowMessageBox(string message, string title, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult = MessageBoxResult.None) =>
             MessageBox.Show(message, title, buttons, image, defaultResult);
 
         /// <summary>A short message over the terminal for the given milliseconds.</summary>
@@ -71,6 +74,21 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         public void SetTerminalContent(TEControl control, FlowDocument content, bool append) =>
             HostTerminal.Output.Add(new TextRange(content.ContentStart, content.ContentEnd).Text);
+
+        public void SetTerminalContent(TEControl control, FlowDocument content) => SetTerminalContent(control, content, false);
+
+        /// <summary>A terminal screen of the given lines, closed by a link back with the given text.</summary>
+        public FlowDocument CreateFlowDocumentWithContent(TEControl control, System.Collections.Generic.IEnumerable<string> lines, string backLinkText)
+        {
+            var paragraph = new Paragraph();
+            foreach (string line in lines)
+            {
+                paragraph.Inlines.Add(new Run(line));
+                paragraph.Inlines.Add(new LineBreak());
+            }
+            paragraph.Inlines.Add(new SmartRunBackLink { Text = backLinkText });
+            return new FlowDocument(paragraph);
+        }
 
         public void AutoHighlight(FlowDocument document)
         {

@@ -1,5 +1,6 @@
 // Stand-in for the Focalpoint Shopping plug-in's helpers: a segment of an option line, the detail lines of an
-// option, the booking assistant's parameters, the calculator icons of the terminal and the current booking file.
+// option, the booking assistant's parameters, the calculator icons of the terminal, the agent's shopping settings
+// and the current booking file.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -62,6 +63,13 @@ namespace Fenvato.Smartpoint.Plugins.FocalpointShopping.Helpers
         public static List<ShoppingOptionViewModelBase> CalculatorOptions { get; } = new List<ShoppingOptionViewModelBase>();
 
         public static void SetCalculatorIcons(ShoppingOptionViewModelBase viewModel) => CalculatorOptions.Add(viewModel);
+    }
+
+    /// <summary>The agent's shopping settings.</summary>
+    public static class SettingsHelper
+    {
+        /// <summary>Ask the agent before filing fares of several passenger types separately.</summary>
+        public static bool ShowPromptForMultiPtcFareFiling { get; set; } = true;
     }
 
     public static class Common

@@ -5,6 +5,7 @@ namespace Fenvato.Smartpoint.Plugins.FocalpointShopping.Properties
     {
         public static string BOOK_ACTION => "Book";
         public static string REBOOK_ACTION => "Rebook";
+        public static string BACK_TO_PRICING_OPTIONS_LINK => "BACK TO PRICING OPTIONS";
     }
 
     public static class Resources

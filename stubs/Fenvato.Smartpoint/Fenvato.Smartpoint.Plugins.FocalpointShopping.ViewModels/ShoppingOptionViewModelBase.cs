@@ -30,6 +30,9 @@ namespace Fenvato.Smartpoint.Plugins.FocalpointShopping.ViewModels
 
         public OptionDetails OptionDetail { get; set; }
 
+        /// <summary>The segments of the option's line.</summary>
+        public Collection<ShoppingSegmentHelper> SegmentList { get; set; } = new Collection<ShoppingSegmentHelper>();
+
         public ObservableCollection<CustomActionViewModel> CustomActionToolbar { get; } = new ObservableCollection<CustomActionViewModel>();
     }
 }

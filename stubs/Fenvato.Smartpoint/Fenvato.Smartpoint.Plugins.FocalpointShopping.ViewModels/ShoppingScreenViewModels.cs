@@ -29,11 +29,37 @@ namespace Fenvato.Smartpoint.Plugins.FocalpointShopping.ViewModels
         public bool EquipmentTypeCodeVisible { get; set; }
 
         public string Aircraft => Segment.EquipmentType?.Name ?? string.Empty;
+
+        public string EndTime => Segment.EndDateTime.ToString("HHmm");
+
+        public string FlyingTime => Segment.Duration.ToString(@"hh\:mm");
+
+        public string Vendor => Segment.Carrier?.Name;
+
+        public string OperatingCarrier => Segment.OperatedBy?.Code ?? Segment.OperatingFlightName;
+
+        public bool ShowVendor { get; set; }
+
+        public bool ShowOperatingCarrier { get; set; }
+
+        public bool ShowOrigin { get; set; }
+
+        public bool ShowDestination { get; set; }
+
+        public bool ShowFlight { get; set; }
     }
 
     public class BookResponseScreenViewModel : ViewModelBase
     {
         private object storeFareSpan;
+
+        private object sellSpan;
+
+        public Span SellSpan
+        {
+            get { return (Span)sellSpan; }
+            set { sellSpan = value; }
+        }
 
         public Span StoreFareSpan
         {

@@ -36,6 +36,7 @@ namespace Fenvato.TravelData.ContentBroker.Models
     {
         public string BookingClass { get; set; }
         public string Flexibility { get; set; }
+        public List<string> TextAry { get; set; }
     }
 
     /// <summary>The agency's smart-fee markup of a fare.</summary>
@@ -67,12 +68,34 @@ namespace Fenvato.TravelData.ContentBroker.Models
     {
         SHOP,
         Availability,
-        Modify
+        Modify,
+        Start
     }
 
     /// <summary>The rail search panel's last operation.</summary>
     public class OperationModel
     {
         public OperationType Type { get; set; }
+    }
+
+    /// <summary>A change of a booked rail journey: what happens to each of its legs.</summary>
+    public class ModifyOperationModel : OperationModel
+    {
+        public List<ModifyOperationDetailModel> OperationDetails { get; set; } = new List<ModifyOperationDetailModel>();
+    }
+
+    public class ModifyOperationDetailModel
+    {
+        public ModifyAction Action { get; set; }
+        public System.DateTime NewDepartureDateTime { get; set; }
+        public string NewOrigin { get; set; }
+        public string NewDestination { get; set; }
+    }
+
+    public enum ModifyAction
+    {
+        Keep,
+        Cancel,
+        Exchange
     }
 }

@@ -25,6 +25,7 @@ namespace Fenvato.TravelData.Domain.Common
     public class ResultMessage
     {
         public MessageType Type { get; set; }
+        public string Code { get; set; }
         public string Value { get; set; }
     }
 }

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.TravelData;
@@ -17,6 +18,9 @@ namespace Fenvato.TravelData.Factory
         {
             return Array.AsReadOnly(HostTerminal.Send(command).Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));
         }
+
+        /// <summary>The rules of a fare component, as the host's fare notes entry for its fare basis shows them.</summary>
+        public ReadOnlyCollection<string> GetFareRules(AirfareComponent fareComponent) => SendTerminalCommand("FN" + fareComponent.FareBasis);
 
         public ReadOnlyCollection<string> SendTerminalCommand(string command, string mode, string prefix, string endMarker, string suffix, bool waitForOutput)
         {
@@ -41,5 +45,17 @@ namespace Fenvato.TravelData.Factory
         }
 
         public BookingFileResponse FileFare(LowCostFareSearch search) => FileFare(null, search);
+
+        /// <summary>Cancels the segments with the host's cancel entry (X and their numbers); it succeeded when the host did not answer with an error.</summary>
+        public SegmentCancellationResponse CancelSegments(Collection<Segment> segments)
+        {
+            ReadOnlyCollection<string> reply = SendTerminalCommand("X" + string.Join(".", segments.Select(s => s.SegmentNumber)));
+            return new SegmentCancellationResponse { SegmentCancellationSucceeded = !reply.Any(line => line.Contains("ERR")) };
+        }
+    }
+
+    public class SegmentCancellationResponse
+    {
+        public bool SegmentCancellationSucceeded { get; set; }
     }
 }

@@ -17,7 +17,7 @@ namespace Fenvato.TravelData.Search
 
     public class CarrierSearchItem
     {
-        public List<Carrier> Carriers { get; set; } = new List<Carrier>();
+        public List<AirVendor> Carriers { get; set; } = new List<AirVendor>();
     }
 
     public class HotelSearch

@@ -31,6 +31,12 @@ namespace Fenvato.TravelData
         public string FareBasis { get; set; }
         public string FactoryProviderCode { get; set; }
         public string Id { get; set; }
+        public string ProviderCode { get; set; }
+        public string OperatingFlightName { get; set; }
+        public AirSegment ConnectingFromSegment { get; private set; }
+        public AirSegment ConnectingToSegment { get; private set; }
+
+        public void SetSegmentNumber(int segmentNumber) => SegmentNumber = segmentNumber;
 
         /// <summary>The segment as a sell line shows it: carrier, flight, class, date, route (e.g. "BA 117 Y 12JAN LHRJFK").</summary>
         public override string ToString() =>
@@ -44,6 +50,7 @@ namespace Fenvato.TravelData
 
     public class Equipment
     {
+        public string Code { get; set; }
         public string Name { get; set; }
     }
 

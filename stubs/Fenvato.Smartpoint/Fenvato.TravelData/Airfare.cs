@@ -43,12 +43,14 @@ namespace Fenvato.TravelData
         public bool NetFareQuoted { get; set; }
         public string AccountCode { get; set; }
         public FareInfo FareInfo { get; set; } = new FareInfo();
+        public List<string> FareRules { get; set; }
     }
 
     public class FareInfo
     {
         public string FareCategory { get; set; }
         public string FareFamily { get; set; }
+        public string FareRuleKey { get; set; }
     }
 
     /// <summary>One priced journey (origin to destination) and the solutions that travel it.</summary>
