@@ -65,6 +65,11 @@ namespace Fenvato.Smartpoint.StandIn
             PolicyGateway.PolicyGateway.Instance = new PolicyGateway.PolicyGateway();
             Enterprise.Highlighting.Properties.Settings.Default = new Enterprise.Highlighting.Properties.Settings();
             Enterprise.Helpers.BookingFileHelper.Instance = new Enterprise.Helpers.BookingFileHelper();
+            Enterprise.Helpers.TenantHelper.Instance = new Enterprise.Helpers.TenantHelper();
+            Enterprise.Helpers.CommandHelper.Instance = new Enterprise.Helpers.CommandHelper();
+            TravelData.Factory.ContentBrokerFactory.ShopResponse = null;
+            TravelData.Factory.ContentBrokerFactory.PriceResponse = null;
+            TravelData.Factory.ContentBrokerFactory.Requests.Clear();
         }
 
         /// <summary>

@@ -1,0 +1,154 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Fenvato.Smartpoint.CommonLibrary.Shopping;
+using Fenvato.Smartpoint.Enterprise.Helpers;
+using Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker;
+using Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services;
+using Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.ViewModels;
+using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.UI;
+using Fenvato.Smartpoint.Plugins.SmartPanelPlus;
+using Fenvato.Smartpoint.StandIn;
+using Fenvato.TravelData;
+using Fenvato.TravelData.ContentBroker.Models;
+using Fenvato.TravelData.Factory;
+using Fenvato.TravelData.Search;
+using Xunit;
+
+namespace Fenvato.Smartpoint.Plugins.Tests.Part010
+{
+    public class RailShoppingTests
+    {
+        private const string RailEntry = "RAIL/LONPAR/12JAN";
+
+        private readonly RailSearchPanel panel = new RailSearchPanel();
+
+        public RailShoppingTests()
+        {
+            StandInHost.Reset();
+            CoreHelper.Instance.Plugins.Add(panel);
+            UIHelper.Instance.CurrentTEControl.Connection.HostUserSettings.CurrentPcc = "7A";
+            CoreHelper.Instance.StoreValueInGeneralStorage("007ANONHOSTCONTENTRAIL_TOKEN", "ACTIVATION");
+        }
+
+        private static LowCostFareSearch Request() => new LowCostFareSearch
+        {
+            Routing = new Collection<AirAvailabilitySearch>
+            {
+                new AirAvailabilitySearch
+                {
+                    Origin = new IataLocation { Code = "QQS" },
+                    Destination = new IataLocation { Code = "XPG" },
+                    DepartureDate = new DateTime(2027, 1, 12),
+                    CarrierSearchItems = { new CarrierSearchItem { Carriers = { new AirVendor { Code = "2C", Name = "EUROSTAR", ShortName = "ES" } } } }
+                }
+            },
+            PreferredClassOfService = ClassOfService.Economy,
+            Passengers = { new Person { PassengerType = PassengerType.Adult } }
+        };
+
+        [Fact]
+        public void AuthorizedRailSearchAnswersWithTheServicesFaresAndCachesTheRequest()
+        {
+            TenantHelper.Instance.AuthorizedProducts.Add("NONHOSTCONTENTRAIL");
+            ContentBrokerFactory.ShopResponse = new LowCostFareResponse { FactoryName = "ContentBroker", FareQuotes = { new AirfareQuote { TotalFareAmount = 80 } } };
+            panel.Search(RailEntry, new OperationModel { Type = OperationType.SHOP });
+            LowCostFareSearch request = Request();
+            var module = new ContentRetrieve { Request = request };
+
+            module.Search();
+
+            Assert.Same(ContentBrokerFactory.ShopResponse, module.Response);
+            Assert.Equal("ContentBroker", module.Factory);
+            Assert.Equal(new[] { "SHOP " + RailEntry }, ContentBrokerFactory.Requests);
+            string cacheKey = module.Response.HostTokens.Single(t => t.Key == "LocalShopRequestCacheKey").Value;
+            Assert.Equal(RailEntry, module.Response.HostTokens.Single(t => t.Key == "OriginalCrypticCommand").Value);
+            Assert.Same(request, ShopCacheService.Instance.GetCachedData(cacheKey));
+        }
+
+        [Fact]
+        public void WithoutTheProductTheModuleDoesNotSearch()
+        {
+            ContentBrokerFactory.ShopResponse = new LowCostFareResponse();
+            panel.Search(RailEntry, new OperationModel { Type = OperationType.SHOP });
+            var module = new ContentRetrieve { Request = Request() };
+
+            module.Search();
+
+            Assert.Null(module.Response);
+            Assert.Empty(ContentBrokerFactory.Requests);
+        }
+    
+        private static AirSegment Segment(ClassOfService cabin, int hour, int minutes) => new AirSegment
+        {
+            Carrier = new Carrier { Code = "2C" },
+            FlightNumber = 9000 + hour,
+            Origin = new IataLocation { Code = "QQS" },
+            Destination = new IataLocation { Code = "XPG" },
+            StartDateTime = new DateTime(2027, 1, 12, hour, 0, 0),
+            Duration = TimeSpan.FromMinutes(minutes),
+            ClassOfService = cabin
+        };
+
+        private static AirfareQuote Quote(double amount, string flexibility, ClassOfService cabin) => new AirfareQuote
+        {
+            TotalFareAmount = amount,
+            TotalFareCurrency = "EUR",
+            OriginDestinations = Array.AsReadOnly(new[] { new AirOriginDestination { Solutions = Array.AsReadOnly(new[] { new AirSolution { Segments = Array.AsReadOnly(new[] { Segment(cabin, 9, 140) }) } }) } }),
+            Fares = { new Airfare { TotalAmount = amount, NumberOfPassengers = 1, ExtraDataContainer = new ExtraDataContainer { Flexibility = flexibility } } }
+        };
+
+        private static FlightShopOption Option(AirfareQuote quote, params AirSegment[] segments)
+        {
+            var option = new FlightShopOption(Request(), quote, null, new Collection<AirSegment>(segments), "OPT1", true);
+            return option;
+        }
+
+        private ContentRetrieve SearchedModule(LowCostFareResponse response)
+        {
+            TenantHelper.Instance.AuthorizedProducts.Add("NONHOSTCONTENTRAIL");
+            ContentBrokerFactory.ShopResponse = response;
+            panel.Search(RailEntry, new OperationModel { Type = OperationType.SHOP });
+            var module = new ContentRetrieve { Request = Request() };
+            module.Search();
+            return module;
+        }
+
+        [Fact]
+        public void OptionLineGroupsTheFaresByFlexibilityKeepingTheCheapestBusinessFare()
+        {
+            AirfareQuote economy = Quote(100, "1", ClassOfService.Economy);
+            AirfareQuote business = Quote(300, "3", ClassOfService.Business);
+            AirfareQuote cheaperBusiness = Quote(250, "3", ClassOfService.Business);
+            ((ExtraDataContainer)economy.Fares[0].ExtraDataContainer).AirFareQuotes = new System.Collections.Generic.List<AirfareQuote> { business, cheaperBusiness };
+            ContentRetrieve module = SearchedModule(new LowCostFareResponse { FareQuotes = { economy } });
+
+            var line = (APIRailShoppingOptionViewModel)module.GetSpanLine(Option(economy, Segment(ClassOfService.Economy, 9, 140)), false, false, false, 0, 1, false, true);
+
+            var families = line.ShoppingOption.FaresFamilies.Where(f => f.FareQuotes != null).ToDictionary(f => f.Flexibility, f => f.FareQuotes);
+            Assert.Equal(new[] { "1", "4", "6" }, families.Keys.OrderBy(k => k));
+            Assert.Same(economy, families["1"].Single());
+            Assert.Same(cheaperBusiness, families["4"].Single());
+            Assert.Same(business, families["6"].Single());
+            Assert.Same(economy, line.ShoppingOption.SelectedFareQuote);
+        }
+
+        [Theory]
+        [InlineData("PRICE", new[] { "B", "A", "C" })]
+        [InlineData("journey time", new[] { "C", "A", "B" })]
+        public void OptionsAreOrderedByTotalPriceWithMarkupOrByJourneyTime(string criterion, string[] expected)
+        {
+            FlightShopOption A = Option(Quote(100, "1", ClassOfService.Economy), Segment(ClassOfService.Economy, 8, 120));
+            FlightShopOption B = Option(Quote(90, "1", ClassOfService.Economy), Segment(ClassOfService.Economy, 9, 100), Segment(ClassOfService.Economy, 12, 60));
+            FlightShopOption C = Option(Quote(95, "1", ClassOfService.Economy), Segment(ClassOfService.Economy, 7, 90));
+            ((ExtraDataContainer)C.FareQuote.Fares[0].ExtraDataContainer).Markup = new Markup { TotalMarkup = 6 };
+            C.FareQuote.Fares[0].NumberOfPassengers = 1;
+            var names = new System.Collections.Generic.Dictionary<FlightShopOption, string> { { A, "A" }, { B, "B" }, { C, "C" } };
+
+            var sorted = new ContentRetrieve().SortingFunction(new Collection<FlightShopOption> { A, B, C }, criterion);
+
+            Assert.Equal(expected, sorted.Select(o => names[o]));
+        }
+    }
+}
