@@ -4,6 +4,7 @@ using System.Linq;
 using Fenvato.Smartpoint.CommonLibrary.Shopping;
 using Fenvato.Smartpoint.Enterprise.Helpers;
 using Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker;
+using Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Extensions;
 using Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services;
 using Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.ViewModels;
 using Fenvato.Smartpoint.Helpers.Core;
@@ -149,6 +150,57 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part010
             var sorted = new ContentRetrieve().SortingFunction(new Collection<FlightShopOption> { A, B, C }, criterion);
 
             Assert.Equal(expected, sorted.Select(o => names[o]));
+        }
+    
+        [Fact]
+        public void OutboundOptionOfATwoStepSearchIsPricedByTheNextRailSearch()
+        {
+            AirfareQuote outbound = Quote(100, "1", ClassOfService.Economy);
+            var shop = new LowCostFareResponse { FareQuotes = { outbound } };
+            shop.AddHostToken(new Fenvato.TravelData.Domain.Common.HostToken("SmartpointApiRail", "CachedResponseKey", "SERVICE-KEY"));
+            ContentRetrieve module = SearchedModule(shop);
+            var line = (APIRailShoppingOptionViewModel)module.GetSpanLine(Option(outbound, Segment(ClassOfService.Economy, 9, 140)), false, false, false, 0, 1, false, true);
+            Assert.Equal("Return", line.ShoppingOption.BookSelectHyperlinkCaption);
+
+            // What the option's Return link stores (its book command also shows WPF screens, which do not run here).
+            line.ShoppingOption.StoreForReturnSearch(module.Request.Routing[0].CarrierSearchItems[0].Carriers[0]);
+            ContentBrokerFactory.PriceResponse = new LowCostFareResponse { FareQuotes = { Quote(180, "1", ClassOfService.Economy) } };
+            var returnLeg = new ContentRetrieve { Request = new LowCostFareSearch() };
+            returnLeg.Search();
+
+            Assert.Equal("PRICE SERVICE-KEY OPT1 2C " + RailEntry, ContentBrokerFactory.Requests.Last());
+            Assert.Same(ContentBrokerFactory.PriceResponse, returnLeg.Response);
+            Assert.Contains(returnLeg.Response.HostTokens, t => t.Key == "ShopSecondStepResponse" && t.Value == "true");
+            Assert.Equal(Request().Routing[0].Origin.Code, returnLeg.Request.Routing[0].Origin.Code);
+        }
+
+        [Fact]
+        public void FailedRailSearchIsReportedToTheNotifier()
+        {
+            var notifier = new NotifierPlugin();
+            CoreHelper.Instance.Plugins.Add(notifier);
+            CoreHelper.Instance.RemoveGeneralStorageFor("007ANONHOSTCONTENTRAIL_TOKEN");
+
+            ContentRetrieve module = SearchedModule(new LowCostFareResponse());
+
+            Assert.Null(module.Response);
+            var notice = Assert.Single(notifier.Notices);
+            Assert.Equal("SHOP", notice["Source"]);
+            Assert.Equal("ERROR", notice["Type"]);
+            Assert.EndsWith("\n  - No activation token found for Rail", (string)notice["Message"]);
+        }
+
+        /// <summary>Records the notices sent to the notifier plug-in's NOTIFYEVENT command.</summary>
+        private class NotifierPlugin : Fenvato.Smartpoint.Common.HostPlugin
+        {
+            public System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>> Notices { get; } = new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>>();
+
+            [Fenvato.Smartpoint.Common.PluginInvokedMethod(Command = "NOTIFYEVENT")]
+            public System.Collections.Generic.Dictionary<string, object> NotifyEvent(Fenvato.Smartpoint.Common.IPlugin sender, System.Collections.Generic.Dictionary<string, object> parameters)
+            {
+                Notices.Add(parameters);
+                return null;
+            }
         }
     }
 }
