@@ -1,6 +1,7 @@
 // The host's availability screens for the modules that replace its standard air, hotel and car availability
 // modules: the screen creates the module's ContentRetrieve(r), sets the search request, lets the Policy Gateway
 // answer with the given policies, calls Search() and the line factories, and prints each line's indicators.
+// A Focalpoint Shopping module (a BaseShoppingAvail) gets the host's shopping screen (ModuleHost.Shopping.cs).
 //
 // usage: mono PluginHost.exe --module <module .dll> --request <request .json> --policies <policies .json>
 using System;
@@ -17,6 +18,7 @@ using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.Plugins.AirAvailability.Models;
 using Fenvato.Smartpoint.Plugins.AirAvailability.ViewModels;
 using Fenvato.Smartpoint.Plugins.CarAvailability.Models;
+using Fenvato.Smartpoint.Plugins.FocalpointShopping;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.TravelData;
 using Newtonsoft.Json;
@@ -27,7 +29,7 @@ using HotelModule = HotelAvailability.Module.Std.ContentRetrieve;
 
 namespace PluginHost
 {
-    public static class ModuleHost
+    public static partial class ModuleHost
     {
         /// <summary>What the Policy Gateway answers: ranking rules, risk warnings, messages and the provider's status.</summary>
         private class PoliciesFile
@@ -61,7 +63,8 @@ namespace PluginHost
                 types = error.Types.Where(t => t != null).ToArray(); // its views need WPF
             }
             Type moduleType = types.FirstOrDefault(t => !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null &&
-                (typeof(AirModule).IsAssignableFrom(t) || typeof(HotelModule).IsAssignableFrom(t) || typeof(CarModule).IsAssignableFrom(t)));
+                (typeof(AirModule).IsAssignableFrom(t) || typeof(HotelModule).IsAssignableFrom(t) || typeof(CarModule).IsAssignableFrom(t) ||
+                 typeof(BaseShoppingAvail).IsAssignableFrom(t)));
             if (moduleType == null)
             {
                 Console.WriteLine($"{moduleDll}: no availability module (a ContentRetrieve of a standard module) found");
@@ -71,6 +74,10 @@ namespace PluginHost
             Console.WriteLine($"host: screen created {moduleType.FullName}");
 
             JObject request = JObject.Parse(File.ReadAllText(requestFile));
+            if (module is BaseShoppingAvail shopping)
+            {
+                return RunShoppingScreen(shopping, request);
+            }
             PropertyInfo requestProperty = moduleType.GetProperty("Request");
             object search = request["Request"].ToObject(requestProperty.PropertyType);
             requestProperty.SetValue(module, search);
