@@ -21,5 +21,10 @@ namespace Fenvato.Smartpoint.Enterprise.Helpers
         /// <summary>The rail activation token that the host keeps for the current PCC (under PCC + NONHOSTCONTENTRAIL_TOKEN).</summary>
         public string RetrieveNonHostContentRailActivationToken() =>
             CoreHelper.Instance.GetObjectFromGeneralStorage((UIHelper.Instance.CurrentTEControl.Connection.HostUserSettings.CurrentPcc ?? string.Empty).PadLeft(4, '0') + "NONHOSTCONTENTRAIL_TOKEN") as string;
+
+        /// <summary>Whether this host instance runs as Smartpoint Pro.</summary>
+        public bool IsSmartpointPro { get; set; }
+
+        public bool IsCurrentInstanceSmartpointPro() => IsSmartpointPro;
     }
 }

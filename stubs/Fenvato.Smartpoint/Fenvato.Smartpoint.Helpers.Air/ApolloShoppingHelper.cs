@@ -16,7 +16,7 @@ namespace Fenvato.Smartpoint.Helpers.Air
         public List<int> GetFiledFaresInConflict(BookingFile bookingFile, List<AirSegment> itinerary)
         {
             var numbers = itinerary.Select(s => s.SegmentNumber).ToList();
-            return (bookingFile?.FiledFares ?? new List<AirFiledFareQuote>()).Where(f => f.SegmentNumbers.Any(numbers.Contains)).Select(f => f.Number).ToList();
+            return (bookingFile?.FiledFares ?? new List<AirFiledFareQuote>().AsReadOnly()).Where(f => f.SegmentNumbers.Any(numbers.Contains)).Select(f => f.Number).ToList();
         }
 
         /// <summary>

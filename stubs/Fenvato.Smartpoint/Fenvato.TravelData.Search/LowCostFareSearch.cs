@@ -26,6 +26,7 @@ namespace Fenvato.TravelData.Search
         public string PrivateFarePcc { get; set; }
         public ClassOfService PreferredClassOfService { get; set; }
         public Dictionary<int, ClassOfService> PreferredClassOfServicePerSector { get; set; } = new Dictionary<int, ClassOfService>();
+        public Collection<AirSegment> AirSegments { get; set; } = new Collection<AirSegment>();
 
         public override object Clone()
         {

@@ -4,13 +4,12 @@ using System.Collections.ObjectModel;
 
 namespace Fenvato.TravelData
 {
-    public class Segment
+    public class AirSegment : Segment, ICloneable
     {
-        public int SegmentNumber { get; set; }
-    }
+        public string SegmentStatusCode { get; set; }
 
-    public class AirSegment : Segment
-    {
+        public object Clone() => MemberwiseClone();
+
         public IataLocation Origin { get; set; }
         public IataLocation Destination { get; set; }
         public DateTime EndDateTime { get; set; }

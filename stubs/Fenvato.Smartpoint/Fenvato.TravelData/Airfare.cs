@@ -70,9 +70,11 @@ namespace Fenvato.TravelData
         public string Currency { get; set; }
     }
 
-    /// <summary>A carrier or rail vendor of a search.</summary>
-    public class AirVendor : Carrier
+    /// <summary>A vendor of a search: a carrier or a rail vendor.</summary>
+    public class AirVendor
     {
+        public string Code { get; set; }
+        public string Name { get; set; }
         public string ShortName { get; set; }
     }
 }

@@ -20,5 +20,7 @@ namespace Fenvato.TravelData
         public string FactoryName { get; set; }
 
         public Collection<string> InformationMessages { get; set; } = new Collection<string>();
+        /// <summary>What the pricing could not do (no fare, no tax information…).</summary>
+        public Collection<string> ErrorMessages { get; } = new Collection<string>();
     }
 }

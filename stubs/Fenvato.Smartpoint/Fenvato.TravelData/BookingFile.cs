@@ -6,8 +6,27 @@ using System.Linq;
 
 namespace Fenvato.TravelData
 {
+    public enum ClientFileType
+    {
+        BarEntry,
+        PAR
+    }
+
     public class BookingFile
     {
+        public string RecordLocator { get; set; }
+
+        /// <summary>The booking's entries by line number, as the host displays them.</summary>
+        public Dictionary<int, string> Entries { get; } = new Dictionary<int, string>();
+
+        public List<ClientFileAssociation> ClientFileAssociations { get; } = new List<ClientFileAssociation>();
+
+        public ReadOnlyCollection<AirFiledFareQuote> FiledFares { get; set; } = new ReadOnlyCollection<AirFiledFareQuote>(new List<AirFiledFareQuote>());
+
+        public FormOfPayment FormOfPayment { get; set; }
+
+        public bool IsPnrEmpty() => string.IsNullOrEmpty(RecordLocator) && Entries.Count == 0 && Segments.Count == 0 && Passengers.Count == 0;
+
         public List<Segment> Segments { get; set; } = new List<Segment>();
 
         public List<AirSegment> AirSegments => Segments.OfType<AirSegment>().ToList();
@@ -27,8 +46,6 @@ namespace Fenvato.TravelData
         public List<VendorLocator> VendorLocators { get; set; } = new List<VendorLocator>();
 
         public ReadOnlyCollection<BookingFileManualSsr> ManualSsrs { get; set; } = new List<BookingFileManualSsr>().AsReadOnly();
-
-        public List<AirFiledFareQuote> FiledFares { get; set; } = new List<AirFiledFareQuote>();
 
         public List<Remark> Remarks { get; set; } = new List<Remark>();
 
@@ -63,6 +80,8 @@ namespace Fenvato.TravelData
         public bool OnlyPriceThisPassengerTypeCode { get; set; }
 
         public object Clone() => MemberwiseClone();
+
+        public override string ToString() => $"{LastName}/{FirstName}";
     }
 
     public enum PassengerType

@@ -6,5 +6,9 @@ namespace Fenvato.TravelData
         public string BusinessTitle { get; set; }
 
         public string PersonalTitle { get; set; }
+
+        public ClientFileType FileType { get; set; }
+
+        public string AgencyTitle { get; set; }
     }
 }

@@ -1,0 +1,37 @@
+// Stand-in for the host's windows: the terminal window contract with its toolbars, and a window the host created.
+using System;
+using System.Collections.Generic;
+using Fenvato.Smartpoint.Helpers.UI;
+
+namespace Fenvato.Smartpoint.Common
+{
+    public interface ISmartTerminalWindow : ISmartpointWindow
+    {
+        List<object> LeftToolbar { get; }
+        List<object> PnrCustomToolbar { get; }
+        List<object> CustomToolbar { get; }
+        string SmartWindowID { get; }
+        SmartpointUserControl SmartpointUserControl { get; }
+    }
+
+    /// <summary>A window the host created: it records whether it is shown, active and closed.</summary>
+    public class SmartpointWindow : ISmartTerminalWindow
+    {
+        public string Name { get; set; }
+        public string Title { get; set; }
+        public object Content { get; set; }
+        public bool IsActive { get; set; }
+        public bool IsShown { get; set; }
+        public bool IsClosed { get; private set; }
+        public List<object> LeftToolbar { get; } = new List<object>();
+        public List<object> PnrCustomToolbar { get; } = new List<object>();
+        public List<object> CustomToolbar { get; } = new List<object>();
+        public string SmartWindowID => Name;
+        public SmartpointUserControl SmartpointUserControl { get; set; } = new SmartpointUserControl();
+        public event EventHandler ContentRendered;
+        public bool Activate() => IsActive = true;
+        public void Close() => IsClosed = true;
+        public void RaiseContentRendered() => ContentRendered?.Invoke(this, EventArgs.Empty);
+    }
+
+}
