@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Fenvato.Smartpoint.CommonLibrary.Shopping;
@@ -85,8 +86,8 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part010
         {
             Carrier = new Carrier { Code = "2C" },
             FlightNumber = 9000 + hour,
-            Origin = new IataLocation { Code = "QQS" },
-            Destination = new IataLocation { Code = "XPG" },
+            Origin = new IataLocation { Code = "QQS", Name = "St Pancras", CityName = "London" },
+            Destination = new IataLocation { Code = "XPG", Name = "Gare du Nord", CityName = "Paris" },
             StartDateTime = new DateTime(2027, 1, 12, hour, 0, 0),
             Duration = TimeSpan.FromMinutes(minutes),
             ClassOfService = cabin
@@ -97,7 +98,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part010
             TotalFareAmount = amount,
             TotalFareCurrency = "EUR",
             OriginDestinations = Array.AsReadOnly(new[] { new AirOriginDestination { Solutions = Array.AsReadOnly(new[] { new AirSolution { Segments = Array.AsReadOnly(new[] { Segment(cabin, 9, 140) }) } }) } }),
-            Fares = { new Airfare { TotalAmount = amount, NumberOfPassengers = 1, ExtraDataContainer = new ExtraDataContainer { Flexibility = flexibility } } }
+            Fares = { new Airfare { TotalAmount = amount, NumberOfPassengers = 1, ExtraDataContainer = new ExtraDataContainer { Flexibility = flexibility, IsRail = true } } }
         };
 
         private static FlightShopOption Option(AirfareQuote quote, params AirSegment[] segments)
@@ -122,7 +123,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part010
             AirfareQuote economy = Quote(100, "1", ClassOfService.Economy);
             AirfareQuote business = Quote(300, "3", ClassOfService.Business);
             AirfareQuote cheaperBusiness = Quote(250, "3", ClassOfService.Business);
-            ((ExtraDataContainer)economy.Fares[0].ExtraDataContainer).AirFareQuotes = new System.Collections.Generic.List<AirfareQuote> { business, cheaperBusiness };
+            ((ExtraDataContainer)economy.Fares[0].ExtraDataContainer).AirFareQuotes = new List<AirfareQuote> { business, cheaperBusiness };
             ContentRetrieve module = SearchedModule(new LowCostFareResponse { FareQuotes = { economy } });
 
             var line = (APIRailShoppingOptionViewModel)module.GetSpanLine(Option(economy, Segment(ClassOfService.Economy, 9, 140)), false, false, false, 0, 1, false, true);
@@ -145,7 +146,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part010
             FlightShopOption C = Option(Quote(95, "1", ClassOfService.Economy), Segment(ClassOfService.Economy, 7, 90));
             ((ExtraDataContainer)C.FareQuote.Fares[0].ExtraDataContainer).Markup = new Markup { TotalMarkup = 6 };
             C.FareQuote.Fares[0].NumberOfPassengers = 1;
-            var names = new System.Collections.Generic.Dictionary<FlightShopOption, string> { { A, "A" }, { B, "B" }, { C, "C" } };
+            var names = new Dictionary<FlightShopOption, string> { { A, "A" }, { B, "B" }, { C, "C" } };
 
             var sorted = new ContentRetrieve().SortingFunction(new Collection<FlightShopOption> { A, B, C }, criterion);
 
@@ -190,17 +191,68 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part010
             Assert.EndsWith("\n  - No activation token found for Rail", (string)notice["Message"]);
         }
 
+        [Fact]
+        public void SegmentInformationShowsWhatTheAgentToggledOn()
+        {
+            AirfareQuote quote = Quote(100, "1", ClassOfService.Economy);
+            ContentRetrieve module = SearchedModule(new LowCostFareResponse { FareQuotes = { quote } });
+            var line = (APIRailShoppingOptionViewModel)module.GetSpanLine(Option(quote, Segment(ClassOfService.Economy, 9, 140)), false, false, false, 0, 1, false, true);
+            var segment = line.ShoppingOption.SegmentViewModels.Single();
+
+            segment.ShowOriginCommand.Execute(null);
+            segment.ShowFlightCommand.Execute(null);
+            segment.ShowOriginCommand.Execute(null);
+
+            Assert.Equal("Fly Time: 02:20" + Environment.NewLine, segment.PropertiesInformation);
+        }
+
+        [Fact]
+        public void TripQuoteSendsTheSelectedFareOfTheRailOption()
+        {
+            var tripQuotes = new TripQuotesPlugin();
+            CoreHelper.Instance.Plugins.Add(tripQuotes);
+            AirfareQuote economy = Quote(100, "1", ClassOfService.Economy);
+            AirfareQuote flexible = Quote(140, "3", ClassOfService.Economy);
+            ((ExtraDataContainer)economy.Fares[0].ExtraDataContainer).AirFareQuotes = new List<AirfareQuote> { flexible };
+            ContentRetrieve module = SearchedModule(new LowCostFareResponse { FareQuotes = { economy } });
+            FlightShopOption option = Option(economy, Segment(ClassOfService.Economy, 9, 140));
+            var line = (APIRailShoppingOptionViewModel)module.GetSpanLine(option, false, false, false, 0, 1, false, true);
+            line.ShoppingOption.MenuSelectFareCommand.Execute(flexible);
+
+            line.AddToWishlistCommand.Execute(null);
+
+            var sent = Assert.Single(tripQuotes.Calls);
+            Assert.Same(flexible, ((FlightShopOption)sent["ShopOption"]).FareQuote);
+            Assert.Equal(true, sent["IsRail"]);
+            Assert.Same(economy, option.FareQuote);
+        }
+
         /// <summary>Records the notices sent to the notifier plug-in's NOTIFYEVENT command.</summary>
         private class NotifierPlugin : Fenvato.Smartpoint.Common.HostPlugin
         {
-            public System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>> Notices { get; } = new System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>>();
+            public List<Dictionary<string, object>> Notices { get; } = new List<Dictionary<string, object>>();
 
             [Fenvato.Smartpoint.Common.PluginInvokedMethod(Command = "NOTIFYEVENT")]
-            public System.Collections.Generic.Dictionary<string, object> NotifyEvent(Fenvato.Smartpoint.Common.IPlugin sender, System.Collections.Generic.Dictionary<string, object> parameters)
+            public Dictionary<string, object> NotifyEvent(Fenvato.Smartpoint.Common.IPlugin sender, Dictionary<string, object> parameters)
             {
                 Notices.Add(parameters);
                 return null;
             }
+        }
+
+        /// <summary>Records the calls of the trip-quote plug-in's command.</summary>
+        private class TripQuotesPlugin : Fenvato.Smartpoint.Common.HostPlugin
+        {
+            public List<Dictionary<string, object>> Calls { get; } = new List<Dictionary<string, object>>();
+
+            [Fenvato.Smartpoint.Common.PluginInvokedMethod(Command = "AddFlightShopOptionToWhislistCommand")]
+            public Dictionary<string, object> AddToWishlist(Fenvato.Smartpoint.Common.IPlugin sender, Dictionary<string, object> parameters)
+            {
+                Calls.Add(new Dictionary<string, object>(parameters) { ["ShopOption"] = Snapshot((FlightShopOption)parameters["ShopOption"]) });
+                return null;
+            }
+
+            private static FlightShopOption Snapshot(FlightShopOption option) => new FlightShopOption { FareQuote = option.FareQuote };
         }
     }
 }
