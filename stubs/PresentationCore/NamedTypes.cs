@@ -1,5 +1,6 @@
-// Stand-in for WPF types that non-visual code names without drawing: the visibility values that view models
-// hold and compare, and the image type of their logo fields (always null here). Nothing draws or lays out.
+// Stand-in for WPF core types that non-visual code names without drawing: the visibility values that view models
+// hold and compare, the image type of their logo fields (always null here), and the key event handler that part
+// 014 hooks to terminal windows (the plain host has none). Nothing draws, lays out or raises key events.
 namespace System.Windows
 {
     public enum Visibility
@@ -13,6 +14,15 @@ namespace System.Windows
 namespace System.Windows.Media
 {
     public abstract class ImageSource
+    {
+    }
+}
+
+namespace System.Windows.Input
+{
+    public delegate void KeyEventHandler(object sender, KeyEventArgs e);
+
+    public class KeyEventArgs : EventArgs
     {
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for WPF types that non-visual code names without using them: the message box options in the
-// signature of a helper that a search calls only on error, the text run in the cached delegates of
+// signature of a helper that a search calls only on error (and of part 014's restart prompt, with its answer), the text run in the cached delegates of
 // lambdas that share a class with non-visual ones, and (part 008) the element types of locals, signatures,
 // cached delegates and window options of its form dispatcher and view models. They hold no members (a
 // paragraph only its data context): code that uses them as WPF still fails.

@@ -1,4 +1,5 @@
-// Stand-in for the host's contract of any Smartpoint window.
+// Stand-in for the host's window contracts: any Smartpoint window, and a browser window. Members of WPF types
+// (visibility, window style, owner) are typed dynamic, so that a plain window implements them without WPF.
 using System;
 
 namespace Fenvato.Smartpoint.Common
@@ -6,10 +7,21 @@ namespace Fenvato.Smartpoint.Common
     public interface ISmartpointWindow
     {
         string Name { get; }
-        object Content { get; }
+        string Title { get; set; }
+        object Content { get; set; }
         bool IsActive { get; }
+        dynamic Visibility { get; }
+        dynamic WindowStyle { get; set; }
+        dynamic Owner { get; set; }
         event EventHandler ContentRendered;
+        event EventHandler Loaded;
         bool Activate();
+        bool Focus();
+        void Show();
         void Close();
+    }
+
+    public interface ISmartBrowserWindow
+    {
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for the host's dialog window and its contract.
+using System;
 using System.Windows;
 
 namespace Fenvato.Smartpoint.Common
@@ -24,6 +25,18 @@ namespace Fenvato.Smartpoint.Common
 
     public class SmartDialogWindow : Window, ISmartDialogWindow
     {
+        dynamic ISmartpointWindow.Visibility => Visibility;
+
+        dynamic ISmartpointWindow.WindowStyle { get => WindowStyle; set => WindowStyle = value; }
+
+        dynamic ISmartpointWindow.Owner { get => Owner; set => Owner = value; }
+
+        event EventHandler ISmartpointWindow.Loaded
+        {
+            add => Loaded += value.Invoke;
+            remove => Loaded -= value.Invoke;
+        }
+
         public void HideFooter()
         {
         }

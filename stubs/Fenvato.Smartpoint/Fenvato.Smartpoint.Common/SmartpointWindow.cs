@@ -1,6 +1,7 @@
 // Stand-in for the host's windows: the terminal window contract with its toolbars, and a window the host created.
 using System;
 using System.Collections.Generic;
+using System.Windows.Threading;
 using Fenvato.Smartpoint.Helpers.UI;
 
 namespace Fenvato.Smartpoint.Common
@@ -12,6 +13,7 @@ namespace Fenvato.Smartpoint.Common
         List<object> CustomToolbar { get; }
         string SmartWindowID { get; }
         SmartpointUserControl SmartpointUserControl { get; }
+        Dispatcher Dispatcher { get; }
     }
 
     /// <summary>A window the host created: it records whether it is shown, active and closed.</summary>
@@ -28,8 +30,15 @@ namespace Fenvato.Smartpoint.Common
         public List<object> CustomToolbar { get; } = new List<object>();
         public string SmartWindowID => Name;
         public SmartpointUserControl SmartpointUserControl { get; set; } = new SmartpointUserControl();
+        public Dispatcher Dispatcher => Dispatcher.CurrentDispatcher;
+        public dynamic Visibility { get; set; }
+        public dynamic WindowStyle { get; set; }
+        public dynamic Owner { get; set; }
         public event EventHandler ContentRendered;
+        public event EventHandler Loaded;
         public bool Activate() => IsActive = true;
+        public bool Focus() => IsActive = true;
+        public void Show() => IsShown = true;
         public void Close() => IsClosed = true;
         public void RaiseContentRendered() => ContentRendered?.Invoke(this, EventArgs.Empty);
     }

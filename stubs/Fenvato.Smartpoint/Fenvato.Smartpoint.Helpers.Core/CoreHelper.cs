@@ -29,6 +29,11 @@ namespace Fenvato.Smartpoint.Helpers.Core
 
         public event EventHandler<CoreHelperEventArgs> OnSmartpointReady;
 
+        public event EventHandler<CoreHelperEventArgs> OnUserSignedOn;
+
+        /// <summary>Set when a plug-in asked the host to restart.</summary>
+        public bool RestartRequested { get; private set; }
+
         /// <summary>A reply was shown in a terminal window (the sender).</summary>
         public event EventHandler<CoreHelperEventArgs> OnReceiveResponseInTE;
         public event EventHandler<CoreHelperEventArgs> OnUserEmulated;
@@ -80,6 +85,8 @@ namespace Fenvato.Smartpoint.Helpers.Core
         public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
 
         public void RaiseSmartpointReady() => StandInHost.Raise(OnSmartpointReady, this, new CoreHelperEventArgs());
+
+        public void RestartSmartpoint() => RestartRequested = true;
 
         public void RaiseReceiveResponseInTE(TEControl terminal) => StandInHost.Raise(OnReceiveResponseInTE, terminal, new CoreHelperEventArgs());
 

@@ -1,4 +1,8 @@
-// Stand-in for the host's booking-file (PNR) helper: its viewer, and the booking file the example or a test set.
+// Stand-in for the host's booking-file (PNR) viewer helper: the booking file the example or a test set
+// (null when none is open), its contextual toolbar, the booking-displayed event and the viewer control.
+using System;
+using System.Collections.ObjectModel;
+using Fenvato.Smartpoint.Controls.Pnr;
 using Fenvato.Smartpoint.Common;
 using Fenvato.TravelData;
 
@@ -7,6 +11,13 @@ namespace Fenvato.Smartpoint.Helpers.PNR
     public class PnrHelper
     {
         public static PnrHelper Instance { get; internal set; } = new PnrHelper();
+
+        public event EventHandler<BookingFileDisplayedEventArgs> OnBookingFileDisplayed;
+
+        public string LastRecordLocator { get; set; }
+
+        /// <summary>The buttons of the booking viewer's toolbar; typed dynamic so that no WPF type is named here.</summary>
+        public ObservableCollection<dynamic> ContextualToolbar { get; } = new ObservableCollection<dynamic>();
 
         public PnrViewerControl CurrentPnrViewerControl { get; set; } = new PnrViewerControl();
 

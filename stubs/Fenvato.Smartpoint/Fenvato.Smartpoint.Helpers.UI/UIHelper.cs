@@ -8,6 +8,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Input;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.StandIn;
@@ -17,6 +18,12 @@ namespace Fenvato.Smartpoint.Helpers.UI
 {
     public class TerminalConnectionChangedArgs : EventArgs
     {
+    }
+
+    /// <summary>Which side panel opened.</summary>
+    public class UIHelperArgs : EventArgs
+    {
+        public Panels Panel { get; set; }
     }
 
     public class UIHelper
@@ -31,6 +38,10 @@ namespace Fenvato.Smartpoint.Helpers.UI
         public event EventHandler<TerminalConnectionChangedArgs> OnTerminalConnectionChanged;
 
         public SmartpointUserControl CurrentSmartpointUserControl { get; set; } = new SmartpointUserControl();
+
+        public event EventHandler<UIHelperArgs> OnGridViewOpen;
+
+        public event EventHandler<UIHelperArgs> OnGridViewClosed;
 
         /// <summary>Raised by the host when it opens a new Smartpoint window (the window is the sender).</summary>
         public event EventHandler OnCreateSmartpointWindow;
@@ -102,9 +113,8 @@ namespace Fenvato.Smartpoint.Helpers.UI
         public void SetTerminalContent(TEControl control, Paragraph content, bool append) =>
             HostTerminal.Output.Add(new TextRange(content.ContentStart, content.ContentEnd).Text);
 
-        public void SetTerminalContent(TEControl control, FlowDocument content, bool append) =>
-            HostTerminal.Output.Add(new TextRange(content.ContentStart, content.ContentEnd).Text);
-
+        public void SetTerminalContent(TEControl control, FlowDocument document, bool clear) =>
+            HostTerminal.Output.Add(new TextRange(document.ContentStart, document.ContentEnd).Text);
         public void SetTerminalContent(TEControl control, FlowDocument content) => SetTerminalContent(control, content, false);
 
         /// <summary>A terminal screen of the given lines, closed by a link back with the given text.</summary>
@@ -145,6 +155,12 @@ namespace Fenvato.Smartpoint.Helpers.UI
         /// <summary>The window id is kept in Tag: ids such as "LowCost Window" are no valid WPF element name.</summary>
         public ISmartDialogWindow CreateNewSmartDialogWindow(string name) => new SmartDialogWindow { Tag = name };
 
+        public ISmartBrowserWindow CreateNewSmartBrowserWindow(string name) => null;
+
+        public MenuItem GetSearchMenu(SmartpointUserControl smartpointUserControl) => null;
+
+        public MenuItem GetSearchGridViewMenu(SmartpointUserControl smartpointUserControl) => null;
+
         public void SetBusyState()
         {
         }
@@ -163,10 +179,33 @@ namespace Fenvato.Smartpoint.Helpers.UI
         }
     }
 
-    /// <summary>The host's screen area that holds the terminals.</summary>
+    /// <summary>The host's screen area that holds the terminals, with the WPF key events of the control (held as objects,
+    /// so that the control loads without WPF).</summary>
     public class SmartpointUserControl
     {
+        private object previewKeyDown, previewKeyUp, keyDown;
+
         public bool IsInGridView { get; set; }
+
+        public TEControl CurrentTEControl { get; set; }
+
+        public event KeyEventHandler PreviewKeyDown
+        {
+            add => previewKeyDown = Delegate.Combine((Delegate)previewKeyDown, value);
+            remove => previewKeyDown = Delegate.Remove((Delegate)previewKeyDown, value);
+        }
+
+        public event KeyEventHandler PreviewKeyUp
+        {
+            add => previewKeyUp = Delegate.Combine((Delegate)previewKeyUp, value);
+            remove => previewKeyUp = Delegate.Remove((Delegate)previewKeyUp, value);
+        }
+
+        public event KeyEventHandler KeyDown
+        {
+            add => keyDown = Delegate.Combine((Delegate)keyDown, value);
+            remove => keyDown = Delegate.Remove((Delegate)keyDown, value);
+        }
 
         public SidePanel LeftPanel { get; } = new SidePanel();
     }

@@ -10,12 +10,12 @@ namespace Fenvato.Smartpoint.Helpers
             Console.Error.WriteLine($"ERROR {message}: {exception?.Message}");
         }
 
+        public static void LogWarning(string message) => Console.Error.WriteLine($"WARNING {message}");
+
         public static void LogInformation(string message)
         {
             Console.Error.WriteLine($"INFO {message}");
         }
-
-        public static void LogWarning(string message) => Console.Error.WriteLine($"WARNING {message}");
 
         public static void LogVerbose(string message) => System.Diagnostics.Trace.WriteLine(message);
     }

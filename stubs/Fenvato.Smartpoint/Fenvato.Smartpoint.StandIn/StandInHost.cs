@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Container;
 using Fenvato.Smartpoint.Enterprise.Helpers;
 using Fenvato.Smartpoint.Helpers.AgentAlerts;
 using Fenvato.Smartpoint.Helpers.Core;
@@ -65,6 +66,8 @@ namespace Fenvato.Smartpoint.StandIn
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
+            SmartpointContainer.Reset();
+            HostSession.Reset();
             PolicyGateway.PolicyGateway.Instance = new PolicyGateway.PolicyGateway();
             Enterprise.Highlighting.Properties.Settings.Default = new Enterprise.Highlighting.Properties.Settings();
             Enterprise.Helpers.BookingFileHelper.Instance = new Enterprise.Helpers.BookingFileHelper();

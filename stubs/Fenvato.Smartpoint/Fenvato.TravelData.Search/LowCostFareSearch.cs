@@ -1,4 +1,5 @@
-// Stand-in for the host's fare shopping request: the routing, the passengers and the fare sources to search.
+// Stand-in for the host's fare search request: the routing of a fare shop search, the segments and passengers
+// to price, the fare sources and where to price them.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -12,16 +12,23 @@ namespace Fenvato.TravelData
 
         public IataLocation Origin { get; set; }
         public IataLocation Destination { get; set; }
+        public DateTime StartDateTime { get; set; }
         public DateTime EndDateTime { get; set; }
         public ClassOfService ClassOfService { get; set; }
         public Carrier Carrier { get; set; }
+
+        public bool FlightHaveBeenFlown { get; set; }
+
+        /// <summary>The airline-direct (NDC) content indicator of the segment.</summary>
+        public string AirNDCInd { get; set; }
+
+        public SegmentStatusCode GetAirNDCInd() => new SegmentStatusCode(AirNDCInd);
         public FlightStatus FlightStatus { get; set; }
         public bool IsSponsoredFlight { get; set; }
         public ReadOnlyCollection<AirBookingClass> BookingClassAvailability { get; set; }
         public Carrier OperatedBy { get; set; }
         public int FlightNumber { get; set; }
         public string BookingClass { get; set; }
-        public DateTime StartDateTime { get; set; }
         public string OriginTerminal { get; set; }
         public string DestinationTerminal { get; set; }
         public TimeSpan Duration { get; set; }

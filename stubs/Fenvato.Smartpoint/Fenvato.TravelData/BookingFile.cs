@@ -16,6 +16,21 @@ namespace Fenvato.TravelData
     {
         public string RecordLocator { get; set; }
 
+        public bool BookingFileContainsNoData { get; set; }
+
+        public bool HasBeenEndTransacted { get; set; }
+
+        /// <summary>The lines of the booking's header (banners shown above the itinerary).</summary>
+        public List<string> HeaderLines { get; set; }
+
+        public bool IsVendorLocatorDataExists => VendorLocators != null && VendorLocators.Any();
+
+        public bool IsDividedBookingsExist { get; set; }
+
+        public List<Remark> Remarks { get; set; } = new List<Remark>();
+
+        public List<Remark> InvoiceRemarks { get; set; } = new List<Remark>();
+
         /// <summary>The booking's entries by line number, as the host displays them.</summary>
         public Dictionary<int, string> Entries { get; } = new Dictionary<int, string>();
 
@@ -47,15 +62,6 @@ namespace Fenvato.TravelData
 
         public ReadOnlyCollection<BookingFileManualSsr> ManualSsrs { get; set; } = new List<BookingFileManualSsr>().AsReadOnly();
 
-        public List<Remark> Remarks { get; set; } = new List<Remark>();
-
-        public List<Remark> InvoiceRemarks { get; set; } = new List<Remark>();
-    }
-
-    public class Remark
-    {
-        public int Number { get; set; }
-        public string Text { get; set; }
     }
 
     public class Person
@@ -133,7 +139,16 @@ namespace Fenvato.TravelData
 
     public class VendorLocator
     {
+        public Vendor Vendor { get; set; }
+
         public string RecordLocator { get; set; }
+    }
+
+    public class Remark
+    {
+        public int Number { get; set; }
+
+        public string Text { get; set; }
     }
 
     public class BookingFileManualSsr
