@@ -14,7 +14,6 @@ using Autofac;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.SmartpointPro.Business.Interfaces;
-using Fenvato.SmartpointPro.Business.Services;
 using Fenvato.SmartpointPro.Container;
 
 namespace PluginHost
@@ -58,15 +57,9 @@ namespace PluginHost
 
             foreach (var plugin in StandInHost.LoadPlugins(assemblies, (type, error) =>
                 Console.WriteLine($"plug-in {type.FullName} did not start: {error.GetType().Name}: {error.Message}" +
-                    (error is FileNotFoundException || error is TypeLoadException || error is MissingMemberException ? " (it needs WPF, which does not run here)" : ""))))
+                    (StandInHost.NeedsWpf(error) ? " (it needs WPF, which does not run here)" : ""))))
             {
                 Console.WriteLine($"plug-in {plugin.GetType().FullName} loaded and executed");
-            }
-            if (!assemblies.Any(a => a.GetName().Name == "Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation"))
-            {
-                // Part 008's plug-in registers the host's PnrAssist core service; without it, register it as 008 does.
-                PnrAssistContainer.Builder.RegisterType<PnrAssistCoreService>().As<IPnrAssistCoreService>().SingleInstance().PropertiesAutowired(PropertyWiringOptions.AllowCircularDependencies);
-                Console.WriteLine("host: part 008 not loaded; its PnrAssistCoreService registration is made as 008 makes it");
             }
             StandInHost.Start();
             StandInHost.Connect();

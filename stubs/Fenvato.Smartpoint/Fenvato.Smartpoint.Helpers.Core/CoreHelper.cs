@@ -93,6 +93,7 @@ namespace Fenvato.Smartpoint.Helpers.Core
         public Dictionary<string, object> InvokePluginCommand(string command, Dictionary<string, object> parameters = null, IPlugin sender = null)
         {
             InvokedCommands.Add(command);
+            StandInHost.Raise(OnInvokePluginCommand, this, new InvokePluginCommandEventArgs { Parameters = parameters });
             foreach (HostPlugin plugin in Plugins.ToList())
             {
                 foreach (MethodInfo method in plugin.GetType().GetMethods())

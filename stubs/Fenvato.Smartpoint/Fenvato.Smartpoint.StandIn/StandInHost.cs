@@ -45,10 +45,15 @@ namespace Fenvato.Smartpoint.StandIn
                 catch (Exception error)
                 {
                     Failures.Add($"{handler.Method.DeclaringType?.FullName}.{handler.Method.Name}: {error.GetType().Name}: {error.Message}" +
-                        (error is System.IO.FileNotFoundException || error is TypeLoadException || error is MissingMemberException ? " (it needs WPF, which does not run here)" : ""));
+                        (NeedsWpf(error) ? " (it needs WPF, which does not run here)" : ""));
                 }
             }
         }
+
+        /// <summary>Whether an error is WPF missing here (its assemblies, or a type or member that only WPF has).</summary>
+        public static bool NeedsWpf(Exception error) =>
+            (error is System.IO.FileNotFoundException || error is TypeLoadException || error is MissingMemberException)
+            && (error.Message.Contains("Presentation") || error.Message.Contains("System.Windows"));
 
         /// <summary>A new host session: fresh services, events, container and terminal.</summary>
         public static void Reset()
@@ -76,6 +81,13 @@ namespace Fenvato.Smartpoint.StandIn
             TravelData.Factory.ContentBrokerFactory.ShopResponse = null;
             TravelData.Factory.ContentBrokerFactory.PriceResponse = null;
             TravelData.Factory.ContentBrokerFactory.Requests.Clear();
+            SharedServicesHelper.Cache.ServiceCacheHelper.CachedBookingFile.ManualSsrs = new List<TravelData.BookingFileManualSsr>().AsReadOnly();
+            SharedServicesHelper.ValidationHelper.ACHValidationHelper.DirectConnectCarriers.Clear();
+            SmartPoint.SharedServices.RequiredFieldManager.ConfiguredFields.Clear();
+            TravelData.IataLocation.Locations.Clear();
+            DocumentationLibrary.PnrAssistDocumentationProvider.Options.Clear();
+            Service.Data.WCF.Translators.AdvertisingServiceTranslator.Ads.Clear();
+            Service.Data.WCF.Translators.AdvertisingServiceTranslator.Requests.Clear();
         }
 
         /// <summary>

@@ -43,9 +43,9 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part001
         [Fact]
         public void TripQuoteSendAddsTheQuotedOptionToTheWishlist()
         {
-            // Part 008's plug-in makes this registration in the real host.
-            PnrAssistContainer.Builder.RegisterType<PnrAssistCoreService>().As<IPnrAssistCoreService>().SingleInstance();
-            var plugin = (FareQuotePlugin)StandInHost.LoadPlugins(new[] { typeof(FareQuotePlugin).Assembly }).Single();
+            // Part 008's plug-in registers the host's PnrAssist core service, as in the real host.
+            var plugin = (FareQuotePlugin)StandInHost.LoadPlugins(new[] { typeof(FareQuotePlugin).Assembly, typeof(PnrAssist.PnrCreation.Plugin).Assembly })
+                .OfType<FareQuotePlugin>().Single();
             var wishlist = new WishlistPlugin();
             CoreHelper.Instance.Plugins.Add(wishlist);
             StandInHost.Start();

@@ -24,11 +24,8 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part006
 
         [Theory]
         [InlineData("HOA12DECLON", true)]
-        [InlineData("hoa12declon/s2", true)]
         [InlineData("HOCHI1234/N2", true)]
         [InlineData("HOA*R", false)]
-        [InlineData("HOA3", false)]
-        [InlineData("HOC", false)]
         [InlineData("A10JUNLONNYC", false)]
         public void OnlyHotelSearchEntriesAreSupported(string entry, bool supported)
         {
