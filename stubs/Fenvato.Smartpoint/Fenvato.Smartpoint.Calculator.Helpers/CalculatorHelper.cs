@@ -1,5 +1,7 @@
-// Stand-in for the host's fare calculator helper: the id of this session's calculator.
+// Stand-in for the host's fare calculator helper: the id of this session's calculator and the lines it shows.
 using System;
+using System.Collections.Generic;
+using Fenvato.Smartpoint.Calculator.Models;
 
 namespace Fenvato.Smartpoint.Calculator.Helpers
 {
@@ -10,5 +12,13 @@ namespace Fenvato.Smartpoint.Calculator.Helpers
         public static CalculatorHelper Instance { get; } = new CalculatorHelper();
 
         public string GetCalculatorId() => calculatorId;
+
+        public List<CalculatorLineModel> Lines { get; } = new List<CalculatorLineModel>();
+
+        public bool IsWindowShown { get; private set; }
+
+        public void AddLineToCalculator(CalculatorLineModel line) => Lines.Add(line);
+
+        public void ShowWindow() => IsWindowShown = true;
     }
 }

@@ -28,6 +28,14 @@ namespace Fenvato.Smartpoint.Common
     {
         public string CurrentPcc { get; set; }
 
+        /// <summary>The PCC whose private fares the agent may price.</summary>
+        public string PrivateFaresPcc { get; set; }
+
+        /// <summary>The host's 12-hour clock setting (none where the host has no such setting).</summary>
+        public bool? IsTwelveHoursTimeSetting { get; set; }
+
+        /// <summary>The agency's token data that the shared services ask for.</summary>
+        public object GetAgencyRelatedTokenInfoParameters() => CurrentAgencyInformation;
         public List<string> PrivateFaresPccList { get; set; } = new List<string>();
 
         public AgencyInformation CurrentAgencyInformation { get; set; } = new AgencyInformation();

@@ -76,6 +76,8 @@ namespace Fenvato.Smartpoint.Helpers.Core
 
         public object GetObjectFromGeneralStorage(string key) => generalStorage.TryGetValue(key, out object value) ? value : null;
 
+        public void RemoveGeneralStorageFor(string key) => generalStorage.Remove(key);
+
         /// <summary>Runs an entry in the terminal as if the agent had typed it.</summary>
         public void SendHostCommand(string entry, TEControl control, bool showInTerminal = true, bool waitForOutput = false) => StandInHost.Enter(entry);
 
@@ -104,6 +106,7 @@ namespace Fenvato.Smartpoint.Helpers.Core
         public Dictionary<string, object> InvokePluginCommand(string command, Dictionary<string, object> parameters = null, IPlugin sender = null)
         {
             InvokedCommands.Add(command);
+            StandInHost.Raise(OnInvokePluginCommand, this, new InvokePluginCommandEventArgs { Parameters = parameters });
             foreach (HostPlugin plugin in Plugins.ToList())
             {
                 foreach (MethodInfo method in plugin.GetType().GetMethods())

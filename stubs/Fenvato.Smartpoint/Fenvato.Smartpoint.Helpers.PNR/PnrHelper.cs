@@ -30,13 +30,15 @@ namespace Fenvato.Smartpoint.Helpers.PNR
         /// <summary>The host retrieves the booking file again from the host system; here the one set is current.</summary>
         public BookingFile RefreshCurrentBookingFile() => CurrentBookingFile;
 
+        public BookingFile RetrieveCurrentBookingFile() => CurrentBookingFile;
+
+        public BookingFile RetrieveCurrentBookingFile(Connection connection) => CurrentBookingFile;
+
         public BookingFile RetrieveCurrentBookingFileInfo() => CurrentBookingFile;
 
         public event EventHandler<BookingFileDisplayedEventArgs> OnBookingFileDisplaying;
 
         public PnrCore Core { get; } = new PnrCore();
-
-        public BookingFile RetrieveCurrentBookingFile(Connection connection) => CurrentBookingFile;
 
         public BookingFile GetCurrentBookingFile(Connection connection) => CurrentBookingFile;
 

@@ -22,8 +22,10 @@ namespace Fenvato.Smartpoint.Helpers.UI
     {
     }
 
+    /// <summary>Which side panel opened.</summary>
     public class UIHelperArgs : EventArgs
     {
+        public Panels Panel { get; set; }
     }
 
     public enum SmartTileViewItemType { SmartTerminal, SmartPnrViewer }
@@ -120,12 +122,7 @@ namespace Fenvato.Smartpoint.Helpers.UI
         {
         }
 
-        public MessageBoxResult ShowMessageBox(string message) => MessageBox.Show(message);
-
-        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult = MessageBoxResult.None) =>
-            MessageBox.Show(message, string.Empty, buttons, image, defaultResult);
-
-        public MessageBoxResult ShowMessageBox(string message, string caption, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult = MessageBoxResult.None, object owner = null) =>
+        public MessageBoxResult ShowMessageBox(string message, string caption, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult, object owner) =>
             owner is Window window ? MessageBox.Show(window, message, caption, buttons, image, defaultResult) : MessageBox.Show(message, caption, buttons, image, defaultResult);
 
         public MessageBoxResult ShowMessageBox(string caption, List<string> lines, MessageBoxImage image) =>
@@ -159,6 +156,24 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons) => MessageBox.Show(message, string.Empty, buttons);
 
+        public MessageBoxResult ShowMessageBox(string message) => MessageBox.Show(message);
+
+        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage image) => MessageBox.Show(message, string.Empty, buttons, image);
+
+        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult) =>
+            MessageBox.Show(message, string.Empty, buttons, image, defaultResult);
+
+        public MessageBoxResult ShowMessageBox(string message, string title, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult = MessageBoxResult.None) =>
+            MessageBox.Show(message, title, buttons, image, defaultResult);
+
+        /// <summary>A short message over the terminal for the given milliseconds.</summary>
+        public void ShowPopup(string message, int time) => HostTerminal.Output.Add(message);
+
+        /// <summary>Raised when a side panel of the terminal window opens.</summary>
+        public event EventHandler<UIHelperArgs> OnPanelOpened;
+
+        public void RaisePanelOpened(Panels panel) => StandInHost.Raise(OnPanelOpened, this, new UIHelperArgs { Panel = panel });
+
         public void UpdateHistoryAndClearContent(TEControl control, bool clear)
         {
         }
@@ -172,6 +187,20 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         public void SetTerminalContent(TEControl control, FlowDocument document, bool clear) =>
             HostTerminal.Output.Add(new TextRange(document.ContentStart, document.ContentEnd).Text);
+        public void SetTerminalContent(TEControl control, FlowDocument content) => SetTerminalContent(control, content, false);
+
+        /// <summary>A terminal screen of the given lines, closed by a link back with the given text.</summary>
+        public FlowDocument CreateFlowDocumentWithContent(TEControl control, System.Collections.Generic.IEnumerable<string> lines, string backLinkText)
+        {
+            var paragraph = new Paragraph();
+            foreach (string line in lines)
+            {
+                paragraph.Inlines.Add(new Run(line));
+                paragraph.Inlines.Add(new LineBreak());
+            }
+            paragraph.Inlines.Add(new SmartRunBackLink { Text = backLinkText });
+            return new FlowDocument(paragraph);
+        }
 
         public void AutoHighlight(FlowDocument document)
         {
@@ -255,5 +284,13 @@ namespace Fenvato.Smartpoint.Helpers.UI
             add => keyDown = Delegate.Combine((Delegate)keyDown, value);
             remove => keyDown = Delegate.Remove((Delegate)keyDown, value);
         }
+
+        public SidePanel LeftPanel { get; } = new SidePanel();
+    }
+
+    /// <summary>A side panel of the terminal window and what it shows.</summary>
+    public class SidePanel
+    {
+        public object Content { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host's Galileo communication factory: its pricing requests are sent to the stand-in
+// Stand-in for the host's Galileo (and Apollo) communication factory: its pricing requests are sent to the stand-in
 // terminal as their fare quote entries (FQBB best price, FQ as booked) and answer with an empty quote.
 using System.Collections.ObjectModel;
 using Fenvato.TravelData.Search;

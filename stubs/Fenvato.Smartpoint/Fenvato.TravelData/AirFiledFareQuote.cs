@@ -17,6 +17,7 @@ namespace Fenvato.TravelData
         public List<AdditionalPassengerInformation> AdditionalPassengerInformation { get; set; }
         public List<int> SegmentNumbers { get; set; } = new List<int>();
         public List<AirFiledFare> Fares { get; set; } = new List<AirFiledFare>();
+        public ReadOnlyCollection<Segment> Segments { get; set; } = new ReadOnlyCollection<Segment>(new Segment[0]);
     }
 
     public class AdditionalPassengerInformation

@@ -53,6 +53,19 @@ namespace Fenvato.TravelData
         public TimeSpan Duration { get; set; }
         public Equipment EquipmentType { get; set; }
         public int NumberOfSeats { get; set; }
+        public string FareBasis { get; set; }
+        public string FactoryProviderCode { get; set; }
+        public string Id { get; set; }
+        public string ProviderCode { get; set; }
+        public string OperatingFlightName { get; set; }
+        public AirSegment ConnectingFromSegment { get; private set; }
+        public AirSegment ConnectingToSegment { get; private set; }
+
+        public void SetSegmentNumber(int segmentNumber) => SegmentNumber = segmentNumber;
+
+        /// <summary>The segment as a sell line shows it: carrier, flight, class, date, route (e.g. "BA 117 Y 12JAN LHRJFK").</summary>
+        public override string ToString() =>
+            $"{Carrier?.Code} {FlightNumber} {BookingClass} {StartDateTime.ToString("ddMMMHHmm", System.Globalization.CultureInfo.InvariantCulture).ToUpperInvariant()} {Origin?.Code}{Destination?.Code}";
     }
 
     public class OpenAirSegment : Segment
@@ -62,6 +75,7 @@ namespace Fenvato.TravelData
 
     public class Equipment
     {
+        public string Code { get; set; }
         public string Name { get; set; }
     }
 
@@ -74,6 +88,7 @@ namespace Fenvato.TravelData
     public enum FlightStatus
     {
         UseAvailability,
-        Cancelled
+        Cancelled,
+        None
     }
 }

@@ -89,6 +89,12 @@ namespace Fenvato.TravelData
         public string Nationality { get; set; }
         public DateTime? PassportExpiryDate { get; set; }
         public string PassportIssuingCountry { get; set; }
+        public string SpecificPassengerTypeCode { get; set; }
+        public int? Age { get; set; }
+        public bool AddAccompanyingAdult { get; set; }
+        public bool OnlyPriceThisPassengerTypeCode { get; set; }
+
+        public object Clone() => MemberwiseClone();
 
         public Person()
         {
@@ -101,7 +107,6 @@ namespace Fenvato.TravelData
 
         public string FirstNameAndPrefix { get; set; }
         public int NumberOfPassengers { get; set; } = 1;
-        public string SpecificPassengerTypeCode { get; set; }
 
         public override string ToString() => $"{LastName}/{FirstName}";
     }
@@ -112,11 +117,16 @@ namespace Fenvato.TravelData
         ADT,
         CHD,
         INF,
-        Other,
-        Unknown = NA,
-        Adult = ADT,
-        Child = CHD,
-        Infant = INF
+        Undefined,
+        None,
+        Unknown,
+        Adult,
+        Child,
+        Infant,
+        AdultPassengerType,
+        ChildPassengerType,
+        InfantPassengerType,
+        Other
     }
 
     public enum GenderType

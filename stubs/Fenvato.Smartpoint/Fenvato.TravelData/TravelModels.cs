@@ -14,11 +14,9 @@ namespace Fenvato.TravelData
         First
     }
 
-    public class Carrier
+    /// <summary>An airline: the vendor of air segments.</summary>
+    public class Carrier : AirVendor
     {
-        public string Code { get; set; }
-
-        public string Name { get; set; }
     }
 
     public class CarRentalVendor : Vendor
