@@ -15,7 +15,6 @@ using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.Controls.MultiWindow;
 using Fenvato.Smartpoint.Controls.MultiWindow.SmartTileViewButtons;
-using Fenvato.Smartpoint.Controls.Pnr;
 using Fenvato.Smartpoint.Enterprise.Helpers;
 using Fenvato.Smartpoint.Enterprise.Model;
 using Fenvato.Smartpoint.Helpers.Core;

@@ -28,6 +28,7 @@ using Fenvato.SmartpointPro.Utils.Logging;
 using Fenvato.SmartpointPro.Utils.Proxies;
 using Fenvato.TravelData;
 using Fenvato.TravelData.Factory;
+using Person = Fenvato.ClientProfileViewer.Models.Person;
 
 namespace Fenvato.Smartpoint.Plugins.ClientProfileManager.ViewModels
 {

@@ -39,5 +39,18 @@ namespace Fenvato.Smartpoint.Common
         {
         }
         public DirectConnectCarrierSource DirectConnectSource { get; set; }
+
+        public HostSession CurrentSession { get; set; } = new HostSession();
+    }
+
+    /// <summary>The agent's host session and its active work area.</summary>
+    public class HostSession
+    {
+        public WorkArea ActiveArea { get; set; } = new WorkArea();
+    }
+
+    public class WorkArea
+    {
+        public string SignOnIdentifier { get; set; }
     }
 }

@@ -5,13 +5,12 @@ namespace Fenvato.Smartpoint.Common
 {
     public interface ISmartDialogWindow : ISmartpointWindow
     {
-        ResizeMode ResizeMode { get; set; }
-        string Title { get; set; }
-        object Content { get; set; }
-        SizeToContent SizeToContent { get; set; }
-        Window Owner { get; set; }
-        WindowStartupLocation WindowStartupLocation { get; set; }
-        bool? ShowDialog();
+        event RoutedEventHandler Loaded;
+        double MaxHeight { get; set; }
+        bool IsVisible { get; }
+        void Show();
+        bool Activate();
+        bool Focus();
         void HideFooter();
     }
 

@@ -1,4 +1,5 @@
 // Stand-in for the host's terminal modes and terminal window.
+using System.Collections.ObjectModel;
 using System.Windows;
 
 namespace Fenvato.Smartpoint.Common
@@ -11,8 +12,8 @@ namespace Fenvato.Smartpoint.Common
         CarOne
     }
 
-    /// <summary>The window that holds a terminal: its busy/ready state and window state.</summary>
-    public class SmartTerminalWindow
+    /// <summary>The window that holds a terminal: its busy/ready state, window state and toolbars.</summary>
+    public class SmartTerminalWindow : ISmartTerminalWindow
     {
         private int windowState;
 
@@ -24,6 +25,12 @@ namespace Fenvato.Smartpoint.Common
             get => (WindowState)windowState;
             set => windowState = (int)value;
         }
+
+        public ObservableCollection<object> Toolbar { get; } = new ObservableCollection<object>();
+
+        public ObservableCollection<object> LeftToolbar { get; } = new ObservableCollection<object>();
+
+        public ObservableCollection<object> PnrCustomToolbar { get; } = new ObservableCollection<object>();
 
         public void ShowProcessing() => IsProcessing = true;
 

@@ -75,6 +75,11 @@ namespace Fenvato.Smartpoint.Helpers.Core
 
         public static void Log(string message) => System.Diagnostics.Trace.WriteLine(message);
 
+        /// <summary>The host processes pending UI work; there is none here.</summary>
+        public void DoEvents()
+        {
+        }
+
         public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
 
         public void RaiseSmartpointReady() => StandInHost.Raise(OnSmartpointReady, this, new CoreHelperEventArgs());

@@ -1,10 +1,14 @@
 // Stand-in for the host's UI helper: the current terminal (and its split-display sibling), terminal content and the host's dialogs.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Controls;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Documents;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Controls;
+using Fenvato.Smartpoint.Controls.MultiWindow;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.TravelData;
 
@@ -68,6 +72,28 @@ namespace Fenvato.Smartpoint.Helpers.UI
         /// <summary>The window id is kept in Tag: ids such as "LowCost Window" are no valid WPF element name.</summary>
         public ISmartDialogWindow CreateNewSmartDialogWindow(string name) => new SmartDialogWindow { Tag = name };
 
+        public ISmartpointWindow CreateNewSmartpointWindow(string name) => CreateNewSmartDialogWindow(name);
+
+        /// <summary>The open dialog with that window id, if any.</summary>
+        public ISmartDialogWindow GetSmartDialogWindow(string name) =>
+            Application.Current?.Windows.OfType<SmartDialogWindow>().FirstOrDefault(w => Equals(w.Tag, name));
+
+        public Window GetActiveWindow() => Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive);
+
+        /// <summary>Whether the agent uses the multi-window (flexible) layout.</summary>
+        public bool IsMultiWindowLayout { get; set; }
+
+        /// <summary>A terminal window of the multi-window layout, by position.</summary>
+        public ISmartTerminalWindow GetWindowFromMultiWindowControl(int index) =>
+            CurrentSmartpointUserControl.MultiTerminalControl?.Windows.ElementAtOrDefault(index);
+
+        /// <summary>The menu items of the multi-window layout's history button (WPF menu items, held as object).</summary>
+        public List<object> HistoryMenuItems { get; } = new List<object>();
+
+        public void AddItemToHistoryToolbarButtonInWindow(MenuItem item) => HistoryMenuItems.Add(item);
+
+        public void RemoveItemToHistoryToolbarButtonInWindow(MenuItem item) => HistoryMenuItems.Remove(item);
+
         public void SetBusyState()
         {
         }
@@ -89,6 +115,9 @@ namespace Fenvato.Smartpoint.Helpers.UI
     /// <summary>The host's screen area that holds the terminals.</summary>
     public class SmartpointUserControl
     {
+        /// <summary>The multi-window layout's terminals (none in the single-window layout).</summary>
+        public MultiTerminalControl MultiTerminalControl { get; set; }
+
         public bool IsInGridView { get; set; }
     }
 }

@@ -9,5 +9,7 @@ namespace Fenvato.SmartpointPro.Business.Interfaces
         bool IsAuthorizedPNRAssit { get; }
 
         event EventHandler<TenantChangedEventArgs> OnTenantChanged;
+
+        event EventHandler<RecordLocatorEventArgs> OnRecordLocatorChangedEvent;
     }
 }

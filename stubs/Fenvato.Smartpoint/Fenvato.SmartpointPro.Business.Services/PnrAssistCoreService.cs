@@ -12,7 +12,13 @@ namespace Fenvato.SmartpointPro.Business.Services
 
         public event EventHandler<TenantChangedEventArgs> OnTenantChanged;
 
+        public event EventHandler<RecordLocatorEventArgs> OnRecordLocatorChangedEvent;
+
         /// <summary>The host raises this when the agent's organisation changes.</summary>
         public void RaiseTenantChanged(TenantChangedEventArgs args) => StandInHost.Raise(OnTenantChanged, this, args ?? new TenantChangedEventArgs());
+
+        /// <summary>The host raises this when another booking is displayed.</summary>
+        public void RaiseRecordLocatorChanged(string recordLocator) =>
+            StandInHost.Raise(OnRecordLocatorChangedEvent, this, new RecordLocatorEventArgs { RecordLocator = recordLocator });
     }
 }

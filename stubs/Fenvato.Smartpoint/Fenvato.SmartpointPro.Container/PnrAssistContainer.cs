@@ -35,6 +35,7 @@ namespace Fenvato.SmartpointPro.Container
             Builder = new ContainerBuilder();
             Builder.RegisterInstance(StandInHost.CoreService).As<ISmartpointCoreService>();
             Builder.RegisterInstance(StandInHost.EntriesBlockerService).As<IEntriesBlockerService>();
+            PnrAssistHost.Register(Builder);
         }
     }
 }

@@ -10,6 +10,11 @@ namespace Fenvato.TravelData.Factory
 {
     public class CommunicationFactory
     {
+        /// <summary>The agency (branch) the connection is signed on to.</summary>
+        public AgencyInformation AgencyInformation { get; set; } = new AgencyInformation();
+
+        public AgencyInformation GetAgencyInformation() => AgencyInformation;
+
         public ReadOnlyCollection<string> SendTerminalCommand(string command)
         {
             return Array.AsReadOnly(HostTerminal.Send(command).Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));

@@ -27,6 +27,24 @@ namespace Fenvato.TravelData
         public List<VendorLocator> VendorLocators { get; set; } = new List<VendorLocator>();
 
         public ReadOnlyCollection<BookingFileManualSsr> ManualSsrs { get; set; } = new List<BookingFileManualSsr>().AsReadOnly();
+
+        /// <summary>The booking's entries by line number, as the host displays them.</summary>
+        public Dictionary<int, string> Entries { get; } = new Dictionary<int, string>();
+
+        public List<ClientFileAssociation> ClientFileAssociations { get; } = new List<ClientFileAssociation>();
+
+        public List<BookingFileRemark> Remarks { get; } = new List<BookingFileRemark>();
+
+        public List<BookingFileRemark> InvoiceRemarks { get; } = new List<BookingFileRemark>();
+
+        public string RecordLocator { get; set; }
+
+        public string CurrentAgencyPcc { get; set; }
+
+        /// <summary>Retrieved from a queue.</summary>
+        public bool IsFromQueue { get; set; }
+
+        public bool IsEmpty => string.IsNullOrEmpty(RecordLocator) && Entries.Count == 0 && Segments.Count == 0 && Passengers.Count == 0;
     }
 
     public class Person

@@ -3,6 +3,10 @@ namespace Fenvato.TravelData
 {
     public class ClientFileAssociation
     {
+        public ClientFileType FileType { get; set; }
+
+        public string AgencyTitle { get; set; }
+
         public string BusinessTitle { get; set; }
 
         public string PersonalTitle { get; set; }
