@@ -1,26 +1,22 @@
-// Stand-in for the host's contract of any Smartpoint window, and of the terminal window with its toolbars.
-using System.Collections.ObjectModel;
-using System.Windows;
+// Stand-in for the host's contract of any Smartpoint window. Its WPF settings (resize mode, sizing, owner, start
+// location) pass as object so that plain windows implementing it load where WPF does not run.
+using System;
 
 namespace Fenvato.Smartpoint.Common
 {
     public interface ISmartpointWindow
     {
-        ResizeMode ResizeMode { get; set; }
+        string Name { get; }
         string Title { get; set; }
         object Content { get; set; }
-        SizeToContent SizeToContent { get; set; }
-        Window Owner { get; set; }
-        WindowStartupLocation WindowStartupLocation { get; set; }
+        bool IsActive { get; }
+        object ResizeMode { get; set; }
+        object SizeToContent { get; set; }
+        object Owner { get; set; }
+        object WindowStartupLocation { get; set; }
+        event EventHandler ContentRendered;
+        bool Activate();
         bool? ShowDialog();
         void Close();
-    }
-
-    /// <summary>The toolbars hold the host's WPF toolbar buttons (as object, so that the window loads without WPF).</summary>
-    public interface ISmartTerminalWindow
-    {
-        ObservableCollection<object> Toolbar { get; }
-        ObservableCollection<object> LeftToolbar { get; }
-        ObservableCollection<object> PnrCustomToolbar { get; }
     }
 }

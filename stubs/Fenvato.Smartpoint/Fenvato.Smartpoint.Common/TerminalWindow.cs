@@ -1,5 +1,4 @@
 // Stand-in for the host's terminal modes and terminal window.
-using System.Collections.ObjectModel;
 using System.Windows;
 
 namespace Fenvato.Smartpoint.Common
@@ -13,7 +12,7 @@ namespace Fenvato.Smartpoint.Common
     }
 
     /// <summary>The window that holds a terminal: its busy/ready state, window state and toolbars.</summary>
-    public class SmartTerminalWindow : ISmartTerminalWindow
+    public class SmartTerminalWindow : SmartpointWindow
     {
         private int windowState;
 
@@ -25,12 +24,6 @@ namespace Fenvato.Smartpoint.Common
             get => (WindowState)windowState;
             set => windowState = (int)value;
         }
-
-        public ObservableCollection<object> Toolbar { get; } = new ObservableCollection<object>();
-
-        public ObservableCollection<object> LeftToolbar { get; } = new ObservableCollection<object>();
-
-        public ObservableCollection<object> PnrCustomToolbar { get; } = new ObservableCollection<object>();
 
         public void ShowProcessing() => IsProcessing = true;
 

@@ -1,7 +1,7 @@
-// Stand-in for the host's PNR toolbar button (WPF button).
+// Stand-in for the host's PNR toolbar button.
 namespace Fenvato.Smartpoint.Controls
 {
-    public class SmartPnrCustomToolbarButton : SmartToolbarButtonBase
+    public class SmartPnrCustomToolbarButton
     {
     }
 }

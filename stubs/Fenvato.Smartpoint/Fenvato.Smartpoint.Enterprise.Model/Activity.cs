@@ -4,5 +4,10 @@ namespace Fenvato.Smartpoint.Enterprise.Model
     public class Activity
     {
         public string ActivityName { get; set; }
+        public bool RunOnceNotePad { get; set; }
+        public string RunOnceNotePadMessageApo { get; set; }
+        public string RunOnceNotePadMessageApoElement { get; set; }
+        public string RunOnceNotePadMessageGal { get; set; }
+        public string RunOnceNotePadMessageGalElement { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host's UI helper: the current terminal (and its split-display sibling), terminal content and the host's dialogs.
+// Stand-in for the host's UI helper: the current terminal (and its split-display sibling), terminal content, the host's dialogs and the terminal-window-activated event.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,6 +28,11 @@ namespace Fenvato.Smartpoint.Helpers.UI
         public event EventHandler<TerminalConnectionChangedArgs> OnTerminalConnectionChanged;
 
         public SmartpointUserControl CurrentSmartpointUserControl { get; set; } = new SmartpointUserControl();
+
+        /// <summary>Raised by the host when its terminal window is activated.</summary>
+        public event EventHandler OnTerminalWindowActivated;
+
+        public void RaiseTerminalWindowActivated() => OnTerminalWindowActivated?.Invoke(this, EventArgs.Empty);
 
         public SmartTerminalWindow CurrentSmartTerminalWindow => CurrentTEControl.SmartTerminalWindow;
 

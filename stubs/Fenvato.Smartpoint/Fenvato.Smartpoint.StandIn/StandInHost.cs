@@ -134,6 +134,7 @@ namespace Fenvato.Smartpoint.StandIn
         {
             CoreHelper.Instance.RaisePluginsLoaded();
             CoreHelper.Instance.RaiseSmartpointReady();
+            CoreService.RaiseSmartpointReady();
         }
 
         /// <summary>The current terminal has connected to its host.</summary>

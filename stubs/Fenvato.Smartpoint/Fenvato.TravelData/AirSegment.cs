@@ -4,11 +4,6 @@ using System.Collections.ObjectModel;
 
 namespace Fenvato.TravelData
 {
-    public class Segment
-    {
-        public int SegmentNumber { get; set; }
-    }
-
     public class AirSegment : Segment
     {
         public IataLocation Origin { get; set; }

@@ -8,6 +8,19 @@ namespace Fenvato.TravelData
 {
     public class BookingFile
     {
+        public string RecordLocator { get; set; }
+
+        /// <summary>The booking's entries by line number, as the host displays them.</summary>
+        public Dictionary<int, string> Entries { get; } = new Dictionary<int, string>();
+
+        public List<ClientFileAssociation> ClientFileAssociations { get; } = new List<ClientFileAssociation>();
+
+        public ReadOnlyCollection<AirFiledFareQuote> FiledFares { get; set; } = new ReadOnlyCollection<AirFiledFareQuote>(new List<AirFiledFareQuote>());
+
+        public FormOfPayment FormOfPayment { get; set; }
+
+        public bool IsPnrEmpty() => string.IsNullOrEmpty(RecordLocator) && Entries.Count == 0 && Segments.Count == 0 && Passengers.Count == 0;
+
         public List<Segment> Segments { get; set; } = new List<Segment>();
 
         public List<AirSegment> AirSegments => Segments.OfType<AirSegment>().ToList();
@@ -28,23 +41,16 @@ namespace Fenvato.TravelData
 
         public ReadOnlyCollection<BookingFileManualSsr> ManualSsrs { get; set; } = new List<BookingFileManualSsr>().AsReadOnly();
 
-        /// <summary>The booking's entries by line number, as the host displays them.</summary>
-        public Dictionary<int, string> Entries { get; } = new Dictionary<int, string>();
-
-        public List<ClientFileAssociation> ClientFileAssociations { get; } = new List<ClientFileAssociation>();
-
         public List<BookingFileRemark> Remarks { get; } = new List<BookingFileRemark>();
 
         public List<BookingFileRemark> InvoiceRemarks { get; } = new List<BookingFileRemark>();
-
-        public string RecordLocator { get; set; }
 
         public string CurrentAgencyPcc { get; set; }
 
         /// <summary>Retrieved from a queue.</summary>
         public bool IsFromQueue { get; set; }
 
-        public bool IsEmpty => string.IsNullOrEmpty(RecordLocator) && Entries.Count == 0 && Segments.Count == 0 && Passengers.Count == 0;
+        public bool IsEmpty => IsPnrEmpty();
     }
 
     public class Person
@@ -63,6 +69,8 @@ namespace Fenvato.TravelData
         public string Nationality { get; set; }
         public DateTime? PassportExpiryDate { get; set; }
         public string PassportIssuingCountry { get; set; }
+
+        public override string ToString() => $"{LastName}/{FirstName}";
     }
 
     public enum PassengerType

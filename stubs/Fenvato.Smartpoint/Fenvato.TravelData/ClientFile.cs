@@ -27,6 +27,8 @@ namespace Fenvato.TravelData
 
     public enum ClientFileType
     {
+        BarEntry,
+        PAR,
         Business,
         Personal,
         BusinessIdentity,
