@@ -37,9 +37,9 @@ namespace Fenvato.ClientProfileViewer.ViewModels
         /// <summary>The lines of the selected item, as the plug-in previewed them.</summary>
         public Dictionary<TypeLine, List<LineClientFile>> PreviewLines { get; private set; }
 
-        public string CompanyName { get; set; }
+        public string CompanyName { get; set; } = string.Empty;
 
-        public string PersonName { get; set; }
+        public string PersonName { get; set; } = string.Empty;
 
         public string HeadingText { get; set; }
 

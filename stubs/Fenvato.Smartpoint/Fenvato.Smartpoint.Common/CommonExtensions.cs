@@ -1,5 +1,6 @@
 // Stand-in for the host's common helpers: visual-tree search, null strings and waiting for a task on the UI thread.
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
@@ -40,9 +41,17 @@ namespace Fenvato.Smartpoint.Common
 
         public static string EmptyIfNull(this string text) => text ?? string.Empty;
 
-        /// <summary>Waits for the task while the dispatcher keeps processing messages.</summary>
+        /// <summary>
+        /// Waits for the task while the dispatcher keeps processing messages. Off a running WPF dispatcher (no UI, as
+        /// here, where Mono's dispatcher cannot run frames) there is nothing to pump: it just waits.
+        /// </summary>
         public static void WaitWithPumping(this Task task)
         {
+            if (!(SynchronizationContext.Current is DispatcherSynchronizationContext))
+            {
+                task.ContinueWith(t => { }).Wait();
+                return;
+            }
             var frame = new DispatcherFrame();
             task.ContinueWith(t => frame.Continue = false);
             Dispatcher.PushFrame(frame);

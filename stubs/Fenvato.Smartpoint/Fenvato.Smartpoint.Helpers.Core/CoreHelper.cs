@@ -46,6 +46,9 @@ namespace Fenvato.Smartpoint.Helpers.Core
         /// <summary>Every plug-in command invoked, in order.</summary>
         public List<string> InvokedCommands { get; } = new List<string>();
 
+        /// <summary>The parameters of each plug-in command invoked, in order.</summary>
+        public List<Dictionary<string, object>> InvokedCommandParameters { get; } = new List<Dictionary<string, object>>();
+
         /// <summary>The host's build version.</summary>
         public static string SmartpoinBuildVersion => typeof(CoreHelper).Assembly.GetName().Version.ToString();
 
@@ -89,6 +92,7 @@ namespace Fenvato.Smartpoint.Helpers.Core
         public Dictionary<string, object> InvokePluginCommand(string command, Dictionary<string, object> parameters = null, IPlugin sender = null)
         {
             InvokedCommands.Add(command);
+            InvokedCommandParameters.Add(parameters);
             foreach (HostPlugin plugin in Plugins.ToList())
             {
                 foreach (MethodInfo method in plugin.GetType().GetMethods())

@@ -74,8 +74,16 @@ namespace Fenvato.Smartpoint.StandIn
         public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
         {
             var loaded = new List<HostPlugin>();
-            foreach (Type type in assemblies.SelectMany(LoadableTypes).Where(IsPluginClass))
+            foreach (Type type in assemblies.SelectMany(LoadableTypes))
             {
+                if (!IsPluginClass(type, out Exception loadError))
+                {
+                    if (loadError != null)
+                    {
+                        failed?.Invoke(type, loadError);
+                    }
+                    continue;
+                }
                 try
                 {
                     var plugin = (HostPlugin)Activator.CreateInstance(type);
@@ -116,15 +124,21 @@ namespace Fenvato.Smartpoint.StandIn
             return types;
         }
 
-        private static bool IsPluginClass(Type type)
+        /// <summary>A plug-in class whose own fields need WPF does not load here: that is reported as its error.</summary>
+        private static bool IsPluginClass(Type type, out Exception loadError)
         {
+            loadError = null;
             try
             {
                 return typeof(HostPlugin).IsAssignableFrom(type) && !type.IsAbstract && type.GetCustomAttribute<SmartPointPluginAttribute>() != null;
             }
-            catch (Exception)
+            catch (Exception error)
             {
                 // A type that derives from a WPF type does not load here.
+                if (type.GetCustomAttributesData().Any(a => a.AttributeType == typeof(SmartPointPluginAttribute)))
+                {
+                    loadError = error;
+                }
                 return false;
             }
         }
