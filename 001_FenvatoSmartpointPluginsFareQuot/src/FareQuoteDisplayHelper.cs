@@ -19,6 +19,7 @@ namespace Fenvato.Smartpoint.Plugins.FareQuoteDisplayDocumentOptions
     using Fenvato.TravelData.Domain.Air;
     using Fenvato.TravelData.Factory;
     using Fenvato.TravelData.Search;
+    using GalileoFactory = Fenvato.TravelData.Factory.GalileoFactory;
 
     internal class FareQuoteDisplayHelper
     {

@@ -1,7 +1,6 @@
 // Stand-in for the host's terminal connection: entries go to the stand-in terminal; the agent's sign-on settings.
-using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Fenvato.Smartpoint.StandIn;
 using Fenvato.TravelData;
 using Fenvato.TravelData.Factory;
 
@@ -11,13 +10,12 @@ namespace Fenvato.Smartpoint.Common
     {
         public ConnectionType ConnectionType { get; set; } = new ConnectionType();
 
-        public SessionedCommunicationFactory CommunicationFactory { get; set; } = new SessionedCommunicationFactory();
+        public SessionedCommunicationFactory CommunicationFactory { get; set; } = new GalileoFactory();
 
         public HostUserSettings HostUserSettings { get; set; } = new HostUserSettings();
 
         /// <summary>Sends the entry to the host and returns the reply's lines.</summary>
-        public ReadOnlyCollection<string> SendEntry(string entry) =>
-            Array.AsReadOnly(HostTerminal.Send(entry).Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));
+        public ReadOnlyCollection<string> SendEntry(string entry) => CommunicationFactory.SendTerminalCommand(entry);
     }
 
     public class ConnectionType
@@ -30,6 +28,16 @@ namespace Fenvato.Smartpoint.Common
     {
         public string CurrentPcc { get; set; }
 
+        /// <summary>The PCC whose private fares the agent may price.</summary>
+        public string PrivateFaresPcc { get; set; }
+
+        /// <summary>The host's 12-hour clock setting (none where the host has no such setting).</summary>
+        public bool? IsTwelveHoursTimeSetting { get; set; }
+
+        /// <summary>The agency's token data that the shared services ask for.</summary>
+        public object GetAgencyRelatedTokenInfoParameters() => CurrentAgencyInformation;
+        public List<string> PrivateFaresPccList { get; set; } = new List<string>();
+
         public AgencyInformation CurrentAgencyInformation { get; set; } = new AgencyInformation();
 
         public IataLocation LocalCity { get; set; }
@@ -40,11 +48,11 @@ namespace Fenvato.Smartpoint.Common
         }
         public DirectConnectCarrierSource DirectConnectSource { get; set; }
 
-        public HostSession CurrentSession { get; set; } = new HostSession();
+        public UserSession CurrentSession { get; set; } = new UserSession();
     }
 
     /// <summary>The agent's host session and its active work area.</summary>
-    public class HostSession
+    public class UserSession
     {
         public WorkArea ActiveArea { get; set; } = new WorkArea();
     }

@@ -1,5 +1,5 @@
-// Stand-in for the host's contract of any Smartpoint window. Its WPF settings (resize mode, sizing, owner, start
-// location) pass as object so that plain windows implementing it load where WPF does not run.
+// Stand-in for the host's window contracts: any Smartpoint window, and a browser window. Members of WPF types
+// (visibility, window style, owner, resize mode, sizing, start location) are typed dynamic, so that a plain window implements them without WPF.
 using System;
 
 namespace Fenvato.Smartpoint.Common
@@ -10,13 +10,22 @@ namespace Fenvato.Smartpoint.Common
         string Title { get; set; }
         object Content { get; set; }
         bool IsActive { get; }
-        object ResizeMode { get; set; }
-        object SizeToContent { get; set; }
-        object Owner { get; set; }
-        object WindowStartupLocation { get; set; }
+        dynamic Visibility { get; }
+        dynamic WindowStyle { get; set; }
+        dynamic Owner { get; set; }
+        dynamic ResizeMode { get; set; }
+        dynamic SizeToContent { get; set; }
+        dynamic WindowStartupLocation { get; set; }
         event EventHandler ContentRendered;
+        event EventHandler Loaded;
         bool Activate();
+        bool Focus();
+        void Show();
         bool? ShowDialog();
         void Close();
+    }
+
+    public interface ISmartBrowserWindow
+    {
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for the host's dialog window and its contract.
+using System;
 using System.Windows;
 
 namespace Fenvato.Smartpoint.Common
@@ -6,26 +7,42 @@ namespace Fenvato.Smartpoint.Common
     public interface ISmartDialogWindow : ISmartpointWindow
     {
         new ResizeMode ResizeMode { get; set; }
+        string Title { get; set; }
+        object Content { get; set; }
         new SizeToContent SizeToContent { get; set; }
-        new Window Owner { get; set; }
+        Window Owner { get; set; }
         new WindowStartupLocation WindowStartupLocation { get; set; }
-        event RoutedEventHandler Loaded;
-        double MaxHeight { get; set; }
         bool IsVisible { get; }
+        double Width { get; set; }
+        double Height { get; set; }
+        double MaxWidth { get; set; }
+        double MaxHeight { get; set; }
+        double MinWidth { get; set; }
+        double MinHeight { get; set; }
         void Show();
-        bool Focus();
+        bool? ShowDialog();
         void HideFooter();
     }
 
     public class SmartDialogWindow : Window, ISmartDialogWindow
     {
-        object ISmartpointWindow.ResizeMode { get => ResizeMode; set => ResizeMode = (ResizeMode)value; }
+        dynamic ISmartpointWindow.Visibility => Visibility;
 
-        object ISmartpointWindow.SizeToContent { get => SizeToContent; set => SizeToContent = (SizeToContent)value; }
+        dynamic ISmartpointWindow.WindowStyle { get => WindowStyle; set => WindowStyle = value; }
 
-        object ISmartpointWindow.Owner { get => Owner; set => Owner = (Window)value; }
+        dynamic ISmartpointWindow.Owner { get => Owner; set => Owner = value; }
 
-        object ISmartpointWindow.WindowStartupLocation { get => WindowStartupLocation; set => WindowStartupLocation = (WindowStartupLocation)value; }
+        dynamic ISmartpointWindow.ResizeMode { get => ResizeMode; set => ResizeMode = value; }
+
+        dynamic ISmartpointWindow.SizeToContent { get => SizeToContent; set => SizeToContent = value; }
+
+        dynamic ISmartpointWindow.WindowStartupLocation { get => WindowStartupLocation; set => WindowStartupLocation = value; }
+
+        event EventHandler ISmartpointWindow.Loaded
+        {
+            add => Loaded += value.Invoke;
+            remove => Loaded -= value.Invoke;
+        }
 
         public void HideFooter()
         {

@@ -1,6 +1,8 @@
 // Stand-in for the host's windows: the terminal window contract with its toolbars, and a window the host created.
 using System;
 using System.Collections.ObjectModel;
+using System.Windows.Threading;
+using Fenvato.Smartpoint.Helpers.UI;
 
 namespace Fenvato.Smartpoint.Common
 {
@@ -9,6 +11,10 @@ namespace Fenvato.Smartpoint.Common
         ObservableCollection<object> Toolbar { get; }
         ObservableCollection<object> LeftToolbar { get; }
         ObservableCollection<object> PnrCustomToolbar { get; }
+        ObservableCollection<object> CustomToolbar { get; }
+        string SmartWindowID { get; }
+        SmartpointUserControl SmartpointUserControl { get; }
+        Dispatcher Dispatcher { get; }
     }
 
     /// <summary>A window the host created: it records whether it is shown, active and closed.</summary>
@@ -20,16 +26,25 @@ namespace Fenvato.Smartpoint.Common
         public bool IsActive { get; set; }
         public bool IsShown { get; set; }
         public bool IsClosed { get; private set; }
-        public object ResizeMode { get; set; }
-        public object SizeToContent { get; set; }
-        public object Owner { get; set; }
-        public object WindowStartupLocation { get; set; }
         /// <summary>The toolbars hold the host's WPF toolbar buttons.</summary>
         public ObservableCollection<object> Toolbar { get; } = new ObservableCollection<object>();
         public ObservableCollection<object> LeftToolbar { get; } = new ObservableCollection<object>();
         public ObservableCollection<object> PnrCustomToolbar { get; } = new ObservableCollection<object>();
+        public ObservableCollection<object> CustomToolbar { get; } = new ObservableCollection<object>();
+        public string SmartWindowID => Name;
+        public SmartpointUserControl SmartpointUserControl { get; set; } = new SmartpointUserControl();
+        public Dispatcher Dispatcher => Dispatcher.CurrentDispatcher;
+        public dynamic Visibility { get; set; }
+        public dynamic WindowStyle { get; set; }
+        public dynamic Owner { get; set; }
+        public dynamic ResizeMode { get; set; }
+        public dynamic SizeToContent { get; set; }
+        public dynamic WindowStartupLocation { get; set; }
         public event EventHandler ContentRendered;
+        public event EventHandler Loaded;
         public bool Activate() => IsActive = true;
+        public bool Focus() => IsActive = true;
+        public void Show() => IsShown = true;
         public void Close() => IsClosed = true;
         public bool? ShowDialog() => IsShown = true;
         public void RaiseContentRendered() => ContentRendered?.Invoke(this, EventArgs.Empty);

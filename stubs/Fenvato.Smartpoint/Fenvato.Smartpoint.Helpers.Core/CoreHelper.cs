@@ -29,6 +29,11 @@ namespace Fenvato.Smartpoint.Helpers.Core
 
         public event EventHandler<CoreHelperEventArgs> OnSmartpointReady;
 
+        public event EventHandler<CoreHelperEventArgs> OnUserSignedOn;
+
+        /// <summary>Set when a plug-in asked the host to restart.</summary>
+        public bool RestartRequested { get; private set; }
+
         /// <summary>A reply was shown in a terminal window (the sender).</summary>
         public event EventHandler<CoreHelperEventArgs> OnReceiveResponseInTE;
         public event EventHandler<CoreHelperEventArgs> OnUserEmulated;
@@ -40,8 +45,8 @@ namespace Fenvato.Smartpoint.Helpers.Core
         /// <summary>The agent's latest terminal entry.</summary>
         public static string LastTerminalCommand { get; internal set; }
 
-        /// <summary>The plug-ins the host loaded, in load order.</summary>
-        public List<HostPlugin> Plugins { get; } = new List<HostPlugin>();
+        /// <summary>The plug-ins the host loaded, in load order (its own built-in plug-in first).</summary>
+        public List<HostPlugin> Plugins { get; } = new List<HostPlugin> { new AuthorizedProductsPlugin() };
 
         /// <summary>Every plug-in command invoked, in order.</summary>
         public List<string> InvokedCommands { get; } = new List<string>();
@@ -60,6 +65,8 @@ namespace Fenvato.Smartpoint.Helpers.Core
         public void StoreValueInGeneralStorage(string key, object value) => generalStorage[key] = value;
 
         public object GetObjectFromGeneralStorage(string key) => generalStorage.TryGetValue(key, out object value) ? value : null;
+
+        public void RemoveGeneralStorageFor(string key) => generalStorage.Remove(key);
 
         /// <summary>Runs an entry in the terminal as if the agent had typed it.</summary>
         public void SendHostCommand(string entry, TEControl control, bool showInTerminal, bool waitForOutput = false) => StandInHost.Enter(entry);
@@ -86,6 +93,8 @@ namespace Fenvato.Smartpoint.Helpers.Core
         public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
 
         public void RaiseSmartpointReady() => StandInHost.Raise(OnSmartpointReady, this, new CoreHelperEventArgs());
+
+        public void RestartSmartpoint() => RestartRequested = true;
 
         public void RaiseReceiveResponseInTE(TEControl terminal) => StandInHost.Raise(OnReceiveResponseInTE, terminal, new CoreHelperEventArgs());
 

@@ -1,11 +1,16 @@
-// Stand-in for the host's UI helper: the current terminal (and its split-display sibling), terminal content, the host's dialogs and the terminal-window-activated event.
+// Stand-in for the host's UI helper: the current terminal (and its split-display sibling), terminal content, the host's dialogs,
+// the terminal-window-activated event, windows, toolbars, menus and folders (holding what the host and the plug-ins put in them).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Input;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.Controls.MultiWindow;
@@ -18,8 +23,16 @@ namespace Fenvato.Smartpoint.Helpers.UI
     {
     }
 
+    /// <summary>Which side panel opened.</summary>
+    public class UIHelperArgs : EventArgs
+    {
+        public Panels Panel { get; set; }
+    }
+
     public class UIHelper
     {
+        private DirectoryInfo localAppDataFolder;
+
         public static UIHelper Instance { get; internal set; } = new UIHelper();
 
         /// <summary>The terminal that has the focus.</summary>
@@ -28,6 +41,28 @@ namespace Fenvato.Smartpoint.Helpers.UI
         public event EventHandler<TerminalConnectionChangedArgs> OnTerminalConnectionChanged;
 
         public SmartpointUserControl CurrentSmartpointUserControl { get; set; } = new SmartpointUserControl();
+
+        public event EventHandler<UIHelperArgs> OnGridViewOpen;
+
+        public event EventHandler<UIHelperArgs> OnGridViewClosed;
+
+        /// <summary>Raised by the host when it opens a new Smartpoint window (the window is the sender).</summary>
+        public event EventHandler OnCreateSmartpointWindow;
+
+        public List<ISmartTerminalWindow> SmartTerminalWindows { get; } = new List<ISmartTerminalWindow>();
+
+        /// <summary>Buttons plug-ins added to the draggable toolbar, and menu items to the Tools menu.</summary>
+        public List<object> DraggableToolbarButtons { get; } = new List<object>();
+
+        public List<object> ToolsMenuItems { get; } = new List<object>();
+
+        /// <summary>The host's folder under the user's local application data (a test may point it elsewhere).</summary>
+        public DirectoryInfo LocalAppDataFolder
+        {
+            get => localAppDataFolder ?? (localAppDataFolder = Directory.CreateDirectory(
+                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Fenvato", "Smartpoint")));
+            set => localAppDataFolder = value;
+        }
 
         /// <summary>Raised by the host when its terminal window is activated.</summary>
         public event EventHandler OnTerminalWindowActivated;
@@ -52,6 +87,24 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons) => MessageBox.Show(message, string.Empty, buttons);
 
+        public MessageBoxResult ShowMessageBox(string message) => MessageBox.Show(message);
+
+        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage image) => MessageBox.Show(message, string.Empty, buttons, image);
+
+        public MessageBoxResult ShowMessageBox(string message, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult) =>
+            MessageBox.Show(message, string.Empty, buttons, image, defaultResult);
+
+        public MessageBoxResult ShowMessageBox(string message, string title, MessageBoxButton buttons, MessageBoxImage image, MessageBoxResult defaultResult = MessageBoxResult.None) =>
+            MessageBox.Show(message, title, buttons, image, defaultResult);
+
+        /// <summary>A short message over the terminal for the given milliseconds.</summary>
+        public void ShowPopup(string message, int time) => HostTerminal.Output.Add(message);
+
+        /// <summary>Raised when a side panel of the terminal window opens.</summary>
+        public event EventHandler<UIHelperArgs> OnPanelOpened;
+
+        public void RaisePanelOpened(Panels panel) => StandInHost.Raise(OnPanelOpened, this, new UIHelperArgs { Panel = panel });
+
         public void UpdateHistoryAndClearContent(TEControl control, bool clear)
         {
         }
@@ -63,11 +116,39 @@ namespace Fenvato.Smartpoint.Helpers.UI
         public void SetTerminalContent(TEControl control, Paragraph content, bool append) =>
             HostTerminal.Output.Add(new TextRange(content.ContentStart, content.ContentEnd).Text);
 
+        public void SetTerminalContent(TEControl control, FlowDocument document, bool clear) =>
+            HostTerminal.Output.Add(new TextRange(document.ContentStart, document.ContentEnd).Text);
+        public void SetTerminalContent(TEControl control, FlowDocument content) => SetTerminalContent(control, content, false);
+
+        /// <summary>A terminal screen of the given lines, closed by a link back with the given text.</summary>
+        public FlowDocument CreateFlowDocumentWithContent(TEControl control, System.Collections.Generic.IEnumerable<string> lines, string backLinkText)
+        {
+            var paragraph = new Paragraph();
+            foreach (string line in lines)
+            {
+                paragraph.Inlines.Add(new Run(line));
+                paragraph.Inlines.Add(new LineBreak());
+            }
+            paragraph.Inlines.Add(new SmartRunBackLink { Text = backLinkText });
+            return new FlowDocument(paragraph);
+        }
+
         public void AutoHighlight(FlowDocument document)
         {
         }
 
+        /// <summary>The lines the terminal shows.</summary>
+        public IEnumerable<string> GetLinesFromTerminal(TEControl control) =>
+            HostTerminal.Output.SelectMany(text => text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));
+
+        public RichTextBox GetTerminalRTB(TEControl control) => control.TerminalRTB;
+
         public Window GetOwnerWindow(SmartTerminalWindow window) => Application.Current?.MainWindow;
+
+        public void AddButtonToDraggableToolbar(ISmartTerminalWindow window, SmartCustomToolbarButton button, bool isSeparatorNeeded) =>
+            DraggableToolbarButtons.Add(button);
+
+        public void SetMenuItemInToolsMenu(SmartMenuItem menuItem, SmartpointUserControl smartpointUserControl) => ToolsMenuItems.Add(menuItem);
 
         public void ShowExceptionDialog(Exception exception) => Tracing.LogError(exception, "exception dialog");
         public Window GetOwnerWindow(ISmartpointWindow window) => window as Window ?? Application.Current?.MainWindow;
@@ -99,6 +180,12 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         public void RemoveItemToHistoryToolbarButtonInWindow(MenuItem item) => HistoryMenuItems.Remove(item);
 
+        public ISmartBrowserWindow CreateNewSmartBrowserWindow(string name) => null;
+
+        public MenuItem GetSearchMenu(SmartpointUserControl smartpointUserControl) => null;
+
+        public MenuItem GetSearchGridViewMenu(SmartpointUserControl smartpointUserControl) => null;
+
         public void SetBusyState()
         {
         }
@@ -117,12 +204,43 @@ namespace Fenvato.Smartpoint.Helpers.UI
         }
     }
 
-    /// <summary>The host's screen area that holds the terminals.</summary>
+    /// <summary>The host's screen area that holds the terminals, with the WPF key events of the control (held as objects,
+    /// so that the control loads without WPF).</summary>
     public class SmartpointUserControl
     {
         /// <summary>The multi-window layout's terminals (none in the single-window layout).</summary>
         public MultiTerminalControl MultiTerminalControl { get; set; }
 
+        private object previewKeyDown, previewKeyUp, keyDown;
+
         public bool IsInGridView { get; set; }
+
+        public TEControl CurrentTEControl { get; set; }
+
+        public event KeyEventHandler PreviewKeyDown
+        {
+            add => previewKeyDown = Delegate.Combine((Delegate)previewKeyDown, value);
+            remove => previewKeyDown = Delegate.Remove((Delegate)previewKeyDown, value);
+        }
+
+        public event KeyEventHandler PreviewKeyUp
+        {
+            add => previewKeyUp = Delegate.Combine((Delegate)previewKeyUp, value);
+            remove => previewKeyUp = Delegate.Remove((Delegate)previewKeyUp, value);
+        }
+
+        public event KeyEventHandler KeyDown
+        {
+            add => keyDown = Delegate.Combine((Delegate)keyDown, value);
+            remove => keyDown = Delegate.Remove((Delegate)keyDown, value);
+        }
+
+        public SidePanel LeftPanel { get; } = new SidePanel();
+    }
+
+    /// <summary>A side panel of the terminal window and what it shows.</summary>
+    public class SidePanel
+    {
+        public object Content { get; set; }
     }
 }

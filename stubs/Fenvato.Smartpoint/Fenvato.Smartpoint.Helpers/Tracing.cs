@@ -5,10 +5,12 @@ namespace Fenvato.Smartpoint.Helpers
 {
     public static class Tracing
     {
-        public static void LogError(Exception exception, string message)
+        public static void LogError(Exception exception, string message, params object[] details)
         {
             Console.Error.WriteLine($"ERROR {message}: {exception?.Message}");
         }
+
+        public static void LogWarning(string message) => Console.Error.WriteLine($"WARNING {message}");
 
         public static void LogInformation(string message)
         {

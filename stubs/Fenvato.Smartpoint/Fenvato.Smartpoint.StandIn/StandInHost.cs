@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Common;
+using Fenvato.Smartpoint.Container;
+using Fenvato.Smartpoint.Enterprise.Helpers;
 using Fenvato.Smartpoint.Helpers.AgentAlerts;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.PNR;
@@ -43,7 +45,7 @@ namespace Fenvato.Smartpoint.StandIn
                 catch (Exception error)
                 {
                     Failures.Add($"{handler.Method.DeclaringType?.FullName}.{handler.Method.Name}: {error.GetType().Name}: {error.Message}" +
-                        (error is System.IO.FileNotFoundException || error is TypeLoadException ? " (it needs WPF, which does not run here)" : ""));
+                        (error is System.IO.FileNotFoundException || error is TypeLoadException || error is MissingMemberException ? " (it needs WPF, which does not run here)" : ""));
                 }
             }
         }
@@ -53,18 +55,27 @@ namespace Fenvato.Smartpoint.StandIn
         {
             CoreService = new SmartpointCoreService();
             EntriesBlockerService = new EntriesBlockerService();
+            Plugins.FareQuoteDisplay.Plugin.Reset();
             CoreHelper.Instance = new CoreHelper();
             CoreHelper.LastTerminalCommand = null;
             UIHelper.Instance = new UIHelper();
             AgentAlertsHelper.Instance = new AgentAlertsHelper();
             PnrHelper.Instance = new PnrHelper();
+            TenantHelper.Instance = new TenantHelper();
             Properties.Settings.Default = new Properties.Settings();
             HostTerminal.Clear();
             Failures.Clear();
             PnrAssistContainer.Reset();
+            SmartpointContainer.Reset();
+            HostSession.Reset();
             PolicyGateway.PolicyGateway.Instance = new PolicyGateway.PolicyGateway();
             Enterprise.Highlighting.Properties.Settings.Default = new Enterprise.Highlighting.Properties.Settings();
             Enterprise.Helpers.BookingFileHelper.Instance = new Enterprise.Helpers.BookingFileHelper();
+            Enterprise.Helpers.TenantHelper.Instance = new Enterprise.Helpers.TenantHelper();
+            Enterprise.Helpers.CommandHelper.Instance = new Enterprise.Helpers.CommandHelper();
+            TravelData.Factory.ContentBrokerFactory.ShopResponse = null;
+            TravelData.Factory.ContentBrokerFactory.PriceResponse = null;
+            TravelData.Factory.ContentBrokerFactory.Requests.Clear();
         }
 
         /// <summary>
@@ -143,10 +154,14 @@ namespace Fenvato.Smartpoint.StandIn
             }
         }
 
-        /// <summary>The host has loaded every plug-in and its window is ready.</summary>
+        /// <summary>The host has loaded every plug-in, built its container (where no plug-in did) and its window is ready.</summary>
         public static void Start()
         {
             CoreHelper.Instance.RaisePluginsLoaded();
+            if (!PnrAssistContainer.IsInitialized)
+            {
+                PnrAssistContainer.Initialize();
+            }
             CoreHelper.Instance.RaiseSmartpointReady();
             CoreService.RaiseSmartpointReady();
         }
@@ -169,6 +184,7 @@ namespace Fenvato.Smartpoint.StandIn
             {
                 HostTerminal.Output.Add(HostTerminal.Send(args.TerminalEntry));
                 CoreHelper.Instance.TerminalCommunication.RaiseTerminalResponse(new TerminalEventArgs { TerminalEntry = args.TerminalEntry, TEControl = args.TEControl });
+                Plugins.FareQuoteDisplay.Plugin.HandleResponse(args);
             }
             return args;
         }

@@ -1,5 +1,6 @@
 // Stand-in for the host's terminal control: the terminal window an entry came from, its connection, mode and storage.
 // A DependencyObject (WindowsBase) so that it loads without WPF's PresentationFramework.
+using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -13,6 +14,21 @@ namespace Fenvato.Smartpoint
         private readonly Dictionary<string, object> storage = new Dictionary<string, object>();
 
         private object terminalRtb;
+
+        private object contextMenu;
+
+        /// <summary>Tells this terminal from the others.</summary>
+        public Guid Guid { get; } = Guid.NewGuid();
+
+        /// <summary>What a plug-in keeps on the terminal.</summary>
+        public object Tag { get; set; }
+
+        /// <summary>The terminal's context menu (WPF; none here).</summary>
+        public ContextMenu ContextMenu
+        {
+            get { return (ContextMenu)contextMenu; }
+            set { contextMenu = value; }
+        }
 
         public Connection Connection { get; set; } = new Connection();
 

@@ -65,6 +65,11 @@ namespace Fenvato.SmartpointPro.Business.Services
         public List<EmailFieldsMapping> GetEmailFieldsMappingsForCurrentTenant() => new List<EmailFieldsMapping>(EmailFieldsMappings);
 
         public Tenant GetCurrentTenant() => CurrentTenant;
+
+        /// <summary>Trip Quote entitlement: not authorized unless a test's own call sets it.</summary>
+        public bool TripQuoteAuthorized { get; set; }
+
+        public bool IsTripQuoteProductAuthorized() => TripQuoteAuthorized;
     }
 
     public class GlobalValuesService : IGlobalValuesService

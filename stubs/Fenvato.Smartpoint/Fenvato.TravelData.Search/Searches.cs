@@ -7,17 +7,29 @@ namespace Fenvato.TravelData.Search
 {
     public class AirAvailabilitySearch
     {
+        public AirAvailabilitySearch()
+        {
+        }
+
+        public AirAvailabilitySearch(string origin, string destination, DateTime departureDate)
+        {
+            Origin = new IataLocation { Code = origin };
+            Destination = new IataLocation { Code = destination };
+            DepartureDate = departureDate;
+        }
+
         public IataLocation Origin { get; set; }
         public IataLocation Destination { get; set; }
         public DateTime DepartureDate { get; set; }
         public ClassOfService ClassOfService { get; set; }
         public List<CarrierSearchItem> CarrierSearchItems { get; set; } = new List<CarrierSearchItem>();
+        public AirVendor SpecificAirline { get; set; }
         public ResultSortOrder SortOrder { get; set; }
     }
 
     public class CarrierSearchItem
     {
-        public List<Carrier> Carriers { get; set; } = new List<Carrier>();
+        public List<AirVendor> Carriers { get; set; } = new List<AirVendor>();
     }
 
     public class HotelSearch

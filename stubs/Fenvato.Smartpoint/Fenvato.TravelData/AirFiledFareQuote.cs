@@ -1,5 +1,6 @@
 // Stand-in for the host's filed fare models.
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 
 namespace Fenvato.TravelData
 {
@@ -10,6 +11,7 @@ namespace Fenvato.TravelData
         public List<AdditionalPassengerInformation> AdditionalPassengerInformation { get; set; }
         public List<int> SegmentNumbers { get; set; } = new List<int>();
         public List<AirFiledFare> Fares { get; set; } = new List<AirFiledFare>();
+        public ReadOnlyCollection<Segment> Segments { get; set; } = new ReadOnlyCollection<Segment>(new Segment[0]);
     }
 
     public class AdditionalPassengerInformation

@@ -10,6 +10,21 @@ namespace Fenvato.TravelData
     {
         public string RecordLocator { get; set; }
 
+        public bool BookingFileContainsNoData { get; set; }
+
+        public bool HasBeenEndTransacted { get; set; }
+
+        /// <summary>The lines of the booking's header (banners shown above the itinerary).</summary>
+        public List<string> HeaderLines { get; set; }
+
+        public bool IsVendorLocatorDataExists => VendorLocators != null && VendorLocators.Any();
+
+        public bool IsDividedBookingsExist { get; set; }
+
+        public List<BookingFileRemark> Remarks { get; set; } = new List<BookingFileRemark>();
+
+        public List<BookingFileRemark> InvoiceRemarks { get; set; } = new List<BookingFileRemark>();
+
         /// <summary>The booking's entries by line number, as the host displays them.</summary>
         public Dictionary<int, string> Entries { get; } = new Dictionary<int, string>();
 
@@ -41,10 +56,6 @@ namespace Fenvato.TravelData
 
         public ReadOnlyCollection<BookingFileManualSsr> ManualSsrs { get; set; } = new List<BookingFileManualSsr>().AsReadOnly();
 
-        public List<BookingFileRemark> Remarks { get; } = new List<BookingFileRemark>();
-
-        public List<BookingFileRemark> InvoiceRemarks { get; } = new List<BookingFileRemark>();
-
         public string CurrentAgencyPcc { get; set; }
 
         /// <summary>Retrieved from a queue.</summary>
@@ -69,6 +80,12 @@ namespace Fenvato.TravelData
         public string Nationality { get; set; }
         public DateTime? PassportExpiryDate { get; set; }
         public string PassportIssuingCountry { get; set; }
+        public string SpecificPassengerTypeCode { get; set; }
+        public int? Age { get; set; }
+        public bool AddAccompanyingAdult { get; set; }
+        public bool OnlyPriceThisPassengerTypeCode { get; set; }
+
+        public object Clone() => MemberwiseClone();
 
         public override string ToString() => $"{LastName}/{FirstName}";
     }
@@ -78,7 +95,16 @@ namespace Fenvato.TravelData
         NA,
         ADT,
         CHD,
-        INF
+        INF,
+        Undefined,
+        None,
+        Unknown,
+        Adult,
+        Child,
+        Infant,
+        AdultPassengerType,
+        ChildPassengerType,
+        InfantPassengerType
     }
 
     public enum GenderType
@@ -113,7 +139,18 @@ namespace Fenvato.TravelData
 
     public class VendorLocator
     {
+        public Vendor Vendor { get; set; }
+
         public string RecordLocator { get; set; }
+    }
+
+    public class BookingFileRemark
+    {
+        public int Number { get; set; }
+
+        public string Category { get; set; }
+
+        public string Text { get; set; }
     }
 
     public class BookingFileManualSsr

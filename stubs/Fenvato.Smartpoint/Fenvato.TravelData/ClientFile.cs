@@ -1,4 +1,5 @@
-// Stand-in for the host's client files (business BARs and personal PARs), their lines and types, the host's replies to client file requests.
+// Stand-in for the host's client files (business BARs and personal PARs), their lines and types, the host's replies
+// to client file requests.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
@@ -46,12 +47,5 @@ namespace Fenvato.TravelData
     public class ClientFileListResponse
     {
         public ReadOnlyCollection<string> ClientFileNames { get; set; } = new List<string>().AsReadOnly();
-    }
-
-    public class BookingFileRemark
-    {
-        public int Number { get; set; }
-        public string Category { get; set; }
-        public string Text { get; set; }
     }
 }

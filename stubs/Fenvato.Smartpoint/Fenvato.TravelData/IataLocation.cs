@@ -36,6 +36,8 @@ namespace Fenvato.TravelData
 
         public string CountryName { get; set; }
 
+        public override string ToString() => Code;
+
         public static IEnumerable<IataLocation> Search(string text, bool exact) =>
             Locations.Where(l => string.IsNullOrEmpty(text) || (exact ? string.Equals(l.Name, text, StringComparison.OrdinalIgnoreCase)
                 : (l.Name ?? string.Empty).StartsWith(text, StringComparison.OrdinalIgnoreCase))).ToList();
