@@ -9,8 +9,6 @@ using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.Plugins.ClientProfileManager.ViewModels;
 using Fenvato.Smartpoint.StandIn;
-using Fenvato.SmartpointPro.Business.Interfaces;
-using Fenvato.SmartpointPro.Business.Services;
 using Fenvato.SmartpointPro.Container;
 using Fenvato.TravelData;
 using Fenvato.TravelData.Factory;
@@ -30,9 +28,8 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part017
         public ClientProfileManagerTests()
         {
             StandInHost.Reset();
-            // Part 008's plug-in makes this registration in the real host.
-            PnrAssistContainer.Builder.RegisterType<PnrAssistCoreService>().As<IPnrAssistCoreService>().SingleInstance().PropertiesAutowired(PropertyWiringOptions.AllowCircularDependencies);
-            StandInHost.LoadPlugins(new[] { typeof(ClientProfileManager.Plugin).Assembly });
+            // Part 008's plug-in registers the host's PnrAssist core service and answers SHOWPARCREATION.
+            StandInHost.LoadPlugins(new[] { typeof(PnrAssist.PnrCreation.Plugin).Assembly, typeof(ClientProfileManager.Plugin).Assembly });
             StandInHost.Start();
             PnrAssistHost.TenantService.CurrentTenant = new Tenant { Name = "FENVATO TRAVEL" };
             viewModel = PnrAssistContainer.Instance.Resolve(typeof(ClientProfileManager.Plugin).Assembly.GetType(typeof(ConflictViewModel).Namespace + ".ClientProfileManagerViewModel"));
@@ -95,11 +92,12 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part017
         public void CreateButtonsInvokeParCreationForTheSelectedBusinessFile(string button, bool pnrCreation)
         {
             search.SelectedTreeItem = SetUpAcmeWithItsFlow();
+            Dictionary<string, object> parameters = null;
+            CoreHelper.Instance.OnInvokePluginCommand += (sender, e) => parameters = e.Parameters;
 
             search.AdditionalButtonsList.Single(b => b.ButtonName == button).ButtonActionFunc(null);
 
             Assert.Equal(new[] { "SHOWPARCREATION" }, CoreHelper.Instance.InvokedCommands);
-            var parameters = CoreHelper.Instance.InvokedCommandParameters.Single();
             Assert.Same(form, parameters["FORM"]);
             Assert.Equal(pnrCreation, parameters["PNRCREATION"]);
             Assert.Equal("ACME", parameters["PARENTBAR"]);
