@@ -1,5 +1,6 @@
 // Stand-in for the host's common helpers: visual-tree search, null strings and waiting for a task on the UI thread.
 using System.Collections.Generic;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
@@ -25,6 +26,8 @@ namespace Fenvato.Smartpoint.Common
             }
         }
 
+        public static IEnumerable<T> Descendants<T>(this DependencyObject element) where T : DependencyObject => FindVisualChildren<T>(element);
+
         public static IEnumerable<T> Ancestors<T>(this DependencyObject element) where T : DependencyObject
         {
             for (DependencyObject parent = VisualTreeHelper.GetParent(element); parent != null; parent = VisualTreeHelper.GetParent(parent))
@@ -38,9 +41,17 @@ namespace Fenvato.Smartpoint.Common
 
         public static string EmptyIfNull(this string text) => text ?? string.Empty;
 
-        /// <summary>Waits for the task while the dispatcher keeps processing messages.</summary>
+        /// <summary>
+        /// Waits for the task while the dispatcher keeps processing messages. Off a running WPF dispatcher (no UI, as
+        /// here, where Mono's dispatcher cannot run frames) there is nothing to pump: it just waits.
+        /// </summary>
         public static void WaitWithPumping(this Task task)
         {
+            if (!(SynchronizationContext.Current is DispatcherSynchronizationContext))
+            {
+                task.ContinueWith(t => { }).Wait();
+                return;
+            }
             var frame = new DispatcherFrame();
             task.ContinueWith(t => frame.Continue = false);
             Dispatcher.PushFrame(frame);

@@ -47,5 +47,18 @@ namespace Fenvato.Smartpoint.Common
         {
         }
         public DirectConnectCarrierSource DirectConnectSource { get; set; }
+
+        public UserSession CurrentSession { get; set; } = new UserSession();
+    }
+
+    /// <summary>The agent's host session and its active work area.</summary>
+    public class UserSession
+    {
+        public WorkArea ActiveArea { get; set; } = new WorkArea();
+    }
+
+    public class WorkArea
+    {
+        public string SignOnIdentifier { get; set; }
     }
 }

@@ -6,12 +6,13 @@ namespace Fenvato.Smartpoint.Common
 {
     public interface ISmartDialogWindow : ISmartpointWindow
     {
-        ResizeMode ResizeMode { get; set; }
+        new ResizeMode ResizeMode { get; set; }
         string Title { get; set; }
         object Content { get; set; }
-        SizeToContent SizeToContent { get; set; }
+        new SizeToContent SizeToContent { get; set; }
         Window Owner { get; set; }
-        WindowStartupLocation WindowStartupLocation { get; set; }
+        new WindowStartupLocation WindowStartupLocation { get; set; }
+        bool IsVisible { get; }
         double Width { get; set; }
         double Height { get; set; }
         double MaxWidth { get; set; }
@@ -50,6 +51,12 @@ namespace Fenvato.Smartpoint.Common
         dynamic ISmartpointWindow.WindowStyle { get => WindowStyle; set => WindowStyle = value; }
 
         dynamic ISmartpointWindow.Owner { get => Owner; set => Owner = value; }
+
+        dynamic ISmartpointWindow.ResizeMode { get => ResizeMode; set => ResizeMode = value; }
+
+        dynamic ISmartpointWindow.SizeToContent { get => SizeToContent; set => SizeToContent = value; }
+
+        dynamic ISmartpointWindow.WindowStartupLocation { get => WindowStartupLocation; set => WindowStartupLocation = value; }
 
         event EventHandler ISmartpointWindow.Loaded
         {

@@ -1,6 +1,6 @@
 // Stand-in for the host's windows: the terminal window contract with its toolbars, and a window the host created.
 using System;
-using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Windows.Threading;
 using Fenvato.Smartpoint.Helpers.UI;
 
@@ -8,9 +8,10 @@ namespace Fenvato.Smartpoint.Common
 {
     public interface ISmartTerminalWindow : ISmartpointWindow
     {
-        List<object> LeftToolbar { get; }
-        List<object> PnrCustomToolbar { get; }
-        List<object> CustomToolbar { get; }
+        ObservableCollection<object> Toolbar { get; }
+        ObservableCollection<object> LeftToolbar { get; }
+        ObservableCollection<object> PnrCustomToolbar { get; }
+        ObservableCollection<object> CustomToolbar { get; }
         string SmartWindowID { get; }
         SmartpointUserControl SmartpointUserControl { get; }
         Dispatcher Dispatcher { get; }
@@ -25,15 +26,20 @@ namespace Fenvato.Smartpoint.Common
         public bool IsActive { get; set; }
         public bool IsShown { get; set; }
         public bool IsClosed { get; private set; }
-        public List<object> LeftToolbar { get; } = new List<object>();
-        public List<object> PnrCustomToolbar { get; } = new List<object>();
-        public List<object> CustomToolbar { get; } = new List<object>();
+        /// <summary>The toolbars hold the host's WPF toolbar buttons.</summary>
+        public ObservableCollection<object> Toolbar { get; } = new ObservableCollection<object>();
+        public ObservableCollection<object> LeftToolbar { get; } = new ObservableCollection<object>();
+        public ObservableCollection<object> PnrCustomToolbar { get; } = new ObservableCollection<object>();
+        public ObservableCollection<object> CustomToolbar { get; } = new ObservableCollection<object>();
         public string SmartWindowID => Name;
         public SmartpointUserControl SmartpointUserControl { get; set; } = new SmartpointUserControl();
         public Dispatcher Dispatcher => Dispatcher.CurrentDispatcher;
         public dynamic Visibility { get; set; }
         public dynamic WindowStyle { get; set; }
         public dynamic Owner { get; set; }
+        public dynamic ResizeMode { get; set; }
+        public dynamic SizeToContent { get; set; }
+        public dynamic WindowStartupLocation { get; set; }
         public event EventHandler ContentRendered;
 
         /// <summary>No keys are pressed in a window that is not shown.</summary>
@@ -47,6 +53,7 @@ namespace Fenvato.Smartpoint.Common
         public bool Focus() => IsActive = true;
         public void Show() => IsShown = true;
         public void Close() => IsClosed = true;
+        public bool? ShowDialog() => IsShown = true;
         public void RaiseContentRendered() => ContentRendered?.Invoke(this, EventArgs.Empty);
     }
 

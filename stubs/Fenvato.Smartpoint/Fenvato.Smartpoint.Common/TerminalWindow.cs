@@ -11,8 +11,8 @@ namespace Fenvato.Smartpoint.Common
         CarOne
     }
 
-    /// <summary>The window that holds a terminal: its busy/ready state and window state.</summary>
-    public class SmartTerminalWindow
+    /// <summary>The window that holds a terminal: its busy/ready state, window state and toolbars.</summary>
+    public class SmartTerminalWindow : SmartpointWindow
     {
         public System.Windows.Threading.Dispatcher Dispatcher => System.Windows.Threading.Dispatcher.CurrentDispatcher;
 

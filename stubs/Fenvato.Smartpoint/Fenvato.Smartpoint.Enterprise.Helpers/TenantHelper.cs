@@ -26,5 +26,8 @@ namespace Fenvato.Smartpoint.Enterprise.Helpers
         public bool IsSmartpointPro { get; set; }
 
         public bool IsCurrentInstanceSmartpointPro() => IsSmartpointPro;
+
+        /// <summary>The PNR builder (product PNRBUILDER).</summary>
+        public bool IsPnrBuilderAuthorized() => AuthorizedProducts.Contains("PNRBUILDER");
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host's tenant configuration models used by PnrAssist (settings, e-mail mappings, client-file TIDs, flows).
+// Stand-in for the host's tenant configuration models used by PnrAssist (settings, e-mail mappings, client-file TIDs).
 namespace Fenvato.Smartpoint.Enterprise.Model
 {
     public class PnrBuilderSetting
@@ -19,10 +19,5 @@ namespace Fenvato.Smartpoint.Enterprise.Model
         public long? TID { get; set; }
         public string ApolloFormat { get; set; }
         public string GalileoFormat { get; set; }
-    }
-
-    public class Flow
-    {
-        public string AccountName { get; set; }
     }
 }

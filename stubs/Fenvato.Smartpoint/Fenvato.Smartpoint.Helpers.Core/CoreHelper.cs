@@ -69,11 +69,6 @@ namespace Fenvato.Smartpoint.Helpers.Core
         /// <summary>The plug-in files the host loaded.</summary>
         public List<string> CachedPluginReferences { get; } = new List<string>();
 
-        /// <summary>The host lets its window handle pending messages; there is no window here.</summary>
-        public void DoEvents()
-        {
-        }
-
         public object GetObjectFromGeneralStorage(string key) => generalStorage.TryGetValue(key, out object value) ? value : null;
 
         public void RemoveGeneralStorageFor(string key) => generalStorage.Remove(key);
@@ -94,6 +89,11 @@ namespace Fenvato.Smartpoint.Helpers.Core
         public string TabStopCharacter => "\u00B7";
 
         public static void Log(string message) => System.Diagnostics.Trace.WriteLine(message);
+
+        /// <summary>The host processes pending UI work; there is none here.</summary>
+        public void DoEvents()
+        {
+        }
 
         public void RaisePluginsLoaded() => StandInHost.Raise(OnPluginsLoaded, this, new CoreHelperEventArgs());
 

@@ -2,6 +2,8 @@
 // the terminal-window-activated event, windows, toolbars, menus and folders (holding what the host and the plug-ins put in them).
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Controls;
 using System.Diagnostics;
 using System.IO;
 using System.Collections.ObjectModel;
@@ -13,6 +15,7 @@ using System.Windows.Input;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Controls;
 using Fenvato.Smartpoint.Helpers.PNR;
+using Fenvato.Smartpoint.Controls.MultiWindow;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.TravelData;
 
@@ -128,8 +131,6 @@ namespace Fenvato.Smartpoint.Helpers.UI
         public MessageBoxResult ShowMessageBox(string caption, List<string> lines, MessageBoxImage image) =>
             MessageBox.Show(string.Join(Environment.NewLine, lines), caption, MessageBoxButton.OK, image);
 
-        public ISmartDialogWindow GetSmartDialogWindow(string windowId) => SmartpointWindows.FirstOrDefault(w => w.SmartWindowID == windowId);
-
         public ISmartDialogWindow CreateNewSignOnWindow(Connection connection, ISmartpointWindow owner) => CreateNewSmartDialogWindow("SignOnWindow");
 
         public ISmartpointWindow GetCurrentWindowFromMultiWindowControl() => CurrentSmartpointUserControl.IsInGridView ? null : null;
@@ -207,8 +208,16 @@ namespace Fenvato.Smartpoint.Helpers.UI
         }
 
         /// <summary>The lines the terminal shows.</summary>
-        public ReadOnlyCollection<string> GetLinesFromTerminal(TEControl control) =>
-            new ReadOnlyCollection<string>(HostTerminal.Output.SelectMany(text => text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None)).ToList());
+        public ReadOnlyCollection<string> GetLinesFromTerminal(TEControl control)
+        {
+            // A loop, not a lambda: this class's lambdas share one cached-delegate class, which also names WPF windows.
+            var lines = new List<string>();
+            foreach (string text in HostTerminal.Output)
+            {
+                lines.AddRange(text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));
+            }
+            return lines.AsReadOnly();
+        }
 
         public RichTextBox GetTerminalRTB(TEControl control) => control.TerminalRTB;
 
@@ -232,6 +241,28 @@ namespace Fenvato.Smartpoint.Helpers.UI
             window.Closed += (s, e) => SmartpointWindows.Remove(window);
             return window;
         }
+
+        public ISmartpointWindow CreateNewSmartpointWindow(string name) => CreateNewSmartDialogWindow(name);
+
+        /// <summary>The open dialog with that window id, if any.</summary>
+        public ISmartDialogWindow GetSmartDialogWindow(string name) =>
+            Application.Current?.Windows.OfType<SmartDialogWindow>().FirstOrDefault(w => Equals(w.Tag, name));
+
+        public Window GetActiveWindow() => Application.Current?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive);
+
+        /// <summary>Whether the agent uses the multi-window (flexible) layout.</summary>
+        public bool IsMultiWindowLayout { get; set; }
+
+        /// <summary>A terminal window of the multi-window layout, by position.</summary>
+        public ISmartTerminalWindow GetWindowFromMultiWindowControl(int index) =>
+            CurrentSmartpointUserControl.MultiTerminalControl?.Windows.ElementAtOrDefault(index);
+
+        /// <summary>The menu items of the multi-window layout's history button (WPF menu items, held as object).</summary>
+        public List<object> HistoryMenuItems { get; } = new List<object>();
+
+        public void AddItemToHistoryToolbarButtonInWindow(MenuItem item) => HistoryMenuItems.Add(item);
+
+        public void RemoveItemToHistoryToolbarButtonInWindow(MenuItem item) => HistoryMenuItems.Remove(item);
 
         public ISmartBrowserWindow CreateNewSmartBrowserWindow(string name) => null;
 
@@ -261,6 +292,9 @@ namespace Fenvato.Smartpoint.Helpers.UI
     /// so that the control loads without WPF).</summary>
     public class SmartpointUserControl
     {
+        /// <summary>The multi-window layout's terminals (none in the single-window layout).</summary>
+        public MultiTerminalControl MultiTerminalControl { get; set; }
+
         private object previewKeyDown, previewKeyUp, keyDown;
 
         public bool IsInGridView { get; set; }

@@ -13,16 +13,4 @@ namespace Fenvato.Smartpoint.Helpers
 
         public void LogError(Exception exception, string message) => Console.Error.WriteLine($"ERROR {message}: {exception?.Message}");
     }
-
-    /// <summary>The host's busy indicator.</summary>
-    public class CommonHelper
-    {
-        public static CommonHelper Instance { get; } = new CommonHelper();
-
-        public bool IsBusy { get; private set; }
-
-        public void ShowBusy() => IsBusy = true;
-
-        public void HideBusy() => IsBusy = false;
-    }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the host's PnrAssist services: one set per host session, registered in the shared PnrAssist
-// container. The example or a test configures them (activities, PNR, connection) through these properties.
+// container. The example or a test configures them (activities, tenant, flows, client files, PNR, connection) through
+// these properties.
 using Autofac;
 using Fenvato.Smartpoint.Core.Interfaces.Services;
 using Fenvato.SmartpointPro.Business.Interfaces;
@@ -25,6 +26,7 @@ namespace Fenvato.Smartpoint.StandIn
         public static BookingFileService BookingFileService { get; private set; }
         public static TraveldataService TraveldataService { get; private set; }
         public static TicketService TicketService { get; private set; }
+        public static PnrEditionService PnrEditionService { get; private set; }
 
         internal static void Register(ContainerBuilder builder)
         {
@@ -41,7 +43,9 @@ namespace Fenvato.Smartpoint.StandIn
             builder.RegisterInstance(BookingFileService = new BookingFileService()).As<IBookingFileService>();
             builder.RegisterInstance(TraveldataService = new TraveldataService()).As<ITraveldataService>();
             builder.RegisterInstance(TicketService = new TicketService()).As<ITicketService>();
-            builder.RegisterType<PnrEditionService>().As<IPnrEditionService>().SingleInstance();
+            builder.RegisterInstance(PnrEditionService = new PnrEditionService()).As<IPnrEditionService>();
+            builder.RegisterInstance(new ClientProfileService(ClientFileService)).As<IClientProfileService>();
+            builder.RegisterType<ToolbarButtonService>().As<IToolbarButtonService>().SingleInstance();
             builder.RegisterType<ExpressionEvaluatorService>().As<IExpressionEvaluatorService>().SingleInstance();
             builder.RegisterType<EntityVariablesResolver>().As<IEntityVariablesResolver>().SingleInstance();
             builder.RegisterType<TerminalPopupAlertService>().As<ITerminalPopupAlertService>().SingleInstance();

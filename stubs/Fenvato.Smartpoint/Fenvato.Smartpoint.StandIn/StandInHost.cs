@@ -78,6 +78,9 @@ namespace Fenvato.Smartpoint.StandIn
             Enterprise.Helpers.BookingFileHelper.Instance = new Enterprise.Helpers.BookingFileHelper();
             Enterprise.Helpers.TenantHelper.Instance = new Enterprise.Helpers.TenantHelper();
             Enterprise.Helpers.CommandHelper.Instance = new Enterprise.Helpers.CommandHelper();
+            Enterprise.Helpers.CommonHelper.Instance = new Enterprise.Helpers.CommonHelper();
+            RecentTripGateway.RecentTripGateway.Instance = new RecentTripGateway.RecentTripGateway();
+            UnusedTicketGateway.UnusedTicketGateway.Instance = new UnusedTicketGateway.UnusedTicketGateway();
             TravelData.Factory.ContentBrokerFactory.ShopResponse = null;
             TravelData.Factory.ContentBrokerFactory.PriceResponse = null;
             TravelData.Factory.ContentBrokerFactory.Requests.Clear();
@@ -97,8 +100,16 @@ namespace Fenvato.Smartpoint.StandIn
         public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
         {
             var loaded = new List<HostPlugin>();
-            foreach (Type type in assemblies.SelectMany(LoadableTypes).Where(IsPluginClass))
+            foreach (Type type in assemblies.SelectMany(LoadableTypes))
             {
+                if (!IsPluginClass(type, out Exception loadError))
+                {
+                    if (loadError != null)
+                    {
+                        failed?.Invoke(type, loadError);
+                    }
+                    continue;
+                }
                 try
                 {
                     // A plug-in class whose fields need WPF cannot even be looked at here: that is reported as its failure.
@@ -144,15 +155,21 @@ namespace Fenvato.Smartpoint.StandIn
             return types;
         }
 
-        private static bool IsPluginClass(Type type)
+        /// <summary>A plug-in class whose own fields need WPF does not load here: that is reported as its error.</summary>
+        private static bool IsPluginClass(Type type, out Exception loadError)
         {
+            loadError = null;
             try
             {
                 return type.GetCustomAttribute<SmartPointPluginAttribute>() != null;
             }
-            catch (Exception)
+            catch (Exception error)
             {
                 // A type that derives from a WPF type does not load here.
+                if (type.GetCustomAttributesData().Any(a => a.AttributeType == typeof(SmartPointPluginAttribute)))
+                {
+                    loadError = error;
+                }
                 return false;
             }
         }

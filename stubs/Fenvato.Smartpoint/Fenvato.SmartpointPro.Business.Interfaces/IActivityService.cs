@@ -1,5 +1,6 @@
 // Stand-in for the host's PnrAssist configuration service contracts (activities, tenant, global values, flows, code
-// snippets, client files, TIDs and quality checks).
+// snippets, client files and profiles, TIDs and quality checks).
+using System;
 using System.Collections.Generic;
 using Fenvato.Smartpoint.Enterprise.Model;
 using Fenvato.TravelData;
@@ -16,11 +17,13 @@ namespace Fenvato.SmartpointPro.Business.Interfaces
         AccountActivity GetCurrentFlowtActivity(Activity activity);
         AccountActivity GetDefaultFlowActivity(Activity activity);
         AccountActivity GetAccountActivityById(long id);
+        AccountActivity GetActivityByFlow(Activity activity, CorporateAccount corporateAccount);
     }
 
     public interface ITenantService
     {
         object CurrentTenantImage { get; }
+        Tenant GetCurrentTenant();
         bool IsGlobalValuesDisplayed(string pcc, int gds);
         PnrBuilderSetting GetGlobalValuesOnEmulationSetting();
         List<EmailFieldsMapping> GetEmailFieldsMappingsForCurrentTenant();
@@ -40,7 +43,10 @@ namespace Fenvato.SmartpointPro.Business.Interfaces
 
     public interface IFlowService
     {
-        Flow CurrentFlow { get; }
+        CorporateAccount CurrentFlow { get; }
+        CorporateAccount GetDefaultFlow();
+        CorporateAccount GetFlowFromClientFileLines(List<ClientFileLine> lines);
+        List<ProfileMoveElement> GetClientFileOverwrites(CorporateAccount corporateAccount);
     }
 
     public interface ICodeSnippetService
@@ -51,6 +57,17 @@ namespace Fenvato.SmartpointPro.Business.Interfaces
     public interface IClientFileService
     {
         List<string> CreateClientFile(List<ClientFileRequestLine> lines, string name, bool isBar, string pcc, string parentBar);
+        event EventHandler ProfileCreated;
+        ClientFileResponse RetrieveBusinessClientFiles(string pcc, string businessFile);
+        ClientFileResponse RetrievePersonalClientFiles(string pcc, string businessFile, string personalFile);
+        List<string> ListPersonalClientFiles(string businessFile, string personalFile, string pcc);
+        ClientFileResponse MoveClientFileLinesToBookingFile(string pcc, string businessFile, string personalFile, int[] lineNumbers);
+    }
+
+    public interface IClientProfileService
+    {
+        /// <summary>The business file names that match, by PCC.</summary>
+        Dictionary<string, List<string>> GetClientFileLines(string companyName, string personName);
     }
 
     public interface ITidParametersService

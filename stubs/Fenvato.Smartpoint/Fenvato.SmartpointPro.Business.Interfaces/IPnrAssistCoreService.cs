@@ -11,5 +11,7 @@ namespace Fenvato.SmartpointPro.Business.Interfaces
         bool IsPnrAssistProductAuthorized();
 
         event EventHandler<TenantChangedEventArgs> OnTenantChanged;
+
+        event EventHandler<RecordLocatorEventArgs> OnRecordLocatorChangedEvent;
     }
 }

@@ -41,11 +41,19 @@ namespace Fenvato.SmartpointPro.Business.Services
         public AccountActivity GetDefaultFlowActivity(Activity activity) => DefaultFlowActivities.FirstOrDefault(a => a.Activity == activity);
 
         public AccountActivity GetAccountActivityById(long id) => CurrentFlowActivities.Concat(DefaultFlowActivities).Concat(Bars.Values).FirstOrDefault(a => a.Id == id);
+
+        /// <summary>The forms configured for an activity in an account flow.</summary>
+        public List<(Activity Activity, CorporateAccount Flow, AccountActivity Form)> FlowActivities { get; } = new List<(Activity, CorporateAccount, AccountActivity)>();
+
+        /// <summary>The flow's form for the activity; more than one is a configuration error (InvalidOperationException).</summary>
+        public AccountActivity GetActivityByFlow(Activity activity, CorporateAccount corporateAccount) =>
+            FlowActivities.SingleOrDefault(f => f.Activity == activity && f.Flow == corporateAccount).Form;
     }
 
     public class TenantService : ITenantService
     {
         public object CurrentTenantImage { get; set; }
+        public Tenant CurrentTenant { get; set; }
         public HashSet<string> GlobalValuesDisplayedPccs { get; } = new HashSet<string>();
         public PnrBuilderSetting GlobalValuesOnEmulationSetting { get; set; }
         public List<EmailFieldsMapping> EmailFieldsMappings { get; } = new List<EmailFieldsMapping>();
@@ -55,6 +63,8 @@ namespace Fenvato.SmartpointPro.Business.Services
         public PnrBuilderSetting GetGlobalValuesOnEmulationSetting() => GlobalValuesOnEmulationSetting;
 
         public List<EmailFieldsMapping> GetEmailFieldsMappingsForCurrentTenant() => new List<EmailFieldsMapping>(EmailFieldsMappings);
+
+        public Tenant GetCurrentTenant() => CurrentTenant;
 
         /// <summary>Trip Quote entitlement: not authorized unless a test's own call sets it.</summary>
         public bool TripQuoteAuthorized { get; set; }
@@ -69,9 +79,21 @@ namespace Fenvato.SmartpointPro.Business.Services
         public void WriteToXml(Dictionary<string, string> globalValues) => GlobalValues = new Dictionary<string, string>(globalValues);
     }
 
+    /// <summary>The account flows: a client file belongs to the flow whose BAR identifier one of its lines holds.</summary>
     public class FlowService : IFlowService
     {
-        public Flow CurrentFlow { get; set; } = new Flow();
+        public CorporateAccount CurrentFlow { get; set; } = new CorporateAccount();
+        public CorporateAccount DefaultFlow { get; set; } = new CorporateAccount();
+        public List<CorporateAccount> Flows { get; } = new List<CorporateAccount>();
+        public Dictionary<CorporateAccount, List<ProfileMoveElement>> Overwrites { get; } = new Dictionary<CorporateAccount, List<ProfileMoveElement>>();
+
+        public CorporateAccount GetDefaultFlow() => DefaultFlow;
+
+        public CorporateAccount GetFlowFromClientFileLines(List<ClientFileLine> lines) =>
+            Flows.FirstOrDefault(f => !string.IsNullOrEmpty(f.BarIdentifier) && lines.Any(l => l.Text != null && l.Text.Contains(f.BarIdentifier))) ?? DefaultFlow;
+
+        public List<ProfileMoveElement> GetClientFileOverwrites(CorporateAccount corporateAccount) =>
+            corporateAccount != null && Overwrites.TryGetValue(corporateAccount, out List<ProfileMoveElement> elements) ? new List<ProfileMoveElement>(elements) : new List<ProfileMoveElement>();
     }
 
     public class CodeSnippetService : ICodeSnippetService
@@ -81,17 +103,76 @@ namespace Fenvato.SmartpointPro.Business.Services
         public CodeSnippet GetCodeSnippet(long? id) => id.HasValue && Snippets.TryGetValue(id.Value, out CodeSnippet snippet) ? snippet : null;
     }
 
-    /// <summary>Records each client file (BAR or PAR) the plug-in asks the host to create; the host reports no errors.</summary>
+    /// <summary>
+    /// The host system's client files (those the example or a test put in, and those created), by PCC; records each
+    /// client file (BAR or PAR) the plug-in asks the host to create (the host reports no errors) and each move of
+    /// client file lines into the booking.
+    /// </summary>
     public class ClientFileService : IClientFileService
     {
+        public event EventHandler ProfileCreated;
+
         public List<(string Name, bool IsBar, string Pcc, string ParentBar, List<ClientFileRequestLine> Lines)> Created { get; } =
             new List<(string, bool, string, string, List<ClientFileRequestLine>)>();
+
+        /// <summary>A business file has no personal title.</summary>
+        public List<(string Pcc, ClientFile File)> Files { get; } = new List<(string, ClientFile)>();
+
+        public List<(string Pcc, string BusinessFile, string PersonalFile, int[] LineNumbers)> Moves { get; } = new List<(string, string, string, int[])>();
 
         public List<string> CreateClientFile(List<ClientFileRequestLine> lines, string name, bool isBar, string pcc, string parentBar)
         {
             Created.Add((name, isBar, pcc, parentBar, lines));
+            Files.Add((pcc, new ClientFile { BusinessTitle = isBar ? name : parentBar, PersonalTitle = isBar ? null : name,
+                Lines = lines.Select(l => new ClientFileLine { LineNumber = l.LineNumber, Text = l.Data }).ToList().AsReadOnly() }));
+            ProfileCreated?.Invoke(this, EventArgs.Empty);
             return new List<string>();
         }
+
+        public ClientFileResponse RetrieveBusinessClientFiles(string pcc, string businessFile) => Retrieve(pcc, businessFile, null);
+
+        public ClientFileResponse RetrievePersonalClientFiles(string pcc, string businessFile, string personalFile) => Retrieve(pcc, businessFile, personalFile);
+
+        public List<string> ListPersonalClientFiles(string businessFile, string personalFile, string pcc) =>
+            Files.Where(f => Same(f.Pcc, pcc) && Same(f.File.BusinessTitle, businessFile) && !string.IsNullOrEmpty(f.File.PersonalTitle)
+                && f.File.PersonalTitle.StartsWith(personalFile ?? string.Empty, StringComparison.OrdinalIgnoreCase)).Select(f => f.File.PersonalTitle).ToList();
+
+        public ClientFileResponse MoveClientFileLinesToBookingFile(string pcc, string businessFile, string personalFile, int[] lineNumbers)
+        {
+            Moves.Add((pcc, businessFile, personalFile, lineNumbers));
+            return Retrieve(pcc, businessFile, string.IsNullOrEmpty(personalFile) ? null : personalFile);
+        }
+
+        private ClientFileResponse Retrieve(string pcc, string businessFile, string personalFile)
+        {
+            ClientFile file = Files.Where(f => Same(f.Pcc, pcc) && Same(f.File.BusinessTitle, businessFile) && Same(f.File.PersonalTitle ?? string.Empty, personalFile ?? string.Empty))
+                .Select(f => f.File).FirstOrDefault();
+            var response = new ClientFileResponse();
+            if (file == null)
+                response.Errors.Add($"NO CLIENT FILE {businessFile}{(personalFile == null ? string.Empty : "/" + personalFile)}");
+            else if (personalFile == null)
+                response.BusinessFile = file;
+            else
+                response.PersonalFile = file;
+            return response;
+        }
+
+        private static bool Same(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
+    }
+
+    /// <summary>Finds the business files whose name starts with the company name entered, by PCC.</summary>
+    public class ClientProfileService : IClientProfileService
+    {
+        private readonly ClientFileService clientFiles;
+
+        public ClientProfileService(ClientFileService clientFiles)
+        {
+            this.clientFiles = clientFiles;
+        }
+
+        public Dictionary<string, List<string>> GetClientFileLines(string companyName, string personName) =>
+            clientFiles.Files.Where(f => string.IsNullOrEmpty(f.File.PersonalTitle) && f.File.BusinessTitle.StartsWith(companyName ?? string.Empty, StringComparison.OrdinalIgnoreCase))
+                .GroupBy(f => f.Pcc).ToDictionary(g => g.Key, g => g.Select(f => f.File.BusinessTitle).ToList());
     }
 
     public class TidParametersService : ITidParametersService

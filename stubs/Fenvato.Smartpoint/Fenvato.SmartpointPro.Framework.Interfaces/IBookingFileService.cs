@@ -1,4 +1,4 @@
-// Stand-in for the host's booking file, travel data, ticket and PNR edition service contracts.
+// Stand-in for the host's booking file, travel data, ticket, PNR edition and toolbar button service contracts.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Fenvato.Smartpoint.PNRBuilderCustomModel;
@@ -15,6 +15,7 @@ namespace Fenvato.SmartpointPro.Framework.Interfaces
         IEnumerable<Segment> TurSegments { get; }
         IEnumerable<Segment> SurSegments { get; }
         void RefreshCurrentBookingFile();
+        void RetrieveCurrentBookingFile();
         Dictionary<int, string> GetEntriesFromPattern(string pattern);
         string GetSnapshot(string command);
         string GetTextFromCompositeMarking(string marking, BookingFile bookingFile);
@@ -36,5 +37,11 @@ namespace Fenvato.SmartpointPro.Framework.Interfaces
     public interface IPnrEditionService
     {
         string EditCommandInCurrentBookingFile(string existingEntry, string newEntry, int lineNumber);
+        string GetRemoveRemarksCommand(string remark, BookingFile bookingFile);
+    }
+
+    public interface IToolbarButtonService
+    {
+        void AddToolbarButton(object button);
     }
 }

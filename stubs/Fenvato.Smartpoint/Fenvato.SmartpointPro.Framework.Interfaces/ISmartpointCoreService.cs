@@ -1,10 +1,13 @@
 // Stand-in for the host's Smartpoint core service contract.
 using System;
+using System.Collections.Generic;
 using Fenvato.Smartpoint;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.SmartpointPro.Framework;
 using Fenvato.SmartpointPro.Utils;
+using Fenvato.SmartpointPro.Utils.Events;
 
 namespace Fenvato.SmartpointPro.Framework.Interfaces
 {
@@ -21,6 +24,15 @@ namespace Fenvato.SmartpointPro.Framework.Interfaces
         event EventHandler<CoreHelperEventArgs> OnUserEmulated;
 
         event EventHandler<CoreHelperEventArgs> OnSmartpointReady;
+
+        // Client Profile Manager (part 017).
+        event EventHandler<TerminalConnectionChangedArgs> OnTerminalConnectionChanged;
+
+        event EventHandler<CoreHelperEventArgs> OnWorkareaChanged;
+
+        event EventHandler<BookingFileDisplayedEventArgs> OnBookingFileDisplayed;
+
+        Dictionary<string, object> InvokePluginCommand(string command, Dictionary<string, object> parameters);
 
         Connection CurrentConnection { get; }
 
@@ -58,7 +70,7 @@ namespace Fenvato.SmartpointPro.Framework.Interfaces
 
         ISmartpointWindow CreateMinimizableWindow(ISmartpointWindowCreationOptions options);
 
-        void CreateAndShowWindow(object content, string title, string name, bool modal, ISmartpointWindow owner, object resizeMode = null, bool minimizable = false, bool topmost = false);
+        void CreateAndShowWindow(object content, string name, string title, bool modal, ISmartpointWindow owner, object resizeMode = null, bool minimizable = false, bool topmost = false);
 
         void ShowWindow(bool modal, bool activate, ISmartpointWindow window);
 

@@ -6,6 +6,8 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Fenvato.Smartpoint.PNRBuilderCustomModel;
+using Fenvato.Smartpoint.Helpers.PNR;
+using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.SmartpointPro.Framework.Interfaces;
 using Fenvato.TravelData;
@@ -24,6 +26,9 @@ namespace Fenvato.SmartpointPro.Framework.Services
         public int Refreshes { get; private set; }
 
         public void RefreshCurrentBookingFile() => Refreshes++;
+
+        /// <summary>Reads the booking open in the host again (the one the example or a test set, if any).</summary>
+        public void RetrieveCurrentBookingFile() => CurrentBookingFile = PnrHelper.Instance.CurrentBookingFile ?? CurrentBookingFile;
 
         /// <summary>The booking's entries that match the pattern: its text literally, each [VARIABLE] standing for any text.</summary>
         public Dictionary<int, string> GetEntriesFromPattern(string pattern)
@@ -62,5 +67,17 @@ namespace Fenvato.SmartpointPro.Framework.Services
     public class PnrEditionService : IPnrEditionService
     {
         public string EditCommandInCurrentBookingFile(string existingEntry, string newEntry, int lineNumber) => $"{lineNumber}@{newEntry}";
+
+        /// <summary>The host's delete entries for booking elements, as the example or a test configured them by element text.</summary>
+        public Dictionary<string, string> RemoveCommands { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        public string GetRemoveRemarksCommand(string remark, BookingFile bookingFile) =>
+            remark != null && RemoveCommands.TryGetValue(remark, out string command) ? command : null;
+    }
+
+    /// <summary>Adds a button to the current terminal window's PNR toolbar.</summary>
+    public class ToolbarButtonService : IToolbarButtonService
+    {
+        public void AddToolbarButton(object button) => UIHelper.Instance.CurrentSmartTerminalWindow.PnrCustomToolbar.Add(button);
     }
 }

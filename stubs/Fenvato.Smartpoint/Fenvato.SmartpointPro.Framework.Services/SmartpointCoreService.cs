@@ -6,10 +6,13 @@ using System.Linq;
 using Fenvato.Smartpoint;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.SmartpointPro.Framework;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.SmartpointPro.Framework.Interfaces;
 using Fenvato.SmartpointPro.Utils;
+using Fenvato.SmartpointPro.Utils.Events;
+using Fenvato.TravelData;
 
 namespace Fenvato.SmartpointPro.Framework.Services
 {
@@ -26,6 +29,12 @@ namespace Fenvato.SmartpointPro.Framework.Services
         public event EventHandler<CoreHelperEventArgs> OnUserEmulated;
 
         public event EventHandler<CoreHelperEventArgs> OnSmartpointReady;
+
+        public event EventHandler<TerminalConnectionChangedArgs> OnTerminalConnectionChanged;
+
+        public event EventHandler<CoreHelperEventArgs> OnWorkareaChanged;
+
+        public event EventHandler<BookingFileDisplayedEventArgs> OnBookingFileDisplayed;
 
         public Connection CurrentConnection => CurrentTEControl.Connection;
 
@@ -95,7 +104,7 @@ namespace Fenvato.SmartpointPro.Framework.Services
             return window;
         }
 
-        public void CreateAndShowWindow(object content, string title, string name, bool modal, ISmartpointWindow owner, object resizeMode = null, bool minimizable = false, bool topmost = false) =>
+        public void CreateAndShowWindow(object content, string name, string title, bool modal, ISmartpointWindow owner, object resizeMode = null, bool minimizable = false, bool topmost = false) =>
             Windows.Add(new SmartpointWindow { Name = name, Title = title, Content = content, IsShown = true, IsActive = true });
 
         public void ShowWindow(bool modal, bool activate, ISmartpointWindow window)
@@ -107,6 +116,16 @@ namespace Fenvato.SmartpointPro.Framework.Services
         public ISmartpointWindow GetWindowByName(string name) => Windows.LastOrDefault(w => w.Name == name && !w.IsClosed);
 
         public void CloseWindowByWindowID(string name) => GetWindowByName(name)?.Close();
+
+        public Dictionary<string, object> InvokePluginCommand(string command, Dictionary<string, object> parameters) =>
+            CoreHelper.Instance.InvokePluginCommand(command, parameters);
+
+        public void RaiseTerminalConnectionChanged() => StandInHost.Raise(OnTerminalConnectionChanged, this, new TerminalConnectionChangedArgs());
+
+        public void RaiseWorkareaChanged() => StandInHost.Raise(OnWorkareaChanged, this, new CoreHelperEventArgs());
+
+        public void RaiseBookingFileDisplayed(BookingFile bookingFile) =>
+            StandInHost.Raise(OnBookingFileDisplayed, this, new BookingFileDisplayedEventArgs { BookingFile = bookingFile });
 
         public void RaiseUserEmulated() => StandInHost.Raise(OnUserEmulated, this, new CoreHelperEventArgs());
 

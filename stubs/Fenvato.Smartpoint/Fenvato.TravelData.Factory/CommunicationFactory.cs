@@ -39,6 +39,11 @@ namespace Fenvato.TravelData.Factory
 
         public string GetCurrentPcc() => CurrentPcc;
 
+        /// <summary>The agency (branch) the connection is signed on to.</summary>
+        public AgencyInformation AgencyInformation { get; set; } = new AgencyInformation();
+
+        public AgencyInformation GetAgencyInformation() => AgencyInformation;
+
         public ReadOnlyCollection<string> SendTerminalCommand(string command)
         {
             var lines = Array.AsReadOnly(HostTerminal.Send(command).Split(new[] { "\r\n", "\n" }, StringSplitOptions.None));

@@ -6,12 +6,6 @@ using System.Linq;
 
 namespace Fenvato.TravelData
 {
-    public enum ClientFileType
-    {
-        BarEntry,
-        PAR
-    }
-
     public class BookingFile
     {
         public string RecordLocator { get; set; }
@@ -27,9 +21,9 @@ namespace Fenvato.TravelData
 
         public bool IsDividedBookingsExist { get; set; }
 
-        public List<Remark> Remarks { get; set; } = new List<Remark>();
+        public List<BookingFileRemark> Remarks { get; set; } = new List<BookingFileRemark>();
 
-        public List<Remark> InvoiceRemarks { get; set; } = new List<Remark>();
+        public List<BookingFileRemark> InvoiceRemarks { get; set; } = new List<BookingFileRemark>();
 
         /// <summary>The booking's entries by line number, as the host displays them.</summary>
         public Dictionary<int, string> Entries { get; } = new Dictionary<int, string>();
@@ -68,9 +62,14 @@ namespace Fenvato.TravelData
         public string OwningAgencyPcc { get; set; }
         public string CreatorSignOn { get; set; }
         public TicketIssue TicketIssue { get; set; }
-        public List<Remark> ItineraryRemarks { get; set; } = new List<Remark>();
+        public List<BookingFileRemark> ItineraryRemarks { get; set; } = new List<BookingFileRemark>();
         public ReadOnlyCollection<HotelSegment> HotelSegments => Segments.OfType<HotelSegment>().ToList().AsReadOnly();
         public ReadOnlyCollection<CarRentalSegment> CarRentalSegments => Segments.OfType<CarRentalSegment>().ToList().AsReadOnly();
+        public string CurrentAgencyPcc { get; set; }
+
+        /// <summary>Retrieved from a queue.</summary>
+        public bool IsFromQueue { get; set; }
+
     }
 
     public class Person
@@ -167,15 +166,7 @@ namespace Fenvato.TravelData
         public string RecordLocator { get; set; }
     }
 
-    public class Remark
-    {
-        public int Number { get; set; }
-
-        public string Text { get; set; }
-    }
-
-    /// <summary>A remark with its category (invoice, itinerary and segment remarks).</summary>
-    public class BookingFileRemark : Remark
+    public class BookingFileRemark
     {
         public BookingFileRemark()
         {
@@ -187,7 +178,11 @@ namespace Fenvato.TravelData
             Text = text;
         }
 
+        public int Number { get; set; }
+
         public string Category { get; set; }
+
+        public string Text { get; set; }
     }
 
     public class TicketIssue

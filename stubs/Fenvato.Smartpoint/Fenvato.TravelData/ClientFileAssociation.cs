@@ -3,12 +3,12 @@ namespace Fenvato.TravelData
 {
     public class ClientFileAssociation
     {
-        public string BusinessTitle { get; set; }
-
-        public string PersonalTitle { get; set; }
-
         public ClientFileType FileType { get; set; }
 
         public string AgencyTitle { get; set; }
+
+        public string BusinessTitle { get; set; }
+
+        public string PersonalTitle { get; set; }
     }
 }

@@ -150,8 +150,8 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part014
         {
             NdcCarrierHelper.NdcCarrierList = new List<string> { "BA" };
             BookingFile booking = Booking("NDC BOOKING", Segment(1, "BA", "HK", "N"));
-            booking.Remarks.Add(new Remark { Number = 1, Text = remark });
-            booking.InvoiceRemarks.AddRange(invoiceRemarks.Split('|').Select((text, i) => new Remark { Number = i + 1, Text = text }));
+            booking.Remarks.Add(new BookingFileRemark { Number = 1, Text = remark });
+            booking.InvoiceRemarks.AddRange(invoiceRemarks.Split('|').Select((text, i) => new BookingFileRemark { Number = i + 1, Text = text }));
 
             Assert.Equal(expected, booking.IsNdcBookingTicketed());
         }
