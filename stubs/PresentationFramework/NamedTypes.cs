@@ -2,7 +2,8 @@
 // signature of a helper that a search calls only on error (and of part 014's restart prompt, with its answer), the text run in the cached delegates of
 // lambdas that share a class with non-visual ones, and (part 008) the element types of locals, signatures,
 // cached delegates and window options of its form dispatcher and view models, and the menu items of part 017's
-// field lists. They hold no members (a paragraph only its data context): code that uses them as WPF still fails.
+// field lists. They hold no members (a paragraph only its data context; for part 015 an element its size, margin and
+// alignment, a grid its column and row definitions and column): code that uses them as WPF still fails.
 namespace System.Windows
 {
     public enum MessageBoxButton
@@ -25,8 +26,12 @@ namespace System.Windows
         CanResizeWithGrip
     }
 
-    public class FrameworkElement
+    public class FrameworkElement : UIElement
     {
+        public double Width { get; set; }
+        public Thickness Margin { get; set; }
+        public HorizontalAlignment HorizontalAlignment { get; set; }
+        public VerticalAlignment VerticalAlignment { get; set; }
     }
 
     public class FrameworkContentElement
@@ -37,12 +42,18 @@ namespace System.Windows
 
 namespace System.Windows.Controls
 {
-    public class UserControl
+    public class UserControl : ContentControl
     {
     }
 
-    public class Grid
+    public class Grid : Panel
     {
+        public static readonly DependencyProperty ColumnProperty = DependencyProperty.RegisterAttached("Column", typeof(int), typeof(Grid), new PropertyMetadata(0));
+
+        public static void SetColumn(UIElement element, int value) => element.SetValue(ColumnProperty, value);
+
+        public ColumnDefinitionCollection ColumnDefinitions { get; } = new ColumnDefinitionCollection();
+        public RowDefinitionCollection RowDefinitions { get; } = new RowDefinitionCollection();
     }
 
     // The type of the menu item lists that part 017's plug-in keeps in fields.

@@ -91,7 +91,10 @@ namespace SmartButtons.Classes
                     new XDocument(new XElement("SmartButtons")).Save(path);
                 }
 
-                return XDocument.Load(XmlReader.Create(path, new XmlReaderSettings { XmlResolver = null }));
+                using (XmlReader reader = XmlReader.Create(path, new XmlReaderSettings { XmlResolver = null }))
+                {
+                    return XDocument.Load(reader);
+                }
             }
             catch (Exception e)
             {

@@ -68,6 +68,15 @@ namespace Fenvato.Smartpoint.Helpers.UI
         /// <summary>Raised by the host when it opens a new Smartpoint window (the window is the sender).</summary>
         public event EventHandler OnCreateSmartpointWindow;
 
+        /// <summary>The host has opened a new Smartpoint window: each handler is raised on its own.</summary>
+        public void RaiseCreateSmartpointWindow(ISmartpointWindow window)
+        {
+            foreach (EventHandler handler in OnCreateSmartpointWindow?.GetInvocationList() ?? new Delegate[0])
+            {
+                StandInHost.Raise((EventHandler<EventArgs>)Delegate.CreateDelegate(typeof(EventHandler<EventArgs>), handler.Target, handler.Method), window, EventArgs.Empty);
+            }
+        }
+
         public List<ISmartTerminalWindow> SmartTerminalWindows { get; } = new List<ISmartTerminalWindow>();
 
         /// <summary>Buttons plug-ins added to the draggable toolbar, and menu items to the Tools menu.</summary>

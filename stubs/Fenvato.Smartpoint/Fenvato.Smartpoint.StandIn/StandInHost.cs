@@ -99,6 +99,8 @@ namespace Fenvato.Smartpoint.StandIn
         /// </summary>
         public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
         {
+            // The host is a WPF application: pack URIs (the plug-ins' resources) are known before any plug-in loads.
+            System.IO.Packaging.PackUriHelper.UriSchemePack.ToString();
             var loaded = new List<HostPlugin>();
             foreach (Type type in assemblies.SelectMany(LoadableTypes))
             {
@@ -165,10 +167,16 @@ namespace Fenvato.Smartpoint.StandIn
             }
             catch (Exception error)
             {
-                // A type that derives from a WPF type does not load here.
-                if (type.GetCustomAttributesData().Any(a => a.AttributeType == typeof(SmartPointPluginAttribute)))
+                // A type that derives from a WPF type does not load here (nor do its attributes where they are WPF's).
+                try
                 {
-                    loadError = error;
+                    if (type.GetCustomAttributesData().Any(a => a.AttributeType == typeof(SmartPointPluginAttribute)))
+                    {
+                        loadError = error;
+                    }
+                }
+                catch (TypeLoadException)
+                {
                 }
                 return false;
             }

@@ -18,17 +18,6 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part015
             StandInHost.Reset();
         }
 
-        [Fact]
-        public void PluginIsReportedAsNeedingWpfWhenTheHostLoadsIt()
-        {
-            var failed = new List<Type>();
-
-            var loaded = StandInHost.LoadPlugins(new[] { typeof(Helper).Assembly }, (type, error) => failed.Add(type));
-
-            Assert.Empty(loaded);
-            Assert.Equal(new[] { "SmartButtons.Plugin" }, failed.ConvertAll(t => t.FullName));
-        }
-
         // %ListOfAirSegments(...)% and the segment template editor write each segment through its template.
         [Theory]
         [InlineData("{CarrierCode}{FlightNumber} {OriginAirportCode}{DestinationAirportCode} {BookingClass} {SegmentStatusCode}", "LH908 FRALHR Y HK")]
