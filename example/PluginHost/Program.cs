@@ -55,6 +55,7 @@ namespace PluginHost
                 }
             }
 
+            StandInHost.RunApplication();
             foreach (var plugin in StandInHost.LoadPlugins(assemblies, (type, error) =>
                 Console.WriteLine($"plug-in {type.FullName} did not start: {error.GetType().Name}: {error.Message}" +
                     (StandInHost.NeedsWpf(error) ? " (it needs WPF, which does not run here)" : ""))))

@@ -2,7 +2,8 @@
 // signature of a helper that a search calls only on error (and of part 014's restart prompt, with its answer), the text run in the cached delegates of
 // lambdas that share a class with non-visual ones, and (part 008) the element types of locals, signatures,
 // cached delegates and window options of its form dispatcher and view models, and the menu items of part 017's
-// field lists. They hold no members (a paragraph only its data context): code that uses them as WPF still fails.
+// field lists. They hold no members (a paragraph and an element only their data context; an element is a dependency object, as the
+// host's toolbar buttons derive from it): code that uses them as WPF still fails.
 namespace System.Windows
 {
     public enum MessageBoxButton
@@ -25,8 +26,9 @@ namespace System.Windows
         CanResizeWithGrip
     }
 
-    public class FrameworkElement
+    public class FrameworkElement : DependencyObject
     {
+        public object DataContext { get; set; }
     }
 
     public class FrameworkContentElement

@@ -1,5 +1,5 @@
 // Stand-in for the Hotel Retail library's message bus to Galileo Desktop (another program, not here): it records
-// the messages sent and holds the handlers of the messages that Galileo Desktop would send.
+// the messages sent and passes the messages that Galileo Desktop sends to their handlers.
 using System;
 using System.Collections.Generic;
 using Fenvato.Core.Plugin.Domain;
@@ -19,6 +19,12 @@ namespace Fenvato.MessageExchange
         {
             if (!handlers.TryGetValue(typeof(T), out var list)) handlers[typeof(T)] = list = new List<Delegate>();
             list.Add(handler);
+        }
+
+        /// <summary>A message from Galileo Desktop arrives: the handlers of its type get it.</summary>
+        public void Receive<T>(T message)
+        {
+            if (handlers.TryGetValue(typeof(T), out var list)) list.ForEach(handler => ((Action<T>)handler)(message));
         }
     }
 

@@ -70,6 +70,8 @@ namespace Fenvato.Smartpoint.StandIn
             Properties.Settings.Default = new Properties.Settings();
             HostTerminal.Clear();
             Failures.Clear();
+            // The session's application ends with it (the run-time stand-in's; WPF's own keeps its field elsewhere).
+            typeof(System.Windows.Application).GetField("current", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
             PnrAssistContainer.Reset();
             SmartpointContainer.Reset();
             HostSession.Reset();
@@ -184,6 +186,13 @@ namespace Fenvato.Smartpoint.StandIn
             }
             CoreHelper.Instance.RaiseSmartpointReady();
             CoreService.RaiseSmartpointReady();
+        }
+
+        /// <summary>The host's WPF application runs on this thread, its dispatcher's (it has no main window here).</summary>
+        public static void RunApplication()
+        {
+            _ = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+            new System.Windows.Application();
         }
 
         /// <summary>The current terminal has connected to its host.</summary>

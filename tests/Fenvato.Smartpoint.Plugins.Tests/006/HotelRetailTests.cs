@@ -10,8 +10,7 @@ using Xunit;
 
 namespace Fenvato.Smartpoint.Plugins.Tests.Part006
 {
-    // The plug-in's Execute, its state manager and its Galileo Desktop helper hold WPF types, which do not
-    // load here; these tests run the rules of the hotel search hand-off that need no WPF.
+    // The entry rules of the hotel search hand-off on their own (the started plug-in: HotelRetailPluginTests).
     public class HotelRetailTests
     {
         public HotelRetailTests()

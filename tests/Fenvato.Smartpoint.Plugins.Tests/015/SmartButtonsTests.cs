@@ -19,14 +19,14 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part015
         }
 
         [Fact]
-        public void PluginIsReportedAsNeedingWpfWhenTheHostLoadsIt()
+        public void PluginStartsWhenTheHostLoadsIt()
         {
             var failed = new List<Type>();
 
             var loaded = StandInHost.LoadPlugins(new[] { typeof(Helper).Assembly }, (type, error) => failed.Add(type));
 
-            Assert.Empty(loaded);
-            Assert.Equal(new[] { "SmartButtons.Plugin" }, failed.ConvertAll(t => t.FullName));
+            Assert.Equal(new[] { "SmartButtons.Plugin" }, loaded.ConvertAll(p => p.GetType().FullName));
+            Assert.Empty(failed);
         }
 
         // %ListOfAirSegments(...)% and the segment template editor write each segment through its template.
