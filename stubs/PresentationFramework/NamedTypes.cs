@@ -1,8 +1,7 @@
 // Stand-in for WPF types that non-visual code names without using them: the message box options in the
-// signature of a helper that a search calls only on error (and of part 014's restart prompt, with its answer), the text run in the cached delegates of
-// lambdas that share a class with non-visual ones, and (part 008) the element types of locals, signatures,
+// signature of a helper that a search calls only on error (and of part 014's restart prompt, with its answer), and (part 008) the element types of locals, signatures,
 // cached delegates and window options of its form dispatcher and view models, and the menu items of part 017's
-// field lists. They hold no members (a paragraph only its data context): code that uses them as WPF still fails.
+// field lists. They hold no members (a paragraph only its data context and inlines): code that uses them as WPF still fails.
 namespace System.Windows
 {
     public enum MessageBoxButton
@@ -53,11 +52,8 @@ namespace System.Windows.Controls
 
 namespace System.Windows.Documents
 {
-    public class Run
-    {
-    }
-
     public class Paragraph : FrameworkContentElement
     {
+        public InlineCollection Inlines { get; } = new InlineCollection();
     }
 }

@@ -183,8 +183,18 @@ namespace Fenvato.Smartpoint.Helpers.UI
         {
         }
 
-        public void SetTerminalContent(TEControl control, Paragraph content, bool append) =>
-            HostTerminal.Output.Add(new TextRange(content.ContentStart, content.ContentEnd).Text);
+        public void SetTerminalContent(TEControl control, Paragraph content, bool append) => HostTerminal.Output.Add(TextOf(content.Inlines));
+
+        /// <summary>The text of a paragraph's inlines as the terminal shows it: runs, the runs of spans, a new line per break.</summary>
+        private static string TextOf(InlineCollection inlines)
+        {
+            var text = new System.Text.StringBuilder();
+            foreach (Inline inline in inlines)
+            {
+                text.Append(inline is Run run ? run.Text : inline is Span span ? TextOf(span.Inlines) : inline is LineBreak ? Environment.NewLine : string.Empty);
+            }
+            return text.ToString();
+        }
 
         public void SetTerminalContent(TEControl control, FlowDocument document, bool clear) =>
             HostTerminal.Output.Add(new TextRange(document.ContentStart, document.ContentEnd).Text);

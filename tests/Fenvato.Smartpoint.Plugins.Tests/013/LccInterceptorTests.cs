@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 using Fenvato.Smartpoint.Helpers.Core;
+using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.TravelData;
@@ -156,6 +157,87 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part013
 
             Assert.Equal(valid, result);
             Assert.Equal(message, args[1]);
+        }
+
+        // The pre-send handler's jobs that need no stored availability screen: building that screen (and selling
+        // from it) needs WPF's XAML loading (Application.LoadComponent), which does not run here.
+        [Theory]
+        [InlineData("XI", false)]
+        [InlineData("i", false)]
+        [InlineData("XIA", true)]
+        public void CancellationEntryClearsTheApisFlag(string entry, bool apisNeeded)
+        {
+            HostTerminal.Responses["0U28001Y12JUNLGWBCNNN1"] = ">ZAPIS/P1S1/";
+            Invoke("SellLowCostCarrierSegments", "Segments", new Collection<AirSegment> { Segment("U2", 8001, "Y", "LGW", "BCN") }, "NumberOfSeats", 1);
+
+            StandInHost.Enter(entry);
+
+            Assert.Equal(apisNeeded, IsApisNeeded());
+            Assert.Equal(entry, HostTerminal.SentEntries.Last());
+        }
+
+        [Theory]
+        [InlineData("U2 8001 Y 12JUN LGWBCN SS1\n>ZAPIS/P1S1/", true)]
+        [InlineData("U2 8001 Y 12JUN LGWBCN SS1", false)]
+        public void SellAfterLinkAvailabilityIsSentAsTypedAndShown(string reply, bool apisNeeded)
+        {
+            HostTerminal.Responses["N1Y1"] = reply;
+
+            StandInHost.Enter("A12JUNLGWBCN*U2");
+            StandInHost.Enter("N1Y1");
+
+            Assert.Equal(new[] { "A12JUNLGWBCN*U2", "N1Y1" }, HostTerminal.SentEntries);
+            Assert.Equal(reply.Replace("\n", Environment.NewLine) + Environment.NewLine, HostTerminal.Output.Last());
+            Assert.Equal(apisNeeded, IsApisNeeded());
+            Assert.Empty(StandInHost.Failures);
+        }
+
+        [Theory]
+        [InlineData(Gds.Sabre, "A12JUNLGWBCN*U2+15JUN", "OUTBOUND/INBOUND DISPLAY NOT AVAILABLE FOR LCC LINK REQUESTS")]
+        [InlineData(Gds.Galileo, "A12JUNLGWBCN*U2+15JUN", null)]
+        [InlineData(Gds.Sabre, "A12JUNLGWBCN*BA+15JUN", null)]
+        public void LinkRequestWithInboundPartIsRefused(Gds gds, string entry, string message)
+        {
+            UIHelper.Instance.CurrentTEControl.Connection.ConnectionType.Gds = gds;
+
+            StandInHost.Enter(entry);
+
+            Assert.Equal(message == null ? new[] { entry } : new string[0], HostTerminal.SentEntries);
+            Assert.Equal(message ?? string.Empty, HostTerminal.Output.Single());
+        }
+
+        [Theory]
+        [InlineData(Gds.Sabre, "A12JUNMADLHR*U2/+15JUN*U2/", "A12JUNMADLHR*U2/", "A15JUNLHRMAD*U2/")]
+        [InlineData(Gds.Amadeus, "A12JUNMADLHR*U2/++15JUN", "A12JUNMADLHR*U2/", "A15JUNLHRMAD")]
+        [InlineData(Gds.Galileo, "A12JUNMADLHR*U2/", "A12JUNMADLHR*U2/", "")]
+        [InlineData(Gds.Sabre, "A12JUNMADLHR*U2/+LHR", "A12JUNMADLHR*U2/", "")]
+        [InlineData(Gds.Sabre, "AMADLHR*U2/+15JUN", "AMADLHR*U2/", "")]
+        public void AvailabilityEntryIsSplitIntoOutboundAndInbound(Gds gds, string entry, string outbound, string inbound)
+        {
+            UIHelper.Instance.CurrentTEControl.Connection.ConnectionType.Gds = gds;
+            object plugin = CoreHelper.Instance.Plugins.OfType<LccInterceptor.LccInterceptor>().Single();
+            string Call(string method) => (string)plugin.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugin, new object[] { entry });
+
+            Assert.Equal(outbound, Call("GetOutboundCommand"));
+            Assert.Equal(inbound, Call("GetInboundCommand"));
+        }
+
+        [Theory]
+        [InlineData("U2", "U2")]
+        [InlineData("FR", null)]
+        public void CustomerDetailsOpensTheWizardForTheFirstDirectConnectSegment(string directConnect, string wizardCarrier)
+        {
+            SharedServicesHelper.ValidationHelper.ACHValidationHelper.DirectConnectCarriers.Add(directConnect);
+            PnrHelper.Instance.CurrentBookingFile = new BookingFile { Segments = { Segment("BA", 1, "Y", "LHR", "LGW"), Segment("U2", 8001, "Y", "LGW", "BCN"), Segment("U2", 8002, "Y", "BCN", "LGW") } };
+            AirSegment wizardSegment = null;
+            CoreHelper.Instance.OnInvokePluginCommand += (sender, e) => wizardSegment = (AirSegment)e.Parameters["Segment"];
+
+            StandInHost.Enter("#customerdetails");
+
+            Assert.Equal(wizardCarrier, wizardSegment?.Carrier.Code);
+            Assert.Equal(wizardCarrier == null ? 0 : 8001, wizardSegment?.FlightNumber ?? 0);
+            Assert.Equal(wizardCarrier == null, HostTerminal.Output.Contains("No ach segment available"));
+            Assert.Empty(HostTerminal.SentEntries);
         }
     }
 }
