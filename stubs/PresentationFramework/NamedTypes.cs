@@ -2,7 +2,7 @@
 // signature of a helper that a search calls only on error (and of part 014's restart prompt, with its answer), and (part 008) the element types of locals, signatures,
 // cached delegates and window options of its form dispatcher and view models, and the menu items of part 017's
 // field lists. They hold no members (a paragraph only its data context and inlines, an element its data context; an
-// element is a dependency object, as the host's toolbar buttons derive from it): code that uses them as WPF still fails.
+// element is a UI element, as the host's toolbar buttons derive from it): code that uses them as WPF still fails.
 namespace System.Windows
 {
     public enum MessageBoxButton
@@ -25,7 +25,7 @@ namespace System.Windows
         CanResizeWithGrip
     }
 
-    public class FrameworkElement : DependencyObject
+    public class FrameworkElement : UIElement
     {
         public object DataContext { get; set; }
     }

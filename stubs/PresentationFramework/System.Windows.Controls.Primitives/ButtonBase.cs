@@ -2,7 +2,7 @@
 // nothing clicks here.
 namespace System.Windows.Controls.Primitives
 {
-    public class ButtonBase : FrameworkElement
+    public class ButtonBase : ContentControl
     {
         public event RoutedEventHandler Click;
     }

@@ -2,7 +2,7 @@
 // its events are never raised here.
 namespace System.Windows
 {
-    public class Window : FrameworkElement
+    public class Window : Controls.ContentControl
     {
         public event EventHandler Activated;
 
