@@ -1,9 +1,9 @@
 // Stand-in for WPF types that non-visual code names without using them: the message box options in the
-// signature of a helper that a search calls only on error (and of part 014's restart prompt, with its answer), the text run in the cached delegates of
-// lambdas that share a class with non-visual ones, and (part 008) the element types of locals, signatures,
+// signature of a helper that a search calls only on error (and of part 014's restart prompt, with its answer), and (part 008) the element types of locals, signatures,
 // cached delegates and window options of its form dispatcher and view models, and the menu items of part 017's
-// field lists. They hold no members (a paragraph only its data context; for part 015 an element its size, margin and
-// alignment, a grid its column and row definitions and column): code that uses them as WPF still fails.
+// field lists. They hold no members (a paragraph only its data context and inlines, an element its data context; an
+// element is a UI element, as the host's toolbar buttons derive from it; for part 015 an element also its size,
+// margin and alignment, a grid its column and row definitions and column): code that uses them as WPF still fails.
 namespace System.Windows
 {
     public enum MessageBoxButton
@@ -28,6 +28,7 @@ namespace System.Windows
 
     public class FrameworkElement : UIElement
     {
+        public object DataContext { get; set; }
         public double Width { get; set; }
         public Thickness Margin { get; set; }
         public HorizontalAlignment HorizontalAlignment { get; set; }
@@ -64,11 +65,8 @@ namespace System.Windows.Controls
 
 namespace System.Windows.Documents
 {
-    public class Run
-    {
-    }
-
     public class Paragraph : FrameworkContentElement
     {
+        public InlineCollection Inlines { get; } = new InlineCollection();
     }
 }

@@ -70,6 +70,8 @@ namespace Fenvato.Smartpoint.StandIn
             Properties.Settings.Default = new Properties.Settings();
             HostTerminal.Clear();
             Failures.Clear();
+            // The session's application ends with it (the run-time stand-in's; WPF's own keeps its field elsewhere).
+            typeof(System.Windows.Application).GetField("current", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
             PnrAssistContainer.Reset();
             SmartpointContainer.Reset();
             HostSession.Reset();
@@ -99,8 +101,6 @@ namespace Fenvato.Smartpoint.StandIn
         /// </summary>
         public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
         {
-            // The host is a WPF application: pack URIs (the plug-ins' resources) are known before any plug-in loads.
-            System.IO.Packaging.PackUriHelper.UriSchemePack.ToString();
             var loaded = new List<HostPlugin>();
             foreach (Type type in assemblies.SelectMany(LoadableTypes))
             {
@@ -192,6 +192,13 @@ namespace Fenvato.Smartpoint.StandIn
             }
             CoreHelper.Instance.RaiseSmartpointReady();
             CoreService.RaiseSmartpointReady();
+        }
+
+        /// <summary>The host's WPF application runs on this thread, its dispatcher's (it has no main window here).</summary>
+        public static void RunApplication()
+        {
+            _ = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+            new System.Windows.Application();
         }
 
         /// <summary>The current terminal has connected to its host.</summary>

@@ -45,6 +45,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part015
             var window = new SmartpointWindow();
             var context = new WindowsContext();
             typeof(WindowsContext).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, context);
+            StandInHost.RunApplication();
             StandInHost.LoadPlugins(new[] { typeof(Helper).Assembly });
             UIHelper.Instance.RaiseCreateSmartpointWindow(window);
             return ((Dictionary<ISmartpointWindow, ButtonsVm>)typeof(WindowsContext).GetField("windowsButtonMap", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(context))[window];

@@ -1,0 +1,19 @@
+// Stand-in for WPF's margin value (System.Windows.Thickness): its four sides; nothing lays out.
+namespace System.Windows
+{
+    public struct Thickness
+    {
+        public Thickness(double left, double top, double right, double bottom)
+        {
+            Left = left;
+            Top = top;
+            Right = right;
+            Bottom = bottom;
+        }
+
+        public double Left { get; set; }
+        public double Top { get; set; }
+        public double Right { get; set; }
+        public double Bottom { get; set; }
+    }
+}
