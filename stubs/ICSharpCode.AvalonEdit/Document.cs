@@ -82,8 +82,6 @@ namespace ICSharpCode.AvalonEdit.Document
 
         public DocumentLine GetLineByNumber(int number) => Lines()[number - 1];
 
-        public DocumentLine GetLineByOffset(int offset) => Lines().FindLast(l => l.Offset <= offset);
-
         /// <summary>The lines without their line breaks ("\r\n", "\n" or "\r").</summary>
         private List<DocumentLine> Lines()
         {

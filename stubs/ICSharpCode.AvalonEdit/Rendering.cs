@@ -21,8 +21,6 @@ namespace ICSharpCode.AvalonEdit.Rendering
 
     public class VisualLine
     {
-        public DocumentLine FirstDocumentLine { get; set; }
-
         public DocumentLine LastDocumentLine { get; set; }
     }
 

@@ -1,21 +1,9 @@
-// Stand-in for the Blend SDK behavior: attaches to a WPF element, with OnAttached / OnDetaching hooks.
+// Stand-in for the Blend SDK behavior: the base of the plug-ins' behaviors, with OnAttached / OnDetaching hooks.
 namespace System.Windows.Interactivity
 {
     public abstract class Behavior<T> : DependencyObject where T : DependencyObject
     {
-        protected T AssociatedObject { get; private set; }
-
-        public void Attach(T element)
-        {
-            AssociatedObject = element;
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
-        }
+        protected T AssociatedObject { get; }
 
         protected virtual void OnAttached()
         {

@@ -66,8 +66,6 @@ namespace Telerik.Windows.Controls
             ((RadNumericUpDown)d).RaiseEvent(new RadRangeBaseValueChangedEventArgs(ValueChangedEvent, (double?)e.OldValue, (double?)e.NewValue));
     }
 
-    public enum ColorPickerMode { Split, DropDown }
-
     /// <summary>A colour chooser with a drop-down.</summary>
     public class RadColorPicker : Control
     {

@@ -39,7 +39,6 @@ namespace Telerik.Windows.Controls
 
         public string SearchText { get; set; }
 
-        protected void OnSelectionChanged(SelectionChangedEventArgs args) => SelectionChanged?.Invoke(this, args);
     }
 
     public enum AutoCompleteSelectionMode { Single, Multiple }
@@ -57,10 +56,6 @@ namespace Telerik.Windows.Controls
     {
         public event EventHandler<ParseDateTimeEventArgs> ParseDateTimeValue;
 
-        protected void OnParseDateTimeValue(ParseDateTimeEventArgs args) => ParseDateTimeValue?.Invoke(this, args);
     }
 
-    public class RadDatePicker : RadDateTimePicker
-    {
-    }
 }

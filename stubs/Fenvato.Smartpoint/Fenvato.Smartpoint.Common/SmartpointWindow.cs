@@ -54,7 +54,6 @@ namespace Fenvato.Smartpoint.Common
         public void Show() => IsShown = true;
         public void Close() => IsClosed = true;
         public bool? ShowDialog() => IsShown = true;
-        public void RaiseContentRendered() => ContentRendered?.Invoke(this, EventArgs.Empty);
     }
 
 }

@@ -36,7 +36,6 @@ namespace Fenvato.Smartpoint.CommonLibrary.Properties
         public static string RULE_33 => "AUTOMATED REFUNDS";
         public static string RULE_34 => "RESERVED";
         public static string RULE_35 => "NEGOTIATED FARES";
-        public static string RULE_50 => "APPLICATION AND OTHER CONDITIONS";
         public static string RULE_90 => "OTHER CONDITIONS";
     }
 }

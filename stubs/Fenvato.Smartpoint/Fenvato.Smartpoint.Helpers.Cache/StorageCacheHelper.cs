@@ -19,6 +19,5 @@ namespace Fenvato.Smartpoint.Helpers.Cache
 
         public void RemoveValueFromCache(TEControl control, string key) => For(control).Remove(key);
 
-        public object GetValueFromCache(TEControl control, string key) => For(control).TryGetValue(key, out object value) ? value : null;
     }
 }

@@ -95,8 +95,6 @@ namespace Fenvato.Smartpoint.Helpers.UI
         /// <summary>Raised by the host when its terminal window is activated.</summary>
         public event EventHandler OnTerminalWindowActivated;
 
-        public void RaiseTerminalWindowActivated() => OnTerminalWindowActivated?.Invoke(this, EventArgs.Empty);
-
         public SmartTerminalWindow CurrentSmartTerminalWindow => CurrentTEControl.SmartTerminalWindow;
 
         public void AddMessageInTerminal(string message, TEControl teControl, bool newLine = false) => HostTerminal.Output.Add(message);
@@ -181,8 +179,6 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         /// <summary>Raised when a side panel of the terminal window opens.</summary>
         public event EventHandler<UIHelperArgs> OnPanelOpened;
-
-        public void RaisePanelOpened(Panels panel) => StandInHost.Raise(OnPanelOpened, this, new UIHelperArgs { Panel = panel });
 
         public void UpdateHistoryAndClearContent(TEControl control, bool clear)
         {

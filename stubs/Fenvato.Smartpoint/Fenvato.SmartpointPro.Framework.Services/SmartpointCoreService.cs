@@ -120,14 +120,8 @@ namespace Fenvato.SmartpointPro.Framework.Services
         public Dictionary<string, object> InvokePluginCommand(string command, Dictionary<string, object> parameters) =>
             CoreHelper.Instance.InvokePluginCommand(command, parameters);
 
-        public void RaiseTerminalConnectionChanged() => StandInHost.Raise(OnTerminalConnectionChanged, this, new TerminalConnectionChangedArgs());
-
-        public void RaiseWorkareaChanged() => StandInHost.Raise(OnWorkareaChanged, this, new CoreHelperEventArgs());
-
         public void RaiseBookingFileDisplayed(BookingFile bookingFile) =>
             StandInHost.Raise(OnBookingFileDisplayed, this, new BookingFileDisplayedEventArgs { BookingFile = bookingFile });
-
-        public void RaiseUserEmulated() => StandInHost.Raise(OnUserEmulated, this, new CoreHelperEventArgs());
 
         public void RaiseSmartpointReady() => StandInHost.Raise(OnSmartpointReady, this, new CoreHelperEventArgs());
 

@@ -70,13 +70,6 @@ namespace Fenvato.TravelData.Factory
 
         public event EventHandler<ReceivedXmlResponseEventArgs> ReceivedXmlResponse;
 
-        /// <summary>The host sends an XML request (end of transaction and the like) and receives its reply.</summary>
-        public void RaiseXmlExchange(XmlElement request, XmlElement response)
-        {
-            StandInHost.Raise(SendingXmlRequest, this, new SendingXmlRequestEventArgs { Request = request });
-            StandInHost.Raise(ReceivedXmlResponse, this, new ReceivedXmlResponseEventArgs { Request = request, Response = response });
-        }
-
         /// <summary>What the host answers to a fare filing (given by the example or a test; unsuccessful when none).</summary>
         public BookingFileResponse FareFilingResponse { get; set; }
 
