@@ -18,6 +18,27 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part008
             };
 
         [Fact]
+        public void AutocompleteThatValidatesFromItsListIsSubmittedOnlyWithADescriptionOfItsSuggestions()
+        {
+            Control autocomplete = Dropdown("CC");
+            autocomplete.Type = eControlType.TextBox;
+            autocomplete.TextboxType = eTextboxType.AutocompleteTextbox;
+            autocomplete.ValidateFromList = true;
+            var form = Open(Form(new[] { autocomplete }, Entries("RM.CC-[CC]/[CC.DESCRIPTION]")));
+            var field = Field(form, "CC");
+
+            field.Value = field.Description = "ZZ";
+            Submit(form);
+            Assert.Empty(HostTerminal.SentEntries);
+
+            // As the view's auto-complete box sets them when a suggestion is chosen.
+            field.Description = "ACME CORP";
+            field.Value = "AC";
+            Submit(form);
+            Assert.Equal(new[] { "RM.CC-AC/ACME CORP" }, HostTerminal.SentEntries);
+        }
+
+        [Fact]
         public void NewFormIsFilledFromTheBookingEntriesItsCommandsWouldWrite()
         {
             Booking.Entries[1] = "NP.SMITH";
