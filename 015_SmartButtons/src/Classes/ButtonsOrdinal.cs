@@ -98,7 +98,7 @@ namespace SmartButtons.Classes
                     ButtonName = buttons[i].ButtonConfig?.ButtonName,
                     ButtonType = buttonType.ToString(),
                     Ordinal = i + 1,
-                    IsEnabled = HiddenButtonsList.All(h => h.magicButton != buttons[i])
+                    IsEnabled = buttons[i].IsButtonEnabled
                 });
             }
         }

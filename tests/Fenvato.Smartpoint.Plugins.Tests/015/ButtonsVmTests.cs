@@ -121,6 +121,22 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part015
             Assert.Equal("Fares", XDocument.Load(SettingsStaticStorage.AllButtonsConfig.PersonalButtonsConfigFilePath).Root.Element("ButtonConf").Attribute("ButtonName").Value);
         }
 
+        // "Show hidden" puts the agent's hidden buttons back in the popup; moving one then saves the order, and a hidden
+        // button stays hidden.
+        [Fact]
+        public void HiddenButtonStaysHiddenWhenTheOrderIsSavedWhileShown()
+        {
+            ButtonsVm vm = Start();
+            vm.PersonalButtonsCollection[0].IsButtonEnabled = true;
+            vm.ShowHideCheckBox = false;
+            vm.ShowHideCheckBox = true;
+
+            vm.MoveTopCommand.Execute(vm.PersonalButtonsCollection[1]);
+
+            Assert.Equal(new[] { "Remarks False", "Queue True" },
+                new ButtonsOrdinal(SmartButtons.Plugin.OrdinalConfigFilepath).Kolejnosc.Select(o => o.ButtonName + " " + o.IsEnabled));
+        }
+
         [Fact]
         public void TerminalCommandTriggerRunsItsButtonAndInterceptsTheEntry()
         {
