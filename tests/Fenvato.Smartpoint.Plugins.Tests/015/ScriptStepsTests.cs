@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Fenvato.Smartpoint.Helpers.PNR;
@@ -107,6 +108,24 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part015
             new ManageCollection(config, container).ProcessManageCollection();
 
             Assert.Equal(expected, config.VariableVsdValue["Out"]);
+        }
+
+        // The editor offers a step's attributes from XmlPossibleElements.xml: each one it offers for a file step is one
+        // that changes the step the engine reads.
+        [Fact]
+        public void EachAttributeTheEditorOffersForAFileStepIsRead()
+        {
+            string offered = Path.Combine(Path.GetDirectoryName(typeof(Helper).Assembly.Location), "SmartButtonsConfiguration", "XmlPossibleElements.xml");
+            string Read(XElement step) => string.Join("|", typeof(FileOperationData).GetProperties()
+                .Select(p => p.GetValue(Button(step.ToString()).ReadAllXElementsFromConfig().Single().FileOperation)));
+            XElement plain = XElement.Parse("<FileOperation Mode=\"Append\"><FilePath>out.txt</FilePath></FileOperation>");
+            foreach (XElement attribute in XDocument.Load(offered).Root.Element("FileOperation").Elements())
+            {
+                var step = new XElement(plain);
+                step.SetAttributeValue(attribute.Name, attribute.Attribute("Value")?.Value.Split(';')[0] ?? "Out");
+
+                Assert.NotEqual(Read(plain), Read(step));
+            }
         }
     }
 }
