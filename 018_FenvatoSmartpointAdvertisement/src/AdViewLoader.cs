@@ -403,7 +403,7 @@ namespace Fenvato.Smartpoint.Advertisement
         /// <returns>
         /// A <see cref="BitmapSource"/> instance of the passed <paramref name="source"/>.
         /// </returns>
-        private static BitmapSource LoadBitmap(Bitmap source)
+        internal static BitmapSource LoadBitmap(Bitmap source)
         {
             // The GDI handle returned by GetHbitmap is passed straight into the conversion and is
             // not released in this method.
