@@ -12,7 +12,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Converters
     /// <summary>
     /// Rail Provider Code to list item image converter
     /// </summary>
-    internal class RailVendorCodeToImageConverter : IValueConverter
+    public class RailVendorCodeToImageConverter : IValueConverter
     {
         /// <summary>
         /// Converter from rail vendor code to rail vendor image.
