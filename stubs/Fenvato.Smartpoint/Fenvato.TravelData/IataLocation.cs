@@ -1,5 +1,5 @@
-// Stand-in for the host's IATA location reference data (a city or an airport): searched in the locations the
-// example or a test gave it.
+// Stand-in for the host's IATA location reference data (a city or an airport; equal by code): searched in the
+// locations the example or a test gave it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,6 +37,10 @@ namespace Fenvato.TravelData
         public string CountryName { get; set; }
 
         public override string ToString() => Code;
+
+        public override bool Equals(object obj) => obj is IataLocation other && Code == other.Code;
+
+        public override int GetHashCode() => Code?.GetHashCode() ?? 0;
 
         public static IEnumerable<IataLocation> Search(string text, bool exact) =>
             Locations.Where(l => string.IsNullOrEmpty(text) || (exact ? string.Equals(l.Name, text, StringComparison.OrdinalIgnoreCase)

@@ -227,6 +227,24 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part010
             Assert.Same(economy, option.FareQuote);
         }
 
+        [Fact]
+        public void ChoosingAnotherFareFamilyGivesTheSegmentsItsClass()
+        {
+            AirfareQuote economy = Quote(100, "1", ClassOfService.Economy);
+            AirfareQuote business = Quote(300, "3", ClassOfService.Business);
+            economy.OriginDestinations[0].Solutions[0].Segments[0].BookingClass = "Y";
+            business.OriginDestinations[0].Solutions[0].Segments[0].BookingClass = "C";
+            ((ExtraDataContainer)economy.Fares[0].ExtraDataContainer).AirFareQuotes = new List<AirfareQuote> { business };
+            ContentRetrieve module = SearchedModule(new LowCostFareResponse { FareQuotes = { economy } });
+            var line = (APIRailShoppingOptionViewModel)module.GetSpanLine(Option(economy, Segment(ClassOfService.Economy, 9, 140)), false, false, false, 0, 1, false, true);
+
+            line.ShoppingOption.MenuSelectFareCommand.Execute(business);
+
+            var segment = line.ShoppingOption.SegmentViewModels.Single();
+            Assert.Equal(" C", segment.BookingClass);
+            Assert.Same(business.OriginDestinations[0].Solutions[0].Segments[0], segment.Segment);
+        }
+
         /// <summary>Records the notices sent to the notifier plug-in's NOTIFYEVENT command.</summary>
         private class NotifierPlugin : Fenvato.Smartpoint.Common.HostPlugin
         {
