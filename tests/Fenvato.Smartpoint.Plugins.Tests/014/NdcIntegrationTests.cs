@@ -8,6 +8,7 @@ using Fenvato.Smartpoint.Helpers.AgentAlerts;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.Helpers.UI;
+using Fenvato.Smartpoint.HybridCommonModule.Implementations;
 using Fenvato.Smartpoint.HybridCommonModule.Interfaces;
 using Fenvato.Smartpoint.HybridCommonModule.Wrappers;
 using Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Common;
@@ -45,7 +46,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part014
         {
             using (var service = new LocalAnswer("[{\"Code\":\"AA\"},{\"Code\":\"BA\"}]"))
             {
-                Settings.Default.NdcCarrierUrlEndpoint = service.Url + "api/ndcCarriers";
+                WebRequestWrapper.ApiBaseAddress = new Uri(service.Url);
 
                 var result = CoreHelper.Instance.InvokePluginCommand("GetNdcCarriers", new Dictionary<string, object> { { "CarrierCodeList", requested.Split(',').ToList() } });
 
@@ -169,7 +170,8 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part014
         [InlineData("TKPDAD", "OS", null)]
         public void PricingAndTicketingOfABookingWithNdcAndGdsSegmentsAreBlocked(string entry, string gdsSegmentStatus, string message)
         {
-            NdcCarrierHelper.NdcCarrierList = new List<string> { "BA" };
+            using var service = new LocalAnswer("[{\"Code\":\"BA\"}]");
+            WebRequestWrapper.ApiBaseAddress = new Uri(service.Url);
             PnrHelper.Instance.CurrentBookingFile = Booking("NDC BOOKING", Segment(1, "BA", "HK", "N"), Segment(2, "LH", gdsSegmentStatus, null), Segment(3, "LH", gdsSegmentStatus, null));
 
             var result = StandInHost.Enter(entry);
