@@ -13,6 +13,7 @@ namespace Fenvato.Smartpoint.Plugin
         {
             gdlHelper.SetQuerySource(from);
             ValidateDependencies();
+            TrackingHelper.TelemetryInitialSet(CurrentUIHelper.CurrentTEControl, from, sessionId, commandProcessor);
 
             var launchParameters = new LaunchParameters
             {

@@ -18,6 +18,7 @@ using Fenvato.Smartpoint.Helpers;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.Helpers.UI;
+using Fenvato.Smartpoint.Plugin.Helpers;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.TravelData;
 using Fenvato.Tracking.Telemetry;
@@ -34,6 +35,8 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part006
 
         private static readonly FieldInfo LibraryField = typeof(HotelRetailPlugin).GetField("bootstrapper", BindingFlags.NonPublic | BindingFlags.Static);
 
+        private static readonly FieldInfo GtidField = typeof(TrackingHelper).GetField("gtid", BindingFlags.NonPublic | BindingFlags.Static);
+
         private static readonly string StateFile = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Fenvato", "HotelRetail", "state.txt");
 
@@ -47,6 +50,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part006
         {
             StandInHost.Reset();
             LibraryField.SetValue(null, null);
+            GtidField.SetValue(null, null);
             Tracker.Dispose();
             Directory.CreateDirectory(Path.GetDirectoryName(StateFile));
             File.Delete(StateFile);
@@ -65,8 +69,13 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part006
             return hotelRetail;
         }
 
-        // The state the plug-in keeps between sessions is the agent's (a file of the library's): leave none behind.
-        public void Dispose() => File.Delete(StateFile);
+        // The state the plug-in keeps between sessions is the agent's (a file of the library's), the GTID the process's:
+        // leave none behind.
+        public void Dispose()
+        {
+            File.Delete(StateFile);
+            GtidField.SetValue(null, null);
+        }
 
         [Fact]
         public void HotelSearchOpensTheHotelRetailWindowInsteadOfGoingToTheHost()
@@ -140,6 +149,20 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part006
             Assert.False(hotelRetail.IsEnabled);
             Assert.Equal((false, PluginSwitchMethod.GalileoDesktop), Switches.Select(s => (s.IsEnabled, s.Method)).Single());
             Assert.False(new HotelRetailStateService().PersistentState.HotelRetailEnabled);
+        }
+
+        [Fact]
+        public void SearchAfterTheWarmUpIsTrackedWithTheGtidItRead()
+        {
+            Start();
+            HostTerminal.Responses["OP/WL"] = "PRINTER GTID 5A1B2C";
+            StandInHost.Start();
+            SpinWait.SpinUntil(() => HostTerminal.SentEntries.Contains("OP/WL"), 1000);
+
+            StandInHost.Enter("HOA12DECLON");
+
+            Assert.Equal("5A1B2C", Context.Gtid);
+            Assert.Equal("Smartpoint", Context.StartedFrom);
         }
 
         [Fact]
