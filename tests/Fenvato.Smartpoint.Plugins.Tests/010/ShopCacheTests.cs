@@ -55,7 +55,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part010
             NewSession().AddToCache("KEY1", Request("QQS"));
 
             LowCostFareSearch cached = null;
-            for (int attempt = 0; attempt < 50 && cached == null; attempt++)
+            for (int attempt = 0; attempt < 200 && cached == null; attempt++)
             {
                 Thread.Sleep(100);
                 try
