@@ -57,9 +57,10 @@ namespace System.Windows.Controls
         public RowDefinitionCollection RowDefinitions { get; } = new RowDefinitionCollection();
     }
 
-    // The type of the menu item lists that part 017's plug-in keeps in fields.
-    public class MenuItem
+    // The menu items (header and command held) of the lists that part 017's plug-in keeps in fields.
+    public class MenuItem : HeaderedItemsControl
     {
+        public System.Windows.Input.ICommand Command { get; set; }
     }
 }
 
