@@ -45,8 +45,8 @@ namespace Fenvato.Smartpoint.Helpers.Core
         /// <summary>The agent's latest terminal entry.</summary>
         public static string LastTerminalCommand { get; internal set; }
 
-        /// <summary>The plug-ins the host loaded, in load order (its own built-in plug-in first).</summary>
-        public List<HostPlugin> Plugins { get; } = new List<HostPlugin> { new AuthorizedProductsPlugin() };
+        /// <summary>The plug-ins the host loaded, in load order (its own built-in plug-ins first).</summary>
+        public List<HostPlugin> Plugins { get; } = new List<HostPlugin> { new AuthorizedProductsPlugin(), new TripQuotesPlugin() };
 
         /// <summary>Every plug-in command invoked, in order.</summary>
         public List<string> InvokedCommands { get; } = new List<string>();

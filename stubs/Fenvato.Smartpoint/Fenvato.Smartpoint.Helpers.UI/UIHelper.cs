@@ -59,6 +59,10 @@ namespace Fenvato.Smartpoint.Helpers.UI
 
         public event EventHandler<TerminalConnectionChangedArgs> OnTerminalConnectionChanged;
 
+        /// <summary>The terminal's connection changed (an agent signed on): the terminal's window is the sender.</summary>
+        internal void RaiseTerminalConnectionChanged() =>
+            StandInHost.Raise(OnTerminalConnectionChanged, CurrentSmartTerminalWindow, new TerminalConnectionChangedArgs());
+
         public SmartpointUserControl CurrentSmartpointUserControl { get; set; } = new SmartpointUserControl();
 
         public event EventHandler<UIHelperArgs> OnGridViewOpen;

@@ -1,6 +1,6 @@
 // Stand-in for the host's hybrid (web) plug-in module: the host's UI, terminal and agent session. Messages go
 // to the stand-in terminal, commands to the host terminal, session facts come from the host's session. The
-// plain host has no windows, so the window members find none and no agent answers a question.
+// plain host has no windows, so the window members find none; a question gets the agent's answer (none unless given).
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -28,11 +28,11 @@ namespace Fenvato.Smartpoint.HybridCommonModule.Wrappers
 
         public void ShowMessage(string message) => HostTerminal.Output.Add(message);
 
-        /// <summary>No agent answers here: the question is shown and the answer is none.</summary>
+        /// <summary>The question is shown and the agent's answer given to the host (none unless given) comes back.</summary>
         public MessageBoxResult ShowResultMessageWithIcon(string message, MessageBoxButton buttons, MessageBoxImage icon)
         {
             HostTerminal.Output.Add(message);
-            return MessageBoxResult.None;
+            return HostSession.MessageBoxAnswer;
         }
 
         public ISmartpointWindow GetSmartBrowserWindow() => null;

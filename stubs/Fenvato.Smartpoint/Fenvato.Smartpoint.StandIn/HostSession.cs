@@ -1,5 +1,7 @@
 // Stand-in for the host's signed-on agent session (beside the connection's PCC and agency settings). Empty
-// until the host part (example or test) signs an agent on.
+// until the host part (example or test) signs an agent on; the agent's answer to the message boxes that follow.
+using System.Windows;
+
 namespace Fenvato.Smartpoint.StandIn
 {
     public static class HostSession
@@ -16,10 +18,14 @@ namespace Fenvato.Smartpoint.StandIn
         public static bool IsPricing { get; set; }
         public static bool IsFareShop { get; set; }
 
+        /// <summary>The agent's answer to the message boxes that follow (none until the agent gives one).</summary>
+        public static MessageBoxResult MessageBoxAnswer { get; set; }
+
         internal static void Reset()
         {
             AgentSignOn = WorkflowId = Gtid = WorkArea = Environment = null;
             IsPricing = IsFareShop = false;
+            MessageBoxAnswer = MessageBoxResult.None;
         }
     }
 }

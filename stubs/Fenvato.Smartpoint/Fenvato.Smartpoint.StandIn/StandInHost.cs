@@ -11,9 +11,12 @@ using Fenvato.Smartpoint.Helpers.AgentAlerts;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.Helpers.UI;
+using Fenvato.Smartpoint.Plugins.FareQuoteDisplay.Model;
+using Fenvato.SmartpointPro.Business.Interfaces;
 using Fenvato.SmartpointPro.Business.Services;
 using Fenvato.SmartpointPro.Container;
 using Fenvato.SmartpointPro.Framework.Services;
+using Fenvato.TravelData;
 
 namespace Fenvato.Smartpoint.StandIn
 {
@@ -96,14 +99,20 @@ namespace Fenvato.Smartpoint.StandIn
         }
 
         /// <summary>
-        /// Creates each [SmartPointPlugin] HostPlugin class of the assemblies and calls Execute(). A plug-in that
-        /// fails to start is reported through <paramref name="failed"/> and the others go on.
+        /// Creates each [SmartPointPlugin] HostPlugin class of the assemblies and calls Execute(), and each fare quote
+        /// display (BaseFareQuoteDisplay) for the host's Fare Quote Display. A plug-in that fails to start is reported
+        /// through <paramref name="failed"/> and the others go on.
         /// </summary>
         public static List<HostPlugin> LoadPlugins(IEnumerable<Assembly> assemblies, Action<Type, Exception> failed = null)
         {
             var loaded = new List<HostPlugin>();
             foreach (Type type in assemblies.SelectMany(LoadableTypes))
             {
+                if (type.BaseType == typeof(BaseFareQuoteDisplay))
+                {
+                    Plugins.FareQuoteDisplay.Plugin.Displays.Add((BaseFareQuoteDisplay)Activator.CreateInstance(type));
+                    continue;
+                }
                 if (!IsPluginClass(type, out Exception loadError))
                 {
                     if (loadError != null)
@@ -204,6 +213,54 @@ namespace Fenvato.Smartpoint.StandIn
         /// <summary>The current terminal has connected to its host.</summary>
         public static void Connect() =>
             CoreHelper.Instance.TerminalCommunication.RaiseTerminalConnectionSuccessful(new TerminalEventArgs { TEControl = UIHelper.Instance.CurrentTEControl });
+
+        /// <summary>
+        /// An agent signs on in the current terminal: the agent's sign-on and workflow, the PCC and agency (identified by
+        /// its PCC) of the connection, then the host's terminal-connection-changed events.
+        /// </summary>
+        public static void SignOn(string signOn, string pcc, string workflowId = null)
+        {
+            HostSession.AgentSignOn = signOn;
+            HostSession.WorkflowId = workflowId;
+            Connection connection = UIHelper.Instance.CurrentTEControl.Connection;
+            connection.HostUserSettings.CurrentPcc = connection.CommunicationFactory.CurrentPcc = pcc;
+            connection.HostUserSettings.CurrentAgencyInformation.Identifier = pcc;
+            connection.CommunicationFactory.AgencyInformation = connection.HostUserSettings.CurrentAgencyInformation;
+            connection.HostUserSettings.CurrentSession.ActiveArea.SignOnIdentifier = signOn;
+            UIHelper.Instance.RaiseTerminalConnectionChanged();
+            CoreService.RaiseTerminalConnectionChanged();
+        }
+
+        /// <summary>
+        /// The host displays a booking: it is the current booking (of the PNR viewer and of PnrAssist's booking file
+        /// service), the booking-displayed events follow and, where its record locator is another, PnrAssist's
+        /// record-locator event.
+        /// </summary>
+        public static void DisplayBooking(BookingFile booking)
+        {
+            string previousRecordLocator = PnrHelper.Instance.CurrentBookingFile?.RecordLocator;
+            PnrAssistHost.BookingFileService.CurrentBookingFile = booking;
+            PnrHelper.Instance.RaiseBookingFileDisplayed(booking);
+            CoreService.RaiseBookingFileDisplayed(booking);
+            if (booking.RecordLocator != previousRecordLocator && PnrAssistContainer.IsInitialized
+                && Autofac.ResolutionExtensions.TryResolve(PnrAssistContainer.Instance, out IPnrAssistCoreService pnrAssist))
+            {
+                ((PnrAssistCoreService)pnrAssist).RaiseRecordLocatorChanged(booking.RecordLocator);
+            }
+        }
+
+        /// <summary>
+        /// The agent answers the message boxes that follow with this button: Yes, No, OK or Cancel (named here: the
+        /// run-time stand-in of WPF's enum has no names to parse).
+        /// </summary>
+        public static void AnswerMessageBoxes(string button) => HostSession.MessageBoxAnswer = button.ToUpperInvariant() switch
+        {
+            "YES" => System.Windows.MessageBoxResult.Yes,
+            "NO" => System.Windows.MessageBoxResult.No,
+            "OK" => System.Windows.MessageBoxResult.OK,
+            "CANCEL" => System.Windows.MessageBoxResult.Cancel,
+            _ => throw new ArgumentException($"no message box button {button}: Yes, No, OK or Cancel")
+        };
 
         /// <summary>An agent's entry: the pre-send event first; where no plug-in handled it, it goes to the host.</summary>
         public static TerminalEventArgs Enter(string entry)

@@ -20,5 +20,7 @@ namespace Fenvato.SmartpointPro.Business.Services
         public void RaiseTenantChanged(TenantChangedEventArgs args) => StandInHost.Raise(OnTenantChanged, this, args ?? new TenantChangedEventArgs());
 
         /// <summary>The host raises this when another booking is displayed.</summary>
+        public void RaiseRecordLocatorChanged(string recordLocator) =>
+            StandInHost.Raise(OnRecordLocatorChangedEvent, this, new RecordLocatorEventArgs { RecordLocator = recordLocator });
     }
 }

@@ -38,7 +38,12 @@ namespace Fenvato.SmartpointPro.Framework.Services
 
         public Connection CurrentConnection => CurrentTEControl.Connection;
 
-        public TEControl CurrentTEControl { get; set; } = new TEControl();
+        /// <summary>The terminal that has the focus: the host's one current terminal (UIHelper's).</summary>
+        public TEControl CurrentTEControl
+        {
+            get => UIHelper.Instance.CurrentTEControl;
+            set => UIHelper.Instance.CurrentTEControl = value;
+        }
 
         public ISmartpointWindow CurrentSmartpointWindow => CurrentSmartTerminalWindow;
 
@@ -119,6 +124,8 @@ namespace Fenvato.SmartpointPro.Framework.Services
 
         public Dictionary<string, object> InvokePluginCommand(string command, Dictionary<string, object> parameters) =>
             CoreHelper.Instance.InvokePluginCommand(command, parameters);
+
+        public void RaiseTerminalConnectionChanged() => StandInHost.Raise(OnTerminalConnectionChanged, this, new TerminalConnectionChangedArgs());
 
         public void RaiseBookingFileDisplayed(BookingFile bookingFile) =>
             StandInHost.Raise(OnBookingFileDisplayed, this, new BookingFileDisplayedEventArgs { BookingFile = bookingFile });

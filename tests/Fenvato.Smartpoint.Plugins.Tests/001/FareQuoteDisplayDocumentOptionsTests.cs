@@ -1,8 +1,5 @@
-using System.Collections.Generic;
 using System.Linq;
 using Autofac;
-using Fenvato.Smartpoint.Common;
-using Fenvato.Smartpoint.CommonLibrary.Shopping;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.Plugins.FareQuoteDisplayDocumentOptions;
@@ -32,11 +29,12 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part001
         {
             HostTerminal.Responses["FQ"] = firstPage.Replace('|', '\n');
             if (nextPage != null) HostTerminal.Responses["MD"] = nextPage.Replace('|', '\n');
-            var factory = (SessionedCommunicationFactory)UIHelper.Instance.CurrentTEControl.Connection.CommunicationFactory;
+            StandInHost.LoadPlugins(new[] { typeof(FareQuotePlugin).Assembly });
 
-            var lines = new CalculatorDisplay().GetAllLinesFromResponse(factory, "FQ");
+            var display = FareQuoteDisplay.Plugin.CalculatorEntry("FQ").Single();
 
-            Assert.Equal(expected.Split('|'), lines);
+            Assert.IsType<CalculatorDisplay>(display.Display);
+            Assert.Equal(expected.Split('|'), display.Lines);
             Assert.Equal(sent.Split(' '), HostTerminal.SentEntries);
         }
 
@@ -46,31 +44,16 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part001
             // Part 008's plug-in registers the host's PnrAssist core service, as in the real host.
             var plugin = (FareQuotePlugin)StandInHost.LoadPlugins(new[] { typeof(FareQuotePlugin).Assembly, typeof(PnrAssist.PnrCreation.Plugin).Assembly })
                 .OfType<FareQuotePlugin>().Single();
-            var wishlist = new WishlistPlugin();
-            CoreHelper.Instance.Plugins.Add(wishlist);
             StandInHost.Start();
             var quote = new AirfareQuote();
 
             plugin.SendToTripQuotes(quote, new LowCostFareSearch { PrivateFarePcc = "7X1A" });
 
-            var option = (FlightShopOption)wishlist.Received["ShopOption"];
-            Assert.Same(quote, option.FareQuote);
-            Assert.Equal("7X1A", option.OriginalSearchParameters.PrivateFarePcc);
-            Assert.Equal(0, wishlist.Received["ItineraryIndex"]);
-            Assert.Equal(true, wishlist.Received["IsFareQuoteCommand"]);
-        }
-
-        /// <summary>Stands where the Trip Quotes plug-in receives the command.</summary>
-        private class WishlistPlugin : HostPlugin
-        {
-            public Dictionary<string, object> Received { get; private set; }
-
-            [PluginInvokedMethod(Command = "AddFlightShopOptionToWhislistCommand")]
-            public Dictionary<string, object> Add(IPlugin sender, Dictionary<string, object> parameter)
-            {
-                Received = parameter;
-                return null;
-            }
+            var added = CoreHelper.Instance.Plugins.OfType<TripQuotesPlugin>().Single().Added.Single();
+            Assert.Same(quote, added.FareQuote);
+            Assert.Equal("7X1A", added.Option.OriginalSearchParameters.PrivateFarePcc);
+            Assert.Equal(0, added.Parameters["ItineraryIndex"]);
+            Assert.Equal(true, added.Parameters["IsFareQuoteCommand"]);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Threading;
 using Caliburn.Micro;
 using Fenvato.Controls.Bootstrapping;
@@ -26,8 +25,9 @@ using HotelRetailPlugin = Fenvato.Smartpoint.Plugin.Plugin;
 
 namespace Fenvato.Smartpoint.Plugins.Tests.Part006
 {
-    // The plug-in started by the host in a new session: the host's application runs, an agent is signed on, the TQ plug-in
-    // that Hotel Retail depends on is loaded, and the plug-in's static library bootstrapper is cleared as in a new host process.
+    // The plug-in started by the host in a new session: the host's application runs, an agent is signed on (the host's TQ
+    // plug-in, which Hotel Retail depends on, is loaded), and the plug-in's static library bootstrapper is cleared as in a
+    // new host process.
     public class HotelRetailPluginTests : IDisposable
     {
         private const string ShownWithSearch = "VIEW RESULTS IN THE HOTEL RETAIL INTERFACE";
@@ -36,8 +36,6 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part006
 
         private static readonly string StateFile = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Fenvato", "HotelRetail", "state.txt");
-
-        private readonly TravelQuotePlugin travelQuote = new TravelQuotePlugin();
 
         private static Bootstrapper Library => (Bootstrapper)LibraryField.GetValue(null);
 
@@ -54,15 +52,14 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part006
             {
                 File.WriteAllText(StateFile, keptEnabled.ToString());
             }
-            UIHelper.Instance.CurrentTEControl.Connection.HostUserSettings.CurrentPcc = "7A";
+            if (!travelQuoteLoaded)
+            {
+                CoreHelper.Instance.Plugins.RemoveAll(p => p is TripQuotesPlugin);
+            }
+            StandInHost.SignOn("ZZ1", "7A");
             PnrHelper.Instance.CurrentBookingFile = new BookingFile { Segments = { new Segment { SegmentNumber = 1 } } };
             StandInHost.RunApplication();
-            HostPlugin hotelRetail = StandInHost.LoadPlugins(new[] { typeof(HotelRetailPlugin).Assembly }).Single();
-            if (travelQuoteLoaded)
-            {
-                CoreHelper.Instance.Plugins.Add(travelQuote);
-            }
-            return hotelRetail;
+            return StandInHost.LoadPlugins(new[] { typeof(HotelRetailPlugin).Assembly }).Single();
         }
 
         // The state the plug-in keeps between sessions is the agent's (a file of the library's): leave none behind.
@@ -100,7 +97,8 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part006
         {
             HostPlugin hotelRetail = Start();
 
-            CoreHelper.Instance.InvokePluginCommand("#TOGGLEPLUGIN1", new Dictionary<string, object> { ["Command"] = "#TOGGLEPLUGIN 1" });
+            // Hotel Retail is the host's third plug-in, after its authorized-products and Trip Quotes plug-ins.
+            CoreHelper.Instance.InvokePluginCommand("#TOGGLEPLUGIN2", new Dictionary<string, object> { ["Command"] = "#TOGGLEPLUGIN 2" });
 
             Assert.Equal((false, PluginSwitchMethod.HashCommand), Switches.Select(s => (s.IsEnabled, s.Method)).Single());
             Assert.Equal("Off", Tracker.Events.OfType<ToggleCommandTracking>().Single().State);
@@ -154,7 +152,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part006
 
         [Theory]
         [InlineData("HRI ON")]
-        [InlineData("#TOGGLEPLUGIN2")]
+        [InlineData("#TOGGLEPLUGIN1")]
         [InlineData("#TOGGLEPLUGIN")]
         public void SwitchToTheCurrentStateOrAnotherPluginChangesNothing(string command)
         {
@@ -231,7 +229,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part006
             Start(travelQuoteLoaded: loadedButDisabled);
             if (loadedButDisabled)
             {
-                PluginDisablerHelper.Instance.DisablePlugin(travelQuote);
+                PluginDisablerHelper.Instance.DisablePlugin(CoreHelper.Instance.Plugins.OfType<TripQuotesPlugin>().Single());
             }
 
             TerminalEventArgs entry = StandInHost.Enter("HOA12DECLON");
@@ -240,12 +238,6 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part006
             Assert.Empty(HostTerminal.SentEntries);
             Assert.Null(Library.Shell);
             Assert.Contains(StandInHost.Failures, f => f.Contains("DEPENDENCIES(TQ PLUGIN) IS NOT FOUND OR DISABLED"));
-        }
-
-        // The TQ plug-in of the host that Hotel Retail needs.
-        [Guid("D47A9E36-67F3-4768-8ACE-9B12A18AD78E")]
-        private class TravelQuotePlugin : HostPlugin
-        {
         }
     }
 }

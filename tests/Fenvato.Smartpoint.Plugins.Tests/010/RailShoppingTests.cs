@@ -209,8 +209,6 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part010
         [Fact]
         public void TripQuoteSendsTheSelectedFareOfTheRailOption()
         {
-            var tripQuotes = new TripQuotesPlugin();
-            CoreHelper.Instance.Plugins.Add(tripQuotes);
             AirfareQuote economy = Quote(100, "1", ClassOfService.Economy);
             AirfareQuote flexible = Quote(140, "3", ClassOfService.Economy);
             ((ExtraDataContainer)economy.Fares[0].ExtraDataContainer).AirFareQuotes = new List<AirfareQuote> { flexible };
@@ -221,9 +219,9 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part010
 
             line.AddToWishlistCommand.Execute(null);
 
-            var sent = Assert.Single(tripQuotes.Calls);
-            Assert.Same(flexible, ((FlightShopOption)sent["ShopOption"]).FareQuote);
-            Assert.Equal(true, sent["IsRail"]);
+            var added = Assert.Single(CoreHelper.Instance.Plugins.OfType<TripQuotesPlugin>().Single().Added);
+            Assert.Same(flexible, added.FareQuote);
+            Assert.Equal(true, added.Parameters["IsRail"]);
             Assert.Same(economy, option.FareQuote);
         }
 
@@ -238,21 +236,6 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part010
                 Notices.Add(parameters);
                 return null;
             }
-        }
-
-        /// <summary>Records the calls of the trip-quote plug-in's command.</summary>
-        private class TripQuotesPlugin : Fenvato.Smartpoint.Common.HostPlugin
-        {
-            public List<Dictionary<string, object>> Calls { get; } = new List<Dictionary<string, object>>();
-
-            [Fenvato.Smartpoint.Common.PluginInvokedMethod(Command = "AddFlightShopOptionToWhislistCommand")]
-            public Dictionary<string, object> AddToWishlist(Fenvato.Smartpoint.Common.IPlugin sender, Dictionary<string, object> parameters)
-            {
-                Calls.Add(new Dictionary<string, object>(parameters) { ["ShopOption"] = Snapshot((FlightShopOption)parameters["ShopOption"]) });
-                return null;
-            }
-
-            private static FlightShopOption Snapshot(FlightShopOption option) => new FlightShopOption { FareQuote = option.FareQuote };
         }
     }
 }

@@ -196,6 +196,16 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part014
         }
 
         [Fact]
+        public void AgentWhoAnswersYesToTheEnvironmentPromptRestartsTheHost()
+        {
+            StandInHost.AnswerMessageBoxes("Yes");
+
+            Assert.True(StandInHost.Enter("#ENVON").Handled);
+
+            Assert.True(CoreHelper.Instance.RestartRequested);
+        }
+
+        [Fact]
         public void NdcAgentAlertOpensTheAirlineDirectWindowOnTheAdvertisedFlight()
         {
             HostSession.WorkflowId = "WF1";

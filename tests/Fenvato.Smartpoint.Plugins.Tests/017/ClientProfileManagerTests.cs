@@ -10,6 +10,7 @@ using Fenvato.Smartpoint.Helpers.UI;
 using Fenvato.Smartpoint.Plugins.ClientProfileManager.ViewModels;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.SmartpointPro.Container;
+using Fenvato.SmartpointPro.Utils.Views;
 using Fenvato.TravelData;
 using Fenvato.TravelData.Factory;
 using Xunit;
@@ -166,6 +167,21 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part017
             search.CompanyName = "ACME";
             search.RefreshProfilesTree();
             return search.BARClientFiles.Single();
+        }
+
+        // The host displays another booking: the plug-in refreshes the tenant's trips button on the PNR toolbar, or, for a
+        // booking from a queue, only resets the container area.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AnotherBookingRefreshesTheTenantsTripsButtonUnlessItComesFromAQueue(bool fromQueue)
+        {
+            PnrAssistHost.TenantService.CurrentTenant.RecentTripProvider = new ProviderConfiguration();
+
+            StandInHost.DisplayBooking(new BookingFile { RecordLocator = "CPM111", IsFromQueue = fromQueue, Segments = { new AirSegment { SegmentNumber = 1 } } });
+
+            Assert.Equal(!fromQueue, UIHelper.Instance.CurrentSmartTerminalWindow.PnrCustomToolbar.OfType<TripsStatsToolbarButtonView>().Any());
+            Assert.Equal(fromQueue, CoreHelper.Instance.InvokedCommands.Contains("SMARTCONTAINERAREA_RACTIVATE_DEFAULTCONTENT"));
         }
 
         private static void AddFile(string pcc, string business, string personal, params ClientFileLine[] lines) =>

@@ -28,7 +28,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part018
             AdvertisingServiceTranslator.Requests.Clear();
             StandInHost.LoadPlugins(new[] { typeof(Advertisement.Advertisement).Assembly });
             StandInHost.Start();
-            UIHelper.Instance.CurrentTEControl.Connection.HostUserSettings.CurrentPcc = "AB12";
+            StandInHost.SignOn("ZZ1", "AB12");
             // The host's sign-off: clears what an earlier session cached for this host.
             CoreHelper.Instance.InvokePluginCommand("REFERSHADVERTISEMENTSIGNOFF", new Dictionary<string, object>());
             // The ad controller lives for the process: no landing-page booking is pending in a new session.
