@@ -120,10 +120,18 @@ namespace PluginHost
 
         private static void Search(object module)
         {
-            (module as AirModule)?.Search();
-            (module as HotelModule)?.Search();
-            (module as CarModule)?.Search();
-            Console.WriteLine("host: Search() done");
+            try
+            {
+                (module as AirModule)?.Search();
+                (module as HotelModule)?.Search();
+                (module as CarModule)?.Search();
+                Console.WriteLine("host: Search() done");
+            }
+            catch (Exception error) when (StandInHost.NeedsWpf(error))
+            {
+                // A message box of the module (a policy provider error) is WPF: the screen goes on, as after the box.
+                Console.WriteLine($"host: Search() failed: {error.GetType().Name}: {error.Message} (it needs WPF, which does not run here)");
+            }
             foreach (var message in AgentAlertsHelper.Instance.MessagesCollection)
             {
                 Console.WriteLine($"  agent alert [{message.Category}]: {message.Message}");
