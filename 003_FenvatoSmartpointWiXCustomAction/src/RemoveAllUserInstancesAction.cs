@@ -170,9 +170,23 @@ namespace Fenvato.Smartpoint.WiX.CustomActions
                     return false;
                 }
 
-                var fullPath = Path.GetFullPath(path);
+                var fullPath = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
                 var fullBase = Path.GetFullPath(baseFolder).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-                return fullPath.StartsWith(fullBase, StringComparison.OrdinalIgnoreCase);
+                if (!fullPath.StartsWith(fullBase, StringComparison.OrdinalIgnoreCase))
+                {
+                    return false;
+                }
+
+                // Folders between the base and the path must not be junctions or links.
+                for (var dir = Path.GetDirectoryName(fullPath); dir != null && dir.Length >= fullBase.Length; dir = Path.GetDirectoryName(dir))
+                {
+                    if (Directory.Exists(dir) && (File.GetAttributes(dir) & FileAttributes.ReparsePoint) == FileAttributes.ReparsePoint)
+                    {
+                        return false;
+                    }
+                }
+
+                return true;
             }
             catch (Exception)
             {

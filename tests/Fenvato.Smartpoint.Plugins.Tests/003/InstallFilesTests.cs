@@ -75,6 +75,19 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part003
             Assert.Equal(new[] { Path.Combine(location, "Fenvato.Smartpoint.App.exe") }, Directory.GetFileSystemEntries(location));
         }
 
+        [Fact]
+        public void ARecordedCorePathNamingTheProfileItselfLeavesTheProfileInPlace()
+        {
+            string profile = Dir("Users", "ann"), core = Dir("Users", "ann", "AppData", "Roaming", "Fenvato", "Smartpoint", "Core");
+            File.WriteAllText(Path.Combine(profile, "keep.txt"), "");
+            new XElement("InstallationData", new XElement("CoreDir", new XAttribute("value", profile + Path.DirectorySeparatorChar))).Save(Path.Combine(core, "InstallationData.xml"));
+
+            Assert.Equal(ActionResult.Success, RemoveAllUserInstancesAction.RemoveAllUserInstances(new Session()));
+
+            Assert.True(File.Exists(Path.Combine(profile, "keep.txt")));
+            Assert.False(Directory.Exists(core));
+        }
+
         private static void Commands(string file, params (string Name, string RegExp)[] commands)
         {
             new XElement("QuickCommands", commands.Select(c => new XElement("Command", new XAttribute("Name", c.Name),
