@@ -166,7 +166,7 @@ namespace Fenvato.Smartpoint.WiX.CustomActions
 
             Process p = new Process();
             p.StartInfo.FileName = swdir + @"XmlJustify.exe";
-            p.StartInfo.Arguments = "/actionfile:" + newActionFilePath;
+            p.StartInfo.Arguments = "/actionfile:\"" + newActionFilePath + "\"";
             p.Start();
             // The exit code of XmlJustify is never checked, so the action reports Success even if
             // the toolbar was not changed.
@@ -227,7 +227,7 @@ namespace Fenvato.Smartpoint.WiX.CustomActions
 
             Process p = new Process();
             p.StartInfo.FileName = swdir + @"XmlJustify.exe";
-            p.StartInfo.Arguments = "/actionfile:" + newActionFilePath;
+            p.StartInfo.Arguments = "/actionfile:\"" + newActionFilePath + "\"";
             p.Start();
             p.WaitForExit();
 
