@@ -406,9 +406,12 @@ namespace Fenvato.Smartpoint.Plugins.AirAvailability.Module.Highlighting
                     int policyHeaderIndent = GetPolicyHeaderLineIndent(availabilityScreenViewModel.SearchParameters.Origin.CityName, availabilityScreenViewModel.SearchParameters.Destination.CityName, availabilityScreenViewModel.NeutralOrCarrierSpecifierBoundText, availabilityScreenViewModel.VisibleNeutralOrCarrierSpecifier, true);
                     policyHeaders.LineIndent.Text = new string(' ', policyHeaderIndent);
 
-                    // Unlike SetPolicyHeaders, this inserts without checking for an existing
-                    // header row.
-                    smartSpan.Inlines.InsertAfter(sponsorFlightsLine, policyHeaders);
+                    // Prevents inserting a second header row when the handler runs again for
+                    // the same screen.
+                    if (!(sponsorFlightsLine.NextInline is PolicyHeaders))
+                    {
+                        smartSpan.Inlines.InsertAfter(sponsorFlightsLine, policyHeaders);
+                    }
                 }
                 else
                 {
