@@ -422,9 +422,12 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common
                     PARIdentifier = clientFile != null ? clientFile.PersonalTitle : string.Empty
                 };
 
-                // This reassignment runs on a worker thread alongside DoSearch. The readers in
-                // GetPoliciesApplied and GetRisksRelated lock on locker, but this write does not.
-                policyResponse = PolicyGateway.PolicyGateway.Instance.GetAirPolicies(policyRequest, HighlightingProperties.Settings.Default.ProviderCode);
+                // This reassignment runs on a worker thread alongside DoSearch. It locks on locker,
+                // the same lock the readers in GetPoliciesApplied and GetRisksRelated use.
+                lock (locker)
+                {
+                    policyResponse = PolicyGateway.PolicyGateway.Instance.GetAirPolicies(policyRequest, HighlightingProperties.Settings.Default.ProviderCode);
+                }
 
                 if (policyResponse.HighlightingRulesCollection.OfType<HighlightingRankingRuleModel>().Any())
                 {
