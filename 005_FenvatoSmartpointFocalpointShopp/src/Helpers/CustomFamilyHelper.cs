@@ -48,6 +48,10 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
             // FlightPassId.
             get
             {
+                if (this.ChildFamilySelected == null)
+                {
+                    return string.Empty;
+                }
                 if (!string.IsNullOrEmpty(this.ChildFamilySelected.FlightPassId))
                 {
                     this.HasFlighpassSimilar = true;
