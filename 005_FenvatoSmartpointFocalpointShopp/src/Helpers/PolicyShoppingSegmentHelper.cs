@@ -79,7 +79,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
         {
             if (PropertyChanged != null)
             {
-                PropertyChanged(null, new PropertyChangedEventArgs(propertyName));
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
         }
 
