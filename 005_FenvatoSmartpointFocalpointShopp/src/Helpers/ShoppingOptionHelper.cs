@@ -272,10 +272,10 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
                         // Get filed fare response from CommunicationFactory
                         var bookingFileResponse = commFactory.FileFare(segmentNumbers, fareQuote);
 
-                        // Any failure leads to one retry without segment numbers, and the retry's
-                        // response is the one shown. The second operand adds no extra case on its
-                        // own, because the first part already covers every failure.
-                        if (!bookingFileResponse.Successful || !bookingFileResponse.FareFilingSucceeded || 
+                        // A failure reporting that all segments must be ticketed together leads to
+                        // one retry without segment numbers, and the retry's response is the one
+                        // shown. The second operand limits the retry to that error.
+                        if ((!bookingFileResponse.Successful || !bookingFileResponse.FareFilingSucceeded) && 
                             ((!bookingFileResponse.Successful || !bookingFileResponse.FareFilingSucceeded) && 
                              (bookingFileResponse.ErrorMessages != null && bookingFileResponse.ErrorMessages.Any() && bookingFileResponse.ErrorMessages.Contains("ALL SEGMENTS MUST BE TICKETED TOGETHER"))))
                         {
@@ -347,7 +347,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
                 var bookingFileResponse = commFactory.FileFare(segmentNumbers, fareSearch);
 
                 // The same single retry without segment numbers as in the split path.
-                if (!bookingFileResponse.Successful || !bookingFileResponse.FareFilingSucceeded ||
+                if ((!bookingFileResponse.Successful || !bookingFileResponse.FareFilingSucceeded) &&
                             ((!bookingFileResponse.Successful || !bookingFileResponse.FareFilingSucceeded) &&
                              (bookingFileResponse.ErrorMessages != null && bookingFileResponse.ErrorMessages.Any() && bookingFileResponse.ErrorMessages.Contains("ALL SEGMENTS MUST BE TICKETED TOGETHER"))))
                 {
