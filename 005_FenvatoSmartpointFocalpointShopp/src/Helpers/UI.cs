@@ -42,8 +42,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
         {
             string result = string.Empty;
 
-            // Any exception makes the method call itself again with no limit, so a host setting
-            // that keeps throwing will recurse until the stack runs out.
+            // Any exception falls back to the 24 hour format.
             try
             {
                 ////MQHost12HrClk modifier will hold the structure of the timeformat
@@ -72,8 +71,8 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
             }
             catch (Exception)
             {
-                // The host settings may not be available yet, so try again.
-                return ToTimeString(dateTime);
+                // The host settings may not be available yet, so use the default format.
+                result = GetTwentyFourHourTime(dateTime);
             }
 
             return result;

@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers;
+using Fenvato.Smartpoint.Helpers.UI;
+using Fenvato.Smartpoint.StandIn;
 using Fenvato.TravelData;
 using Xunit;
 
@@ -37,6 +40,15 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part005
         public void PassengerTypeComesFromTheCode(string code, PassengerType expected)
         {
             Assert.Equal(expected, UI.GetPassengerType(code));
+        }
+
+        [Fact]
+        public void TimeIsInTheTwentyFourHourFormatWithoutTheHostsSettings()
+        {
+            StandInHost.Reset();
+            UIHelper.Instance.CurrentTEControl.Connection = null;
+
+            Assert.Equal("1430 ", UI.ToTimeString(new DateTime(2027, 1, 12, 14, 30, 0)));
         }
 
         [Theory]
