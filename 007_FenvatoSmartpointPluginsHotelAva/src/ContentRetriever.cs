@@ -297,9 +297,9 @@ namespace Fenvato.Smartpoint.Plugins.HotelAvailability.Module.Highlighting
                 // Indent is 57 here against 58 on the availability screen, matching each screen's
                 // column layout.
                 var policies = new PolicyHeaders { LineIndent = { Text = new string(' ', 57) } };
-                // Unlike the availability screen, this checks the inline after the iterator,
-                // although headers are inserted before it.
-                if (lineBreak.NextInline is PolicyHeaders)
+                // As on the availability screen, this checks the inline before the iterator,
+                // where headers are inserted.
+                if (lineBreak.PreviousInline is PolicyHeaders)
                 {
                     return;
                 }
