@@ -130,14 +130,19 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
 				// Focus moves to the first text box when the window first renders and again
 				// whenever the terminal window is activated.
 				window.ContentRendered += (sender, e) => FocusTextBox(sender, e, window);
-				// Each call adds a new handler to this shared event and never removes it, so
-				// handlers from earlier windows stay attached. FocusTextBox checks the window's
-				// content, which keeps those older handlers from acting on anything except a
-				// GlobalValuesView.
-				UIHelper.Instance.OnTerminalWindowActivated += (sender, e) =>
+				// Each call adds a new handler to this shared event and removes it when its window
+				// closes. FocusTextBox checks the window's content, which keeps the handler from
+				// acting on anything except a GlobalValuesView.
+				void onTerminalWindowActivated(object activatedSender, EventArgs activatedArgs)
 				{
-					FocusTextBox(sender, e, window);
-				};
+					FocusTextBox(activatedSender, activatedArgs, window);
+				}
+				UIHelper.Instance.OnTerminalWindowActivated += onTerminalWindowActivated;
+				Window closableWindow = window as Window;
+				if (closableWindow != null)
+				{
+					closableWindow.Closed += (closedSender, closedArgs) => UIHelper.Instance.OnTerminalWindowActivated -= onTerminalWindowActivated;
+				}
 
 				smartpointCoreService.ShowWindow(false, false, window);
 
@@ -383,8 +388,8 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
 
 					try
 					{
-						// The form is disabled while actions run. A ValidationException skips the
-						// re-enable, so the form stays disabled after revalidation.
+						// The form is disabled while actions run. A ValidationException re-enables
+						// the form after revalidation.
 						viewModel.IsEnabled = false;
 						formActionManager.ExecuteActions(viewModel, flowActivity);
 						viewModel.IsEnabled = true;
@@ -392,6 +397,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
 					catch (ValidationException)
 					{
 						viewModel.ValidateForm();
+						viewModel.IsEnabled = true;
 					}
 				}
 			});

@@ -94,6 +94,16 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part008
         }
 
         [Fact]
+        public void FormStaysEnabledForCorrectionAfterAMissingMandatoryValue()
+        {
+            var form = Open(Form(new[] { TextBox("CITY") }, Action("A", Command("NP.[CITY]", emptyFieldAction: "NONPOPULATEDMANDATORY"))));
+
+            Submit(form);
+
+            Assert.True(Field(form, "CITY").IsMandatory && form.IsEnabled);
+        }
+
+        [Fact]
         public void EmailFieldCharactersAreMappedForTheHostAndBackWhenFilling()
         {
             PnrAssistHost.TenantService.EmailFieldsMappings.Add(new EmailFieldsMapping { Gds = 0, Character = "@", Mapping = "//" });
