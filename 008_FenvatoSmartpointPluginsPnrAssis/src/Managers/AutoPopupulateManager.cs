@@ -125,7 +125,8 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
                     }
                 }
 
-                if (cvm.control.CorporateAccountSessionVariable != null && cvm.control.CorporateAccountSessionVariable.ExternalConnectionIdFky.HasValue)
+                if (cvm.control.CorporateAccountSessionVariable != null && cvm.control.CorporateAccountSessionVariable.ExternalConnectionIdFky.HasValue
+                    && cvm.control.CorporateAccountSessionVariable.ExternalConnection != null)
                 {
                     AddCall(cvm.control.CorporateAccountSessionVariable.ExternalConnection, cvm, calls);
                 }
