@@ -359,16 +359,16 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
                 hostPnr = "/";
             }
 
-            // First() is read here even when the response list is empty, since the Count check
-            // above only guards the regex match.
-            if (endAndRetrieveResults.First().StartsWith(hostPnr))
+            // The response list is checked again here, since the Count check above only guards
+            // the regex match.
+            if (endAndRetrieveResults.Count > 0 && endAndRetrieveResults.First().StartsWith(hostPnr))
             {
                 return true;
             }
 
             // On a mismatch the activity name and the first host response line are shown in upper
             // case, and the form does not open.
-            var errorMessage = string.Format(Resources.AutoER_Error_Running_Form, activity.ActivityName, endAndRetrieveResults.First());
+            var errorMessage = string.Format(Resources.AutoER_Error_Running_Form, activity.ActivityName, endAndRetrieveResults.FirstOrDefault());
             this.smartpointCoreService.SetMessageInCurrentTerminal(errorMessage.ToUpper());
             return false;
         }
@@ -399,7 +399,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
         {
             // The most recent BAR association on the booking is used; a PAR cannot be created
             // until a BAR has been moved in.
-            var barAssoc = this.bookingFileService.CurrentBookingFile.ClientFileAssociations.LastOrDefault(c => c.FileType == ClientFileType.BarEntry);
+            var barAssoc = this.bookingFileService.CurrentBookingFile?.ClientFileAssociations.LastOrDefault(c => c.FileType == ClientFileType.BarEntry);
             if (barAssoc == null)
             {
                 this.smartpointCoreService.ShowMessageBox(Resources.CreatePAR_MoveBARFirst, MessageBoxButton.OK);

@@ -34,6 +34,17 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part008
             Assert.Equal(new[] { Resources.CreatePAR_MoveBARFirst }, StandInHost.CoreService.Messages);
         }
 
+        [Fact]
+        public void ParTriggerWithoutABookingAsksToMoveTheBarFirst()
+        {
+            Trigger("#PAR", "PAR CREATION");
+            PnrAssistHost.BookingFileService.CurrentBookingFile = null;
+
+            StandInHost.Enter("#PAR");
+
+            Assert.Equal(new[] { Resources.CreatePAR_MoveBARFirst }, StandInHost.CoreService.Messages);
+        }
+
         [Theory]
         [InlineData(false, Gds.Apollo)]
         [InlineData(true, Gds.Galileo)]
