@@ -107,10 +107,10 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
 
                 if (currentExecution.Status == ExecutionState.Paused)
                 {
-                    // If this run paused with unfinished actions and earlier work is still
-                    // pending, the earlier actions are appended behind the current ones and the
-                    // combined list becomes the stored execution.
-                    if (currentExecution.Any(e => e.Status != ExecutionState.Finished) && execution.Any())
+                    // If this run paused with unfinished actions, any earlier pending actions are
+                    // appended behind the current ones and the combined list becomes the stored
+                    // execution.
+                    if (currentExecution.Any(e => e.Status != ExecutionState.Finished))
                     {
                         currentExecution.AddRange(execution);
                         execution = currentExecution;
