@@ -84,8 +84,8 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.TemplateSelectors
                         // exception.
                         throw new ArgumentException("Control not supported");
                 }
-                // The element is named after the control's unique name.
-                dt.VisualTree = new FrameworkElementFactory(type, controlItem.UniqueName);
+                // The element is named after the control's unique name, with dots removed.
+                dt.VisualTree = new FrameworkElementFactory(type, controlItem.UniqueName.Replace(Dot, string.Empty));
             }
             return dt;
         }
