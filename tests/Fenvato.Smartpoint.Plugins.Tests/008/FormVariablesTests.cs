@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using Fenvato.Smartpoint.Enterprise.Model;
 using Fenvato.Smartpoint.Enterprise.Utilities.Enums.Designer;
+using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Control;
 using Fenvato.Smartpoint.StandIn;
 using Xunit;
 
@@ -101,6 +103,20 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part008
             Submit(form);
 
             Assert.True(Field(form, "CITY").IsMandatory && form.IsEnabled);
+        }
+
+        [Fact]
+        public void DateWithoutAFormatCanBeEnteredAndCleared()
+        {
+            Control date = TextBox("DATE");
+            date.Type = eControlType.Calendar;
+            var field = (CalendarViewModel)Field(Open(Form(new[] { date })), "DATE");
+
+            field.Value = "3/14/2026";
+            Assert.Equal(new DateTime(2026, 3, 14), field.SelectedTime);
+            field.Value = string.Empty;
+
+            Assert.Null(field.SelectedTime);
         }
 
         [Fact]

@@ -123,6 +123,10 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Control
                         this.SelectedTime = Convert.ToDateTime(value);
                     }
                 }
+                else
+                {
+                    this.SelectedTime = null;
+                }
 
                 OnPropertyChanged("Value");
             }
