@@ -47,9 +47,9 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Control
             set
             {
                 // Text that matches no item, ignoring case, is also taken as the Value, so free
-                // text survives; a match leaves Value as it is. ComboboxItems must not be null
-                // here.
-                if (!ComboboxItems.Any(i => i.Description.Equals(value, StringComparison.InvariantCultureIgnoreCase)))
+                // text survives; a match leaves Value as it is. A null ComboboxItems counts as no
+                // match.
+                if (ComboboxItems == null || !ComboboxItems.Any(i => i.Description.Equals(value, StringComparison.InvariantCultureIgnoreCase)))
                 {
                     Value = value;
                 }
