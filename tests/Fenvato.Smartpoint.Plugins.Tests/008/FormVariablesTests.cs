@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Fenvato.Smartpoint.Enterprise.Model;
 using Fenvato.Smartpoint.Enterprise.Utilities.Enums.Designer;
+using Fenvato.Smartpoint.PNRBuilderCustomModel;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Control;
+using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Group;
 using Fenvato.Smartpoint.StandIn;
 using Xunit;
 
@@ -117,6 +120,25 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part008
             field.Value = string.Empty;
 
             Assert.Null(field.SelectedTime);
+        }
+
+        // Selectable groups are built directly: GroupHelper keeps the booking and ticket services of the
+        // first host session it saw.
+        private static AccountActivityGroup Group(eGroupType type, params string[] names) =>
+            new AccountActivityGroup { Type = type, UniqueName = "G", Controls = names.Select(n => n == "FOPTYPE" ? Dropdown("G." + n) : TextBox("G." + n)).ToList() };
+
+        [Fact]
+        public void TicketGroupShowsTheCardExpiryAsMonthAndYearAndCanBeCleared()
+        {
+            var ticket = new TicketInfo { TicketNumer = "0011234567890", FOPType = "CreditCard", Expiry = "2026-03-31" };
+            var group = (SelectableGroupViewModel<TicketInfo>)Activator.CreateInstance(typeof(FiledFareGroupViewModel).Assembly.GetType(typeof(FiledFareGroupViewModel).Namespace + ".TicketGroupViewModel"),
+                Group(eGroupType.Ticketing, "TICKETNUMBER", "FOPINVOICENUMBER", "PLATINGCARRIER", "VENDORLOCATOR", "TOTALAMOUNT", "TICKETINGPCC", "ENDORSEMENT",
+                    "ASSOCIATEDSEGMENTS", "FOPTYPE", "FOPCARDVENDOR", "FOPCARDNUMBER", "FOPEXPIRATIONDATE", "FOPCARDHOLDERNAME", "TOURCODE"), new List<TicketInfo> { ticket });
+            Assert.Equal("0326", group.Controls.Single(c => c.UniqueName == "G.FOPEXPIRATIONDATE").Value);
+
+            group.SelectedValue = null;
+
+            Assert.Equal(string.Empty, group.Controls.Single(c => c.UniqueName == "G.FOPTYPE").Value);
         }
 
         [Fact]

@@ -123,7 +123,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Group
             }
 
             // With no payment type chosen, all payment-specific fields stay hidden.
-            if (formOfPaymentTypeVM.Value == null)
+            if (string.IsNullOrEmpty(formOfPaymentTypeVM.Value))
             {
                 return;
             }
@@ -237,9 +237,10 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Group
 
             if (selectedValue != null)
             {
-                // This writes the raw Expiry text, while PopulateExpirationDate writes it
-                // reformatted as MMyy.
+                // The raw Expiry text stays only when PopulateExpirationDate cannot reformat it
+                // as MMyy.
                 formOfPaymentCardExpiratonDateVM.Value = selectedValue.Expiry;
+                PopulateExpirationDate(selectedValue);
             }
 
             formOfPaymentCardExpiratonDateVM.Visibility = formOfPaymentCardExpiratonDateVM.control.IsVisible
