@@ -7,6 +7,7 @@ using Fenvato.Smartpoint.PNRBuilderCustomModel;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Control;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Group;
 using Fenvato.Smartpoint.StandIn;
+using Fenvato.TravelData;
 using Xunit;
 
 namespace Fenvato.Smartpoint.Plugins.Tests.Part008
@@ -126,6 +127,16 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part008
         // first host session it saw.
         private static AccountActivityGroup Group(eGroupType type, params string[] names) =>
             new AccountActivityGroup { Type = type, UniqueName = "G", Controls = names.Select(n => n == "FOPTYPE" ? Dropdown("G." + n) : TextBox("G." + n)).ToList() };
+
+        [Fact]
+        public void FiledFareWithoutPassengerInformationLeavesThePassengerPartEmpty()
+        {
+            var fare = new AirFiledFareQuote { Number = 1, AdditionalPassengerInformation = new List<AdditionalPassengerInformation>(), SegmentNumbers = { 1, 2 }, Fares = { new AirFiledFare() } };
+
+            var group = new FiledFareGroupViewModel(Group(eGroupType.FiledFare, "FARENUM", "CARRIER", "PAXSEG", "CONSTR", "TOTAL", "CUR", "PAX"), new List<AirFiledFareQuote> { fare }.AsReadOnly());
+
+            Assert.Equal("P/S1.2", group.Controls.Single(c => c.UniqueName == "G.PAXSEG").Value);
+        }
 
         [Fact]
         public void TicketGroupShowsTheCardExpiryAsMonthAndYearAndCanBeCleared()

@@ -60,7 +60,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Group
 
             // Builds dot-separated numbers, so passengers 1, 2 and 3 give "1.2.3"; with no
             // passenger information the part stays empty and the result is "P/S1.2".
-            if (fare.AdditionalPassengerInformation != null)
+            if (fare.AdditionalPassengerInformation != null && fare.AdditionalPassengerInformation.Any())
                 paxSumIndexes = fare.AdditionalPassengerInformation
                     .Select(p => p.Passenger.PassengerNumber.ToString(System.Globalization.CultureInfo.InvariantCulture))
                     .Aggregate((p, n) => p + "." + n);
@@ -88,9 +88,8 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Group
                 segmentsNumbers.Value = "S" + fare.SegmentNumbers.Select(n => n.ToString(System.Globalization.CultureInfo.InvariantCulture)).Aggregate((prev, next) => prev + "." + next); 
 
             var paxs = GetChildByUniqueNameEnding(".PAX");
-            // An empty AdditionalPassengerInformation list also throws in Aggregate, since only
-            // null is checked.
-            if (paxs != null && fare.AdditionalPassengerInformation != null)
+            // An empty AdditionalPassengerInformation list is skipped like a null one.
+            if (paxs != null && fare.AdditionalPassengerInformation != null && fare.AdditionalPassengerInformation.Any())
             {
                 paxs.Value = "P" + fare.AdditionalPassengerInformation.Select(p => p.Passenger.PassengerNumber.ToString(System.Globalization.CultureInfo.InvariantCulture))
                     .Aggregate((prev, next) => prev + "." + next); 
