@@ -286,9 +286,9 @@ namespace Fenvato.Smartpoint.Plugins.CarAvailability.Module.Highlighting
                     }
                 };
 
-                // Here the duplicate check looks at the inline after the iterator while the insert
-                // goes before it, so this guard does not detect headers added by an earlier pass.
-                if (start.NextInline is PolicyHeaders)
+                // Headers go directly before the iterator, so a PolicyHeaders already there means
+                // this screen was done by an earlier response and must not be added twice.
+                if (start.PreviousInline is PolicyHeaders)
                 {
                     return;
                 }
