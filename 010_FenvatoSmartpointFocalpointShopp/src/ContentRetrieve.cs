@@ -339,7 +339,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker
                 header.Inlines.Clear();
             }
 
-            if (Response != null && Response.FareQuotes != null && Response.FareQuotes.Any())
+            if (Response != null && policyResponse != null && Response.FareQuotes != null && Response.FareQuotes.Any())
             {
                 // This line reads policyResponse, which is set together with Response in Search.
                 var headerStatus = policyResponse.HighlightingStatus;
@@ -704,13 +704,13 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker
 
                 resultCollection = new Collection<FlightShopOption>(campaignSorted);
 
-                // When any option is a best buy option, the result is rebuilt from the incoming
+                // When any option is a best buy option, the result is rebuilt from the price-sorted
                 // order: best buy options first, then all the others.
                 if (shopOptions.Any(s => s.IsBestBuyOption))
                 {
                     var temp = new List<FlightShopOption>();
-                    temp.AddRange(shopOptions.Where(s => s.IsBestBuyOption));
-                    temp.AddRange(shopOptions.Where(s => !s.IsBestBuyOption));
+                    temp.AddRange(campaignSorted.Where(s => s.IsBestBuyOption));
+                    temp.AddRange(campaignSorted.Where(s => !s.IsBestBuyOption));
                     resultCollection = new Collection<FlightShopOption>(temp);
                 }
             }

@@ -152,6 +152,19 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part010
 
             Assert.Equal(expected, sorted.Select(o => names[o]));
         }
+
+        [Fact]
+        public void BestBuyOptionsComeFirstThenTheOthersByPrice()
+        {
+            FlightShopOption A = Option(Quote(100, "1", ClassOfService.Economy), Segment(ClassOfService.Economy, 8, 120));
+            FlightShopOption B = Option(Quote(90, "1", ClassOfService.Economy), Segment(ClassOfService.Economy, 9, 100));
+            FlightShopOption C = Option(Quote(95, "1", ClassOfService.Economy), Segment(ClassOfService.Economy, 7, 90));
+            C.IsBestBuyOption = true;
+
+            var sorted = new ContentRetrieve().SortingFunction(new Collection<FlightShopOption> { A, B, C }, "PRICE");
+
+            Assert.Equal(new[] { C, B, A }, sorted);
+        }
     
         [Fact]
         public void OutboundOptionOfATwoStepSearchIsPricedByTheNextRailSearch()
