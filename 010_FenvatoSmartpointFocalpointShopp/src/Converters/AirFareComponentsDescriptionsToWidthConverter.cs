@@ -46,9 +46,9 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Converters
 
                     if (index > -1)
                     {
-                        // Each quote in the list must have at least index+1 components in its
-                        // first fare, otherwise ElementAt throws.
-                        var text = airfares.Select(af => af.Fares.First().FareComponents.ElementAt(index).FareInfo.FareFamily.ToUpper());
+                        // Quotes with fewer than index+1 components in their first fare are
+                        // skipped.
+                        var text = airfares.Where(af => af.Fares.First().FareComponents.Count() > index).Select(af => af.Fares.First().FareComponents.ElementAt(index).FareInfo.FareFamily.ToUpper());
                         // Holds the longest name's character count, which is the width used when
                         // no font is bound.
                         minWidth = text.Max(d => d.Length);
