@@ -38,6 +38,8 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
         private bool isSaving;
         private bool isPendingSave;
 
+        private readonly object cacheLock = new object();
+
         /// <summary>
         /// Initializes a new instance of the <see cref="ShopCacheService"/> class.
         /// </summary>
@@ -94,20 +96,23 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
         /// <returns />
         public LowCostFareSearch GetCachedData(string cacheKey)
         {
-            if (this.shopDataCache == null)
+            lock (this.cacheLock)
             {
-                this.LoadStoredCache();
-            }
+                if (this.shopDataCache == null)
+                {
+                    this.LoadStoredCache();
+                }
 
-            ShopDataCacheItem searchItem = null;
-            // Expired entries are not filtered on read; they are only purged when a new item is
-            // added.
-            if (this.shopDataCache.ContainsKey(cacheKey))
-            {
-                searchItem = this.shopDataCache[cacheKey];
-            }
+                ShopDataCacheItem searchItem = null;
+                // Expired entries are not filtered on read; they are only purged when a new item is
+                // added.
+                if (this.shopDataCache.ContainsKey(cacheKey))
+                {
+                    searchItem = this.shopDataCache[cacheKey];
+                }
 
-            return searchItem?.Value;
+                return searchItem?.Value;
+            }
         }
 
         /// <summary>
@@ -124,7 +129,11 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
                     cacheFile.Delete();
                 }
 
-                this.shopDataCache.Clear();
+                lock (this.cacheLock)
+                {
+                    this.shopDataCache.Clear();
+                }
+
                 return true;
             }
             catch (Exception ex)
@@ -143,14 +152,17 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
         {
             // Empty keys and keys already present are ignored, so an existing entry is never
             // replaced or refreshed.
-            if (!string.IsNullOrEmpty(key) && !this.shopDataCache.ContainsKey(key))
+            lock (this.cacheLock)
             {
-                this.RemoveExpiredItems();
-                this.shopDataCache.Add(key, new ShopDataCacheItem(shopRequest));
-                this.isPendingSave = true;
-                // Only requests a save; if one is already running, the pending flag makes its loop
-                // write again.
-                this.SaveShopDataCacheFileAsync();
+                if (!string.IsNullOrEmpty(key) && !this.shopDataCache.ContainsKey(key))
+                {
+                    this.RemoveExpiredItems();
+                    this.shopDataCache.Add(key, new ShopDataCacheItem(shopRequest));
+                    this.isPendingSave = true;
+                    // Only requests a save; if one is already running, the pending flag makes its loop
+                    // write again.
+                    this.SaveShopDataCacheFileAsync();
+                }
             }
         }
 
@@ -199,7 +211,12 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
         {
             // Serializing first may evict oldest items until the size fits, so this mutates the
             // in-memory cache as well as producing the file content.
-            MemoryStream cacheStream = this.CheckCacheMaxSizeAndGetStream();
+            MemoryStream cacheStream;
+            lock (this.cacheLock)
+            {
+                cacheStream = this.CheckCacheMaxSizeAndGetStream();
+            }
+
             this.CreateCacheFolder();
             this.CreateCacheFile();
             byte[] buffer = cacheStream.ToArray();
@@ -251,9 +268,9 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
 
                 // The loop keeps saving while new additions set isPendingSave during a write, so
                 // the last addition is always persisted by the running task.
+                this.isSaving = true;
                 Task.Factory.StartNew(() =>
                 {
-                    this.isSaving = true;
                     while (this.isPendingSave)
                     {
                         this.isPendingSave = false;
