@@ -129,13 +129,16 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
 
                         // Every remaining filed fare is cancelled, not only those in conflict.
                         // They are all re-filed later from the captured price entries.
-                        List<int> filedToDelete = bookingFile.FiledFares.Select(f => f.Number).ToList();
-                        result = ApolloShoppingHelper.Instance.CancelFiledFares(factory, filedToDelete,
-                            out errorDisplayString);
-                        if (!result)
+                        if (result)
                         {
-                            UIHelper.Instance.ShowMessageBox(errorDisplayString, nameof(Smartpoint), MessageBoxButton.OK,
-                                MessageBoxImage.Error);
+                            List<int> filedToDelete = bookingFile.FiledFares.Select(f => f.Number).ToList();
+                            result = ApolloShoppingHelper.Instance.CancelFiledFares(factory, filedToDelete,
+                                out errorDisplayString);
+                            if (!result)
+                            {
+                                UIHelper.Instance.ShowMessageBox(errorDisplayString, nameof(Smartpoint), MessageBoxButton.OK,
+                                    MessageBoxImage.Error);
+                            }
                         }
                     }
 
