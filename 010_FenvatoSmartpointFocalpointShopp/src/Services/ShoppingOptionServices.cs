@@ -789,7 +789,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
 
             FileFareAndAddResponse(screenViewModel, soldSegments, shopOption);
             PnrHelper.Instance.RefreshCurrentBookingFile();
-            screenView.DataContext = screenView;
+            screenView.DataContext = screenViewModel;
             UIHelper.Instance.SetTerminalContent(UIHelper.Instance.CurrentTEControl, screenView, true);
         }
 
@@ -1323,6 +1323,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
                             originalSearch.PrivateFarePcc = UIHelper.Instance.CurrentTEControl.Connection.HostUserSettings.PrivateFaresPcc;
                         }
 
+                        originalSearch.Passengers.Clear();
                         foreach (Person paxItem in paxToFile)
                         {
                             if (FareFilingHelper.IsChildOrInfantPassengerType(paxItem))
@@ -1343,8 +1344,8 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
                             originalSearch.Passengers.Add(paxItem);
                         }
 
-                        // One filing request is sent per quoted fare, carrying the passengers
-                        // accumulated so far.
+                        // One filing request is sent per quoted fare, carrying only that fare's
+                        // passengers.
                         BookingFileResponse bookingFileResponse = GetBookingFileResponseFromFactory(selectedSegments, originalSearch);
                         ProcessFiledFareResponse(bookingFileResponse, ref filedFareSpan);
                     }
