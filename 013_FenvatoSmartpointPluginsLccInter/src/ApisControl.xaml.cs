@@ -26,7 +26,7 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
 
         private List<string> documentTypeList = new List<string>() { Properties.Resources.DOCUMENT_TYPE_PASSPORT_COMBO_ITEM, Properties.Resources.DOCUMENT_TYPE_ID_CARD_COMBO_ITEM, Properties.Resources.DOCUMENT_TYPE_VISA_COMBO_ITEM };
         /// <summary>
-        /// Order matters: GetGenderTypeSelected sends M for index 0 and F for any other index.
+        /// Order matters: GetGenderTypeSelected sends M for index 0, F for index 1 and nothing otherwise.
         /// </summary>
         private List<string> genderTypeList = new List<string>() { Properties.Resources.GENDER_TYPE_MALE_COMBO_ITEM, Properties.Resources.GENDER_TYPE_FEMALE_COMBO_ITEM};
         public ApisControl()
@@ -61,7 +61,7 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
         /// Checks every field and collects all errors instead of stopping at the first, so one
         /// ShowErrors call can list everything. Highlights are reset first so fields fixed since
         /// the last run lose their colour. Gender is never checked here, and an empty selection
-        /// sends F.
+        /// leaves the gender slot empty.
         /// </summary>
         internal bool IsValid()
         {
@@ -373,7 +373,7 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
             {
                 GenderType = "M";
             }
-            else
+            else if (this.Gender.SelectedIndex == 1)
             {
                 GenderType = "F";
             }
