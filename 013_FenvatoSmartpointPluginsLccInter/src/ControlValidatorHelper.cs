@@ -58,11 +58,11 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
         private void InitializeValidationTypes()
         {
             this.validationTypes = new Dictionary<string, CustomControlValidator>();
-            // These patterns have no anchors, so a match anywhere in the text passes; for example,
-            // "x123y" passes CVV.
+            // The name pattern has no anchors, so a match anywhere in the name passes. The CVV and
+            // card number patterns are anchored, so the whole text must match; "x123y" fails CVV.
             this.validationTypes.Add("PAX", new CustomControlValidator("[a-zA-Z]{2,}/[a-zA-Z]{1,}", true, Resources.FIELD_FORMAT_ERROR_PASSENGER_NAME_EXAMPLE));
-            this.validationTypes.Add("CVV", new CustomControlValidator("[0-9]{3,4}", true, Resources.FIELD_FORMAT_ERROR_CVV_EXAMPLE));
-            this.validationTypes.Add("CC_NUMBER", new CustomControlValidator("[a-zA-Z]{2}[0-9]{13,16}", true, Resources.FIELD_FORMAT_ERROR_CREDIT_CARD_NUMBER_EXAMPLE));
+            this.validationTypes.Add("CVV", new CustomControlValidator("^[0-9]{3,4}$", true, Resources.FIELD_FORMAT_ERROR_CVV_EXAMPLE));
+            this.validationTypes.Add("CC_NUMBER", new CustomControlValidator("^[a-zA-Z]{2}[0-9]{13,16}$", true, Resources.FIELD_FORMAT_ERROR_CREDIT_CARD_NUMBER_EXAMPLE));
             this.validationTypes.Add("E_MAIL", new CustomControlValidator(@"^[a-zA-Z][\w\.-]*[a-zA-Z0-9]@[a-zA-Z0-9][\w\.-]*[a-zA-Z0-9]\.[a-zA-Z][a-zA-Z\.]*[a-zA-Z]$", true, Resources.FIELD_FORMAT_ERROR_EMAIL_EXAMPLE));
             // For date tags the "regular expression" holds a date format string, for example MMyy
             // accepts 0427.

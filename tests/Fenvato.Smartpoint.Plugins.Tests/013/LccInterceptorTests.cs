@@ -159,6 +159,19 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part013
             Assert.Equal(message, args[1]);
         }
 
+        [Theory]
+        [InlineData("CVV", "12345", false)]
+        [InlineData("CC_NUMBER", "VI4111111111111111", true)]
+        [InlineData("CC_NUMBER", "XVI4111111111111111", false)]
+        public void WizardCardRulesCheckTheWholeText(string tag, string value, bool valid)
+        {
+            Type helperType = Plugin.GetType("Fenvato.Smartpoint.Plugins.LccInterceptor.ControlValidatorHelper");
+            var rules = (System.Collections.IDictionary)helperType.GetField("validationTypes", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Activator.CreateInstance(helperType, true));
+            var args = new object[] { value, null };
+
+            Assert.Equal(valid, rules[tag].GetType().GetMethod("IsValid").Invoke(rules[tag], args));
+        }
+
         // The pre-send handler's jobs that need no stored availability screen: building that screen (and selling
         // from it) needs WPF's XAML loading (Application.LoadComponent), which does not run here.
         [Theory]
