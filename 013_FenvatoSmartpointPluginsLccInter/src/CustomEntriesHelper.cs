@@ -107,14 +107,14 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                 // Get Total Amount
                 if (screenLine.Contains("TOTAL AMOUNT"))
                 {
-                    // Group 6 is the first two-decimal amount after the label, with letters and
+                    // Group 4 is the first two-decimal amount after the label, with letters and
                     // spaces allowed between them. "TOTAL AMOUNT EUR 99.50" gives "99.50". If
                     // several lines match, the last one wins.
-                    var regexTotal = new Regex(@"^(.*)(TOTAL AMOUNT)(([a-zA-Z]*)(\s)*)*([0-9]+\.[0-9]{2})(.*)");
+                    var regexTotal = new Regex(@"^(.*)(TOTAL AMOUNT)([a-zA-Z\s]*)([0-9]+\.[0-9]{2})(.*)");
                     Match match = regexTotal.Match(screenLine);
                     if (match.Success)
                     {
-                        totalAmount = match.Groups[6].Value;
+                        totalAmount = match.Groups[4].Value;
                     }
                 }
 

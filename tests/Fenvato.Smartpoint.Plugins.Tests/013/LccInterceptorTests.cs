@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.PNR;
 using Fenvato.Smartpoint.Helpers.UI;
@@ -139,6 +140,16 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part013
             CallInternal("CustomEntriesHelper", "AddEntries", screen, booking);
 
             Assert.Equal(new[] { first, second }, HostTerminal.SentEntries);
+        }
+
+        [Fact]
+        public void TotalAmountLineWithoutAnAmountIsReadPromptly()
+        {
+            var booking = new BookingFile { Segments = { Segment("U2", 8001, "Y", "LGW", "BCN") } };
+            var screen = new ReadOnlyCollection<string>(new[] { "TOTAL AMOUNT TO BE CONFIRMED BY THE AIRLINE", "CURRENCY EUR" });
+
+            Assert.True(Task.Run(() => CallInternal("CustomEntriesHelper", "AddEntries", screen, booking)).Wait(5000));
+            Assert.Equal("DI.FT-LCC TOTAL EUR  TAX ", HostTerminal.SentEntries.Last());
         }
 
         [Theory]
