@@ -154,9 +154,9 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
         {
             get
             {
-                // Minutes are not zero-padded, so 2 h 5 min shows as "2:5". Hours is only the hour
-                // component, so whole days in the duration are dropped.
-                return this.airSegment.Duration.Hours.ToString() + ":" + this.airSegment.Duration.Minutes.ToString();
+                // Minutes are zero-padded, so 2 h 5 min shows as "2:05". Hours is the total hour
+                // count, so whole days in the duration are included.
+                return ((int)this.airSegment.Duration.TotalHours).ToString() + ":" + this.airSegment.Duration.Minutes.ToString("00");
             }
         }
 
