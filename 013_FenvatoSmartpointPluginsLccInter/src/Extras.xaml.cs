@@ -736,9 +736,8 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                     if (!string.IsNullOrEmpty(hbBagsLine))
                     {
                         string hbBagsPrice = string.Empty;
-                        // The price is left blank when the line does not match, for example when
-                        // the currency code sits between the amount and "·".
-                        Match mHBBags = Regex.Match(hbBagsLine, @"HOLD\sBAGS\s+([0-9]+\.[0-9]{2})\s·[0-9]");
+                        // The price is left blank when the line does not match.
+                        Match mHBBags = Regex.Match(hbBagsLine, @"HOLD\sBAGS.*\s([0-9]+\.[0-9]{2})\s*[A-Z]*\s*·[0-9]");
                         if (mHBBags.Success)
                         {
                             hbBagsPrice = mHBBags.Groups[1].Value;
@@ -754,7 +753,7 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                         string ewText = string.Empty;
                         // Group 1 is the weight step, such as "10KG", and group 2 is its price.
                         // Both stay empty if the line does not match.
-                        Match mExWeight = Regex.Match(excessWeigthLine, @"EXCESS\sWT-([0-9]+KG)\s+([0-9]+\.[0-9]{2})\s·[0-9]");
+                        Match mExWeight = Regex.Match(excessWeigthLine, @"EXCESS\sWT-([0-9]+KG)\s+([0-9]+\.[0-9]{2})\s*[A-Z]*\s*·[0-9]");
                         if (mExWeight.Success)
                         {
                             ewText = mExWeight.Groups[1].Value;
