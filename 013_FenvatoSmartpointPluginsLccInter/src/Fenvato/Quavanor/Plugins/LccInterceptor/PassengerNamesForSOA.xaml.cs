@@ -93,15 +93,15 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
         public int NumberOfTravelerRequired { get; set; }
 
         /// <summary>
-        /// Gives the first two characters of the card number, or an empty string when no number is
-        /// entered.
+        /// Gives the first two characters of the card number, or an empty string when fewer than
+        /// two characters are entered.
         /// </summary>
         public string PaymentCardCompany
         {
             get
             {
                 var paymentCardCompany = string.Empty;
-                if (PaymentCardNumber != null && !string.IsNullOrEmpty(this.PaymentCardNumber.Text))
+                if (PaymentCardNumber != null && !string.IsNullOrEmpty(this.PaymentCardNumber.Text) && this.PaymentCardNumber.Text.Length >= 2)
                 {
                     paymentCardCompany = this.PaymentCardNumber.Text.Substring(0, 2);
                 }
