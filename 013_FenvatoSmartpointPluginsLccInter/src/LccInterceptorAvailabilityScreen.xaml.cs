@@ -114,7 +114,7 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
       // line.
       LccInterceptorAvailabilityLine item = null;
 
-      var lineRegex = new Regex(@"^([0-9]){1,2}\s+" +                  // 1 - line number
+      var lineRegex = new Regex(@"^([0-9]{1,2})\s+" +                  // 1 - line number
                                  @"(([a-zA-Z]{3})|\s+)\s+" +          // 3 - origin city (only present when not connection line)
                                  @"([a-zA-Z]{3}\s+)" +                // 4 - destination city
                                  @"([0-9]{4}\s+)" +                   // 5 - departure time
@@ -136,7 +136,7 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
         {
           flight.OriginCode = lineMatch.Groups[3].Value.Trim();
         }
-        else
+        else if (previousLine != null)
         {
           // A row with a blank origin continues the previous row, so it leaves from that row's
           // destination. This needs a matched previous row.
