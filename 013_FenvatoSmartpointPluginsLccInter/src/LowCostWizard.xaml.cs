@@ -510,7 +510,7 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                     addEntry = string.Format("N.P{0}@{1}{2}", index, personLine.Person.Text, personLine.FormOfAddress.SelectedValue.ToString().ToUpper());
                     if (!string.IsNullOrEmpty(personLine.DateOfBirth.Text))
                     {
-                        addEntry = addEntry + "*" + personLine.DateOfBirth.Text;
+                        addEntry += "*P-CNN DOB" + personLine.DateOfBirth.Text;
                     }
                 }
 
