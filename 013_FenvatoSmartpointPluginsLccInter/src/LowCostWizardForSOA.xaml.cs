@@ -286,16 +286,14 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                     // other non-empty value maps to female.
                     var strArray = ssr.Text.Split('/');
                     DateTime dateTimeResult;
-                    // The guard admits a length of 4, but index 4 needs at least 5 fields. A short
-                    // SSR therefore throws IndexOutOfRangeException here; the same holds for index
-                    // 5 below.
-                    if (strArray.Length > 3 &&
+                    // Each field is read only when the SSR has enough fields for its index.
+                    if (strArray.Length > 4 &&
                         !string.IsNullOrEmpty(strArray[4]) && DateTime.TryParse(strArray[4], out dateTimeResult))
                     {
                         dateOfBirth = dateTimeResult.ToString("ddMMMyy");
                     }
 
-                    if (strArray.Length > 4 && !string.IsNullOrEmpty(strArray[5]))
+                    if (strArray.Length > 5 && !string.IsNullOrEmpty(strArray[5]))
                     {
                         gender = (strArray[5] == "M" || strArray[5] == "MI") ? GenderType.M.ToString() : GenderType.F.ToString();
                     }
@@ -333,7 +331,7 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                     DateTime dateTimeResult;
                     // The passport number is kept only when field 4, the date of birth, also
                     // parses; otherwise it is cleared to an empty string.
-                    if (strArray.Length > 1 && !string.IsNullOrEmpty(strArray[2])  && DateTime.TryParse(strArray[4], out dateTimeResult))
+                    if (strArray.Length > 4 && !string.IsNullOrEmpty(strArray[2])  && DateTime.TryParse(strArray[4], out dateTimeResult))
                     {
                         passportNumber = strArray[2];
                     }
@@ -342,7 +340,7 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                         passportNumber = string.Empty;
                     }
 
-                    if (strArray.Length > 2 && !string.IsNullOrEmpty(strArray[3]))
+                    if (strArray.Length > 3 && !string.IsNullOrEmpty(strArray[3]))
                     {
                         nationality = strArray[3];
                     }
@@ -808,13 +806,12 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
             }
 
             var ssrDocsStringBuilder = new StringBuilder();
-            // This cast throws InvalidCastException when Segment is an OpenAirSegment, although
-            // GetVendorCode accepts that type.
-            var segment = (AirSegment)Segment;
+            // The carrier code is taken from either an AirSegment or an OpenAirSegment.
+            var carrierCode = GetVendorCode();
             switch (UIHelper.Instance.CurrentTEControl.Connection.ConnectionType.Gds)
             {
                 case Fenvato.TravelData.Gds.Galileo:
-                    ssrDocsStringBuilder.AppendFormat("SI.P{0}/SSRDOCS{1}HK1/{2}", passengerNumber, segment.Carrier.Code, !string.IsNullOrEmpty(passenger.PassportNumber) ? "P" : string.Empty);
+                    ssrDocsStringBuilder.AppendFormat("SI.P{0}/SSRDOCS{1}HK1/{2}", passengerNumber, carrierCode, !string.IsNullOrEmpty(passenger.PassportNumber) ? "P" : string.Empty);
 
                     break;
                 case Fenvato.TravelData.Gds.Apollo:
@@ -826,11 +823,11 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
 
                     if (bookingPassenger != null)
                     {
-                        ssrDocsStringBuilder.AppendFormat("{4}:3SSRDOCS{0}HK1/N{1}-{2}/{3}", segment.Carrier.Code,  bookingPassenger.LastNameNumber, bookingPassenger.FirstNameNumber, !string.IsNullOrEmpty(passenger.PassportNumber) ? "P" : string.Empty, GetApolloSsrModifier());
+                        ssrDocsStringBuilder.AppendFormat("{4}:3SSRDOCS{0}HK1/N{1}-{2}/{3}", carrierCode,  bookingPassenger.LastNameNumber, bookingPassenger.FirstNameNumber, !string.IsNullOrEmpty(passenger.PassportNumber) ? "P" : string.Empty, GetApolloSsrModifier());
                     }
                     else
                     {
-                        ssrDocsStringBuilder.AppendFormat("{3}:3SSRDOCS{0}HK1/N{1}/{2}", segment.Carrier.Code, passengerNumber, !string.IsNullOrEmpty(passenger.PassportNumber) ? "P" : string.Empty, GetApolloSsrModifier());
+                        ssrDocsStringBuilder.AppendFormat("{3}:3SSRDOCS{0}HK1/N{1}/{2}", carrierCode, passengerNumber, !string.IsNullOrEmpty(passenger.PassportNumber) ? "P" : string.Empty, GetApolloSsrModifier());
                     }
                     break;
             }
@@ -1005,9 +1002,8 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                 {
                     if (!string.IsNullOrEmpty(personLine.DateOfBirth.Text) || personLine.DateOfBirth.Text.Length > 1)
                     {
-                        // This parse uses the current culture, unlike the invariant parse used for
-                        // the first traveller, so the same text may be read differently.
-                        tempPassenger.DateOfBirth = DateTime.Parse(personLine.DateOfBirth.Text);
+                        // This parse uses the invariant culture, as for the first traveller.
+                        tempPassenger.DateOfBirth = DateTime.Parse(personLine.DateOfBirth.Text, CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -1035,7 +1031,7 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                 {
                     if (!string.IsNullOrEmpty(personLine.PassportExpiryDate.Text) || personLine.PassportExpiryDate.Text.Length > 1)
                     {
-                        tempPassenger.PassportExpiryDate = DateTime.Parse(personLine.PassportExpiryDate.Text);
+                        tempPassenger.PassportExpiryDate = DateTime.Parse(personLine.PassportExpiryDate.Text, CultureInfo.InvariantCulture);
                     }
                 }
 
