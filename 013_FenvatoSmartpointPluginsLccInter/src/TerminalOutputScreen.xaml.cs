@@ -78,7 +78,12 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                         int startIdx = lineToProcess.IndexOf(startToken);
                         // The +1 treats the end token as a single character, so the action text
                         // includes the end token itself.
-                        int endIdx = lineToProcess.IndexOf(endToken) + 1;
+                        int endIdx = lineToProcess.IndexOf(endToken, startIdx) + 1;
+                        if (endIdx == 0)
+                        {
+                            break;
+                        }
+
                         string nonAction = lineToProcess.Substring(0, startIdx);
                         // The trailing space keeps the link text apart from the text that follows
                         // it on screen.
