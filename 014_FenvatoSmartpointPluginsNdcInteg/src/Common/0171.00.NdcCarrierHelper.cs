@@ -33,9 +33,9 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Common
         // re-queried on every call.
         NdcCarrierList = (NdcCarrierList is not null && !(NdcCarrierList.Count == 0)) ? NdcCarrierList : ReferenceDataHelper().GetNdcCarrierList();
 
-        // An empty carrier list counts as a match, so every response passes when no airline-direct
-        // carriers are known.
-        return NdcCarrierList.Count == 0 || carrierCodeList.Any(carrierCode => NdcCarrierList.Contains(carrierCode));
+        // A response matches only when one of its carrier codes is a known airline-direct
+        // carrier.
+        return carrierCodeList.Any(carrierCode => NdcCarrierList.Contains(carrierCode));
       }
       finally
       {
