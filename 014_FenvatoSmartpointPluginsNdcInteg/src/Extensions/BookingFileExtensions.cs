@@ -177,9 +177,8 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Extensions
                 // modification remark 5 means the ticket is newer.
                 var latestTktLocation = bookingFile?.InvoiceRemarks?.LastOrDefault(a => a != null && a.Text != null && a.Text.Contains(UnlocalizableResources.NdcTicketRemarkCheck))?.Number;
 
-                // This reads InvoiceRemarks without the null check used above, so a null list
-                // throws here.
-                if (bookingFile.InvoiceRemarks.Any(a => a != null && a.Text != null && a.Text.Contains(UnlocalizableResources.ItineraryModified)))
+                // A null InvoiceRemarks list is treated as having no itinerary-modified remark.
+                if (bookingFile.InvoiceRemarks != null && bookingFile.InvoiceRemarks.Any(a => a != null && a.Text != null && a.Text.Contains(UnlocalizableResources.ItineraryModified)))
                 {
                     isNdcBookingTicketed = authorizationNumberExist && latestTktLocation.HasValue && latestItineraryModifiedLocation.HasValue
                         && latestTktLocation.GetValueOrDefault() > latestItineraryModifiedLocation.GetValueOrDefault();
@@ -200,7 +199,7 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Extensions
                 // This repeats the ticketed-after-modification test. Whenever it holds,
                 // ScheduleChange is returned in place of Ticketed, so Ticketed is only reached
                 // when there is no itinerary-modified remark.
-                if (bookingFile.InvoiceRemarks.Any(a => a != null && a.Text != null && a.Text.Contains(UnlocalizableResources.ItineraryModified)) && authorizationNumberExist && latestTktLocation.HasValue && latestItineraryModifiedLocation.HasValue
+                if (bookingFile.InvoiceRemarks != null && bookingFile.InvoiceRemarks.Any(a => a != null && a.Text != null && a.Text.Contains(UnlocalizableResources.ItineraryModified)) && authorizationNumberExist && latestTktLocation.HasValue && latestItineraryModifiedLocation.HasValue
                 && (latestTktLocation.GetValueOrDefault() > latestItineraryModifiedLocation.GetValueOrDefault()))
                 {
                     return NdcBookingStatus.ScheduleChange;
@@ -243,7 +242,7 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Extensions
             if (Regex.IsMatch(terminalEntry, farequoteByHyphenPattern))
             {
                 // Only the first match is parsed. A requested segment number missing from the
-                // booking gives a null segment, and reading its status code then throws.
+                // booking gives a null segment, which is skipped.
                 var segmentNumbers = Regex.Match(terminalEntry, farequoteByHyphenPattern).Value.Replace("S", string.Empty).Split('-').Select(int.Parse).ToList();
                 if (segmentNumbers.Any())
                 {
@@ -253,7 +252,8 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Extensions
                     foreach (var segmentNumberItem in segmentNumbers)
                     {
                         var segment = bookingFile.AirSegments.FirstOrDefault(airSegments => airSegments.SegmentNumber == segmentNumberItem);
-                        segmentStatusCodes.Add(segment.SegmentStatusCode);
+                        if (segment != null)
+                            segmentStatusCodes.Add(segment.SegmentStatusCode);
                     }
                 }
             }
@@ -265,7 +265,8 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Extensions
                     foreach (var segmentNumberItem in segmentNumbers)
                     {
                         var segment = bookingFile.AirSegments.FirstOrDefault(airSegments => airSegments.SegmentNumber == segmentNumberItem);
-                        segmentStatusCodes.Add(segment.SegmentStatusCode);
+                        if (segment != null)
+                            segmentStatusCodes.Add(segment.SegmentStatusCode);
                     }
                 }
             }

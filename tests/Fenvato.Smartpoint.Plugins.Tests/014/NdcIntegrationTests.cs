@@ -161,6 +161,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part014
         [InlineData("FQ", "SS", "NdcPricingMessage")]
         [InlineData("FQS1-2", "SS", "NdcPricingMessage")]
         [InlineData("FQS1.2", "SS", "NdcPricingMessage")]
+        [InlineData("FQS1-4", "SS", "NdcPricingMessage")]
         [InlineData("TKPDAD", "SS", "NdcTicketingMessage")]
         [InlineData("FQ*", "SS", null)]
         [InlineData("FQS1", "SS", null)]
