@@ -92,15 +92,15 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Implementations
             bool isOnlyNdcAirSegments = false;
             if (currentBookingFile?.Segments?.Any() == true)
             {
-                // Non-air segments are filtered out before All, so a file of only hotel or car
-                // segments yields true. "N" or "S" from GetAirNDCInd, or an "N" read through
+                // Non-air segments are filtered out before All and at least one air segment is
+                // required, so a file of only hotel or car segments yields false. "N" or "S" from GetAirNDCInd, or an "N" read through
                 // reflection, counts as direct-offer content.
                 isOnlyNdcAirSegments =  currentBookingFile.Segments
                                             .OfType<AirSegment>()
                                             .All(s =>   "N".IsSameAs(s.GetAirNDCInd()) || 
                                                         "S".IsSameAs(s.GetAirNDCInd()) || 
                                                         s.HasAirNdcIndicator()) &&
-                                            currentBookingFile.Segments.Any() == true;
+                                            currentBookingFile.Segments.OfType<AirSegment>().Any();
             }
             Tracing.LogInformation($"Booking file is only NDC_Air segments: {isOnlyNdcAirSegments}");
             
