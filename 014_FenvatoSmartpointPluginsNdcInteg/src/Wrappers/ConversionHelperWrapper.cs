@@ -102,15 +102,21 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Wrappers
         if (match.Success)
         {
           var airline = match.Groups["Airline"].Value;
-          // Day and month are joined, as in "12JUN", and parsed with the current culture, so the
-          // year is the current one.
+          // Day and month are joined, as in "12JUN", and parsed with the invariant culture; a date
+          // already past this year moves to next year.
           var dateMonth = match.Groups["Date"].Value + match.Groups["Month"].Value;
           var destination = match.Groups["Destination"].Value;
           var origin = match.Groups["Origin"].Value;
 
-          // Convert.ToDateTime throws a FormatException for a day that does not exist in that
+          // ParseExact throws a FormatException for a day that does not exist in that
           // month, which is not caught here.
-          var airavail = new TravelDataSearch.AirAvailabilitySearch(origin, destination, System.Convert.ToDateTime(dateMonth))
+          var date = System.DateTime.ParseExact(dateMonth, "ddMMM", System.Globalization.CultureInfo.InvariantCulture);
+          if (date < System.DateTime.Today)
+          {
+            date = date.AddYears(1);
+          }
+
+          var airavail = new TravelDataSearch.AirAvailabilitySearch(origin, destination, date)
           {
             SpecificAirline = new TravelData::AirVendor(airline),
           };
