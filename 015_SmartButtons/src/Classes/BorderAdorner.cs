@@ -102,6 +102,8 @@ namespace SmartButtons.Classes
                     return;
                 }
 
+                EnforceSize(element);
+
                 var tempWidth = element.Width;
 
                 var tempHeight = element.Height;
