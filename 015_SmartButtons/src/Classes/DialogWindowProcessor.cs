@@ -99,6 +99,7 @@ namespace SmartButtons.Classes
             Config.CancelProcesing = false;
             _doNotAllowCancel = false;
             _hideSubmitButton = false;
+            _submitButtonPressed = false;
             _showWarningWhenCancel = string.Empty;
 
             var submitButtonText = "SUBMIT";
