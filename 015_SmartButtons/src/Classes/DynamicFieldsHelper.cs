@@ -20,6 +20,8 @@ namespace SmartButtons.Classes
 {
     public static class DynamicFieldsHelper
     {
+        private static XmlSerializer _fieldBehaviourWrapperSerializer;
+
         public static string ConvertFieldBehaviourWrapperToString(FieldBehaviourWrapper fieldBehaviourWrapper)
         {
             // Maps the Conditions list to repeated WhenCondition elements with no wrapping
@@ -71,7 +73,7 @@ namespace SmartButtons.Classes
             var overrides = new XmlAttributeOverrides();
             overrides.Add(typeof(FieldBehaviour), "Conditions", attribs);
 
-            var serializer = new XmlSerializer(typeof(FieldBehaviourWrapper), overrides);
+            var serializer = _fieldBehaviourWrapperSerializer ?? (_fieldBehaviourWrapperSerializer = new XmlSerializer(typeof(FieldBehaviourWrapper), overrides));
 
             using (var stringReader = new StringReader(xmlString))
             {
