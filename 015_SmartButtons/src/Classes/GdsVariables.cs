@@ -151,7 +151,7 @@ namespace SmartButtons.Classes
                     // Leaving with break keeps result as the empty string set at the top.
                     if (airFiledFares == null) break;
                     result = airFiledFares.Any() ?
-                        airFiledFares.Select(a => a.TrueLastDateToTicket.ToString("dd/MM/yyyy")).First() : string.Empty;
+                        airFiledFares.Select(a => a.TrueLastDateToTicket.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)).First() : string.Empty;
 
                     break;
                 case "%PaxAmountTypeForMelsavel%":
@@ -1192,7 +1192,7 @@ namespace SmartButtons.Classes
                             // The value is inserted with its default ToString, so numbers and
                             // dates follow the current culture here, unlike the parameterized date
                             // path.
-                            template = template.Replace("{" + itemVariableFuncData.Id + "}", itemVariableFuncData.CustomInsertFunc(obj).ToString());
+                            template = template.Replace("{" + itemVariableFuncData.Id + "}", itemVariableFuncData.CustomInsertFunc(obj)?.ToString() ?? string.Empty);
                         }
                     }
                 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Globalization;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.TravelData;
 using SmartButtons.Classes;
@@ -33,6 +35,26 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part015
             };
 
             Assert.Equal(expected, GdsVariables.GetElementWithDataBasedOnTemplate(template, GdsVariables.AirSegmentVariables, segment));
+        }
+
+        // A car segment without rates writes its rate tokens empty; the last date to ticket keeps its slashes on any locale.
+        [Fact]
+        public void CarWithoutRatesAndTicketingDateAreWrittenAsTheHostReadsThem()
+        {
+            Assert.Equal("/ ", GdsVariables.GetElementWithDataBasedOnTemplate("{RateType}/{UnitRateAmount} ", GdsVariables.CarSegmentVariables, new CarRentalSegment()));
+
+            var booking = new BookingFile { FareDataExistsInd = true, FiledFares = new ReadOnlyCollection<AirFiledFareQuote>(new[]
+                { new AirFiledFareQuote { Fares = { new AirFiledFare { TrueLastDateToTicket = new DateTime(2022, 2, 15) } } } }) };
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("15/02/2022", GdsVariables.GetGdsData("%LastDateToTicketSingleFare%", ref booking));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         public static IEnumerable<object[]> Rules => new[]
