@@ -138,6 +138,8 @@ namespace SmartButtons.Controls
                     return;
 
                 var indexOfOpeningBracket = incompleteText.LastIndexOf('<');
+                if (indexOfOpeningBracket < 0)
+                    return;
 
                 var match = System.Text.RegularExpressions.Regex.Match(incompleteText.Substring(indexOfOpeningBracket),
                     @"<(\w+)[\S+ ]{0,}>", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
