@@ -100,6 +100,12 @@ namespace SmartButtons.Controls
 
             this.Loaded += (sender, args) =>
             {
+                // Setup runs once; later Loaded events (e.g. after unload/reload) keep the current state.
+                if (_firstElementText != null)
+                {
+                    return;
+                }
+
                 // Cast throws if any item is not a ComboBoxElements.
                 var lista = this.Items.Cast<ComboBoxElements>().ToList();
                 // With no items this becomes empty, not null. SetControlState uses null to mean
@@ -224,7 +230,10 @@ namespace SmartButtons.Controls
                 // The inner box is pinned to its initial height so only the outer control grows to
                 // fit the error line.
                 this.Height = double.NaN; // this will activate the error text to be visible
-                _comboBoxTemplate.Height = _initialHeight;
+                if (_comboBoxTemplate != null)
+                {
+                    _comboBoxTemplate.Height = _initialHeight;
+                }
                 HasBottomErrors = true;
 
                 ValidationStatusChanged?.Invoke(this, new ValidationStatusChangedEventArgs()
@@ -239,7 +248,10 @@ namespace SmartButtons.Controls
 
             ErrorBorderVisibility = Visibility.Collapsed;
             this.Height = _initialHeight; // this will deactivate the error text to not be visible
-            _comboBoxTemplate.Height = _initialHeight;
+            if (_comboBoxTemplate != null)
+            {
+                _comboBoxTemplate.Height = _initialHeight;
+            }
             HasBottomErrors = false;
 
             ValidationStatusChanged?.Invoke(this, new ValidationStatusChangedEventArgs()
