@@ -113,10 +113,10 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             this.SecuredPassword = this.AuthPassword.Password.ConvertToSecureString();
             string authorizationHeaderValue = this.IsBasicAuth
                 ? "Basic " + this.EncodeToBase64String(this.Login + ":" + this.SecuredPassword.ConvertToUnSecureString()) : null;
-            // Only the URL is encoded. The variable name and parameters are inserted as entered,
-            // so quotes in them end up in the attribute text unchanged.
-            string captureXML = "<ApiCall VarName =\"" + this.OutputVariableName + "\" Url =\"" + WebUtility.UrlEncode(this.EndpointUrl) + "\" Parameters=\"" + this.Parameters + "\" Method=\"" + method + "\" AuthType=\"" + AuthType + "\"" +
-                this.AddAttribute("AuthorizationHeaderValue", authorizationHeaderValue, this.IsBasicAuth).ConvertToUnSecureString() + this.AddAttribute("KeyAuthHeaderName", this.IsHeaderTokenAuthRadio ? this.HeaderName : null, this.IsHeaderTokenAuthRadio).ConvertToUnSecureString() + 
+            // The URL is URL-encoded. The variable name, parameters and header name are
+            // XML-escaped so that quotes in them stay within the attribute text.
+            string captureXML = "<ApiCall VarName =\"" + SecurityElement.Escape(this.OutputVariableName) + "\" Url =\"" + WebUtility.UrlEncode(this.EndpointUrl) + "\" Parameters=\"" + SecurityElement.Escape(this.Parameters) + "\" Method=\"" + method + "\" AuthType=\"" + AuthType + "\"" +
+                this.AddAttribute("AuthorizationHeaderValue", authorizationHeaderValue, this.IsBasicAuth).ConvertToUnSecureString() + this.AddAttribute("KeyAuthHeaderName", this.IsHeaderTokenAuthRadio ? SecurityElement.Escape(this.HeaderName) : null, this.IsHeaderTokenAuthRadio).ConvertToUnSecureString() + 
                  this.AddAttribute("KeyAuthHeaderValue", this.IsHeaderTokenAuthRadio && !string.IsNullOrEmpty(this.HeaderValue) ? "{" + this.EncodeToBase64String(this.HeaderValue) + "}" : null, this.IsHeaderTokenAuthRadio).ConvertToUnSecureString() +
                 "/>";
 
