@@ -279,8 +279,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
 
             string tooltip = DesignerXmlConfig.AttributeIC("ToolTip")?.Value;
 
-            if (tooltip != null)
-                TooltipTextBox.Text = tooltip;
+            TooltipTextBox.Text = tooltip ?? string.Empty;
 
             // A missing Content attribute falls back to "BUTTON", so a new button never has empty
             // text.
