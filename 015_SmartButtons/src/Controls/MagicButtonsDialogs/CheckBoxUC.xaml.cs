@@ -175,7 +175,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                 return null;
             }
 
-            return " " + attribute + "=\"" + txt.Trim() + "\"";
+            return " " + attribute + "=\"" + System.Security.SecurityElement.Escape(txt.Trim()) + "\"";
         }
 
         public override string VariableName => VarName;
