@@ -328,7 +328,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             // single-select coupling and IsPreselectedItemsEnabled are not re-applied on load.
             OnPropertyChanged("WidthValue");
             OnPropertyChanged("NumberOfDisplayItems");
-            OnPropertyChanged("ToolTip");
+            OnPropertyChanged("Tooltip");
             OnPropertyChanged("DefaultSelectAll");
             OnPropertyChanged("PreselectedItems");
             OnPropertyChanged("SingleItemSelect");
