@@ -195,7 +195,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs {
         {
             var strtxt = txt?.Trim();
             if (!string.IsNullOrEmpty(strtxt))
-                return " " + attribute + "=" + @"""" + strtxt + @"""";
+                return " " + attribute + "=" + @"""" + System.Security.SecurityElement.Escape(strtxt) + @"""";
             return "";
         }
         private void HederWindowDrag_Event(object sender, MouseButtonEventArgs e)
