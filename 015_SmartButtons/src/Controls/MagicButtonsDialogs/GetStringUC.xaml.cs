@@ -40,8 +40,14 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             }
             else
             {
-                // Value.Value throws if an IntegerUpDown was cleared to null; Minimum keeps any
+                // An IntegerUpDown cleared to null is reported instead of read; Minimum keeps any
                 // set value at 1 or more.
+                if (!column.Value.HasValue || (!isRowNumberByContent && !row.Value.HasValue) || !lenght.Value.HasValue)
+                {
+                    MessageBox.Show("Column, row and length must have a value.");
+                    return;
+                }
+
                 xmlLine = "<GetString"
                 + AddAttribute("VarName", varname.Text)
                 + AddAttribute("Column", column.Value.Value.ToString())
