@@ -184,7 +184,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             string backgroundValue = $" BackgroundColor=\"{BackgroundColor}\"";
             // A transparent background omits BackgroundColor entirely; sizes are rounded to whole
             // numbers, so 150.6 becomes 151.
-            return "<GroupBox HeaderName=\"" + HeaderTextBox.Text + "\" " +
+            return "<GroupBox HeaderName=\"" + System.Security.SecurityElement.Escape(HeaderTextBox.Text) + "\" " +
                    $"Width=\"{Convert.ToInt32(WidthUpDown.Value.GetValueOrDefault(200))}\" " +  //Width and Height must not have decimal if user set string.Empty in UpDown input. Convert.ToInt32 do rounding in case of decimal. 
                    $"Height=\"{Convert.ToInt32(HeightUpDown.Value.GetValueOrDefault(200))}\"{(BackgroundColor == Colors.Transparent ? string.Empty : backgroundValue)} " +
                    "VarName=\"" + VarName + "\" />";
