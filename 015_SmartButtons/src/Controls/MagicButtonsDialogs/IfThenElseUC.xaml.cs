@@ -7,6 +7,7 @@ using Fenvato.Smartpoint.Helpers.UI;
 using System.Windows.Markup;
 using System.Text.RegularExpressions;
 using System.Linq;
+using System.Security;
 
 namespace SmartButtons.Controls.MagicButtonsDialogs
 {
@@ -71,8 +72,8 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             // "a >= b" becomes Condition="a&gt;=b".
             condition = condition?.Replace(">", "&gt;").Replace("<", "&lt;");
             // Typed text that was not picked from the list is used when nothing is selected.
-            var arg1 = string.IsNullOrEmpty(leftArg.SelectedItem as string) ? leftArg.SearchText : leftArg.SelectedItem as string;
-            var arg2 = string.IsNullOrEmpty(rightArg.SelectedItem as string) ? rightArg.SearchText : rightArg.SelectedItem as string;
+            var arg1 = string.IsNullOrEmpty(leftArg.SelectedItem as string) ? SecurityElement.Escape(leftArg.SearchText) : leftArg.SelectedItem as string;
+            var arg2 = string.IsNullOrEmpty(rightArg.SelectedItem as string) ? SecurityElement.Escape(rightArg.SearchText) : rightArg.SelectedItem as string;
 
             // Both operands are trimmed and joined to the operator with no spaces. Trim throws if
             // SearchText is null.
@@ -82,7 +83,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                 // The complex expression replaces the simple one. setEmptyAttribute keeps
                 // Condition="" when it is blank, whereas a blank simple condition with an empty
                 // operator drops the attribute entirely.
-                conditionAttribute = AddAttribute("Condition", ComplexIfExpressionTextBox.Text.Replace(">", "&gt;").Replace("<", "&lt;"), true);
+                conditionAttribute = AddAttribute("Condition", SecurityElement.Escape(ComplexIfExpressionTextBox.Text), true);
             }
 
             // Empty branches get a placeholder comment so the result still has content in True and
