@@ -397,8 +397,8 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             if (ImageWidth == 0 && this.DesignerXmlConfig == null)
             {
                 // A missing or non-double width or height falls back to 40.
-                this._imageWidth = DesignerModel.UiElement.GetValue(WidthProperty) as double? ?? 40;
-                this._imageHeight = DesignerModel.UiElement.GetValue(HeightProperty) as double? ?? 40;
+                this._imageWidth = DesignerModel.UiElement.GetValue(WidthProperty) is double width && !double.IsNaN(width) ? width : 40;
+                this._imageHeight = DesignerModel.UiElement.GetValue(HeightProperty) is double height && !double.IsNaN(height) ? height : 40;
                 this.ControlImageSource = DesignerModel.UiElement.GetValue(Image.SourceProperty) as ImageSource;
                 if (_aspectRatio == 0)
                 {
@@ -541,7 +541,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                                                 { "Width", ImageWidth },
                                                 { "Height", ImageHeight },
                                                 { "Stretch", this.UseAspectRatio ? Stretch.Uniform : Stretch.Fill},
-                                                { "Tag", new Dictionary<string, object>() { { "AspectRatio", this.AspectRatio }, { "SourceType", ComboSelectedValue }, { "Source", string.Equals(this.ComboSelectedValue, "Smartpoint's resource image", StringComparison.OrdinalIgnoreCase) ? this.ComboSmartpointResourcesSelectedValue.ImageName : this._imageFilePath } } },
+                                                { "Tag", new Dictionary<string, object>() { { "AspectRatio", this.AspectRatio }, { "SourceType", ComboSelectedValue }, { "Source", string.Equals(this.ComboSelectedValue, "Smartpoint's resource image", StringComparison.OrdinalIgnoreCase) ? this.ComboSmartpointResourcesSelectedValue?.ImageName : this._imageFilePath } } },
                                                 { "VarName", this.VarName }
                                                 };
 
@@ -649,7 +649,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             string attr = "<Image " + this.AddAttribute("SourceType", this.ComboSelectedValue);
             if (string.Equals(this.ComboSelectedValue, "Smartpoint's resource image", StringComparison.OrdinalIgnoreCase))
             {
-                attr += this.AddAttribute("Source", this.ComboSmartpointResourcesSelectedValue.ImageName);
+                attr += this.AddAttribute("Source", this.ComboSmartpointResourcesSelectedValue?.ImageName);
             }
             else
             {
