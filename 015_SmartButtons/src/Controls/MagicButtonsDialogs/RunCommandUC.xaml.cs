@@ -42,7 +42,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
         /// <summary>
         /// refers to a task which requires to update first tab number.
         /// </summary>
-        private int _selectedFirstTabNumber;
+        private int _selectedFirstTabNumber = 1;
         /// <summary>
         /// refers to a task which requires to update second tab number.
         /// </summary>
