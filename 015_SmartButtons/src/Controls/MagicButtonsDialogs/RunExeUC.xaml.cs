@@ -51,7 +51,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             // Shape: <RunExe FileName="path"><Arguments>args</Arguments></RunExe>. FileName is
             // left out when the path is empty, but the Arguments element is always written, even
             // empty.
-            SpeedListEditor.UpdateTextAction("<RunExe" + this.AddAttribute("FileName", this.ExePath) + "><Arguments>" + args.Text.Trim()
+            SpeedListEditor.UpdateTextAction("<RunExe" + this.AddAttribute("FileName", this.ExePath) + "><Arguments>" + System.Security.SecurityElement.Escape(args.Text.Trim())
                 + "</Arguments></RunExe>");
             // The null cast picks the MouseButtonEventArgs overload of CloseButton_Click among the
             // two.
