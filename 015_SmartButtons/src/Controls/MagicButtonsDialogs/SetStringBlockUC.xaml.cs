@@ -32,8 +32,8 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                                  AddAttribute("Column", item.Column.ToString()) +
                                  AddAttribute("Text", item.StringItem) + "/>\r\n";
             }
-            var setStringBlockAttr = "<SetStringBlock" + AddAttribute("EnterClickColumnNumber", submitColumn.Value.Value.ToString()) +
-                 AddAttribute("EnterClickLineNumber", submitLine.Value.Value.ToString()) + ">\r\n"
+            var setStringBlockAttr = "<SetStringBlock" + AddAttribute("EnterClickColumnNumber", submitColumn.Value?.ToString()) +
+                 AddAttribute("EnterClickLineNumber", submitLine.Value?.ToString()) + ">\r\n"
                  + setStringAttr + "</SetStringBlock>";
 
             SpeedListEditor.UpdateTextAction(setStringBlockAttr);
