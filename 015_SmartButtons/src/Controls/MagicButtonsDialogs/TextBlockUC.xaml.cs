@@ -7,6 +7,7 @@ using System.Windows.Media;
 using SmartButtons.Classes;
 using SmartButtons.Models;
 using System.Diagnostics.CodeAnalysis;
+using System.Security;
 using SmartButtons.ViewModels;
 
 namespace SmartButtons.Controls.MagicButtonsDialogs
@@ -254,7 +255,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
 
 
       var varName = DesignerModel == null ? string.Empty : " VarName=\"" + VarName + "\"";
-      var content = textValue.Text.Trim();
+      var content = SecurityElement.Escape(textValue.Text.Trim());
 
       // In designer mode, line breaks are turned into the ##NewLine## marker so the content stays
       // on one line in the XML. Both CRLF and bare LF are replaced, and CRLF must be replaced
