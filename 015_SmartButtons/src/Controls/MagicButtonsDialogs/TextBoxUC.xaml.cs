@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
@@ -242,7 +243,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                 .Append(AddAttribute("Watermark", Wathermark.Text))
                 .Append(ShowTabIndexFields ? AddAttribute("TabIndex", ControlTabIndex.ToString()) : string.Empty)
                 .Append(">")
-                .Append(_enableValidation && ValidationRules.Any() ? GenerateValidationXml() : value.Text)
+                .Append(_enableValidation && ValidationRules.Any() ? GenerateValidationXml() : SecurityElement.Escape(value.Text))
                 .Append("</TextBox>");
 
             return str.ToString();
@@ -262,13 +263,13 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                     case TextBoxValidationType.AlphaNumericOnly:
                         // These types carry only an error message, e.g. <Require
                         // ErrorMessage="Needed"></Require>.
-                        rules += $"<{rule.Type} ErrorMessage=\"{rule.ErrorMessage}\"></{rule.Type}>";
+                        rules += $"<{rule.Type} ErrorMessage=\"{SecurityElement.Escape(rule.ErrorMessage)}\"></{rule.Type}>";
                         break;
                     case TextBoxValidationType.RegularExpression:
                         // The pattern is wrapped in CDATA so characters such as < and & in it
                         // don't break the markup.
                         rules += "<RegEx" +
-                                 $" ErrorMessage=\"{rule.ErrorMessage}\">" +
+                                 $" ErrorMessage=\"{SecurityElement.Escape(rule.ErrorMessage)}\">" +
                                  $"<![CDATA[{rule.TextValue}]]>" +
                                  "</RegEx>";
                         break;
@@ -278,13 +279,13 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                     case TextBoxValidationType.MaxNumberValue:
                         // Length and range rules put their number in the element body, e.g.
                         // <MaxLength ErrorMessage="Too long">10</MaxLength>.
-                        rules += $"<{rule.Type} ErrorMessage=\"{rule.ErrorMessage}\">{rule.NumValue}</{rule.Type}>";
+                        rules += $"<{rule.Type} ErrorMessage=\"{SecurityElement.Escape(rule.ErrorMessage)}\">{rule.NumValue}</{rule.Type}>";
                         break;
                 }
             }
 
             return $"<ValidationRules>{rules}</ValidationRules>" +
-                   $"<DefaultValue>{value.Text}</DefaultValue>";
+                   $"<DefaultValue>{SecurityElement.Escape(value.Text)}</DefaultValue>";
         }
 
         /// <summary>
@@ -303,7 +304,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                 return string.Empty;
             }
 
-            return " " + attribute + "=\"" + txt.Trim() + "\"";
+            return " " + attribute + "=\"" + SecurityElement.Escape(txt.Trim()) + "\"";
         }
 
         void HederWindowDrag_Event(object sender, MouseButtonEventArgs e)
