@@ -22,7 +22,7 @@ namespace SmartButtons.Controls
         private void Button_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             // Tag is passed as the argument dictionary; a Tag of any other type arrives as null.
-            OnButtonClicked(this.Tag as Dictionary<string, string>);
+            OnButtonClicked?.Invoke(this.Tag as Dictionary<string, string>);
         }
 
         public Action<Dictionary<string, string>> OnButtonClicked { get; set; }
