@@ -244,6 +244,9 @@ namespace SmartButtons.Controls
             updateTextAreaUpdateTimer.Tick += UpdateTextAreaTimerTick;
             updateTextAreaUpdateTimer.Start();
 
+            Unloaded += (s, e) => { foldingUpdateTimer.Stop(); updateTextAreaUpdateTimer.Stop(); };
+            Loaded += (s, e) => { foldingUpdateTimer.Start(); updateTextAreaUpdateTimer.Start(); };
+
             // Pastes go through OnPaste before the default handling.
             DataObject.AddPastingHandler(textEditor, OnPaste);
         }
