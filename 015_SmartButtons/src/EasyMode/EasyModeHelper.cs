@@ -130,7 +130,7 @@ namespace SmartButtons.EasyMode
 					}
 				}
 				// Blank lines are not sent, so a group of only actions or checks sends nothing.
-				if (!string.IsNullOrWhiteSpace(tmpCommand))
+				if (!stop && !string.IsNullOrWhiteSpace(tmpCommand))
 				{
 					tmpCommand = config.InsertVariableFunct(tmpCommand, false, true);
 					// Replaces result, so the caller gets only the last command's output.
