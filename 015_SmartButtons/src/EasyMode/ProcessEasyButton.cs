@@ -423,10 +423,14 @@ namespace SmartButtons.EasyMode
                                             }
                                             else if (eleFe.Type == ControlType.RunOtherButton.ToString())
                                             {
-                                                // Only personal buttons are searched here; a name
-                                                // that is not found passes null to RunSmartButton.
-                                                mainVm.RunSmartButton(mainVm.AllPersonalConfigs.FirstOrDefault(a =>
-                                                    a.ButtonName == eleFe.Value), false);
+                                                // Personal buttons take priority over office
+                                                // buttons; a name that is not found is skipped.
+                                                var buttonFeToRun = mainVm.AllPersonalConfigs.FirstOrDefault(a =>
+                                                                        a.ButtonName == eleFe.Value)
+                                                                    ?? mainVm.AllOfficeConfigs.FirstOrDefault(a =>
+                                                                        a.ButtonName == eleFe.Value);
+                                                if (buttonFeToRun != null)
+                                                    mainVm.RunSmartButton(buttonFeToRun, false);
                                             }
                                             else if (eleFe.Type == ControlType.TextBlock.ToString())
                                             {
@@ -477,8 +481,9 @@ namespace SmartButtons.EasyMode
                                         }
                                     }
 
-                                    // The row is added with no dock setting and no margin, unlike
-                                    // the top-level rows.
+                                    // The row is docked to the top and added with no margin,
+                                    // unlike the top-level rows.
+                                    DockPanel.SetDock(sp2, Dock.Top);
                                     dock.Children.Add(sp2);
                                 }
                             }
