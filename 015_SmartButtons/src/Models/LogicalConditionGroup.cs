@@ -44,8 +44,8 @@ namespace SmartButtons.Models
 
         public override string ToString()
         {
-            // Start adds no suffix. Other operators append their enum name between spaces.
-            return Expression + (LogicalOperator == LogicalOperator.Start ? string.Empty : $" {LogicalOperator} ");
+            // NOT_FOUND adds no suffix. Other operators append their enum name between spaces.
+            return Expression + (LogicalOperator == LogicalOperator.NOT_FOUND ? string.Empty : $" {LogicalOperator} ");
         }
     }
 }
