@@ -97,6 +97,7 @@ namespace SmartButtons {
       ButtonsVm buttonsVm = new ButtonsVm();
 
       if (!_isKeyDownEventAttached && smartpointWindow != null) {
+        RegisterPreviewKeyDown(smartpointWindow, buttonsVm);
         _isKeyDownEventAttached = true;
       }
 
