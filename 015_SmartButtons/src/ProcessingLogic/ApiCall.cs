@@ -129,6 +129,10 @@ namespace SmartButtons.ProcessingLogic
             {
                 UIHelper.Instance.ShowMessageBox("Contoso Smart Buttons plugin message", new List<string>() { "API request to " + url + " failed: " + ex.Message }, System.Windows.MessageBoxImage.Exclamation);
             }
+            catch (AggregateException ex)
+            {
+                UIHelper.Instance.ShowMessageBox("Contoso Smart Buttons plugin message", new List<string>() { "API request to " + url + " failed: " + (ex.InnerException?.Message ?? ex.Message) }, System.Windows.MessageBoxImage.Exclamation);
+            }
         }
     }
 }
