@@ -150,7 +150,8 @@ namespace SmartButtons.ProcessingLogic
 
             // A dot inside a selector or after an index belongs to that pattern, so the path is
             // split only at its first dot.
-            if (propName.Contains(".") && !Regex.IsMatch(propName, SelectPropPattern) && !Regex.IsMatch(propName, CollectionItemByIndexPattern))
+            string pathPart = propName.Split('#')[0];
+            if (pathPart.Contains(".") && !Regex.IsMatch(propName, SelectPropPattern) && !Regex.IsMatch(propName, CollectionItemByIndexPattern))
             {
                 string[] nestedProperties = propName.Split(new[] { '.' }, 2);
                 object isCollection = GetValue(src, nestedProperties[0], isCollectionValue: true);

@@ -7,6 +7,7 @@ using Fenvato.TravelData;
 using SmartButtons.Classes;
 using SmartButtons.Interfaces;
 using SmartButtons.Models.Rules;
+using SmartButtons.ProcessingLogic;
 using Xunit;
 
 namespace Fenvato.Smartpoint.Plugins.Tests.Part015
@@ -55,6 +56,15 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part015
             {
                 CultureInfo.CurrentCulture = culture;
             }
+        }
+
+        // A booking value's format may hold dots.
+        [Fact]
+        public void BookingValueIsWrittenWithADottedFormat()
+        {
+            var segment = new AirSegment { StartDateTime = new DateTime(2022, 2, 15, 11, 0, 0) };
+
+            Assert.Equal("15.02.2022", new BookingFileBrowser().GetPropertyValue(segment, "StartDateTime#dd.MM.yyyy"));
         }
 
         public static IEnumerable<object[]> Rules => new[]
