@@ -110,6 +110,18 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part015
             Assert.Equal(expected, config.VariableVsdValue["Out"]);
         }
 
+        // A list that splits into no entries gives First nothing to return, also as value and key together.
+        [Fact]
+        public void ManageCollectionOfAnEmptyListReturnsNothing()
+        {
+            ButtonConfig config = Button("<ManageCollection VarName=\"Out\" ActionType=\"First\" Return=\"ValueKey\">[Fares]</ManageCollection>",
+                new Dictionary<string, string> { ["Fares"] = ";;" });
+
+            new ManageCollection(config, config.ReadAllXElementsFromConfig().Single()).ProcessManageCollection();
+
+            Assert.True(string.IsNullOrEmpty(config.VariableVsdValue["Out"]));
+        }
+
         // The editor offers a step's attributes from XmlPossibleElements.xml: each one it offers for a file step is one
         // that changes the step the engine reads.
         [Fact]
