@@ -251,7 +251,7 @@ namespace SmartButtons.ProcessingLogic
                             new Size(
                                 !double.IsNaN(uElement.Width) ? uElement.Width : 1d,
                                 !double.IsNaN(uElement.Height) ? uElement.Height : 1d)));
-                    }).Select(s => s.UIControl is DatePickerCollection dpc ? dpc.DatePickerControl as IControlBehaviorChanged : s.UIControl as IControlBehaviorChanged).ToList();
+                    }).Select(s => s.UIControl is DatePickerCollection dpc ? dpc.DatePickerControl as IControlBehaviorChanged : s.UIControl as IControlBehaviorChanged).Where(c => c != null).ToList();
 
                     // Only contained controls that have a field behaviour of their own become
                     // linked. If nothing is contained, LinkedControls keeps its previous value.
