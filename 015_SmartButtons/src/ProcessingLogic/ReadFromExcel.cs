@@ -34,11 +34,12 @@ namespace SmartButtons.ProcessingLogic
             // Variables are inserted without decryption or upper-casing, so the case of a file
             // path or URL is kept.
             var readExlPath = _buttonConfig.InsertVariableFunct(readFromExcel.ExcelPath, decrypt: false, changeToUpper: false);
-            // The test uses the raw configured path, before variable insertion. A path whose
-            // "http" prefix only appears after substitution is treated as local.
-            if (readFromExcel.ExcelPath.ToLower().StartsWith("http"))
+            // The test uses the path after variable insertion, so a URL that comes from a
+            // variable is downloaded as well.
+            if (readExlPath.ToLower().StartsWith("http"))
             {
                 string fileName = string.Empty;
+                string excelUrl = readExlPath;
                 try
                 {
                     Uri uri = new Uri(WebUtility.UrlDecode(readExlPath));
@@ -50,10 +51,10 @@ namespace SmartButtons.ProcessingLogic
                     if (!string.IsNullOrEmpty(fileName))
                     {
                         readExlPath = Path.Combine(Path.GetTempPath(), fileName);
-                        // The download takes the configured URL, not the substituted one, and
+                        // The download takes the substituted URL and
                         // writes to the temp folder under the URL's file name. An existing file of
                         // the same name is replaced there.
-                        new Classes.UpdateDialog().Download(readFromExcel.ExcelPath, readExlPath, true);
+                        new Classes.UpdateDialog().Download(excelUrl, readExlPath, true);
                     }
                     else
                     {
@@ -376,21 +377,19 @@ namespace SmartButtons.ProcessingLogic
             {
                 if (data.ReadBy == ReadExcelBy.Range)
                 {
-                    int colNumber = workSheet.UsedRange.Columns.Count;
+                    int colNumber = workSheet.UsedRange.Column + workSheet.UsedRange.Columns.Count - 1;
                     key = _buttonConfig.InsertVariableFunct(key, decrypt: false, changeToUpper: false);
                     string colName = GetExcelColumnName(colNumber);
-                    // With no ToColumn set, the range runs to the column at the UsedRange column
-                    // count. Columns are counted from the first used column, so the end can fall
-                    // short when the sheet's used area does not start in column A.
+                    // With no ToColumn set, the range runs to the last column of the sheet's
+                    // used area.
                     columnRowData = workSheet.Range[fromCell, colName + key].Value2;
                 }
                 else
                 {
-                    int totalRows = workSheet.UsedRange.Rows.Count;
+                    int totalRows = workSheet.UsedRange.Row + workSheet.UsedRange.Rows.Count - 1;
                     fromColumn = _buttonConfig.InsertVariableFunct(fromColumn, decrypt: false, changeToUpper: false);
-                    // With no ToRow set, the range runs to the row equal to the UsedRange row
-                    // count. Rows are counted from the first used row, so leading blank rows shift
-                    // the end upward.
+                    // With no ToRow set, the range runs to the last row of the sheet's used
+                    // area.
                     columnRowData = workSheet.Range[fromCell, fromColumn + totalRows].Value2;
                 }
             }
@@ -426,7 +425,7 @@ namespace SmartButtons.ProcessingLogic
                     valueList.Add(value);
                 }
             }
-            else
+            else if (columnRowData != null)
             {
                 string value = columnRowData.ToString();
                 valueList.Add(value);
