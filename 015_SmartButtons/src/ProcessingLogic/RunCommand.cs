@@ -61,7 +61,7 @@ namespace SmartButtons.ProcessingLogic
             }
 
             // The connection is taken once from the terminal in focus at first use and is then
-            // reused on later calls.
+            // reused on later calls, unless a non-standard step opens a new terminal.
             if (_galConnection == null)
             {
                 _galConnection = UIHelper.Instance.CurrentTEControl.Connection.CommunicationFactory;
@@ -137,6 +137,11 @@ namespace SmartButtons.ProcessingLogic
                             return true;
                         }
                     }
+                }
+
+                if (_configContainer.RunCommand.InNewTab)
+                {
+                    _galConnection = UIHelper.Instance.CurrentTEControl.Connection.CommunicationFactory;
                 }
 
                 if (_configContainer.RunCommand.ResponseAll)
