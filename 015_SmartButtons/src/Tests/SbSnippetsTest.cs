@@ -62,7 +62,7 @@ namespace SmartButtons.Tests
         internal static object LoadButtonsConfigDynamicalyBaseOnClientId()
         {
             string mainConfigFile = @"D:\SbScripts\SmartButtonsConfig_MAIN.xml";
-            string personalConfigFile = @"C:\Users\john.doe\AppData\Roaming\Fenvato\SmartButtons\SmartButtonsConfig.xml";
+            string personalConfigFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Fenvato\\SmartButtons", "SmartButtonsConfig.xml");
 
             string gdClientId = String.Empty;
             TEControl currentTeControl = UIHelper.Instance.CurrentTEControl;
@@ -607,8 +607,13 @@ namespace SmartButtons.Tests
             }
             btn.Click += (object s, RoutedEventArgs e) =>
             {
-                // With nothing selected, SelectedValue is null and Process.Start receives null.
-                Process.Start(combo.SelectedValue as string);
+                // With nothing selected, SelectedValue is null and the dialog stays open.
+                var selectedFile = combo.SelectedValue as string;
+                if (selectedFile == null)
+                {
+                    return;
+                }
+                Process.Start(selectedFile);
                 dialogWindow.Close();
             };
 
@@ -624,9 +629,9 @@ namespace SmartButtons.Tests
             {
                 return String.Empty;
             }
-            // The earliest hotel check-in, for example 05MAR. Current culture month names are
+            // The earliest hotel check-in, for example 05MAR. English month names are
             // upper-cased.
-            return bf.HotelSegments.Select(a => a.StartDateTime).Min().ToString("ddMMM").ToUpper();
+            return bf.HotelSegments.Select(a => a.StartDateTime).Min().ToString("ddMMM", new CultureInfo("en-GB")).ToUpper();
         }
 
         internal static object CustomFop()
@@ -1712,15 +1717,15 @@ namespace SmartButtons.Tests
                 dynamicVarDictionary["paxDob"] = selectedPaxDob.ToString("dd/MM/yyyy", new CultureInfo("en-GB"));
 
                 // Add is true only for a checked box whose type does not already exist. Override
-                // mirrors the existing flag whether or not the box is checked.
+                // is true only for a checked box whose type already exists.
                 dynamicVarDictionary["docsAdd"] = ((!(bool)docsCheckBox.Tag) && docsCheckBox.IsChecked.HasValue ? docsCheckBox.IsChecked.Value : false).ToString();
-                dynamicVarDictionary["docsOverride"] = ((bool)docsCheckBox.Tag).ToString();
+                dynamicVarDictionary["docsOverride"] = ((bool)docsCheckBox.Tag && docsCheckBox.IsChecked == true).ToString();
 
                 dynamicVarDictionary["docoAdd"] = ((!(bool)docoCheckBox.Tag) && docoCheckBox.IsChecked.HasValue ? docoCheckBox.IsChecked.Value : false).ToString();
-                dynamicVarDictionary["docoOverride"] = ((bool)docoCheckBox.Tag).ToString();
+                dynamicVarDictionary["docoOverride"] = ((bool)docoCheckBox.Tag && docoCheckBox.IsChecked == true).ToString();
 
                 dynamicVarDictionary["docaAdd"] = ((!(bool)docaCheckBox.Tag) && docaCheckBox.IsChecked.HasValue ? docaCheckBox.IsChecked.Value : false).ToString();
-                dynamicVarDictionary["docaOverride"] = ((bool)docaCheckBox.Tag).ToString();
+                dynamicVarDictionary["docaOverride"] = ((bool)docaCheckBox.Tag && docaCheckBox.IsChecked == true).ToString();
             };
 
             StackPanel content = new StackPanel { Orientation = Orientation.Vertical, Margin = new Thickness(5) };
@@ -2044,11 +2049,11 @@ namespace SmartButtons.Tests
                         }
                     }
 
-                    // With either SSR present the method returns true here, and the window below
-                    // is not shown.
+                    // With both SSRs present and no error the method returns true here, and the
+                    // window below is not shown.
                     if (isMobileSsrExists || isEmailSsrExists)
                     {
-                        if (isMobileSsrExists)
+                        if (isEmailSsrExists)
                         {
                             // Email SSR text stores '@' as "//". Each address is converted back,
                             // then added as an MT email and as a BUD E phone when missing.
@@ -2072,7 +2077,10 @@ namespace SmartButtons.Tests
                                 }
                             }
                         }
-                        return true;
+                        if (isMobileSsrExists && isEmailSsrExists && Notifications.All(n => n.Item2 || n.Item3))
+                        {
+                            return true;
+                        }
                     }
 
                     var xaml = "<DockPanel xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\"\r\n             xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\"\r\n             xmlns:views=\"clr-namespace:SmartButtons.View\"\r\n             xmlns:converters=\"clr-namespace:Fenvato.MvvmHelper.Converters;assembly=Fenvato.MvvmHelper\"\r\n             xmlns:telerik=\"http://schemas.telerik.com/2008/xaml/presentation\"\r\n             LastChildFill=\"True\" Grid.IsSharedSizeScope=\"True\" Margin=\"15\"\r\n             Background=\"White\" HorizontalAlignment=\"Left\" VerticalAlignment=\"Top\">\r\n    <DockPanel.Resources>\r\n        <converters:BooleanToVisibilityConverter x:Key=\"BooleanToVisibilityConverter\"/>\r\n        <converters:BoolInverterConverter x:Key=\"BoolInverterConverter\"/>\r\n    </DockPanel.Resources>\r\n    <TextBlock Text=\"Validation messages:\" DockPanel.Dock=\"Top\" Margin=\"0 0 0 10\" FontSize=\"14\" FontWeight=\"Bold\" Foreground=\"DarkGreen\"/>\r\n    <StackPanel Orientation=\"Horizontal\" DockPanel.Dock=\"Bottom\" HorizontalAlignment=\"Right\" Margin=\"0 5 0 0\">\r\n        <Button Content=\"Execute\" IsDefault=\"True\" IsCancel=\"False\" Name=\"ExecuteButton\"/>\r\n        <Button Content=\"Close\" IsDefault=\"False\" IsCancel=\"True\" Name=\"CloseButton\"/>\r\n    </StackPanel>\r\n    \r\n    <Grid Margin=\"0 0 0 0\" DockPanel.Dock=\"Bottom\" Name=\"SsrsForm\" Visibility=\"{Binding Item1, Converter={StaticResource BooleanToVisibilityConverter}}\" >\r\n        <Grid.ColumnDefinitions>\r\n            <ColumnDefinition Width=\"Auto\"/>\r\n            <ColumnDefinition Width=\"Auto\"/>\r\n            <ColumnDefinition Width=\"Auto\"/>\r\n            <ColumnDefinition Width=\"*\"/>\r\n        </Grid.ColumnDefinitions>\r\n        <Grid.RowDefinitions>\r\n            <RowDefinition Height=\"Auto\"/>\r\n            <RowDefinition Height=\"5\"/>\r\n            <RowDefinition Height=\"Auto\"/>\r\n        </Grid.RowDefinitions>\r\n\r\n        <Label Content=\"Mobile SSR for pax \" Visibility=\"{Binding Item2, Converter={StaticResource BooleanToVisibilityConverter}}\"/>\r\n        <ComboBox ItemsSource=\"{Binding Item4}\" Grid.Column=\"1\" Name=\"MobilePaxCombo\" SelectedItem=\"1\" SelectedValuePath =\"{Binding}\"\r\n                  VerticalAlignment=\"Center\" Visibility=\"{Binding Item2, Converter={StaticResource BooleanToVisibilityConverter}}\"/>\r\n        <Label Content=\":\" Grid.Row=\"0\" Grid.Column=\"2\" Margin=\"2 0 5 0\" Visibility=\"{Binding Item2, Converter={StaticResource BooleanToVisibilityConverter}}\"/>\r\n        <telerik:RadWatermarkTextBox Grid.Row=\"0\" Grid.Column=\"3\" x:Name=\"MobileSsrTextBox\" \r\n                                     WatermarkContent=\"Please Enter mobile phone number\" MaxLength=\"12\"\r\n                                     Margin=\"0 0 10 0\" Visibility=\"{Binding Item2, Converter={StaticResource BooleanToVisibilityConverter}}\"/>\r\n\r\n        <Label Content=\"Email SSR for pax\" Grid.Row=\"2\" Grid.Column=\"0\" Visibility=\"{Binding Item3, Converter={StaticResource BooleanToVisibilityConverter}}\"/>\r\n        <ComboBox ItemsSource=\"{Binding Item4}\" Name=\"EmailPaxCombo\" SelectedItem=\"1\" VerticalAlignment=\"Center\" SelectedValuePath=\"{Binding}\"\r\n                  Grid.Row=\"2\" Grid.Column=\"1\" Visibility=\"{Binding Item3, Converter={StaticResource BooleanToVisibilityConverter}}\"/>\r\n        <Label Content=\":\" Grid.Column=\"2\" Grid.Row=\"2\" Margin=\"2 0 5 0\" Visibility=\"{Binding Item3, Converter={StaticResource BooleanToVisibilityConverter}}\"/>\r\n        <telerik:RadWatermarkTextBox Grid.Row=\"2\" Grid.Column=\"3\" x:Name=\"EmailSsrTextBox\" \r\n                                     WatermarkContent=\"Please Enter email address\" CharacterCasing=\"Upper\"\r\n                                     Margin=\"0 0 10 0\" Visibility=\"{Binding Item3, Converter={StaticResource BooleanToVisibilityConverter}}\"/>\r\n    </Grid>\r\n    \r\n    <ScrollViewer VerticalScrollBarVisibility=\"Auto\" HorizontalScrollBarVisibility=\"Auto\" MaxHeight=\"500\">\r\n        <StackPanel Orientation=\"Vertical\">\r\n\r\n            <ItemsControl Name=\"NotificationsItemControl\" >\r\n                <ItemsControl.ItemTemplate>\r\n                    <DataTemplate>\r\n                        <Grid Margin=\"0 0 0 15\">\r\n                            <Grid.ColumnDefinitions>\r\n                                <ColumnDefinition Width=\"*\" SharedSizeGroup=\"a\"/>\r\n                                <ColumnDefinition Width=\"Auto\" SharedSizeGroup=\"b\"/>\r\n                            </Grid.ColumnDefinitions>\r\n                            <CheckBox Visibility=\"Collapsed\" Name=\"CheckBoxId\" IsChecked=\"{Binding Item2, Converter={StaticResource BoolInverterConverter}, Mode=OneWay}\"/>\r\n                            <TextBlock Grid.Column=\"0\" TextWrapping=\"Wrap\" MaxWidth=\"500\" Text=\"{Binding Item1}\" Margin=\"0 0 10 0\" VerticalAlignment=\"Center\"/>\r\n                            <Image Visibility=\"{Binding Item2, Converter={StaticResource BooleanToVisibilityConverter}}\" \r\n                               Grid.Column=\"1\" Width=\"20\" Height=\"20\" Source=\"C:\\FenvatoEE\\SmartButtons\\Dev\\SbPlugin\\Images\\SpImages\\OK.png\" Margin=\"0 0 15 0\"/>\r\n                            <Image Visibility=\"{Binding ElementName=CheckBoxId, Path=IsChecked, Converter={StaticResource BooleanToVisibilityConverter}}\" \r\n                               Grid.Column=\"1\" Width=\"20\" Height=\"20\" Source=\"C:\\FenvatoEE\\SmartButtons\\Dev\\SbPlugin\\Images\\SpImages\\ExclamationError.png\" Margin=\"0 0 15 0\"/>\r\n                            <Grid Background=\"White\" Visibility=\"{Binding Item3, Converter={StaticResource BooleanToVisibilityConverter}}\"\r\n                              Grid.Column=\"1\" Width=\"22\" Height=\"22\" Margin=\"0 0 15 0\">\r\n                                <Image Source=\"pack://application:,,,/Fenvato.Smartpoint.Skin.Default;component/Images/MessageBoxService/Exclamation.png\"/>\r\n                            </Grid>\r\n                        </Grid>\r\n                    </DataTemplate>\r\n                </ItemsControl.ItemTemplate>\r\n            </ItemsControl>\r\n\r\n        </StackPanel>\r\n    </ScrollViewer>\r\n</DockPanel>";
@@ -2355,12 +2363,12 @@ namespace SmartButtons.Tests
                         UIHelper.Instance.AddMessageInTerminal($"RL {rl} {text}", control, true);
                     }
                 }
-                // skipOpt set inside the retry loop ends the whole locator loop, so later bookings
-                // are not processed.
+                // skipOpt set inside the retry loop reports this booking as skipped, and the loop
+                // carries on with the next locator.
                 if(skipOpt)
                 {
                     UIHelper.Instance.AddMessageInTerminal($"RL {rl} PNR SKIPPED", control, true);
-                    break;
+                    continue;
                 }
             }
 
