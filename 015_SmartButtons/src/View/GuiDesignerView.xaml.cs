@@ -922,9 +922,9 @@ public partial class GuiDesignerView
         XElement currentXmlCode;
         try
         {
-            // Line breaks are stripped before parsing, so the comparison with _lastXmlCode below
-            // does not see whitespace-only edits as changes.
-            currentXmlCode = XElement.Parse(XmlCodeView.Text.Replace("\r\n", string.Empty).Replace("\n", string.Empty));
+            // Parsing drops whitespace-only text between elements, so the comparison with _lastXmlCode below
+            // does not see indentation-only edits as changes.
+            currentXmlCode = XElement.Parse(XmlCodeView.Text);
         }
         catch (Exception ex)
         {
