@@ -214,10 +214,10 @@ namespace SmartButtons.ViewModels
                 keyFirstLast = IsLastOnlySelected ? "last - " : (IsFirstOnlySelected ? "first - " : string.Empty);
             }
 
-            // Line breaks are removed so the output is one line. A null TemplateContent throws
-            // here, while a null key only yields "**". Example: name "SEG", Last chosen, template
+            // Line breaks are removed so the output is one line. A null TemplateContent yields an
+            // empty template, while a null key only yields "**". Example: name "SEG", Last chosen, template
             // "{A}\r\n{B}", key off gives "%SEG(last - {A}{B})%".
-            var stringTemplate = TemplateContent.Replace("\r\n", string.Empty);
+            var stringTemplate = TemplateContent?.Replace("\r\n", string.Empty) ?? string.Empty;
             var stringKeyTemplate = string.Empty;
             
             if (CheckBoxDefineKey)
