@@ -509,8 +509,8 @@ namespace SmartButtons.ViewModels
             }
             else
             {
-                // With nothing selected, the last child of the canvas is taken.
-                nextElement = canvas.Children[canvas.Children.Count - 1];
+                // With nothing selected, the last control on the canvas is taken.
+                nextElement = canvasVisualChildren[canvasVisualChildren.Count - 1];
             }
 
             _view.SelectUiElement(nextElement);
@@ -640,6 +640,7 @@ namespace SmartButtons.ViewModels
             Match match = Regex.Match(attr.Value, ".*?(\\d+)$");
             int varNumber = 1;
             var newVarName = attr.Value;
+            count = newVarName;
             // If the digits do not fit in an int, TryParse sets varNumber to 0, so the whole old
             // name plus 0 is used.
             if (match.Success && match.Groups.Count > 1 && int.TryParse(match.Groups[1].Value, out varNumber))
