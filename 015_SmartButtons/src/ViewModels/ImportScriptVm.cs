@@ -379,13 +379,21 @@ namespace SmartButtons.ViewModels
             {
                 var scriptListContent = listResponse.Content.ReadAsStringAsync().Result;
 
-                var scriptListResponse = JsonConvert.DeserializeObject<SharedScriptsListResponse>(scriptListContent);
+                SharedScriptsListResponse scriptListResponse = null;
+                try
+                {
+                    scriptListResponse = JsonConvert.DeserializeObject<SharedScriptsListResponse>(scriptListContent);
+                }
+                catch (JsonException)
+                {
+                }
 
                 if (scriptListResponse != null && scriptListResponse.Success)
                 {
                     scripts = scriptListResponse.SharedScripts;
 
-                    _shareImportFactory.UpdateSmartButtonsShareIcon(_sharedScripts);
+                    // The share icons follow the agent's shared list, which a standard list load leaves as it is.
+                    _shareImportFactory.UpdateSmartButtonsShareIcon(isFenvatoScriptsReq ? _sharedScripts : scripts);
 
                     var reloadText = isReload ? "reloaded" : "loaded";
                     return $"List of {pluralizationText} scripts {reloadText} successfully";
