@@ -61,8 +61,7 @@ namespace Fenvato.Smartpoint.Plugins.CrypticEntryBlocker.Models
         }
 
         /// <summary>
-        /// Equals, BeginsWith and EndsWith ignore case. Contains upper-cases only the rule text, so
-        /// it finds a match only where the issued command holds that upper-case text.
+        /// Equals, BeginsWith, Contains and EndsWith ignore case.
         /// </summary>
         public bool Matches(string issuedCommand)
         {
@@ -77,7 +76,7 @@ namespace Fenvato.Smartpoint.Plugins.CrypticEntryBlocker.Models
                     retVal = issuedCommand.StartsWith(Command, StringComparison.InvariantCultureIgnoreCase);
                     break;
                 case MatchingType.Contains:
-                    retVal = issuedCommand.Contains(this.Command.ToUpper());
+                    retVal = issuedCommand.IndexOf(this.Command, StringComparison.InvariantCultureIgnoreCase) >= 0;
                     break;
                 case MatchingType.EndsWith:
                     retVal = issuedCommand.EndsWith(Command, StringComparison.InvariantCultureIgnoreCase);

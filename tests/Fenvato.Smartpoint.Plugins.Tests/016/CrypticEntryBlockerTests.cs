@@ -31,6 +31,7 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part016
         [InlineData("tkpdad/ccvi", "TICKETING IS NOT ALLOWED")]
         [InlineData("XI", "RESTRICTED ENTRY")]
         [InlineData("F-FOP", "RESTRICTED ENTRY")]
+        [InlineData("f-fop", "RESTRICTED ENTRY")]
         [InlineData("r.p*all", "RESTRICTED ENTRY")]
         public void MatchingEntryIsBlockedWhenAuthorized(string entry, string message)
         {
@@ -48,7 +49,6 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part016
         [InlineData(false, true, "XI")]
         [InlineData(true, false, "XI")]
         [InlineData(true, true, "XIA")]
-        [InlineData(true, true, "f-fop")]
         [InlineData(true, true, "A10JUNLONNYC")]
         public void EntryPassesWhenUnauthorizedSwitchedOffOrUnmatched(bool authorized, bool enabled, string entry)
         {
