@@ -771,12 +771,8 @@ namespace Fenvato.Smartpoint.Plugins.ClientProfileManager.ViewModels
                 }
             }
 
-            // The business response is reused when it is already cached, even if it was retrieved
-            // for a different company earlier.
-            if (this.cfr == null)
-            {
-                this.RetrieveBusinessClientFiles(pcc, businessFile);
-            }
+            // The business response is retrieved for the selected company on every move.
+            this.RetrieveBusinessClientFiles(pcc, businessFile);
 
             if (this.cfr.Errors != null && this.cfr.Errors.Any())
             {
@@ -793,9 +789,8 @@ namespace Fenvato.Smartpoint.Plugins.ClientProfileManager.ViewModels
                 {
                     ClientFileResponse cfrData = this.clientFileService.RetrieveBusinessClientFiles(parentBarPcc, parentBarName);
 
-                    // The parent BAR is added only when Errors is a non-null, empty collection; a
-                    // null Errors is sent to the error log path, where Errors.Any would throw.
-                    if (cfrData.Errors != null && !cfrData.Errors.Any())
+                    // The parent BAR is added when Errors is null or an empty collection.
+                    if (cfrData.Errors == null || !cfrData.Errors.Any())
                     {
                         if (cfrData.BusinessFile != null)
                         {
@@ -928,7 +923,7 @@ namespace Fenvato.Smartpoint.Plugins.ClientProfileManager.ViewModels
             uselessOptions.ForEach(p => ChildDataContext.OptionalClientFiles.Remove(p));
             // The returned factory is discarded here.
             this.GetFactory();
-            if (this.cfr == null)
+            if (this.LoadedClientFiles[businessFile] == null)
             {
                 this.RetrieveBusinessClientFiles(pcc, businessFile);
             }

@@ -7,6 +7,7 @@ using Fenvato.ClientProfileViewer.ViewModels;
 using Fenvato.Smartpoint.Enterprise.Model;
 using Fenvato.Smartpoint.Helpers.Core;
 using Fenvato.Smartpoint.Helpers.UI;
+using Fenvato.Smartpoint.Plugins.ClientProfileManager.Models;
 using Fenvato.Smartpoint.Plugins.ClientProfileManager.ViewModels;
 using Fenvato.Smartpoint.StandIn;
 using Fenvato.SmartpointPro.Container;
@@ -137,6 +138,17 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part017
             Assert.Equal(new[] { "ACME/: 1 2 3 4", "ACME/SMITH: 3" },
                 PnrAssistHost.ClientFileService.Moves.Select(m => $"{m.BusinessFile}/{m.PersonalFile}: {string.Join(" ", m.LineNumbers)}"));
             Assert.Equal(new[] { "Client profile move: The client file was moved to the booking." }, HostTerminal.Output);
+        }
+
+        [Fact]
+        public void MoveTakesTheMovedCompanysFileAfterAnotherCompanyWasPreviewed()
+        {
+            search.SelectedTreeItem = SetUpAcmeWithItsFlow();
+            AddFile("1AB", "OTHER", null, Line(1, "R.OTHER"));
+
+            var files = (List<CustomClientFile>)Call("GetAllClientFiles", "1AB", "OTHER", null);
+
+            Assert.Equal(new[] { "OTHER" }, files.Select(f => f.OriginalClientFile.BusinessTitle));
         }
 
         [Theory]
