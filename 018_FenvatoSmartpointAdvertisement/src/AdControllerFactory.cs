@@ -15,6 +15,8 @@ namespace Fenvato.Smartpoint.Advertisement
         /// </summary>
         private static IAdController _globalController;
 
+        private static bool _teaserRegistered;
+
         public static IAdController GetController()
         {
             if (_globalController == null)
@@ -33,9 +35,14 @@ namespace Fenvato.Smartpoint.Advertisement
             if (_globalController == null)
             {
                 _globalController = new AdController(new AdLoaderFactory(new RemoteAdProvider(new AdTranslator())));
-                // Teaser is registered only when this overload creates the controller. If the
-                // parameterless overload created it first, Teaser is never registered.
+            }
+
+            // Teaser is registered once, on the first call to this overload, whichever overload
+            // created the controller.
+            if (!_teaserRegistered)
+            {
                 _globalController.RegisterAdFormat(AdFormat.Teaser);
+                _teaserRegistered = true;
             }
 
             _globalController.ResetAgentContextDefaults();
