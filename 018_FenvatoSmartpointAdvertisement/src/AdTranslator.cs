@@ -289,9 +289,9 @@ namespace Fenvato.Smartpoint.Advertisement
             DayOfWeekType valueToReturn = DayOfWeekType.Mon;
             if (searchParameters.ContainsKey("PromoDay"))
             {
-                // The day is upper-cased before parsing, which is case-sensitive. A value with no
+                // The day is upper-cased before parsing, which ignores case. A value with no
                 // matching DayOfWeekType member falls back to Mon.
-                Enum.TryParse(searchParameters["PromoDay"].Value.ToUpper(), out valueToReturn);
+                Enum.TryParse(searchParameters["PromoDay"].Value.ToUpper(), true, out valueToReturn);
                 return valueToReturn;
             }
 
@@ -300,8 +300,7 @@ namespace Fenvato.Smartpoint.Advertisement
 
         /// <summary>
         /// Expects exactly 8 digits in yyyyMMdd form, e.g. "20240315" becomes 15 March 2024. Digits
-        /// that are not a real date, such as month 13, make the DateTime constructor throw instead
-        /// of returning false.
+        /// that are not a real date, such as month 13, make the method return false.
         /// </summary>
         private static bool TryFetchCriteriaAsDateTime(AdSearchParameters searchParameters, string key, out DateTime value)
         {
@@ -316,6 +315,10 @@ namespace Fenvato.Smartpoint.Advertisement
                     int year = int.Parse(resultString.Substring(0, 4));
                     int month = int.Parse(resultString.Substring(4, 2));
                     int day = int.Parse(resultString.Substring(6, 2));
+                    if (year < 1 || month < 1 || month > 12 || day < 1 || day > DateTime.DaysInMonth(year, month))
+                    {
+                        return false;
+                    }
                     DateTime resultDate = new DateTime(year, month, day);
                     value = resultDate;
                     return true;
