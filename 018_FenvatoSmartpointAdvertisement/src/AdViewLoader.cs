@@ -4,6 +4,7 @@ namespace Fenvato.Smartpoint.Advertisement
     using System.Collections.Generic;
     using System.Drawing;
     using System.Linq;
+    using System.Runtime.InteropServices;
     using System.Windows;
     using System.Windows.Interop;
     using System.Windows.Media.Imaging;
@@ -391,7 +392,10 @@ namespace Fenvato.Smartpoint.Advertisement
                 new Action(
                 delegate
                 {
-                    PnrHelper.Instance.CurrentPnrViewerControl.AgentAlertControlIsChecked = false;
+                    if (PnrHelper.Instance.CurrentPnrViewerControl != null)
+                    {
+                        PnrHelper.Instance.CurrentPnrViewerControl.AgentAlertControlIsChecked = false;
+                    }
                 }));
 
         }
@@ -405,14 +409,24 @@ namespace Fenvato.Smartpoint.Advertisement
         /// </returns>
         internal static BitmapSource LoadBitmap(Bitmap source)
         {
-            // The GDI handle returned by GetHbitmap is passed straight into the conversion and is
-            // not released in this method.
-            return Imaging.CreateBitmapSourceFromHBitmap(
-                source.GetHbitmap(),
-                IntPtr.Zero,
-                Int32Rect.Empty,
-                BitmapSizeOptions.FromEmptyOptions());
+            // The GDI handle returned by GetHbitmap is released once the conversion is done.
+            IntPtr hBitmap = source.GetHbitmap();
+            try
+            {
+                return Imaging.CreateBitmapSourceFromHBitmap(
+                    hBitmap,
+                    IntPtr.Zero,
+                    Int32Rect.Empty,
+                    BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
         }
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         /// <summary>
         /// Clears ads from the message collection.
