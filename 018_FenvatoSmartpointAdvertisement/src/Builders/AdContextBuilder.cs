@@ -251,10 +251,10 @@ namespace Fenvato.Smartpoint.Advertisement.Builders
             queryParameters.AddRange(AdContextInterpreter.GetPromoContext(crypticRequest.StartDateTime));
             queryParameters.Add(QualifiedAdSearchCriteria.ConstructDepartureDate(crypticRequest.StartDateTime));
             // Unlike the search overload, the end date is always sent as the return date. The
-            // block below only adds a second end-date criterion when start is on or after end.
+            // block below adds a second end-date criterion and the drop time when end is on or after start.
             queryParameters.Add(QualifiedAdSearchCriteria.ConstructReturnDate(crypticRequest.EndDateTime));
             queryParameters.Add(QualifiedAdSearchCriteria.ConstructPickupTime(crypticRequest.StartDateTime));
-            if (crypticRequest.StartDateTime >= crypticRequest.EndDateTime)
+            if (crypticRequest.EndDateTime >= crypticRequest.StartDateTime)
             {
                 queryParameters.Add(QualifiedAdSearchCriteria.ConstructReturnDate(crypticRequest.EndDateTime));
                 queryParameters.Add(QualifiedAdSearchCriteria.ConstructDropTime(crypticRequest.EndDateTime));
