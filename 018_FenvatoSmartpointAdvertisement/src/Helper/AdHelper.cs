@@ -261,7 +261,16 @@ namespace Fenvato.Smartpoint.Advertisement.Helper
             // A date that fails to parse becomes DateTime.MinValue. So an unparseable start date
             // with a valid end date still counts as a round trip.
             DateTime.TryParse(additionalFields.StartDate, out DateTime startDate);
+            if (startDate.Date < DateTime.Now.Date)
+            {
+                startDate = startDate.AddYears(1);
+            }
+
             DateTime.TryParse(additionalFields.EndDate, out DateTime endDate);
+            if (endDate.Date < DateTime.Now.Date)
+            {
+                endDate = endDate.AddYears(1);
+            }
 
             if (endDate > startDate)
             {

@@ -67,6 +67,20 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part018
             Assert.Equal(string.Format(expected, Day(Start), Day(End)).Split('|'), HostTerminal.SentEntries);
         }
 
+        [Fact]
+        public void ClickedRoundTripReturningNextYearSearchesItsInboundLeg()
+        {
+            // The return's day and month come before today's (as a January return after a December departure).
+            DateTime end = DateTime.Today.AddMonths(11);
+            var ad = new AdInfo { BookVendorTypeFlag = "A", OrgCity = "ATL", DesCity = "LON", StartDate = Start, EndDate = end, Airline = "BA" };
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            try { AdHelper.ProccessAdBookingData(new AdditionalFieldsViewModel(ad), "Air"); }
+            finally { CultureInfo.CurrentCulture = culture; }
+
+            Assert.Equal(new[] { $"A{Day(Start)}ATLLON/BA++{Day(end)}LONATL/BA" }, HostTerminal.SentEntries);
+        }
+
         [Theory]
         [InlineData(RequestTypeValue.Click, "returned")]
         [InlineData(RequestTypeValue.Impression, "clicked")]
