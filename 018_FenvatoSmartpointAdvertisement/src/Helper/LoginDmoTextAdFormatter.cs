@@ -57,10 +57,10 @@ namespace Fenvato.Smartpoint.Advertisement.Helper
                     // so every occurrence of that combined string is removed.
                     var second = adDmoText.Replace(first.Text + match.Value, string.Empty);
                     var third = new Run { Text = second.Contains(HeadLineAdTabText) ? second.Substring(0, second.IndexOf('>') + 1) : second };
-                    // Takes the 3 characters after the first '>' in the text following the URL, so
-                    // that text needs at least 3 characters after its '>'. Line 84 overwrites this
+                    // Takes up to 3 characters after the first '>' in the text following the URL, so
+                    // shorter text after its '>' is taken whole. Line 84 overwrites this
                     // whenever the line contains ">SV".
-                    headlineLink.Text = string.IsNullOrWhiteSpace(second) ? string.Empty : second.Substring(second.IndexOf('>') + 1, 3);
+                    headlineLink.Text = string.IsNullOrWhiteSpace(second) ? string.Empty : new string(second.Substring(second.IndexOf('>') + 1).Take(3).ToArray());
                     paragraph.Inlines.Add(first);
                     paragraph.Inlines.Add(smrtLink);
                     paragraph.Inlines.Add(third);
@@ -95,12 +95,12 @@ namespace Fenvato.Smartpoint.Advertisement.Helper
                 {
                     // Text after the last '>' is the command link plus the rest of the line. For
                     // "...>SV1234 FLIGHTS" the link text is "SV1" and the editable run gets "234
-                    // FLIGHTS". Fewer than 3 characters after '>' throws
-                    // ArgumentOutOfRangeException.
+                    // FLIGHTS". Fewer than 3 characters after '>' all become the link
+                    // text and the editable run is empty.
                     var getHeadLine = adDmoText.Substring(adDmoText.LastIndexOf('>') + 1);
-                    headlineLink.Text = string.IsNullOrEmpty(getHeadLine) ? string.Empty : getHeadLine.Substring(0, 3);
+                    headlineLink.Text = string.IsNullOrEmpty(getHeadLine) ? string.Empty : new string(getHeadLine.Take(3).ToArray());
                     paragraph.Inlines.Add(headlineLink);
-                    smartRunEditable.Text = getHeadLine.Substring(3);
+                    smartRunEditable.Text = getHeadLine.Length > 3 ? getHeadLine.Substring(3) : string.Empty;
                     paragraph.Inlines.Add(smartRunEditable);
                 }
                 paragraph.Inlines.Add(Environment.NewLine);
