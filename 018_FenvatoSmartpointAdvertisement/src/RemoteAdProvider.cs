@@ -113,9 +113,8 @@ namespace Fenvato.Smartpoint.Advertisement
         /// </returns>
         protected override AdInfo GetAdvertisement(AdSearchParameters searchParams)
         {
-            // A null result from GetAdvertisements makes FirstOrDefault throw
-            // ArgumentNullException here.
-            return this.GetAdvertisements(searchParams).FirstOrDefault();
+            // A null result from GetAdvertisements yields no ad here.
+            return this.GetAdvertisements(searchParams)?.FirstOrDefault();
         }
 
         /// <summary>
