@@ -350,8 +350,11 @@ namespace Fenvato.Smartpoint.Advertisement.Search
 
         public static AdSearchCriterion ConstructSysName(string value)
         {
-            IsValueValid(value);
             String sysName = null;
+            if (IsValueValid(value))
+            {
+                sysName = value;
+            }
 
             return new AdSearchCriterion(SysName, sysName);
         }
