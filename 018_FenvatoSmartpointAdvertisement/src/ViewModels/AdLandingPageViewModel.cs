@@ -121,8 +121,8 @@ namespace Fenvato.Smartpoint.Advertisement.ViewModels
         }
 
         /// <summary>
-        /// Shares its field and change name with AddToBookVisibility, so both properties always
-        /// read the same value.
+        /// Shares its field with AddToBookVisibility and raises the change for both names, so both
+        /// properties always read the same value.
         /// </summary>
         public Visibility AdditionalFieldsVisibility
         {
@@ -133,7 +133,7 @@ namespace Fenvato.Smartpoint.Advertisement.ViewModels
                 {
                     _addToBookVisibility = value;
                     OnPropertyChanged("AddToBookVisibility");
-
+                    OnPropertyChanged("AdditionalFieldsVisibility");
                 }
             }
         }
@@ -263,6 +263,7 @@ namespace Fenvato.Smartpoint.Advertisement.ViewModels
                 else
                 {
                     CurrentView.Close();
+                    AdViewLoader.ManageTeaserPanel(false);
                 }
             }
         }
