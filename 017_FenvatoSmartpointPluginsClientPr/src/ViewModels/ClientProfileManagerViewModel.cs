@@ -83,8 +83,7 @@ namespace Fenvato.Smartpoint.Plugins.ClientProfileManager.ViewModels
         private IPnrEditionService pnrEditionService;
         private IActivityService activityService;
         /// <summary>
-        /// Last business file response. Several methods retrieve only when this is null, so once
-        /// set it is reused for later business files until something overwrites it.
+        /// Last business file response, overwritten by every RetrieveBusinessClientFiles call.
         /// </summary>
         private ClientFileResponse cfr;
         /// <summary>
@@ -1191,15 +1190,10 @@ namespace Fenvato.Smartpoint.Plugins.ClientProfileManager.ViewModels
             {
                 if (this.LoadedProfiles[key] == null)
                 {
-                    if (this.cfr == null)
+                    this.RetrieveBusinessClientFiles(pcc, businessFile);
+                    if (cfr == null)
                     {
-                        this.RetrieveBusinessClientFiles(pcc, businessFile);
-                        // A cached cfr is used as is, even for another company, and this path only
-                        // guards a retrieval that returned null.
-                        if (cfr == null)
-                        {
-                            return new Dictionary<TypeLine, List<LineClientFile>>();
-                        }
+                        return new Dictionary<TypeLine, List<LineClientFile>>();
                     }
 
                     if (this.cfr.BusinessFile != null)
