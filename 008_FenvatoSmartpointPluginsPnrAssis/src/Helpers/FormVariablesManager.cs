@@ -525,7 +525,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Helpers
                             {
                                 DropdownViewModel dropdown = viewModel as DropdownViewModel;
                                 // SingleOrDefault throws if two items share the same description.
-                                ComboboxItem<string> item = dropdown.ComboboxItems.SingleOrDefault(i => i.Description == valueToFill);
+                                ComboboxItem<string> item = dropdown.ComboboxItems?.SingleOrDefault(i => i.Description == valueToFill);
                                 if (item != null)
                                 {
                                     ((DropdownViewModel)viewModel).Value = item.Value;

@@ -110,6 +110,20 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part008
         }
 
         [Fact]
+        public void DropdownWithoutItemsKeepsTheDescriptionItIsGiven()
+        {
+            Booking.Entries[2] = "RM.CC-ACME CORP";
+            Control cc = Dropdown("CC");
+            cc.ControlSourceItems.Clear();
+            var form = Open(Form(new[] { cc }, Action("A", Command("RM.CC-[CC.DESCRIPTION]", eEditable.ExistingNotEditable))));
+            Assert.Equal("ACME CORP", Field(form, "CC").Description);
+
+            ((DropdownViewModel)Field(form, "CC")).Description = "BETA";
+
+            Assert.Equal("BETA", Field(form, "CC").Value);
+        }
+
+        [Fact]
         public void DateWithoutAFormatCanBeEnteredAndCleared()
         {
             Control date = TextBox("DATE");
