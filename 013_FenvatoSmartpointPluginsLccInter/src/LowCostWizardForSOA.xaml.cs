@@ -346,7 +346,7 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                     }
 
                     DateTime dt;
-                    if (strArray.Length > 5 && !string.IsNullOrEmpty(strArray[6]) && DateTime.TryParse(strArray[6], out dt))
+                    if (strArray.Length > 6 && !string.IsNullOrEmpty(strArray[6]) && DateTime.TryParse(strArray[6], out dt))
                     {
                         passportExpiryDate = dt.ToString("ddMMMyy");
                     }
