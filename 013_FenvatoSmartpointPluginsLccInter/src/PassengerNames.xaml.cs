@@ -72,10 +72,10 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
             get 
             {
                 string ret = string.Empty;
-                if ((this.PaymentCardNumber != null) && !string.IsNullOrEmpty(this.PaymentCardNumber.Text))
+                if ((this.PaymentCardNumber != null) && !string.IsNullOrEmpty(this.PaymentCardNumber.Text) && this.PaymentCardNumber.Text.Length >= 2)
                 {
                     // Returns the first two characters exactly as typed, so "4111111111111111"
-                    // gives "41". The text must hold at least two characters.
+                    // gives "41". A shorter text gives an empty string.
                     ret = this.PaymentCardNumber.Text.Substring(0, 2);
                 }
 
