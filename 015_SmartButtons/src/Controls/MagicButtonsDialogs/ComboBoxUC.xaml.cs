@@ -300,7 +300,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             var txt2 = txt?.Trim();
 
             // Null, empty or whitespace-only values produce no attribute at all.
-            return !string.IsNullOrEmpty(txt2) ? $" {attribute}=\"{txt2}\"" : "";
+            return !string.IsNullOrEmpty(txt2) ? $" {attribute}=\"{System.Security.SecurityElement.Escape(txt2)}\"" : "";
         }
 
         /// <summary>
