@@ -1928,7 +1928,7 @@ namespace SmartButtons.Tests
                 {
                     // Flight numbers are padded to four digits and dates use MM/dd/yyyy in the
                     // link.
-                    string segLink = string.Format(carrierNameVsCodeUrlMask, airSegment.Carrier.ShortName, airSegment.Carrier.Code, airSegment.FlightNumber.ToString("D4"), airSegment.StartDateTime.ToString("MM/dd/yyyy"), airSegment.Origin.Code, airSegment.Destination.Code);
+                    string segLink = string.Format(carrierNameVsCodeUrlMask, airSegment.Carrier.ShortName, airSegment.Carrier.Code, airSegment.FlightNumber.ToString("D4"), airSegment.StartDateTime.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture), airSegment.Origin.Code, airSegment.Destination.Code);
                     var segLinkText = new TextBlock { Text = segLink, Foreground = Brushes.DarkBlue, TextDecorations = TextDecorations.Underline, Cursor = System.Windows.Input.Cursors.Hand, Margin = new Thickness(0, 0, 0, 3) };
                     segLinkText.MouseLeftButtonUp += (object s, MouseButtonEventArgs args) => { openBrowser(segLink); };
                     linksPanel.Children.Add(segLinkText);
