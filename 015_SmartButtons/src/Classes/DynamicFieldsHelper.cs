@@ -21,6 +21,7 @@ namespace SmartButtons.Classes
     public static class DynamicFieldsHelper
     {
         private static XmlSerializer _fieldBehaviourWrapperSerializer;
+        private static XmlSerializer _fieldBehaviourSerializer;
 
         public static string ConvertFieldBehaviourWrapperToString(FieldBehaviourWrapper fieldBehaviourWrapper)
         {
@@ -38,7 +39,7 @@ namespace SmartButtons.Classes
             var overrides = new XmlAttributeOverrides();
             overrides.Add(typeof(FieldBehaviour), "Conditions", attribs);
 
-            var serializer = new XmlSerializer(typeof(FieldBehaviourWrapper), overrides);
+            var serializer = _fieldBehaviourWrapperSerializer ?? (_fieldBehaviourWrapperSerializer = new XmlSerializer(typeof(FieldBehaviourWrapper), overrides));
 
             var settings = new XmlWriterSettings
             {
@@ -94,7 +95,7 @@ namespace SmartButtons.Classes
             var overrides = new XmlAttributeOverrides();
             overrides.Add(typeof(FieldBehaviour), "Conditions", attribs);
 
-            var serializer = new XmlSerializer(typeof(FieldBehaviour), overrides);
+            var serializer = _fieldBehaviourSerializer ?? (_fieldBehaviourSerializer = new XmlSerializer(typeof(FieldBehaviour), overrides));
 
             var settings = new XmlWriterSettings
             {
@@ -124,7 +125,7 @@ namespace SmartButtons.Classes
             var overrides = new XmlAttributeOverrides();
             overrides.Add(typeof(FieldBehaviour), "Conditions", attribs);
 
-            var serializer = new XmlSerializer(typeof(FieldBehaviour), overrides);
+            var serializer = _fieldBehaviourSerializer ?? (_fieldBehaviourSerializer = new XmlSerializer(typeof(FieldBehaviour), overrides));
 
             using (var stringReader = new StringReader(xmlString))
             {
