@@ -173,7 +173,10 @@ namespace Fenvato.Smartpoint.Advertisement.ViewModels
         {
             if (IsClickable)
             {
-                PnrHelper.Instance.CurrentPnrViewerControl.AgentAlertControlIsChecked = false;
+                if (PnrHelper.Instance.CurrentPnrViewerControl != null)
+                {
+                    PnrHelper.Instance.CurrentPnrViewerControl.AgentAlertControlIsChecked = false;
+                }
                 var adLandingPageView = new AdLandingPageView();
                 var vm = new AdLandingPageViewModel(AdProvider);
                 adLandingPageView.DataContext = vm;
