@@ -114,7 +114,7 @@ namespace Fenvato.Smartpoint.Advertisement
             IEnumerable<AdInfo> ads = new List<AdInfo>();
             try
             {
-                ads = _remoteProvider.GetAdvertisements(context);
+                ads = _remoteProvider.GetAdvertisements(context) ?? new List<AdInfo>();
 
                 foreach (var ad in ads)
                 {
