@@ -2,9 +2,9 @@
 // assemblies, creates and starts each plug-in, raises the host's events, opens the terminal window, then passes
 // terminal entries through the host's pre-send event and prints what reached the terminal and the host.
 //
-// usage: mono PluginHost.exe <plug-in folder or .dll>... [--entries FILE] [--responses FILE]
+// usage: mono PluginHost.exe <plug-in folder or .dll>... [--entries FILE] [--responses FILE] [--api FOLDER]
 //        (entries are read from stdin when no file is given; one entry per line; a line that begins with @
-//        is something the host does, see HostAction)
+//        is something the host does, see HostAction; the host's web API is answered from FOLDER, see ApiFolder)
 //        mono PluginHost.exe --module <module .dll> --request FILE --policies FILE   (see ModuleHost)
 using System;
 using System.Collections.Generic;
@@ -39,6 +39,7 @@ namespace PluginHost
             {
                 if (args[i] == "--entries") entriesFile = args[++i];
                 else if (args[i] == "--responses") HostTerminal.LoadResponses(args[++i]);
+                else if (args[i] == "--api") ApiFolder.Serve(args[++i]);
                 else paths.Add(args[i]);
             }
 
