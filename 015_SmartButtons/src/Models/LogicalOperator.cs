@@ -9,7 +9,6 @@ namespace SmartButtons.Models
         ///     This symbol means that the condition was not found.
         /// </summary>
         NOT_FOUND,
-        Start = NOT_FOUND,
 
         /// <summary>
         ///     Specific symbol for the "or" expression. Identifier for "or" expression.
