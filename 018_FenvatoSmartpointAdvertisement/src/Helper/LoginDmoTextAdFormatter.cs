@@ -58,8 +58,8 @@ namespace Fenvato.Smartpoint.Advertisement.Helper
                     var second = adDmoText.Replace(first.Text + match.Value, string.Empty);
                     var third = new Run { Text = second.Contains(HeadLineAdTabText) ? second.Substring(0, second.IndexOf('>') + 1) : second };
                     // Takes up to 3 characters after the first '>' in the text following the URL, so
-                    // shorter text after its '>' is taken whole. Line 84 overwrites this
-                    // whenever the line contains ">SV".
+                    // shorter text after its '>' is taken whole. The headline block below overwrites
+                    // this whenever the line contains ">SV".
                     headlineLink.Text = string.IsNullOrWhiteSpace(second) ? string.Empty : new string(second.Substring(second.IndexOf('>') + 1).Take(3).ToArray());
                     paragraph.Inlines.Add(first);
                     paragraph.Inlines.Add(smrtLink);
