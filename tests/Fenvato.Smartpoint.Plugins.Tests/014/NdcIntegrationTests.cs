@@ -256,9 +256,8 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part014
             // for a web one, which empties the app settings that part 003's tests read.)
             var parameters = SmartpointContainer.Instance.Resolve<NdcSegmentHelper>().PopulateSearchFromAdRequest(new NdcParameters(), "BA12JUNLHRJFK/BAD/BA20JUNJFKLHR");
 
-            // Mono reads "12JUN" as another day of June than .NET does, so only the month of the dates is compared.
             Assert.Matches(
-                "^{\"OnDs\":{\"0\":{\"fields\":{\"from\":\"LHR\",\"to\":\"JFK\",\"date\":\"\\d\\dJun\"}},\"1\":{\"fields\":{\"from\":\"JFK\",\"to\":\"LHR\",\"date\":\"\\d\\dJun\"}}},\"modifiers\":{\"carrier\":\"BA\"}}$",
+                "^{\"OnDs\":{\"0\":{\"fields\":{\"from\":\"LHR\",\"to\":\"JFK\",\"date\":\"12Jun\"}},\"1\":{\"fields\":{\"from\":\"JFK\",\"to\":\"LHR\",\"date\":\"20Jun\"}}},\"modifiers\":{\"carrier\":\"BA\"}}$",
                 parameters.GetSearchPanelInfo());
         }
 
