@@ -114,7 +114,7 @@ namespace Fenvato.Smartpoint.Plugins.FareQuoteDisplayDocumentOptions
                         { "ItineraryIndex", 0 },
                         { "OptionJoinKey", CalculatorHelper.Instance.GetCalculatorId() },
 
-                        // 10.3.8 QC-107-03-33899 - The Trip Quotes entrance called Fare Quote and added it to the compare list
+                        // The Trip Quotes entrance called Fare Quote and added it to the compare list
                         // because the application by default mapped the add command entrance to Fare Quote. Added a true value to
                         // "IsFareQuote" and added a filter in the add command actually detecting that this is an add coming from
                         // Fare Quote.
