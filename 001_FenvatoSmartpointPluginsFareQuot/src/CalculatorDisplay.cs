@@ -48,8 +48,7 @@ namespace Fenvato.Smartpoint.Plugins.FareQuoteDisplayDocumentOptions
         /// <returns>Instances of FareQuoteBrandedFareScreenViewModel Object.</returns>
         public override FareQuoteBrandedFareScreenViewModel GetFareQuoteBrandedFareScreenViewModel(List<string> terminalLines, string terminalCommand)
         {
-            FareQuoteBrandedFareScreenViewModel fareQuote = new FareQuoteBrandedFareScreenViewModel(terminalLines, terminalCommand);
-            return fareQuote;
+            return new FareQuoteBrandedFareScreenViewModel(terminalLines, terminalCommand);
         }
 
         /// <summary>
