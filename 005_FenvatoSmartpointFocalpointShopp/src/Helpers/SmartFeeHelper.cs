@@ -29,7 +29,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
         /// </summary>
         public static double ApplyRoundForMarkup(double valueToRound)
         {
-            // SCMERG-1798: Apply round for smart fee markup
+            // Apply round for smart fee markup
             return Math.Ceiling(valueToRound);
         }
 
