@@ -185,7 +185,7 @@ namespace Fenvato.Smartpoint.Plugin.Helpers
                     // Refresh is skipped within the first five seconds after ready and while a
                     // transaction is running; a refresh failure is logged and validation still
                     // runs.
-                    if (NeedToRefreshBookingFile && !desktopFactory.IsTransactionInProgress) //avoid race condition in Core (MSI-7092)
+                    if (NeedToRefreshBookingFile && !desktopFactory.IsTransactionInProgress) //avoid race condition in Core
                     {
                         try
                         {
