@@ -113,10 +113,10 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
             for (int i = 0; i < paxFromOriginalRequest.Count; i++)
             {
                 var passenger = paxFromOriginalRequest[i];
-                var pax = passenger.PassengerType;
+                var passengerType = passenger.PassengerType;
 
                 // Derive the passenger type from the specific passenger type code when it is not set, to match the quoted fares pricing
-                if (pax == PassengerType.Undefined || pax == PassengerType.None)
+                if (passengerType == PassengerType.Undefined || passengerType == PassengerType.None)
                 {
                     // Only these four codes are mapped. Any other code leaves the type Undefined
                     // or None, so such a passenger can then match only on its specific type code.
@@ -124,13 +124,13 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
                     {
                         case "AD":
                         case "ADT":
-                            pax = PassengerType.Adult;
+                            passengerType = PassengerType.Adult;
                             break;
                         case "CNN":
-                            pax = PassengerType.Child;
+                            passengerType = PassengerType.Child;
                             break;
                         case "INF":
-                            pax = PassengerType.Infant;
+                            passengerType = PassengerType.Infant;
                             break;
                     }
                 }
@@ -139,7 +139,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
                 // the fare's type is Undefined, or on an exact specific type code. A fare with
                 // type Undefined and code "ADT" still claims an "ADT" passenger through the second
                 // test.
-                if ((quotedFare.PassengerType != PassengerType.Undefined && quotedFare.PassengerType == pax)
+                if ((quotedFare.PassengerType != PassengerType.Undefined && quotedFare.PassengerType == passengerType)
                    || quotedFare.SpecificPassengerTypeCode == passenger.SpecificPassengerTypeCode)
                 {
                     correspondingPassengers.Add(passenger);
@@ -183,9 +183,9 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
                     {
                         // On Amadeus the segment number is read from the booking file by matching
                         // the text form of the segment. Each sold segment must be present there or
-                        // First throws. The variable holds a segment number despite its name.
-                        var passengerNumber = bookingFile.AirSegments.First(s => s.ToString() == segment.ToString()).SegmentNumber;
-                        segmentNumbers.Add(passengerNumber);
+                        // First throws.
+                        var segmentNumber = bookingFile.AirSegments.First(s => s.ToString() == segment.ToString()).SegmentNumber;
+                        segmentNumbers.Add(segmentNumber);
                     }
                     else
                     {
@@ -223,54 +223,54 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
                     {
                         // The original search is cloned so that clearing passengers and changing
                         // private-fare flags never alter the shop option's own search parameters.
-                        var fareQuote = shopOption.OriginalSearchParameters.Clone() as LowCostFareSearch;
+                        var fareSearch = shopOption.OriginalSearchParameters.Clone() as LowCostFareSearch;
 
-                        if (fareQuote != null)
+                        if (fareSearch != null)
                         {
-                            fareQuote.Passengers.Clear();
+                            fareSearch.Passengers.Clear();
 
                             // A public fare turns off both private fare sources so the filing
                             // prices the same public fare. A private fare is pointed at the user's
                             // private fares PCC.
                             if (!fare.PrivateFareQuoted)
                             {
-                                fareQuote.IncludeAgencyPrivateFares = false;
-                                fareQuote.IncludeAirlinePrivateFares = false;
+                                fareSearch.IncludeAgencyPrivateFares = false;
+                                fareSearch.IncludeAirlinePrivateFares = false;
                             }
                             else
                             {
-                                fareQuote.PrivateFarePcc = UIHelper.Instance.CurrentTEControl.Connection.HostUserSettings.PrivateFaresPcc;
+                                fareSearch.PrivateFarePcc = UIHelper.Instance.CurrentTEControl.Connection.HostUserSettings.PrivateFaresPcc;
                             }
 
                             // unclear exactly how ptc will be in the sell message when making various mixed booking scenarios or sold as, e.g. senior pax
-                            foreach (var romanPassenger in currentPax)
+                            foreach (var passenger in currentPax)
                             {
                                 
                                 // Children and infants are flagged to go with an accompanying
                                 // adult, because within this split filing the adults are filed
                                 // separately.
-                                if (UI.IsChildOrInfantPassengerType(romanPassenger))
+                                if (UI.IsChildOrInfantPassengerType(passenger))
                                 {
-                                    romanPassenger.AddAccompanyingAdult = true;
+                                    passenger.AddAccompanyingAdult = true;
                                 }
 
-                                if (romanPassenger.SpecificPassengerTypeCode == null)
+                                if (passenger.SpecificPassengerTypeCode == null)
                                 {
                                     // using PreSell extension to convert from Sell to PreSell format
-                                    romanPassenger.SpecificPassengerTypeCode = romanPassenger.PassengerType.ToSimplePassengerTypeFormat();
+                                    passenger.SpecificPassengerTypeCode = passenger.PassengerType.ToSimplePassengerTypeFormat();
                                 }
                                 else if (fare.PrivateFareQuoted)
                                 {
                                     // we need to have /ptc to match the filed fare
-                                    romanPassenger.OnlyPriceThisPassengerTypeCode = true;
+                                    passenger.OnlyPriceThisPassengerTypeCode = true;
                                 }
 
-                                fareQuote.Passengers.Add(romanPassenger);
+                                fareSearch.Passengers.Add(passenger);
                             }
                         }
 
                         // Get filed fare response from CommunicationFactory
-                        var bookingFileResponse = commFactory.FileFare(segmentNumbers, fareQuote);
+                        var bookingFileResponse = commFactory.FileFare(segmentNumbers, fareSearch);
 
                         // A failure reporting that all segments must be ticketed together leads to
                         // one retry without segment numbers, and the retry's response is the one
@@ -279,7 +279,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
                             ((!bookingFileResponse.Successful || !bookingFileResponse.FareFilingSucceeded) && 
                              (bookingFileResponse.ErrorMessages != null && bookingFileResponse.ErrorMessages.Any() && bookingFileResponse.ErrorMessages.Contains("ALL SEGMENTS MUST BE TICKETED TOGETHER"))))
                         {
-                            bookingFileResponse = commFactory.FileFare(fareQuote);
+                            bookingFileResponse = commFactory.FileFare(fareSearch);
                         }
 
                         // Fare is filed, process the response
@@ -322,20 +322,20 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
                     var currentPax = this.GetCorrespondingPassengers(fare, ref paxOriginalRequest);
 
                     // unclear exactly how ptc will be in the sell message when making various mixed booking scenarios or sold as, e.g. senior pax
-                    foreach (var romanPassenger in currentPax)
+                    foreach (var passenger in currentPax)
                     {
-                        if (UI.IsChildOrInfantPassengerType(romanPassenger))
+                        if (UI.IsChildOrInfantPassengerType(passenger))
                         {
-                            romanPassenger.AddAccompanyingAdult = true;
+                            passenger.AddAccompanyingAdult = true;
                         }
 
-                        if (romanPassenger.SpecificPassengerTypeCode == null)
+                        if (passenger.SpecificPassengerTypeCode == null)
                         {
                             // using PreSell extension to convert from Sell to PreSell format
-                            romanPassenger.SpecificPassengerTypeCode = romanPassenger.PassengerType.ToSimplePassengerTypeFormat();
+                            passenger.SpecificPassengerTypeCode = passenger.PassengerType.ToSimplePassengerTypeFormat();
                         }
 
-                        fareSearch.Passengers.Add(romanPassenger);
+                        fareSearch.Passengers.Add(passenger);
                     }
                 }
 
@@ -466,17 +466,17 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Helpers
         {
             // The 12 spaces pad the heading to the width of "BOOKED ITIN " so both kinds of
             // heading line up.
-            var stringBuilder = new string(' ', 12);
+            var heading = new string(' ', 12);
 
             if (isBestBuyDisplay)
             {
-                stringBuilder = "BOOKED ITIN ";
+                heading = "BOOKED ITIN ";
             }
             
             // private fare / account code section
-            stringBuilder += GetAccountCodeHeaderSection(shopOption, segments, out optionHeadingTooltip);
+            heading += GetAccountCodeHeaderSection(shopOption, segments, out optionHeadingTooltip);
 
-            return stringBuilder;
+            return heading;
         }
 
         /// <summary>
