@@ -482,7 +482,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common
         /// </param>
         private void UpdateShoppingScreenView(ShoppingScreenView shoppingScreenView)
         {
-            var inlineIterator = ((Paragraph)shoppingScreenView).Inlines.OfType<InlineIterator>().FirstOrDefault();
+            var inlineIterator = shoppingScreenView.Inlines.OfType<InlineIterator>().FirstOrDefault();
             if (inlineIterator != null)
             {
                 PolicyHeaders policyHeaders = new PolicyHeaders();
@@ -493,8 +493,8 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common
                 // runs on every terminal response, and without the check headers would pile up.
                 if (!(inlineIterator.PreviousInline is PolicyHeaders))
                 {
-                    ((Paragraph)shoppingScreenView).Inlines.InsertBefore(((Inline)inlineIterator), new LineBreak());
-                    ((Paragraph)shoppingScreenView).Inlines.InsertBefore(((Inline)inlineIterator), policyHeaders);
+                    shoppingScreenView.Inlines.InsertBefore(inlineIterator, new LineBreak());
+                    shoppingScreenView.Inlines.InsertBefore(inlineIterator, policyHeaders);
                 }
             }
             else
@@ -606,7 +606,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common
                 var left = UIHelper.Instance.CurrentSmartpointUserControl.LeftPanel;
                 if (left != null && left.Content != null && left.Content is MapScreenView)
                 {
-                    var mapScreen = (FrameworkElement)((MapScreenView)left.Content);
+                    var mapScreen = (MapScreenView)left.Content;
                     if (mapScreen.FindName("ListViewData") is ListView shopOptionsList &&
                         mapScreen.FindName("ListViewMapSegments") is ListView mapSegmentsList)
                     {
