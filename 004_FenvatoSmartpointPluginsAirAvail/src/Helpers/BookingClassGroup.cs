@@ -49,11 +49,11 @@ namespace Fenvato.Smartpoint.Plugins.AirAvailability.Module.Highlighting.Helpers
                 }
                 // Each class uses three columns of a 58-column budget; e.g. 7 classes with policy
                 // on in group 1 give 58 - 21 - 9 = 28.
-                int p = 58 - BookingClasses.Count * 3 - policyIndicatorsIndent - brandIndent;
+                int indent = 58 - BookingClasses.Count * 3 - policyIndicatorsIndent - brandIndent;
                 // Journey time uses six more columns.
                 if (IsJourneyTimeRequested)
-                    p -= 6;
-                LineIndent = string.Empty.PadLeft(p + 1, ' ');
+                    indent -= 6;
+                LineIndent = string.Empty.PadLeft(indent + 1, ' ');
                 // The first line pads missing classes at three spaces each, so a short list keeps
                 // the columns in place.
                 if (BookingClasses.Count < MaximumNumberOfBookingClasses && LineNumber == 1)
