@@ -261,20 +261,20 @@ namespace Fenvato.Smartpoint.Plugins.HotelAvailability.Module.Highlighting
                 run.Text = new string(' ', 3);
             }
 
-            var lineBreak = hotelAvailabilityScreenView.Inlines.OfType<InlineIterator>().FirstOrDefault();
-            if (lineBreak != null)
+            var inlineIterator = hotelAvailabilityScreenView.Inlines.OfType<InlineIterator>().FirstOrDefault();
+            if (inlineIterator != null)
             {
                 var policies = new PolicyHeaders { LineIndent = { Text = new string(' ', 58) } };
                 // Guards against inserting headers twice, since this runs on every terminal
                 // response.
-                if (lineBreak.PreviousInline is PolicyHeaders)
+                if (inlineIterator.PreviousInline is PolicyHeaders)
                 {
                     return;
                 }
 
                 // The headers go on their own line, ahead of the first InlineIterator.
-                hotelAvailabilityScreenView.Inlines.InsertBefore(lineBreak, new LineBreak());
-                hotelAvailabilityScreenView.Inlines.InsertBefore(lineBreak, policies);
+                hotelAvailabilityScreenView.Inlines.InsertBefore(inlineIterator, new LineBreak());
+                hotelAvailabilityScreenView.Inlines.InsertBefore(inlineIterator, policies);
             }
             else
             {
@@ -291,21 +291,21 @@ namespace Fenvato.Smartpoint.Plugins.HotelAvailability.Module.Highlighting
                 run.Text = new string(' ', 7);
             }
 
-            var lineBreak = hotelIndexScreenView.Inlines.OfType<InlineIterator>().FirstOrDefault();
-            if (lineBreak != null)
+            var inlineIterator = hotelIndexScreenView.Inlines.OfType<InlineIterator>().FirstOrDefault();
+            if (inlineIterator != null)
             {
                 // Indent is 57 here against 58 on the availability screen, matching each screen's
                 // column layout.
                 var policies = new PolicyHeaders { LineIndent = { Text = new string(' ', 57) } };
                 // As on the availability screen, this checks the inline before the iterator,
                 // where headers are inserted.
-                if (lineBreak.PreviousInline is PolicyHeaders)
+                if (inlineIterator.PreviousInline is PolicyHeaders)
                 {
                     return;
                 }
 
-                hotelIndexScreenView.Inlines.InsertBefore(lineBreak, new LineBreak());
-                hotelIndexScreenView.Inlines.InsertBefore(lineBreak, policies);
+                hotelIndexScreenView.Inlines.InsertBefore(inlineIterator, new LineBreak());
+                hotelIndexScreenView.Inlines.InsertBefore(inlineIterator, policies);
             }
             else
             {
