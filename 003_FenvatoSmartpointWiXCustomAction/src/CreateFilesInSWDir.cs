@@ -183,13 +183,13 @@ namespace Fenvato.Smartpoint.WiX.CustomActions
         /// </summary>
         private static bool IsSmartpointPreview(Session session)
         {
-            var isPreviewStr = false;
+            var isSmartpointPreview = false;
 
             try
             {
-                bool.TryParse(session["IsPreview"], out isPreviewStr);
+                bool.TryParse(session["IsPreview"], out isSmartpointPreview);
 
-                if (isPreviewStr)
+                if (isSmartpointPreview)
                 {
                     session.Log("a PREVIEW version of Smartpoint is being installed!");
                 }
@@ -200,7 +200,7 @@ namespace Fenvato.Smartpoint.WiX.CustomActions
                 session.Log("an error occurred while checking if its a Preview version! " + ex.Message);
             }
 
-            return isPreviewStr;
+            return isSmartpointPreview;
         }
         
         private static void RemoveGdAuditFeaturesFile(Session session, string fileName)

@@ -92,24 +92,24 @@ namespace Fenvato.Smartpoint.WiX.CustomActions
 
         private static void FindGalileoShortcutsInDesktop(Session session)
         {
-            string pinnedftpFolder = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
-            FindShortCuts(session, pinnedftpFolder);
+            string desktopFolder = Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory);
+            FindShortCuts(session, desktopFolder);
         }
 
         private static void FindGalileoPinnedShortcutsInXPTaskBar(Session session)
         {            
             // The Quick Launch folder sits under the roaming AppData of the user running the
             // action. It is then mapped to other users' profiles.
-            string pinnedftpFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Microsoft\Internet Explorer\Quick Launch";
-            FindShortCuts(session, pinnedftpFolder);
+            string quickLaunchFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Microsoft\Internet Explorer\Quick Launch";
+            FindShortCuts(session, quickLaunchFolder);
         }
 
 
 
         private static void FindShortCuts(Session session,  string currentFolder)
         {
-            var username = string.Empty;
-            var userFolder = string.Empty;
+            var baseDirectory = string.Empty;
+            var targetDirectory = string.Empty;
             string installingUserName = session.CustomActionData["USERNAME"];
 
             if (Directory.Exists(currentFolder))
@@ -117,7 +117,7 @@ namespace Fenvato.Smartpoint.WiX.CustomActions
                 // Turns the folder found for the running account into the matching folders of
                 // other Windows users, based on the installing USERNAME.
                 List<string> visibleUserPaths = CustomActionHelper.GetWindowsUsersPaths(session, installingUserName, currentFolder,
-                    string.Empty, out username, out userFolder);
+                    string.Empty, out baseDirectory, out targetDirectory);
 
                 foreach (string path in visibleUserPaths)
                 {
