@@ -119,7 +119,7 @@ namespace Fenvato.Smartpoint.WiX.CustomActions
                 {
                     FileInfo info = new FileInfo(Path.Combine(filePath, fileName));
 
-                    File.Move(info.FullName, renameToPreview ? info.FullName.ToString().Replace(".config", ".Preview.config") : info.FullName.ToString().Replace(".Preview.config", ".config"));
+                    File.Move(info.FullName, renameToPreview ? info.FullName.Replace(".config", ".Preview.config") : info.FullName.Replace(".Preview.config", ".config"));
 
                     result = true;
                 }
