@@ -102,10 +102,8 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.SPPro.Common.Extensions
         /// </summary>
         public static string GetConfigFilePath(string productName)
         {
-            var mapDoc = string.Empty;
             var configPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            mapDoc = Path.Combine(configPath, productName + ".config");
-            return mapDoc;
+            return Path.Combine(configPath, productName + ".config");
         }
 
         public static bool HasSameTokens(Airfare mainAirFare, Airfare secondaryFare)
