@@ -92,9 +92,9 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
 				string activityType;
 				// The activity with trigger "#GLOB" must exist for the current GDS. Without it the
 				// global values window is never shown.
-				Activity globalValuesFlag = activityService.GetActivityByTrigger("#GLOB", traveldataService.CurrentGds, out activityType);
+				Activity globalValuesActivity = activityService.GetActivityByTrigger("#GLOB", traveldataService.CurrentGds, out activityType);
 				
-				if (globalValuesFlag == null)
+				if (globalValuesActivity == null)
 				{
 					return;
 				}
@@ -106,7 +106,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
 					return;
 				}
 
-				MvvmHelper.ViewModels.ViewModelBase globalValuesViewModel = CreateGlobalValuesViewModel(globalValuesFlag);
+				MvvmHelper.ViewModels.ViewModelBase globalValuesViewModel = CreateGlobalValuesViewModel(globalValuesActivity);
 				
 				if (globalValuesViewModel == null)
 				{

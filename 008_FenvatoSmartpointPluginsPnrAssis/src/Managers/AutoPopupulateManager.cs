@@ -92,8 +92,8 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
         {
             // The stopwatch measures gathering the calls and running them, for the log line at the
             // end.
-            var w = new Stopwatch();
-            w.Start();
+            var stopwatch = new Stopwatch();
+            stopwatch.Start();
 
             var controlViewModels = viewModel.GroupViewModels.SelectMany(g => g.Controls);
 
@@ -254,7 +254,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
 
             // The timing is logged only when no exception escaped, because a thrown exception
             // skips this line.
-            this.loggingHandler.Log(LogLevel.Information, $"PNR Assist: Time loading web services: {w.ElapsedMilliseconds}ms");
+            this.loggingHandler.Log(LogLevel.Information, $"PNR Assist: Time loading web services: {stopwatch.ElapsedMilliseconds}ms");
         }
 
         /// <inheritdoc />

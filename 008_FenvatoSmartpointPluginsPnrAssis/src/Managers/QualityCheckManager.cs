@@ -437,8 +437,8 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
                     }
                     else if (autoPopulateSource.Control != null && autoPopulateSource.Field != null && autoPopulateSource.Field.Equals("%", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        var selectedControl = generalVariableResolverService.ResolveText("%GLOBAL." + autoPopulateSource.Control.UniqueName + "%", null);
-                        autoPopulateSources.Add(control, selectedControl);
+                        var globalValue = generalVariableResolverService.ResolveText("%GLOBAL." + autoPopulateSource.Control.UniqueName + "%", null);
+                        autoPopulateSources.Add(control, globalValue);
                     }
                 }
             }

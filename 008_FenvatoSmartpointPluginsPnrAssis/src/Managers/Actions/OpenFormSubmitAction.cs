@@ -62,8 +62,8 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers.Actions
 
             // A null here means the current flow has no matching activity; the terminal message
             // has already been shown in GetCurrentFlowBy, so this only logs and finishes.
-            var activityManager1 = GetCurrentFlowBy(targetAccountActivity.Activity);
-            if (activityManager1 == null)
+            var childAccountActivity = GetCurrentFlowBy(targetAccountActivity.Activity);
+            if (childAccountActivity == null)
             {
                 string message = string.Format(Resources.ErrorOpeningSecondActivity, targetAccountActivity.Activity.ActivityName);
                 loggingHandler.Log(LogLevel.Warning, message);
@@ -73,7 +73,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers.Actions
 
             // A null view model is not an error: no window is shown and the result still reports
             // success.
-            var vmForm = activityManager.CreateAddTobookingViewModel(activityManager1, formActionManager);
+            var vmForm = activityManager.CreateAddTobookingViewModel(childAccountActivity, formActionManager);
             if (vmForm != null)
             {
                 GlobalValuesView childView = new GlobalValuesView(true)
@@ -89,7 +89,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers.Actions
                     new SmartpointWindowCreationOptions
                     {
                        Content = childView,
-                       Name = activityManager1.Activity.ActivityName,
+                       Name = childAccountActivity.Activity.ActivityName,
                        Title = flowService.CurrentFlow.AccountName,
                        Owner = smartpointCoreService.CurrentSmartpointWindow,
                        AdditionalSetup = statusManager.SetUpMinimizingCommand,
