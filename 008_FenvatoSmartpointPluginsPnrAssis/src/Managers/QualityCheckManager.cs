@@ -216,7 +216,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
                 }
             }
 
-            foreach (var group in this.GetVisbleControls(groups))
+            foreach (var group in this.GetVisibleGroups(groups))
             {
                 QualityCheckGroupViewModel groupViewModel = null;
                 bool isGroupMandatory = this.validationManager.IsMandatory(group.MandatoryWhen);
@@ -412,7 +412,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
         /// </summary>
         /// <param name="groups">The groups to filter.</param>
         /// <returns>Returns the list of groups that are visible</returns>
-        private List<AccountActivityGroup> GetVisbleControls(List<AccountActivityGroup> groups)
+        private List<AccountActivityGroup> GetVisibleGroups(List<AccountActivityGroup> groups)
         {
             var visibleGroups = new List<AccountActivityGroup>();
             // Maps each control that has an auto-populate source to its resolved text; controls
