@@ -66,7 +66,7 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.CustomControls
             // Control unique names must not repeat when compared case-insensitively, or
             // SingleOrDefault throws.
             ControlViewModelBase controlViewModel =
-                ((DynamicFormViewModel)((DynamicFormView)groupViewBase.Ancestors<DynamicFormView>().Single()).DataContext)
+                ((DynamicFormViewModel)groupViewBase.Ancestors<DynamicFormView>().Single().DataContext)
                     .GroupViewModels
                     .SelectMany(g => g.Controls)
                     .Where(c => c.UniqueName.Equals(viewModel.DependantControl, StringComparison.InvariantCultureIgnoreCase))
