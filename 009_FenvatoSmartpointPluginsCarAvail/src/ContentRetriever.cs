@@ -177,12 +177,10 @@ namespace Fenvato.Smartpoint.Plugins.CarAvailability.Module.Highlighting
         public override SpanSimilarNameViewModel GetSpanIndexLine(int lineNumber, Place place, CarAvailabilitySearch carSearch, int? insertAfter)
         {
             // Similar-name lines carry no vendor, so no policy or risk data is attached to them.
-            SimilarNamesLineViewModel indexViewModel = new SimilarNamesLineViewModel(lineNumber, place, carSearch, insertAfter)
+            return new SimilarNamesLineViewModel(lineNumber, place, carSearch, insertAfter)
             {
                 Factory = this.Factory
             };
-
-            return indexViewModel;
         }
 
         /// <summary>
