@@ -199,7 +199,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Models
             StringBuilder convertedLine = new StringBuilder();
 
             line = !string.IsNullOrEmpty(line) ? this.EscapeCharacters(line) : line;
-            // A null line would throw here, but line 100 already removes nulls.
+            // A null line would throw here, but GetRulesText already removes nulls.
             string[] rule = line.Split(';');
             foreach (string str in rule)
             {

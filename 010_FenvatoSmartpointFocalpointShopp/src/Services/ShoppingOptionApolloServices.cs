@@ -240,7 +240,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
 
                 screenViewModel.SellSpan = sellSpan;
             }
-            // FP-191 303857 Catching required exceptions for retry
+            // Catching required exceptions for retry
             catch (DesktopUserNotSignedOnException)
             {
                 Tracing.LogVerbose($"User not signed-on in [{ToString()}] in SellSegmentsAndAddResponse");
@@ -266,7 +266,6 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
                 Tracing.LogVerbose($"DesktopResponseNullException on [{ToString()}] executing ***** method");
                 throw;
             }
-            // FP-191 303857 end
             catch (Exception ex)
             {
                 UIHelper.Instance.ShowMessageBox(ex.Message);
