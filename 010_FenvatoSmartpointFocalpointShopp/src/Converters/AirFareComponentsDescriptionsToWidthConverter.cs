@@ -54,11 +54,11 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Converters
                         minWidth = text.Max(d => d.Length);
                         // Measures the first of the longest names. For example, with names "BASIC"
                         // and "FLEX PLUS", "FLEX PLUS" (9 characters) is measured.
-                        string textd = text.First(d => d.Length == minWidth);
+                        string longestFamilyName = text.First(d => d.Length == minWidth);
                         if (fontFamily != null && fontFamily.Source != null)
                         {
                             var ty = new Typeface(fontFamily.Source);
-                            var ft = new FormattedText(textd, System.Globalization.CultureInfo.CurrentCulture,
+                            var ft = new FormattedText(longestFamilyName, System.Globalization.CultureInfo.CurrentCulture,
                                 System.Windows.FlowDirection.LeftToRight,
                                 ty,
                                 fontSize, System.Windows.Media.Brushes.Black);

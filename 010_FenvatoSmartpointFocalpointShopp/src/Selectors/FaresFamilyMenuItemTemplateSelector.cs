@@ -19,12 +19,12 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Selectors
         {
             DataTemplate template = null;
 
-            AirfareQuote faresFamily = (AirfareQuote)item;
+            AirfareQuote fareQuote = (AirfareQuote)item;
             // Only the first fare decides rail versus air. A null item, no fares, or a first fare
             // without extra data returns a null template.
-            if (faresFamily != null && faresFamily.Fares != null && faresFamily.Fares.Any()
-                && faresFamily.Fares.First().ExtraDataContainer != null)
-                template = ((ExtraDataContainer)faresFamily.Fares.First().ExtraDataContainer).IsRail
+            if (fareQuote != null && fareQuote.Fares != null && fareQuote.Fares.Any()
+                && fareQuote.Fares.First().ExtraDataContainer != null)
+                template = ((ExtraDataContainer)fareQuote.Fares.First().ExtraDataContainer).IsRail
                     ? this.RailItemMenuTemplate : this.AirItemMenuTemplate;
 
             return template;

@@ -32,7 +32,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
         /// <summary>
         /// A null or blank vendor code gives an empty string, not a URL.
         /// </summary>
-        private string GetLogoUrl(string railVendorCode, string defaultValue)
+        private string GetLogoUrl(string railVendorCode, string urlFormat)
         {
             string url = string.Empty;
             if (!string.IsNullOrWhiteSpace(railVendorCode))
@@ -42,13 +42,13 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
                 switch (ConfigFilesHelper.GetCurrentEnvironment().ToUpper())
                 {
                     case "PRE-PROD":
-                        url = string.Format(defaultValue, "preprod", railVendorCode);
+                        url = string.Format(urlFormat, "preprod", railVendorCode);
                         break;
                     case "PRODUCTION":
-                        url = string.Format(defaultValue, string.Empty, railVendorCode);
+                        url = string.Format(urlFormat, string.Empty, railVendorCode);
                         break;
                     default:
-                        url = string.Format(defaultValue, "qa", railVendorCode);
+                        url = string.Format(urlFormat, "qa", railVendorCode);
                         break;
                 }
             }

@@ -204,7 +204,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
             List<RulesModel> rules = new List<RulesModel>();
 
             // Rules are numbered from 1 in fare component order.
-            int flightDay = 1;
+            int ruleIndex = 1;
             if (fareQuote != null
                 && fareQuote.Fares != null
                 && fareQuote.Fares.Any()
@@ -212,8 +212,8 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
             {
                 foreach (AirfareComponent component in fareQuote.Fares.First().FareComponents)
                 {
-                    rules.Add(new RulesModel(flightDay, component));
-                    flightDay++;
+                    rules.Add(new RulesModel(ruleIndex, component));
+                    ruleIndex++;
                 }
             }
 
@@ -584,12 +584,12 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
             CoreHelper.Instance.InvokePluginCommand("SETBENCHMARKINGREBOOKING", parameters);
         }
 
-        public void FileFareAndAddResponse(BookResponseScreenViewModel screenView, Collection<AirSegment> soldSegments, FlightShopOption shopOption)
+        public void FileFareAndAddResponse(BookResponseScreenViewModel screenViewModel, Collection<AirSegment> soldSegments, FlightShopOption shopOption)
         {
             try
             {
                 Span filedFareSpan = StoreFareAndGetSpan(soldSegments, shopOption);
-                screenView.StoreFareSpan = filedFareSpan;
+                screenViewModel.StoreFareSpan = filedFareSpan;
                 PnrHelper.Instance.RefreshCurrentBookingFile();
             }
             catch (DesktopUserNotSignedOnException)
@@ -620,11 +620,11 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
             catch (Exception ex)
             {
                 UIHelper.Instance.ShowMessageBox(ex.Message);
-                if (screenView != null && screenView.StoreFareSpan != null)
+                if (screenViewModel != null && screenViewModel.StoreFareSpan != null)
                 {
                     // The error text is appended only when a span was already assigned, meaning
                     // the failure came after the span was stored.
-                    screenView.StoreFareSpan.Inlines.Add(Resources.ERROR_WHILE_FILING_THE_FARE.ToUpper());
+                    screenViewModel.StoreFareSpan.Inlines.Add(Resources.ERROR_WHILE_FILING_THE_FARE.ToUpper());
                 }
             }
         }
