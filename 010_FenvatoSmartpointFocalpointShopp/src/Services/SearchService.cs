@@ -287,8 +287,7 @@ namespace Fenvato.Smartpoint.FocalpointShopping.Module.ContentBroker.Services
             string railCommandRequest = string.Empty;
             // The command text filled in through the ref argument is discarded; only the flag is
             // returned.
-            var result = CommandHelper.Instance.IsRailSearchCommandExecuted(ref railCommandRequest);
-            return result;
+            return CommandHelper.Instance.IsRailSearchCommandExecuted(ref railCommandRequest);
         }
 
         /// <summary>
