@@ -365,7 +365,7 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin
                 SmartpointContainer.Instance.Resolve<NdcHelper>().HideNdcButton();
             }
 
-            /* SPDC-3577 - Reset record locator information when user enters I command */
+            /* Reset record locator information when user enters I command */
             if (e.TerminalEntry.StartsWith("I"))
             {
                 SmartpointContainer.Instance.Resolve<IPnrHelperWrapper>().ResetLastPnrLocator();
