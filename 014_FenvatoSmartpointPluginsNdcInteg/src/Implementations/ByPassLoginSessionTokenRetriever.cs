@@ -17,7 +17,7 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Implementations
     internal class ByPassLoginSessionTokenRetriever : ISessionTokenRetriever
     {
         private static readonly Tuple<bool, string> EmptyToken = Tuple.Create(false, string.Empty);
-        private static readonly string[] EmptyPlugins = Array.Empty<string>();
+        private static readonly string[] EmptyResponse = Array.Empty<string>();
         private const string NewLineStartIndicator = ">";
         private const char TokenSeparator = '/';
 
@@ -84,7 +84,7 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Implementations
         private IReadOnlyCollection<string> ExecuteTerminalCommand(string command)
         {
             // Any failure leaves the empty default, which ParseResponse treats as no token.
-            IReadOnlyCollection<string> response = EmptyPlugins;
+            IReadOnlyCollection<string> response = EmptyResponse;
             try
             {
                 Tracing.LogInformation("Executing terminal command: " + command);
