@@ -147,9 +147,9 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Implementations
                 return null;
             }
 
-            var routeKey = source.ToLaunchRoute(parameters);
-            Tracing.LogInformation($"Source to route key : {source} -> {routeKey?.LaunchRouteKey ?? string.Empty}");
-            return routeKey;
+            var launchRoute = source.ToLaunchRoute(parameters);
+            Tracing.LogInformation($"Source to route key : {source} -> {launchRoute?.LaunchRouteKey ?? string.Empty}");
+            return launchRoute;
         }
 
         private static string ExtractSource(Dictionary<string, object> parameters)
@@ -235,10 +235,10 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Implementations
             }
             
             // if view is UIElement, add banner to the UIElement
-            if (view is UIElement uiElement2)
+            if (view is UIElement element)
             {
                 Tracing.LogInformation("Adding banner to UIElement.");
-                return AddBanner(parameters, uiElement2);
+                return AddBanner(parameters, element);
             }
 
             Tracing.LogWarning("Unsupported view type. Cannot show banner.");
@@ -422,14 +422,14 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin.Implementations
         {
             try
             {
-                LaunchRouteConfig launchRouteKey = GetLaunchRouteConfig(parameters);
+                LaunchRouteConfig launchRoute = GetLaunchRouteConfig(parameters);
                 // A source with no route mapping fails without opening any window.
-                if(launchRouteKey == null || string.IsNullOrEmpty(launchRouteKey.LaunchRouteKey))
+                if(launchRoute == null || string.IsNullOrEmpty(launchRoute.LaunchRouteKey))
                 {
                     Tracing.LogWarning("Route key is empty. Cannot launch Smartpoint Cloud.");
                     return PluginResult.Failure();
                 }
-                pluginHelper.ShowWindow(launchRouteKey.LaunchRouteOption, true, launchRouteKey.LaunchRouteKey, "");
+                pluginHelper.ShowWindow(launchRoute.LaunchRouteOption, true, launchRoute.LaunchRouteKey, "");
                 // The usage event is recorded only after ShowWindow returns without throwing.
                 LaunchedSuccessfully(parameters);
             }
