@@ -96,9 +96,7 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin
         public Dictionary<string, object> LaunchSPC(IPlugin pluginSender, Dictionary<string, object> _params)
         {
             NdcHelper.EnsureUserLoggedIn(string.Empty, string.Empty);
-            Dictionary<string, object> methodResult = SmartpointCloudFacadeInstance.TryLaunch(_params);
-
-            return methodResult;
+            return SmartpointCloudFacadeInstance.TryLaunch(_params);
         }
 
         [PluginInvokedMethod(Command = "IsFeatureEnabled")]
@@ -114,9 +112,7 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin
         [PluginInvokedMethod(Command = "AddBanner")]
         public Dictionary<string, object> AddBanner(IPlugin pluginSender, Dictionary<string, object> _params)
         {
-            Dictionary<string, object> methodResult = SmartpointCloudFacadeInstance.TryAddBanner(_params);
-
-            return methodResult;
+            return SmartpointCloudFacadeInstance.TryAddBanner(_params);
         }
 
         #region EventHandlers
@@ -321,11 +317,10 @@ namespace Fenvato.Smartpoint.Plugins.NdcIntegrationPlugin
             var assembly = System.Reflection.Assembly.GetExecutingAssembly();
             string assemblyName = assembly.GetName().Name;
             string assemblyVersion = assembly.GetName().Version.ToString();
-            var insights = new Dictionary<string, string>()
+            return new Dictionary<string, string>()
             {
                 { assemblyName + "-VERSION", assemblyVersion }
             };
-            return insights;
         }
         internal void TerminalCommunication_OnTerminalPreSend(object sender, TerminalEventArgs e)
         {
