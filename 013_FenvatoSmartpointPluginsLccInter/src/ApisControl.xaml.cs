@@ -319,10 +319,10 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
             {
                 // Split assumes neither the code nor the name holds a "/"; any extra parts are
                 // dropped.
-                var key = countryInfo.Split('/');
-                string Value = key[0];
-                string Key = key[1];
-                dictionary.Add(Value, Key);
+                var parts = countryInfo.Split('/');
+                string countryCode = parts[0];
+                string countryName = parts[1];
+                dictionary.Add(countryCode, countryName);
             }
 
             return dictionary;
