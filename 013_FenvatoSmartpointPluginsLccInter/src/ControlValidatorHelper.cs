@@ -44,11 +44,11 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                 // expression.
                 if (tag.IndexOf("DATE", StringComparison.OrdinalIgnoreCase) != -1)
                 {
-                    isValid = (validator as CustomControlValidator).IsValiDate(value, out errorMessage);
+                    isValid = validator.IsValiDate(value, out errorMessage);
                 }
                 else
                 {
-                    isValid = (validator as CustomControlValidator).IsValid(value, out errorMessage);
+                    isValid = validator.IsValid(value, out errorMessage);
                 }
             }
 
