@@ -89,7 +89,7 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
             {
                 Segment seg = parameters["Segment"] as Segment;
                 BookingFile bookingFile = parameters["BookingFile"] as BookingFile;
-                ISmartpointWindow oldLowCostWindowRef = parameters["PnrWindow"] as ISmartpointWindow;
+                ISmartpointWindow pnrWindow = parameters["PnrWindow"] as ISmartpointWindow;
 
                 UIHelper.Instance.SetBusyState();
 
@@ -112,7 +112,7 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                 window.Content = pnlLowCost;
                 window.SizeToContent = SizeToContent.WidthAndHeight;
                 window.ResizeMode = ResizeMode.NoResize;
-                window.Owner = UIHelper.Instance.GetOwnerWindow(oldLowCostWindowRef);
+                window.Owner = UIHelper.Instance.GetOwnerWindow(pnrWindow);
                 window.Title = Resources.LOWCOST_WINDOW_TITLE;
                 window.HideFooter();
 
@@ -465,9 +465,9 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
         {
             // The availability is fetched with a separate terminal command, so the typed entry
             // itself is never sent to the host.
-            ReadOnlyCollection<string> pgrAvailabilityCommand = UIHelper.Instance.CurrentTEControl.Connection.CommunicationFactory.SendTerminalCommand(command, "MD", string.Empty, ")>", string.Empty, true);
+            ReadOnlyCollection<string> availabilityLines = UIHelper.Instance.CurrentTEControl.Connection.CommunicationFactory.SendTerminalCommand(command, "MD", string.Empty, ")>", string.Empty, true);
 
-            LccInterceptorAvailabilityScreen lccInterceptorAvailabilityScreen = new LccInterceptorAvailabilityScreen(command, pgrAvailabilityCommand);
+            LccInterceptorAvailabilityScreen lccInterceptorAvailabilityScreen = new LccInterceptorAvailabilityScreen(command, availabilityLines);
 
             // The screen is stored per terminal so a later sell entry (for example "0" or "N") can
             // look up flights by line number.
@@ -676,14 +676,14 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                     {
                         // Parse cannot fail here: the regex guarantees 1-3 digits.
                         int segmentNumber = Int32.Parse(sellSegmentMatch.Groups[4].ToString());
-                        LccInterceptorAvailabilityScreen pbrAvDisplay = e.TEControl.GetObjectFromTerminalStorage(NonLocalizableResources.LCCINTERCEPTORAVAILABILITYSCREEN_KEY) as LccInterceptorAvailabilityScreen;
+                        LccInterceptorAvailabilityScreen availabilityScreen = e.TEControl.GetObjectFromTerminalStorage(NonLocalizableResources.LCCINTERCEPTORAVAILABILITYSCREEN_KEY) as LccInterceptorAvailabilityScreen;
 
                         // The line number must exist on the stored screen; otherwise sellCommand
                         // stays empty and the error box is shown.
-                        if (pbrAvDisplay != null && pbrAvDisplay.Lines != null
-                            && pbrAvDisplay.Lines.ContainsKey(segmentNumber))
+                        if (availabilityScreen != null && availabilityScreen.Lines != null
+                            && availabilityScreen.Lines.ContainsKey(segmentNumber))
                         {
-                            var avLine = pbrAvDisplay.Lines[segmentNumber];
+                            var avLine = availabilityScreen.Lines[segmentNumber];
 
                             String bookingClass = sellSegmentMatch.Groups[3].ToString().ToUpper();
                             // Vendor is a single digit (0-9), guaranteed by the regex.
