@@ -750,16 +750,16 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
             var manualSSRList = new List<BookingFileManualSsr>();
             foreach (var passenger in passengerList.Where(passenger => passenger != null))
             {
-                string nameEntry = this.AddSsrDocForPassenger(passenger, index);
+                string ssrDocsEntry = this.AddSsrDocForPassenger(passenger, index);
 
-                if (!string.IsNullOrEmpty(nameEntry))
+                if (!string.IsNullOrEmpty(ssrDocsEntry))
                 {
                     var ms = new BookingFileManualSsr();
                     // The pattern's two repeats capture the first and second "/" in the entry. The
                     // cached SSR text starts after the second one. For example,
                     // "SI.P1/SSRDOCSXYHK1/P/GB/..." caches "P/GB/...". With no match, indexSlash
                     // stays -1 and the whole entry is kept.
-                    var match = System.Text.RegularExpressions.Regex.Match(nameEntry, @"((/).*?){2}");
+                    var match = System.Text.RegularExpressions.Regex.Match(ssrDocsEntry, @"((/).*?){2}");
                     int indexSlash = -1;
                     if (match.Success)
                     {
@@ -767,14 +767,14 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                     }
 
                     ms.Code = "DOCS";
-                    ms.Text = nameEntry.Substring(indexSlash + 1);
+                    ms.Text = ssrDocsEntry.Substring(indexSlash + 1);
 
                     // An entry already in the cache is not sent again, so pressing Apply twice
                     // does not duplicate DOCS on the host.
                     if (!ServiceCacheHelper.CheckForDuplicateManualSsrInCache(ms))
                     {
                         // Add this name to host
-                        var responseData = UIHelper.Instance.CurrentTEControl.Connection.CommunicationFactory.SendTerminalCommand(nameEntry);
+                        var responseData = UIHelper.Instance.CurrentTEControl.Connection.CommunicationFactory.SendTerminalCommand(ssrDocsEntry);
                         // A response is taken as accepted only when some line contains "*". Only
                         // accepted entries are written back to the cache.
                         if (responseData != null && responseData.Any(x => x.Contains("*")))
