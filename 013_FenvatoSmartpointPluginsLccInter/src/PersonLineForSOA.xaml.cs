@@ -162,19 +162,19 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
                 // An empty name is not an error here; only a name that is present gets validated.
                 // The birth date below is parsed with the invariant culture, so "31/05/2001"
                 // fails, because 31 is read as the month.
-                string errorMessageX = string.Empty;
+                string nameErrorMessage = string.Empty;
 
                 // If person name is invalid
-                if (!validator.IsValidControl(this.Person, out errorMessageX))
+                if (!validator.IsValidControl(this.Person, out nameErrorMessage))
                 {
                     // set validation to false
                     isValid = false;
 
                     // Update the control layout
-                    LayoutHelper.UpdateControlLayout(this.Person, _errorBackgroundBrush, errorMessageX);
+                    LayoutHelper.UpdateControlLayout(this.Person, _errorBackgroundBrush, nameErrorMessage);
 
                     // Update the error message
-                    errorMessage = errorMessage + errorMessageX + "\n";
+                    errorMessage = errorMessage + nameErrorMessage + "\n";
                 }
             }
 
