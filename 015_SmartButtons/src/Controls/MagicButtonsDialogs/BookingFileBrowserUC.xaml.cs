@@ -403,7 +403,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             // Advances to the next match. When the matches run out, or there is no enumerator yet,
             // it starts over from the first match, so "Find next" wraps around.
             if (_matchingEnumerator == null || !_matchingEnumerator.MoveNext() || _matchingEnumerator?.Current == null)
-                VerifyMatchingPeopleEnumerator();
+                VerifyMatchingEnumerator();
 
             var match = _matchingEnumerator?.Current;
             if (match == null)
@@ -417,11 +417,11 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
         }
 
         /// <summary>
-        /// Verify that the MatchingPeopleEnumerator isn't null and that it has a current value.  If the
-        /// MatchingPeopleEnumerator has reached its end or never had a value in the first place then
-        /// it will start over again from the first matching person.
+        /// Verify that the MatchingEnumerator isn't null and that it has a current value.  If the
+        /// MatchingEnumerator has reached its end or never had a value in the first place then
+        /// it will start over again from the first matching node.
         /// </summary>
-        private void VerifyMatchingPeopleEnumerator()
+        private void VerifyMatchingEnumerator()
         {
             var matches = FindMatches(_searchText, _rootObject);
 

@@ -297,10 +297,10 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
 
         private string AddAttribute(string attribute, string txt)
         {
-            var txt2 = txt?.Trim();
+            var trimmed = txt?.Trim();
 
             // Null, empty or whitespace-only values produce no attribute at all.
-            return !string.IsNullOrEmpty(txt2) ? $" {attribute}=\"{System.Security.SecurityElement.Escape(txt2)}\"" : "";
+            return !string.IsNullOrEmpty(trimmed) ? $" {attribute}=\"{System.Security.SecurityElement.Escape(trimmed)}\"" : "";
         }
 
         /// <summary>
@@ -312,10 +312,10 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
         {
             if (string.IsNullOrEmpty(txt)) return "";
 
-            var txt2 = txt.Trim();
+            var trimmed = txt.Trim();
             var result = revers
-                ? (string.IsNullOrEmpty(txt2) || txt2.ToLower() == "true" ? "" : $" {attribute}=\"{txt2}\"")
-                : (string.IsNullOrEmpty(txt2) || txt2.ToLower() == "false" ? "" : $" {attribute}=\"{txt2}\"");
+                ? (string.IsNullOrEmpty(trimmed) || trimmed.ToLower() == "true" ? "" : $" {attribute}=\"{trimmed}\"")
+                : (string.IsNullOrEmpty(trimmed) || trimmed.ToLower() == "false" ? "" : $" {attribute}=\"{trimmed}\"");
 
             return result;
         }

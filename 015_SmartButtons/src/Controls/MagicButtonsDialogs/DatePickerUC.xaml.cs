@@ -39,7 +39,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs {
         private string _selectedInputFormat;
         private string _selectedOutputFormat;
         private string _variableName;
-        private const string None = "Today's date";
+        private const string TodaysDate = "Today's date";
         private const string FixedDate = "Fixed date";
         private const string Variable = "Variable";
         private const string NullDefault = "Null as default";
@@ -146,7 +146,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs {
         {
             get
             {
-                return new string[] { None, FixedDate, Variable, NullDefault };
+                return new string[] { TodaysDate, FixedDate, Variable, NullDefault };
             }
         }
 
@@ -346,7 +346,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs {
         {
             switch ((string)inputDateOptionsCB.SelectedValue)
             {
-                case None:
+                case TodaysDate:
                     CollapseInputDateOptions();
                     break;
                 case FixedDate:
@@ -413,7 +413,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs {
             string selectedInputOption = (string)inputDateOptionsCB.SelectedValue;
             // Custom-format and language checks apply only to "Today's date" and "Variable". For
             // "Fixed date" and "Null as default" the Insert button is always enabled.
-            if (selectedInputOption.Equals(None) || selectedInputOption.Equals(Variable))
+            if (selectedInputOption.Equals(TodaysDate) || selectedInputOption.Equals(Variable))
             {
                 if (_checkCustomInputDateFormat && string.IsNullOrWhiteSpace(inputDateCustomFormat))
                 {

@@ -43,7 +43,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
 
             // An empty code (no language selected) falls back to the invariant culture rather than
             // throwing in GetCultureInfo.
-            var languageTelerik = string.IsNullOrWhiteSpace(languageCode) ? System.Globalization.CultureInfo.InvariantCulture : System.Globalization.CultureInfo.GetCultureInfo(languageCode);
+            var culture = string.IsNullOrWhiteSpace(languageCode) ? System.Globalization.CultureInfo.InvariantCulture : System.Globalization.CultureInfo.GetCultureInfo(languageCode);
 
             // The cast gives null when nothing is selected, and the local zone is used for the
             // preview.
@@ -53,14 +53,14 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
 
 
             // Preview time
-            var utcNow = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, timeZone);
-            DateTime timeNow = utcNow.AddDays(addDays).AddHours(addHours).AddMinutes(addMinutes);
+            var zoneNow = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, timeZone);
+            DateTime timeNow = zoneNow.AddDays(addDays).AddHours(addHours).AddMinutes(addMinutes);
             string timeString = string.Empty;
             // Reset on every call so a corrected custom format clears the red state.
             isFormatWrong = false;
             try
             {
-                timeString = timeNow.ToString(format, languageTelerik);
+                timeString = timeNow.ToString(format, culture);
             }
             catch (FormatException)
             {
@@ -255,13 +255,13 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             if (string.IsNullOrEmpty(txt))
                 return "";
             var newTxt = txt.Trim();
-            string newLine = string.Empty;
+            string attributeText = string.Empty;
             if (revers)
-                newLine = string.IsNullOrEmpty(newTxt) || newTxt.ToLower() == "true" ? "" : " " + attribute + "=\"" + newTxt + "\"";
+                attributeText = string.IsNullOrEmpty(newTxt) || newTxt.ToLower() == "true" ? "" : " " + attribute + "=\"" + newTxt + "\"";
             else
-                newLine = string.IsNullOrEmpty(newTxt) || newTxt.ToLower() == "false" ? "" : " " + attribute + "=\"" + newTxt + "\"";
+                attributeText = string.IsNullOrEmpty(newTxt) || newTxt.ToLower() == "false" ? "" : " " + attribute + "=\"" + newTxt + "\"";
 
-            return newLine;
+            return attributeText;
         }
 
         private void CloseButton_Click(object sender, MouseButtonEventArgs e)

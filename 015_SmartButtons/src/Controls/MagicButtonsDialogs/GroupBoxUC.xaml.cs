@@ -126,20 +126,20 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                 return;
             }
 
-            var isWidthVal = DesignerXmlConfig.AttributeIC("Width");
-            var isHeightVal = DesignerXmlConfig.AttributeIC("Height");
+            var widthAttribute = DesignerXmlConfig.AttributeIC("Width");
+            var heightAttribute = DesignerXmlConfig.AttributeIC("Height");
 
             // Check if values are number, if not, they get default value
             double widthVal;
             // Commas are turned into dots before invariant parsing, so "120,5" reads as 120.5;
             // missing or unparsable sizes become 200.
-            if (isWidthVal == null || !double.TryParse(isWidthVal.Value.Replace(",", "."), NumberStyles.Any, CultureInfo.InvariantCulture, out widthVal))
+            if (widthAttribute == null || !double.TryParse(widthAttribute.Value.Replace(",", "."), NumberStyles.Any, CultureInfo.InvariantCulture, out widthVal))
             {
                 widthVal = 200;
             }
 
             double heightVal;
-            if (isHeightVal == null || !double.TryParse(isHeightVal.Value.Replace(",", "."), NumberStyles.Any, CultureInfo.InvariantCulture, out heightVal))
+            if (heightAttribute == null || !double.TryParse(heightAttribute.Value.Replace(",", "."), NumberStyles.Any, CultureInfo.InvariantCulture, out heightVal))
             {
                 heightVal = 200;
             }

@@ -27,10 +27,10 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             {
                 // Uses an empty string if no text provider is set. The lookbehind and lookahead
                 // keep the quotes out of the match, e.g. VarName="pnr" gives "pnr".
-                var varNameAttributesInDom = SpeedListEditor.GetAllText?.Invoke() ?? string.Empty;
+                var editorText = SpeedListEditor.GetAllText?.Invoke() ?? string.Empty;
                 Match match;
                 var allMatches = Regex.Matches(
-                    varNameAttributesInDom,
+                    editorText,
                     @"(?<=VarName="")(.*?)(?="")",
                     RegexOptions.IgnoreCase);
                 var varNameAttributes = new System.Collections.Generic.List<string>();

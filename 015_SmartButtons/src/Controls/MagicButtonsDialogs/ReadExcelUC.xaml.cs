@@ -34,19 +34,19 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                 anyErrorFound = true;
             }
 
-            var allNestedChildrenAmd1Def = FindVisualChildren<ExcelInfoUC>(ExcelInfoContainer);
+            var excelInfoRows = FindVisualChildren<ExcelInfoUC>(ExcelInfoContainer);
 
             // A dialog with no ExcelInfoUC rows cannot be submitted.
-            if (allNestedChildrenAmd1Def?.Count == 0)
+            if (excelInfoRows?.Count == 0)
             {
                 anyErrorFound = true;
             }
 
-            if (allNestedChildrenAmd1Def != null)
+            if (excelInfoRows != null)
             {
                 // Every row is validated before the early return, so each invalid row is checked,
                 // not just the first one found.
-                foreach (var child in allNestedChildrenAmd1Def)
+                foreach (var child in excelInfoRows)
                 {
                     if (!child.ValidateControl())
                     {
@@ -64,7 +64,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                 {
                     generatedXml.Root.Add(new XElement("ExcelPath", new XCData(Excelpath.Text)));
 
-                    foreach (var child in allNestedChildrenAmd1Def)
+                    foreach (var child in excelInfoRows)
                     {
                         var xd = new XmlDocument { XmlResolver = null }; //disable xmlresolver to remove CA3075 vulnerability
                         xd.LoadXml(child.GenerateXml());

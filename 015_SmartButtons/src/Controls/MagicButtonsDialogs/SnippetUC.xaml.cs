@@ -196,11 +196,11 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                         xml.Add(xmlCode);
                     }
                     xmlCode.Add(new XCData(textEditor.Text));
-                    // The old URL list and VarName are removed before LoadJsMetadata adds them
+                    // The old URL list and VarName are removed before AddJsMetadata adds them
                     // again. Adding a second VarName attribute to the same element would throw.
                     xml.ElementIC("ScriptsUrls")?.Remove();
                     xml.Attribute("VarName")?.Remove();
-                    LoadJsMetadata(xml);
+                    AddJsMetadata(xml);
                 }
                 else
                 {
@@ -226,14 +226,14 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                 // New snippets are always JsSnippet. C# code is only ever edited in an existing
                 // element.
                 var newXml = new XElement("JsSnippet", new XElement("Code", new XCData(currentJavascriptCode.Trim())));
-                LoadJsMetadata(newXml);
+                AddJsMetadata(newXml);
                 SpeedListEditor.UpdateTextAction(newXml.ToString());
             }
 
             CloseButton_Click(null, null);
         }
 
-        private void LoadJsMetadata(XContainer xElement)
+        private void AddJsMetadata(XContainer xElement)
         {
             // VarName is always written, as an empty string when unset. ScriptsUrls is added only
             // when there is at least one URL, kept in list order.

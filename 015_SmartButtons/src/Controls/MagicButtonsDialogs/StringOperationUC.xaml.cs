@@ -94,10 +94,10 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             // A blank source, or one wrapped in square brackets such as "[Name]", goes out as a
             // Source attribute. Any other text goes into a CDATA Source element so free text
             // cannot break the markup.
-            bool _angularBracketCheck = string.IsNullOrWhiteSpace(StringSource) || (StringSource.StartsWith("[") && StringSource.EndsWith("]"));
+            bool sourceAsAttribute = string.IsNullOrWhiteSpace(StringSource) || (StringSource.StartsWith("[") && StringSource.EndsWith("]"));
 
-            xmlGenerated.AppendLine("<StringOperation Type=\"" + SelectedOperationType + "\" VarName=\"" + VariableName + "\"" + (_angularBracketCheck ? (" Source=\"" + StringSource + "\"") : string.Empty) + ">");
-            if (!_angularBracketCheck)
+            xmlGenerated.AppendLine("<StringOperation Type=\"" + SelectedOperationType + "\" VarName=\"" + VariableName + "\"" + (sourceAsAttribute ? (" Source=\"" + StringSource + "\"") : string.Empty) + ">");
+            if (!sourceAsAttribute)
             {
                 xmlGenerated.AppendLine("<Source><![CDATA[" + StringSource + "]]></Source>");
             }
