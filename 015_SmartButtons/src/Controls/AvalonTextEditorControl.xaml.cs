@@ -25,8 +25,8 @@ namespace SmartButtons.Controls
         public AvalonTextEditorControl()
         {
             InitializeComponent();
-            var highlightDefinition = new HighlightingDefinitionTypeConverter();
-            var customDef = (IHighlightingDefinition) highlightDefinition.ConvertFrom(@"XML");
+            var highlightingConverter = new HighlightingDefinitionTypeConverter();
+            var customDef = (IHighlightingDefinition) highlightingConverter.ConvertFrom(@"XML");
             SyntaxHighlighting = customDef;
             TextArea.IndentationStrategy=new DefaultIndentationStrategy();
 
@@ -58,7 +58,7 @@ namespace SmartButtons.Controls
             if (_last2Characters.listToString() != "  " && _last2Characters.Last() == " " && lastIndexOfOpenBracket > -1 && lastIndexOfOpenBracket > lastIndexOfCloseBracket)
             {
                 _lastElement = string.Empty;
-                var isDoubleQuoteOpen = false;
+                var isOutsideQuotes = false;
                 var xmlElementText = string.Empty;
 
                 try
@@ -71,28 +71,28 @@ namespace SmartButtons.Controls
                         ? completeText.Substring(lastIndexOfOpenBracket, indexOfClosingElement - lastIndexOfOpenBracket + 1)
                         : completeText.Substring(lastIndexOfOpenBracket);
 
-                    var groups = System.Text.RegularExpressions.Regex.Match(xmlElementText, @"(<\w+(.*)<)|(<\w+(.*)>)|(<\w+(.*))", System.Text.RegularExpressions.RegexOptions.Singleline);
-                    if (groups.Success)
+                    var tagMatch = System.Text.RegularExpressions.Regex.Match(xmlElementText, @"(<\w+(.*)<)|(<\w+(.*)>)|(<\w+(.*))", System.Text.RegularExpressions.RegexOptions.Singleline);
+                    if (tagMatch.Success)
                     {
                         var lastSuccessfulIndex = 0;
                         // Picks the highest-numbered group that matched, which is the innermost
                         // capture of whichever alternative succeeded.
-                        for (var i = groups.Groups.Count - 1; i >= 0; i--)
+                        for (var i = tagMatch.Groups.Count - 1; i >= 0; i--)
                         {
-                            if (groups.Groups[i].Success == false)
+                            if (tagMatch.Groups[i].Success == false)
                                 continue;
 
                             lastSuccessfulIndex = i;
                             break;
                         }
 
-                        xmlElementText = groups.Groups[lastSuccessfulIndex].Value;
+                        xmlElementText = tagMatch.Groups[lastSuccessfulIndex].Value;
                     }
 
 
                     // True when the count of quotes is even, zero included, so the caret is not
-                    // inside an attribute value. The name is the opposite of what it tests.
-                    isDoubleQuoteOpen = desiredText.Count(x => x == '"') % 2 != 1 || desiredText.Count(x => x == '"') == 0;
+                    // inside an attribute value.
+                    isOutsideQuotes = desiredText.Count(x => x == '"') % 2 != 1 || desiredText.Count(x => x == '"') == 0;
                     // The element name is the text between "<" and the first space, for example
                     // "<Field Na" gives "Field".
                     _lastElement = desiredText.Split(' ')[0];
@@ -102,7 +102,7 @@ namespace SmartButtons.Controls
                     MessageBox.Show(ex.ToString());
                 }
 
-                if (isDoubleQuoteOpen && AllPossibleXmlElements.Any(a => a.ElementName == _lastElement))
+                if (isOutsideQuotes && AllPossibleXmlElements.Any(a => a.ElementName == _lastElement))
                 {
                     _completionWindow = new CompletionWindow(TextArea);
                     _completionWindow.CompletionList.InsertionRequested += InsertionRequested;

@@ -273,7 +273,7 @@ namespace SmartButtons.Controls
         {
             // Name is both the button label and the Tag that IncertButton_Click switches on.
             // "BookingFile browser" is not a variable; it opens a browser window.
-            var sourcesList1 = new List<GdsVariableData> {
+            var variables = new List<GdsVariableData> {
                 new GdsVariableData { HasAdvancedFormat = false, Name = "%RecordLocator%", Description = "Record locator" },
                 new GdsVariableData { HasAdvancedFormat = false, Name = "%OriginPcc%", Description = "PCC where PNR was originally created" },
                 new GdsVariableData { HasAdvancedFormat = false, Name = "%CurrentPcc%", Description = "Current PCC" },
@@ -299,7 +299,7 @@ namespace SmartButtons.Controls
 
             };
 
-            VariableListBox.ItemsSource = sourcesList1;
+            VariableListBox.ItemsSource = variables;
         }
 
         /// <summary>
@@ -458,13 +458,13 @@ namespace SmartButtons.Controls
             // This is the text before the caret. Every later check looks only at this part.
             var uToCaret = currentConfig.Substring(0, textEditor.TextArea.Caret.Offset);
 
-            var lastMinIndex = uToCaret.LastIndexOf("<", StringComparison.Ordinal);
-            var lastMaxIndex = uToCaret.LastIndexOf(">", StringComparison.Ordinal);
+            var lastOpenBracketIndex = uToCaret.LastIndexOf("<", StringComparison.Ordinal);
+            var lastCloseBracketIndex = uToCaret.LastIndexOf(">", StringComparison.Ordinal);
 
             // Fires when a single space was just typed and the last '<' before the caret comes
             // after the last '>', i.e. the caret is inside an unfinished tag. A double space is
             // skipped so repeated spaces do not reopen the list.
-            if (_last2Characters.listToString() != "  " && _last2Characters.Last() == " " && lastMinIndex > -1 && lastMinIndex > lastMaxIndex)
+            if (_last2Characters.listToString() != "  " && _last2Characters.Last() == " " && lastOpenBracketIndex > -1 && lastOpenBracketIndex > lastCloseBracketIndex)
             {
                 _lastElement = string.Empty;
                 var ableToGenerate = false;
@@ -472,11 +472,11 @@ namespace SmartButtons.Controls
 
                 try
                 {
-                    var txt = uToCaret.Substring(lastMinIndex + 1);
+                    var txt = uToCaret.Substring(lastOpenBracketIndex + 1);
                     // The tag text runs from that '<' to the next '>' after it, or to the end of
                     // the document when the tag is not closed.
-                    var ftatb = currentConfig.IndexOf(">", lastMinIndex, StringComparison.Ordinal);
-                    line = ftatb > -1 ? currentConfig.Substring(lastMinIndex, ftatb - lastMinIndex + 1) : currentConfig.Substring(lastMinIndex);
+                    var tagEndIndex = currentConfig.IndexOf(">", lastOpenBracketIndex, StringComparison.Ordinal);
+                    line = tagEndIndex > -1 ? currentConfig.Substring(lastOpenBracketIndex, tagEndIndex - lastOpenBracketIndex + 1) : currentConfig.Substring(lastOpenBracketIndex);
                     var PossibleElementsMatch = Regex.Match(line, @"(<\w+(.*)<)|(<\w+(.*)>)|(<\w+(.*))", RegexOptions.Singleline);
                     if (PossibleElementsMatch.Success)
                     {
@@ -909,7 +909,7 @@ namespace SmartButtons.Controls
                     _lastInsertionString = ((CompletionList)s).SelectedItem.Text;
                     if (!string.IsNullOrEmpty(_lastInsertionString))
                     {
-                        var pnrConfig = textEditor.Text;
+                        var editorText = textEditor.Text;
                         var pos = textEditor.CaretOffset;
                         // The picked item is an attribute of the element whose tag is open. This
                         // appends ="" and puts the caret between the quotes, e.g. at offset 30 the
@@ -918,15 +918,15 @@ namespace SmartButtons.Controls
                                 .FirstOrDefault(a => a.ElementName == _lastElement)
                                 .PossibleAttributes.Any(p => p.Atribute == _lastInsertionString))
                         {
-                            pnrConfig = pnrConfig.Insert(pos, "=\"\"");
-                            textEditor.Text = pnrConfig;
+                            editorText = editorText.Insert(pos, "=\"\"");
+                            textEditor.Text = editorText;
                             textEditor.CaretOffset = pos + 2;
                             // Cleared so the quote characters do not count as the last typed input
                             // for the '<' and "</" checks.
                             _last2Characters.clear();
-                            var possibleAttributes = AllPossibleXmlElements.FirstOrDefault(a => a.ElementName == _lastElement).PossibleAttributes.FirstOrDefault(a => a.Atribute == _lastInsertionString);
+                            var pickedAttribute = AllPossibleXmlElements.FirstOrDefault(a => a.ElementName == _lastElement).PossibleAttributes.FirstOrDefault(a => a.Atribute == _lastInsertionString);
 
-                            if (possibleAttributes != null && !string.IsNullOrEmpty(possibleAttributes.Value))
+                            if (pickedAttribute != null && !string.IsNullOrEmpty(pickedAttribute.Value))
                             {
                                 _completionWindow = new CompletionWindow(textEditor.TextArea);
                                 var data = _completionWindow.CompletionList.CompletionData;
@@ -935,7 +935,7 @@ namespace SmartButtons.Controls
                                 _completionWindow.CompletionList.InsertionRequested += (o, ee) => { textEditor.CaretOffset = textEditor.CaretOffset + 1; };
                                 // Allowed values sit in one string separated by ';' or ','. For
                                 // example, "True;False" gives two entries.
-                                var multipleValues = possibleAttributes.Value.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
+                                var multipleValues = pickedAttribute.Value.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
 
                                 foreach (var value in multipleValues)
                                 {
@@ -953,8 +953,8 @@ namespace SmartButtons.Controls
                             // An element name was picked right after '<'. This appends ></Name>
                             // and leaves the caret just after the '>', so <Foo becomes
                             // <Foo>|</Foo>.
-                            pnrConfig = pnrConfig.Insert(pos, "></" + _lastInsertionString + ">");
-                            textEditor.Text = pnrConfig;
+                            editorText = editorText.Insert(pos, "></" + _lastInsertionString + ">");
+                            textEditor.Text = editorText;
                             textEditor.CaretOffset = pos + 1;
                         }
                         else if (_last2Characters.count == 2 && _last2Characters.listToString() == "</" && AllPossibleXmlElements.Any(a => a.ElementName == _lastInsertionString))
@@ -997,8 +997,8 @@ namespace SmartButtons.Controls
         /// </summary>
         private void ButtonCommandTextUpdated(object sender, TextChangedEventArgs e)
         {
-            var pnrConfig = textEditor.Text;
-            var firstTag = Regex.Match(pnrConfig, "<([^>]*>)");
+            var editorText = textEditor.Text;
+            var firstTag = Regex.Match(editorText, "<([^>]*>)");
             if (firstTag.Success && !string.IsNullOrEmpty(firstTag.Value) && firstTag.Value.Contains("ButtonConf"))
             {
                 var firstTagValue = firstTag.Value;
@@ -1007,7 +1007,7 @@ namespace SmartButtons.Controls
                     // Each '>' in the first tag text is replaced, e.g. <ButtonConf ButtonName="A">
                     // becomes <ButtonConf ButtonName="A" QuickCommand="">.
                     var editedFirstTag = firstTagValue.Replace(">", " QuickCommand=\"\">");
-                    textEditor.Text = pnrConfig.Replace(firstTagValue, editedFirstTag);
+                    textEditor.Text = editorText.Replace(firstTagValue, editedFirstTag);
                 }
             }
 
@@ -1050,24 +1050,24 @@ namespace SmartButtons.Controls
             HideOrShowEasyModeMagicButtons(true);
             try
             {
-                var pnrConfig = textEditor.Text;
-                var matchesList = Regex.Matches(pnrConfig, "<([^>]*>)");
+                var editorText = textEditor.Text;
+                var matchesList = Regex.Matches(editorText, "<([^>]*>)");
                 if (matchesList.Count > 0 && matchesList[0].Value.Contains("ButtonConf"))
                 {
                     var buttonConfXml = matchesList[0].Value;
                     if (!buttonConfXml.Contains("EasyMode"))
                     {
                         var newButtonConfig = buttonConfXml.Insert(buttonConfXml.IndexOf("<ButtonConf") + "<ButtonConf".Length, " EasyMode=\"True\"");
-                        pnrConfig = pnrConfig.Replace(buttonConfXml, newButtonConfig);
-                        textEditor.Text = Helper.MakeXmlPretty(pnrConfig);
+                        editorText = editorText.Replace(buttonConfXml, newButtonConfig);
+                        textEditor.Text = Helper.MakeXmlPretty(editorText);
                     }
                     else
                     {
                         var matches = Regex.Matches(buttonConfXml, @"(EasyMode=)""([^""]*"")");
                         // Without exactly one match, a literal EasyMode="" is what gets replaced.
                         var newButtonConfig = Helper.MakeXmlPretty(buttonConfXml.Replace(matches.Count == 1 ? matches[0].Value : "EasyMode=\"\"", "EasyMode=\"True\""));
-                        pnrConfig = pnrConfig.Replace(buttonConfXml, newButtonConfig);
-                        textEditor.Text = Helper.MakeXmlPretty(pnrConfig);
+                        editorText = editorText.Replace(buttonConfXml, newButtonConfig);
+                        textEditor.Text = Helper.MakeXmlPretty(editorText);
                     }
                 }
             }
@@ -1086,14 +1086,14 @@ namespace SmartButtons.Controls
             var matchesList = Regex.Matches(textEditor.Text, "<([^>]*>)");
             if (matchesList.Count > 0 && matchesList[0].Value.Contains("ButtonConf"))
             {
-                var pnrConfig = textEditor.Text;
+                var editorText = textEditor.Text;
                 var buttonConfXml = matchesList[0].Value;
                 if (matchesList[0].Value.Contains(" EasyMode"))
                 {
                     var matches = Regex.Matches(buttonConfXml, @"( EasyMode=)""([^""]*"")");
                     var newButtonConfig = Helper.MakeXmlPretty(buttonConfXml.Replace(matches.Count == 1 ? matches[0].Value : " EasyMode=\"\"", " EasyMode=\"False\""));
-                    pnrConfig = pnrConfig.Replace(buttonConfXml, newButtonConfig);
-                    textEditor.Text = Helper.MakeXmlPretty(pnrConfig);
+                    editorText = editorText.Replace(buttonConfXml, newButtonConfig);
+                    textEditor.Text = Helper.MakeXmlPretty(editorText);
                 }
             }
         }
@@ -1119,8 +1119,8 @@ namespace SmartButtons.Controls
         {
             if (MagicButtonsVM.MagicButtonsCollection.Any()) return;
 
-            var editorXmlConfigListToHide = AllPossibleXmlElements.Where(a => a.ShowButton);
-            foreach (var xmlEle in editorXmlConfigListToHide)
+            var elementsWithButton = AllPossibleXmlElements.Where(a => a.ShowButton);
+            foreach (var xmlEle in elementsWithButton)
             {
                 var button = new MagicButton
                 {
@@ -1277,7 +1277,7 @@ namespace SmartButtons.Controls
             {
                 case "BookingFile browser":
                     {
-                        var more = new BookingFileBrowserUC();
+                        var browser = new BookingFileBrowserUC();
                         var smartWindow = UIHelper.Instance.CreateNewSmartDialogWindow(
                             nameof(BookingFileBrowserUC) + "SbWinId");
                         smartWindow.Title = "XML generator - " + incertedText;
@@ -1287,9 +1287,9 @@ namespace SmartButtons.Controls
                         // The dialog is owned by the editor's window.
                         smartWindow.Owner = this.ParentOfType<Window>();
 
-                        MagicButtons.HideControlsForEasyMode(more);
+                        MagicButtons.HideControlsForEasyMode(browser);
 
-                        smartWindow.Content = more;
+                        smartWindow.Content = browser;
                         smartWindow.ShowDialog();
                         break;
                     }
@@ -1946,14 +1946,14 @@ namespace SmartButtons.Controls
             // The length runs from the '<' before the selected name to the end of the closing tag.
             // Example: the name at 11 and "</Snippet>" (10 characters) at 50 give 50 + 10 - 11 + 1
             // = 50 characters, from offset 10 to the final '>'.
-            var egmLength = closingIndex + closingTag.Length - textEditor.SelectionStart + 1;
-            var egmText = textEditor.Text.Substring(textEditor.SelectionStart - 1, egmLength);
+            var elementLength = closingIndex + closingTag.Length - textEditor.SelectionStart + 1;
+            var elementText = textEditor.Text.Substring(textEditor.SelectionStart - 1, elementLength);
 
             var snippetStartTag = $"<{selectedText}";
 
             // Double-clicking the name inside an end tag yields "</Snippet..." here, which fails
             // this test.
-            var tagIsSame = egmText.StartsWith(snippetStartTag);
+            var tagIsSame = elementText.StartsWith(snippetStartTag);
 
             if (!tagIsSame) return;
 
@@ -1961,7 +1961,7 @@ namespace SmartButtons.Controls
             textEditor.SelectionLength = 0;
             // to avoid text selection
 
-            var more = new SnippetUC(egmText, textEditor.SelectionStart - 1, egmLength);
+            var snippetEditor = new SnippetUC(elementText, textEditor.SelectionStart - 1, elementLength);
             var windowSize = UIHelper.CurrentScreen.WorkingArea;
             // The window takes 60% of the screen's working area, e.g. 1920 by 1040 gives 1152 by
             // 624.
@@ -1969,7 +1969,7 @@ namespace SmartButtons.Controls
 
             // <Snippet holds C# and JsSnippet holds JavaScript.
             var language = snippetStartTag.Equals("<Snippet", StringComparison.OrdinalIgnoreCase) ? "C#" : "JavaScript";
-            Helper.ShowSmartPointWindow(more,
+            Helper.ShowSmartPointWindow(snippetEditor,
                 "XML generator - " + language + " snippet", true, desiredWindowSize, true, null, WindowStartupLocation.CenterScreen);
         }
         #endregion
