@@ -313,11 +313,9 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             if (string.IsNullOrEmpty(txt)) return "";
 
             var trimmed = txt.Trim();
-            var result = revers
+            return revers
                 ? (string.IsNullOrEmpty(trimmed) || trimmed.ToLower() == "true" ? "" : $" {attribute}=\"{trimmed}\"")
                 : (string.IsNullOrEmpty(trimmed) || trimmed.ToLower() == "false" ? "" : $" {attribute}=\"{trimmed}\"");
-
-            return result;
         }
 
         private void CloseButton_Click()
@@ -498,7 +496,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             // Display and Return go through AddTrueFalseAttribute but hold names, not booleans, so
             // they are written unless empty or "false". ReturnAsComment is written only when
             // display and return differ, and TabIndex only when ShowTabIndexFields is set.
-            var result = $"<ComboBox{AddAttribute("VarName", VarName)}" +
+            return $"<ComboBox{AddAttribute("VarName", VarName)}" +
                          $"{AddAttribute("Question", QuestionToUserTextBox.Text)}" +
                          $"{AddAttribute("Width", width.Value.HasValue ? width.Value.Value.ToString(CultureInfo.InvariantCulture) : string.Empty)}" +
                          $"{AddAttribute("ToolTip", tooltip.Text)}" +
@@ -514,8 +512,6 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                          $"{AddAttribute("SelectedItemIndex", selectedItemIndex.ToString())}" +
                          $"{(ShowTabIndexFields ? AddAttribute("TabIndex", ControlTabIndex.ToString()) : string.Empty)}" +
                          $">\r\n{comboBoxItems}</ComboBox>";
-
-            return result;
         }
 
         public override string VariableName => VarName;

@@ -461,7 +461,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs {
             // The input language, input format and inner text are emitted only for "Variable".
             // FixedDate is emitted only for "Fixed date", and NullAsDefault only for "Null as
             // default".
-            string retVal =
+            return
               "<DatePicker" +
               AddAttribute("VarName", VarName) +
               AddAttribute("Question", QuestionToUserTextBox.Text) +
@@ -477,7 +477,6 @@ namespace SmartButtons.Controls.MagicButtonsDialogs {
               ">" +
               (selectedInputOption.Equals(Variable) ? InputVariableTxtBox.Text : string.Empty) +
             "</DatePicker>";
-            return retVal;
         }
 
         public override void UpdateDesignerControl()

@@ -63,8 +63,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
             // A null or whitespace-only path becomes "" and the attribute is dropped.
             txt = txt?.Trim();
 
-            var addAttr = string.IsNullOrEmpty(txt) ? "" : " " + attribute + "=\"" + txt + "\"";
-            return addAttr;
+            return string.IsNullOrEmpty(txt) ? "" : " " + attribute + "=\"" + txt + "\"";
         }
 
         private void HederWindowDrag_Event(object sender, MouseButtonEventArgs e)

@@ -266,7 +266,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
       // Attributes equal to their defaults are left out: no MaxWidth at 350, no Height at 25, no
       // FontColor when black, no FontSize at 12. Bold is always written, whether true or false.
       // The icon attribute is written only when there is no designer model.
-      var txtOutput = "<TextBlock" +
+      return "<TextBlock" +
                       (DesignerModel == null ? icoValue : string.Empty) +
                       (maxWidth != "350" ? AddAttribute("MaxWidth", maxWidth) : string.Empty) +
                       (IfWordWrapChecked ? widthValue : string.Empty) +
@@ -279,7 +279,6 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                       ">" +
                       content +
                       "</TextBlock>";
-      return txtOutput;
     }
     public override void UpdateDesignerControl()
     {
