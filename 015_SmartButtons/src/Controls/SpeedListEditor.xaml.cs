@@ -570,23 +570,23 @@ namespace SmartButtons.Controls
                 // Self-closing tags, comments and end tags are excluded below, so only opening
                 // tags remain.
                 var singleElements = Regex.Matches(uToCaret, @"<([^>]*/>)");
-                var secondTagMatches = Regex.Matches(uToCaret, @"<([^>]*>)");
+                var tagMatches = Regex.Matches(uToCaret, @"<([^>]*>)");
                 var xmlEle = new List<string>();
 
-                for (var i = 0; i < secondTagMatches.Count; i++)
+                for (var i = 0; i < tagMatches.Count; i++)
                 {
                     var flag = true;
                     for (var j = 0; j < singleElements.Count; j++)
                     {
-                        if (secondTagMatches[i].Value == singleElements[j].Value)
+                        if (tagMatches[i].Value == singleElements[j].Value)
                             flag = false;
                         if (!flag)
                             break;
                     }
 
-                    if (flag && !secondTagMatches[i].Value.Contains("<!--") && !secondTagMatches[i].Value.Contains("</"))
+                    if (flag && !tagMatches[i].Value.Contains("<!--") && !tagMatches[i].Value.Contains("</"))
                     {
-                        var element = secondTagMatches[i].Value.Split(' ')[0].Replace("<", "").Replace(">", "");
+                        var element = tagMatches[i].Value.Split(' ')[0].Replace("<", "").Replace(">", "");
                         // Each known name is listed once. Every opening tag before the caret
                         // counts, whether it is already closed or not.
                         if (!xmlEle.Contains(element) && AllPossibleXmlElements.Any(a => a.ElementName == element))

@@ -127,10 +127,10 @@ namespace SmartButtons.Controls
 
         public void SelectAll()
         {
-            if (Template.FindName("TextBoxInTemplate", this) is RadWatermarkTextBox template)
+            if (Template.FindName("TextBoxInTemplate", this) is RadWatermarkTextBox innerTextBox)
             {
-                Keyboard.Focus(template);
-                template.SelectAll();
+                Keyboard.Focus(innerTextBox);
+                innerTextBox.SelectAll();
             }
         }
 

@@ -123,9 +123,9 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                 return string.Empty;
             }
 
-            string tmpTXT = txt.Trim();
+            string trimmed = txt.Trim();
 
-            return !string.IsNullOrEmpty(tmpTXT) ? (" " + attribute + "=\"" + tmpTXT + "\"") : string.Empty;
+            return !string.IsNullOrEmpty(trimmed) ? (" " + attribute + "=\"" + trimmed + "\"") : string.Empty;
         }
 
         /// <summary>
@@ -138,9 +138,9 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                 return string.Empty;
             }
 
-            string tmpTXT = txt.Trim();
+            string trimmed = txt.Trim();
 
-            return (!string.IsNullOrEmpty(tmpTXT) && tmpTXT.ToLower() != "false") ? (" " + attribute + "=\"" + tmpTXT + "\"") : string.Empty;
+            return (!string.IsNullOrEmpty(trimmed) && trimmed.ToLower() != "false") ? (" " + attribute + "=\"" + trimmed + "\"") : string.Empty;
         }
 
         private void HederWindowDrag_Event(object sender, MouseButtonEventArgs e)

@@ -63,9 +63,9 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
         private string AddAttribute(string attribute, string txt)
         {
             // Null text is tolerated here and yields no attribute.
-            string tmpTXT = txt?.Trim();
+            string trimmed = txt?.Trim();
 
-            return !string.IsNullOrEmpty(tmpTXT) ? (" " + attribute + "=\"" + tmpTXT + "\"") : string.Empty;
+            return !string.IsNullOrEmpty(trimmed) ? (" " + attribute + "=\"" + trimmed + "\"") : string.Empty;
         }
 
         private void HederWindowDrag_Event(object sender, MouseButtonEventArgs e)

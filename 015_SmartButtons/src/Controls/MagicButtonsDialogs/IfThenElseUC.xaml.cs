@@ -103,12 +103,12 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
         /// </summary>
         private string AddAttribute(string attribute, string txt, bool setEmptyAttribute = false)
         {
-            string tmpTXT = txt.Trim();
+            string trimmed = txt.Trim();
             var result = string.Empty;
 
-            if (!string.IsNullOrWhiteSpace(tmpTXT))
+            if (!string.IsNullOrWhiteSpace(trimmed))
             {
-                result = " " + attribute + "=\"" + tmpTXT + "\"";
+                result = " " + attribute + "=\"" + trimmed + "\"";
             }
             else if (setEmptyAttribute)
             {

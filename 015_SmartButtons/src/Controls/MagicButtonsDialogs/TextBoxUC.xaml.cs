@@ -74,15 +74,15 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
 
         public TextBoxUC()
         {
-            CallConstructor();
+            CommonConstructorActions();
         }
 
         public TextBoxUC(GuiDesignerModel designerModel) : base(designerModel)
         {
-            CallConstructor();
+            CommonConstructorActions();
         }
 
-        private void CallConstructor()
+        private void CommonConstructorActions()
         {
             // DataContext must be this control before InitializeComponent so the XAML bindings to
             // VarName, EnableValidation and the commands resolve against this instance.
