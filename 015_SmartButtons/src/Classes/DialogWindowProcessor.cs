@@ -183,11 +183,11 @@ namespace SmartButtons.Classes
             };
 
             var resolutionRatio = 0.85;
-            var scrSizeInColumns = Helper.GetCurrentScreenSizeWithCurrentDpiScale(resolutionRatio);
+            var scaledScreenSize = Helper.GetCurrentScreenSizeWithCurrentDpiScale(resolutionRatio);
             // The scroll viewer is capped at 85% of the DPI-scaled screen, so tall forms scroll
             // instead of leaving the screen.
-            view.MainSv.MaxHeight = scrSizeInColumns.Height;
-            view.MainSv.MaxWidth = scrSizeInColumns.Width;
+            view.MainSv.MaxHeight = scaledScreenSize.Height;
+            view.MainSv.MaxWidth = scaledScreenSize.Width;
 
             if (customGuiContent == null)
             {
@@ -469,14 +469,14 @@ namespace SmartButtons.Classes
                 // to the nearest monitor corner of the first outside point.
                 case 2:
                     {
-                        var pointsFar = ClosestPointToRect(pointsOutsideSelectedScreen[0], currentMonitorRect);
+                        var pointProjection = ClosestPointToRect(pointsOutsideSelectedScreen[0], currentMonitorRect);
                         if (pointsOutsideSelectedScreen[0].X.Equals(pointsOutsideSelectedScreen[1].X))
                         {
-                            newLeft = pointsFar.X - pointsOutsideSelectedScreen[0].X;
+                            newLeft = pointProjection.X - pointsOutsideSelectedScreen[0].X;
                         }
                         else
                         {
-                            newTop = pointsFar.Y - pointsOutsideSelectedScreen[0].Y;
+                            newTop = pointProjection.Y - pointsOutsideSelectedScreen[0].Y;
                         }
                         break;
                     }

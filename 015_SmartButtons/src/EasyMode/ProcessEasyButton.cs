@@ -52,7 +52,7 @@ namespace SmartButtons.EasyMode
 
                 // Becomes true once any row adds a visible control; it decides between showing a
                 // form and executing at once.
-                var noErr = false;
+                var anyRowShown = false;
 
                 var stackPanel = new StackPanel
                 {
@@ -537,7 +537,7 @@ namespace SmartButtons.EasyMode
                             dock.Children.Add(sp);
                         }
 
-                        noErr = true;
+                        anyRowShown = true;
                     }
 
                     // Advances for every row, including rows that add nothing, so names stay tied
@@ -553,7 +553,7 @@ namespace SmartButtons.EasyMode
                     return;
                 }
                 
-                if (noErr)
+                if (anyRowShown)
                 {
                     // The name drops every character that is not a letter or digit, e.g. "Add
                     // SSR-1" gives "SbWinAddSSR1".

@@ -21,8 +21,8 @@ namespace SmartButtons.Models
             {
                 // TryParse is case-insensitive; text that does not parse, including null, gives
                 // the enum's default value.
-                Enum.TryParse(AuthType, true, out AuthorizationEnumType enumButtonType);
-                return enumButtonType;
+                Enum.TryParse(AuthType, true, out AuthorizationEnumType authorizationType);
+                return authorizationType;
             }
         }
         
@@ -30,8 +30,8 @@ namespace SmartButtons.Models
         {
             get
             {
-                Enum.TryParse(Method, true, out HttpMethodEnum enumButtonType);
-                return enumButtonType;
+                Enum.TryParse(Method, true, out HttpMethodEnum httpMethod);
+                return httpMethod;
             }
         }
     }
