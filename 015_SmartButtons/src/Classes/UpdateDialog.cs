@@ -145,9 +145,7 @@ namespace SmartButtons.Classes
         {
             // The version is read from the assembly file on disk rather than from the loaded
             // assembly.
-            var version = AssemblyName.GetAssemblyName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath).Version;
-
-            return version;
+            return AssemblyName.GetAssemblyName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath).Version;
         }
 
         [SuppressMessage("ReSharper", "EmptyGeneralCatchClause")]
