@@ -1051,9 +1051,9 @@ namespace SmartButtons.Classes
                     }).ToArray();
                 }
                 //Element is [abc]**** format.
-                checkListBoxItemsSource = new ObservableCollection<CheckListBoxVm>(elements.Select((a, ordinalNumber) => new CheckListBoxVm(isRadioButton, isMandatory, singleSelect, ReadTemp(returnAttr, a), () => checkListBoxControl.ValidateNow())
+                checkListBoxItemsSource = new ObservableCollection<CheckListBoxVm>(elements.Select((a, ordinalNumber) => new CheckListBoxVm(isRadioButton, isMandatory, singleSelect, ReadItemPart(returnAttr, a), () => checkListBoxControl.ValidateNow())
                 {
-                    ItemName = ReadTemp(displayAttr, a),
+                    ItemName = ReadItemPart(displayAttr, a),
                     IsSelected = selectDefaultAll ? true : (singleSelect && preselectedItemsNumbers[0] == ordinalNumber + 1) ? true : !singleSelect && preselectedItemsNumbers.Contains(ordinalNumber + 1),
                 }).ToList());
                 checkListBoxControl.ItemsSource = checkListBoxItemsSource;
@@ -1262,7 +1262,7 @@ namespace SmartButtons.Classes
         /// named. Anything other than key or value, compared without case, returns the combined
         /// entry.
         /// </summary>
-        internal static string ReadTemp(string attribute, dynamic item)
+        internal static string ReadItemPart(string attribute, dynamic item)
         {
             if (attribute.Equals("key", StringComparison.OrdinalIgnoreCase))
             {
