@@ -128,14 +128,14 @@ namespace SmartButtons {
 
       string urlFileConfigurator = null;
       string triggerFileConfigurator = null;
-      string executingAssemblyName2 = Path.GetFileNameWithoutExtension(codeBase);
+      string executingAssemblyName = Path.GetFileNameWithoutExtension(codeBase);
 
       try {
         // The file name comes from the assembly name, e.g. "SmartButtons" gives
         // "SmartButtons.dll.config". A missing setting yields null, and that value is then left
         // untouched.
         XDocument xdocConfig = XDocument.Load(Path.Combine(CurrentDir,
-          executingAssemblyName2 + ".dll.config"));
+          executingAssemblyName + ".dll.config"));
         urlFileConfigurator = xdocConfig.XPathSelectElement("//configuration/applicationSettings/SmartButtons.Properties.Settings/setting[@name='OfficeButtonsCongigFilePath']")?.Element("value")?.Value;
         triggerFileConfigurator = xdocConfig.XPathSelectElement("//configuration/applicationSettings/SmartButtons.Properties.Settings/setting[@name='TriggerConfigFilePath']")?.Element("value")?.Value;
       }
@@ -217,16 +217,16 @@ namespace SmartButtons {
       try {
         //update values in [ApplicationConfig.xml]
         if (!string.IsNullOrEmpty(urlFileConfigurator) || !string.IsNullOrEmpty(triggerFileConfigurator)) {
-          XDocument xdatoc = XDocument.Load(ApplicationConfigFilePath);
+          XDocument xdocAppConfig = XDocument.Load(ApplicationConfigFilePath);
           bool save = false;
 
           if (!string.IsNullOrEmpty(triggerFileConfigurator)) {
-            XElement triggerConfigFilePathElem = xdatoc.XPathSelectElement("//ButtonsConfigClass/TriggerConfigFilePath");
+            XElement triggerConfigFilePathElem = xdocAppConfig.XPathSelectElement("//ButtonsConfigClass/TriggerConfigFilePath");
 
             // A missing TriggerConfigFilePath element is added. A missing Url element, by
             // contrast, is left absent.
             if (triggerConfigFilePathElem == null && !string.IsNullOrEmpty(triggerFileConfigurator)) {
-              xdatoc.XPathSelectElement("//ButtonsConfigClass")
+              xdocAppConfig.XPathSelectElement("//ButtonsConfigClass")
                 ?.Add(new XElement("TriggerConfigFilePath", triggerFileConfigurator));
               save = true;
             }
@@ -241,7 +241,7 @@ namespace SmartButtons {
           }
 
           if (!string.IsNullOrEmpty(urlFileConfigurator)) {
-            XElement urlElem = xdatoc.XPathSelectElement("//ButtonsConfigClass/Url");
+            XElement urlElem = xdocAppConfig.XPathSelectElement("//ButtonsConfigClass/Url");
 
             if (urlElem != null && !urlElem.Value.Equals(urlFileConfigurator, StringComparison.OrdinalIgnoreCase)) {
               urlElem.SetValue(urlFileConfigurator);
@@ -250,7 +250,7 @@ namespace SmartButtons {
           }
 
           if (save) {
-            xdatoc.Save(ApplicationConfigFilePath);
+            xdocAppConfig.Save(ApplicationConfigFilePath);
           }
         }
       }
