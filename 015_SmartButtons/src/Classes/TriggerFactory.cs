@@ -23,9 +23,9 @@ namespace SmartButtons.Classes {
         private readonly ButtonsVm _buttonsVm;
 
         private string _currentRl;
-        private string _currentRl2;
+        private string _currentRlDisplaying;
         private bool _firstRun;
-        private bool _firstRun2;
+        private bool _firstRunDisplaying;
         private bool _lockOnBookingFileOpen;
         private bool _lockOnEndTransaction;
         private bool _lockOnTerminalCommand;
@@ -68,7 +68,7 @@ namespace SmartButtons.Classes {
 
             if (!string.IsNullOrEmpty(PnrHelper.Instance.GetCurrentBookingFile(UIHelper.Instance.CurrentTEControl.Connection)?.RecordLocator)) {
                 _firstRun = true;
-                _firstRun2 = true;
+                _firstRunDisplaying = true;
             }
         }
 
@@ -326,9 +326,9 @@ namespace SmartButtons.Classes {
 
                 // Mirrors the Displayed handler with its own locator and first-run flag, running
                 // the before-action triggers.
-                if (_firstRun2) {
-                    _currentRl2 = args.BookingFile?.RecordLocator;
-                    _firstRun2 = false;
+                if (_firstRunDisplaying) {
+                    _currentRlDisplaying = args.BookingFile?.RecordLocator;
+                    _firstRunDisplaying = false;
                     return;
                 }
 
@@ -336,11 +336,11 @@ namespace SmartButtons.Classes {
                     return;
                 }
 
-                if (args.BookingFile?.RecordLocator == null || _currentRl2 == args.BookingFile.RecordLocator) {
+                if (args.BookingFile?.RecordLocator == null || _currentRlDisplaying == args.BookingFile.RecordLocator) {
                     return;
                 }
 
-                _currentRl2 = args.BookingFile.RecordLocator;
+                _currentRlDisplaying = args.BookingFile.RecordLocator;
                 _lockOnBookingFileOpen = true;
                 try {
                     Run(TriggerType.OpenBookingFile);
