@@ -115,10 +115,10 @@ namespace SmartButtons.Classes
                 return false;
             }
 
-            // True when the release date is today or earlier, in spite of the name.
-            var isReleaseDateInTheFuture = VersionInfo.ReleaseDate.Date <= DateTime.UtcNow.Date;
+            // True when the release date is today or earlier.
+            var isReleased = VersionInfo.ReleaseDate.Date <= DateTime.UtcNow.Date;
 
-            return SynchVersionRequired() && isReleaseDateInTheFuture && isNewer;
+            return SynchVersionRequired() && isReleased && isNewer;
         }
 
         [SuppressMessage("ReSharper", "InvertIf")]
