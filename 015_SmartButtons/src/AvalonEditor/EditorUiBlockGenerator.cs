@@ -167,7 +167,7 @@ public class EditorUiBlockGenerator : VisualLineElementGenerator
 
             // Only the "<Name" prefix is replaced by the widget, so the element body stays visible
             // in the text; the prefix length is the same for every match of this name.
-            var gid = m.Groups[1].Length; //group 1 is group with xml name -<QuestionsBlock/> - has always the same length
+            var prefixLength = m.Groups[1].Length; //group 1 is group with xml name -<QuestionsBlock/> - has always the same length
 
             if (_xmlElementName.Equals("JsSnippet", StringComparison.OrdinalIgnoreCase))
             {
@@ -197,7 +197,7 @@ public class EditorUiBlockGenerator : VisualLineElementGenerator
                 };
             }
 
-            return new InlineObjectElement(gid, inlineObjectUiElement);
+            return new InlineObjectElement(prefixLength, inlineObjectUiElement);
         }
     }
 }
