@@ -26,13 +26,13 @@ namespace SmartButtons.Converters
 
             if (Equals(parameter, "OnLoaded"))
             {
-                // Enum value 0 counts as no trigger chosen and is hidden alongside OnSbLoaded.
-                return type == TriggerType.OnSbLoaded || (int) type == 0 ? Visibility.Collapsed : Visibility.Visible;
+                // Select counts as no trigger chosen and is hidden alongside OnSbLoaded.
+                return type == TriggerType.OnSbLoaded || type == TriggerType.Select ? Visibility.Collapsed : Visibility.Visible;
             }
 
             if (Equals(parameter, "OnLoadedAndBfOpened"))
             {
-	            return type == TriggerType.OnSbLoaded || type == TriggerType.OpenBookingFile || (int) type == 0 || type == TriggerType.TerminalResponse
+	            return type == TriggerType.OnSbLoaded || type == TriggerType.OpenBookingFile || type == TriggerType.Select || type == TriggerType.TerminalResponse
 		            ? Visibility.Collapsed
 		            : Visibility.Visible;
             }

@@ -9,12 +9,12 @@ namespace SmartButtons.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Only enum value 5 is labelled as a regular expression; every other type reads
+            // Only RegularExpression is labelled "Regular expression:"; every other type reads
             // "Value:".
             var type = (TextBoxValidationType) (value is TextBoxValidationType ? value : 0);
 
             var label = "Value";
-            if ((int) type == 5)
+            if (type == TextBoxValidationType.RegularExpression)
             {
                 label = "Regular expression";
             }

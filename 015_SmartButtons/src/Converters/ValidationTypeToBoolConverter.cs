@@ -10,8 +10,8 @@ namespace SmartButtons.Converters
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var type = (TextBoxValidationType) (value is TextBoxValidationType ? value : 0);
-            // True for any type except the one with value 0.
-            return (int) type != 0;
+            // True for any type except Select.
+            return type != TextBoxValidationType.Select;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
