@@ -35,7 +35,7 @@ namespace SmartButtons.ProcessingLogic
                     .Where(k => k is string).Select(a => new
                     {
                         Key = ReplaceInvalidCharactersIfAny(a as string),
-                        Value = (object)CoreHelper.Instance.GetObjectFromGeneralStorage(a)
+                        Value = CoreHelper.Instance.GetObjectFromGeneralStorage(a)
                     })
                     .Where(a => a.Value is string).ToDictionary(k => k.Key, v => v.Value as string);
             }

@@ -585,7 +585,7 @@ namespace SmartButtons.ViewModels
                 {
                     try
                     {
-                        outlook = (dynamic)Marshal.GetActiveObject(applicationName);
+                        outlook = Marshal.GetActiveObject(applicationName);
                     }
                     catch (Exception e)
                     {

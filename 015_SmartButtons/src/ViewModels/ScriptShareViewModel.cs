@@ -404,7 +404,7 @@ namespace SmartButtons.ViewModels
 
                     _shareImportFactory.UpdateSmartButtonsShareIcon(null);
 
-                    var customEvent = new Dictionary<string, object> {{ "ButtonName", (object)ButtonConfig.ButtonName }, { "ShareScriptOption", SelectedShareOption.ToString() },
+                    var customEvent = new Dictionary<string, object> {{ "ButtonName", ButtonConfig.ButtonName }, { "ShareScriptOption", SelectedShareOption.ToString() },
                         { "IsUpdate", isUpdate }, { "RecordId", addedRecord.RecordId }, { "OriginPcc", addedRecord.Pcc }};
                     SbTelemetryHelper.Instance.Log(Fenvato.Logging.TraceCustomEvent.EventType.Info, "Share Script Log", customEvent);
                 }
@@ -476,7 +476,7 @@ namespace SmartButtons.ViewModels
             {
                 var message = $"Loading shared scripts local data failed: {ex.Message}";
                 UIHelper.Instance.ShowMessageBox(message);
-                var customEvent = new Dictionary<string, object> { { "ErrorMessage", (object)message } };
+                var customEvent = new Dictionary<string, object> { { "ErrorMessage", message } };
                 SbTelemetryHelper.Instance.Log(Fenvato.Logging.TraceCustomEvent.EventType.Warning, "Shared Scripts Load Exception", customEvent);
             }
         }
