@@ -154,12 +154,12 @@ namespace SmartButtons.ProcessingLogic
             if (pathPart.Contains(".") && !Regex.IsMatch(propName, SelectPropPattern) && !Regex.IsMatch(propName, CollectionItemByIndexPattern))
             {
                 string[] nestedProperties = propName.Split(new[] { '.' }, 2);
-                object isCollection = GetValue(src, nestedProperties[0], isCollectionValue: true);
+                object firstPartValue = GetValue(src, nestedProperties[0], isCollectionValue: true);
                 // Count or Length after a collection gives its element count, whatever the element
                 // type.
-                if (isCollection != null && SmartButtons.Classes.Helper.IsEnumerableType(isCollection.GetType()) && nestedProperties.Length > 1 && (nestedProperties[1] == "Count" || nestedProperties[1] == "Length"))
+                if (firstPartValue != null && SmartButtons.Classes.Helper.IsEnumerableType(firstPartValue.GetType()) && nestedProperties.Length > 1 && (nestedProperties[1] == "Count" || nestedProperties[1] == "Length"))
                 {
-                    int? number = (isCollection as IEnumerable)?.Cast<object>().Count();
+                    int? number = (firstPartValue as IEnumerable)?.Cast<object>().Count();
                     return number.ToString();
                 }
 

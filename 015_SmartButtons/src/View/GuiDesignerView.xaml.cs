@@ -804,8 +804,8 @@ public partial class GuiDesignerView
 
             if (SelectedElements.Count == 1)
             {
-                var y = GetSelectedElement as FrameworkElement;
-                _guiDesignerVm.StatusMessage = $"Selected element position => x:{Math.Round(newXPosition)} y:{Math.Round(newYPosition)}, size => w:{Math.Round(y?.ActualWidth ?? 0)} x h:{Math.Round(y?.ActualHeight ?? 0)}";
+                var selectedElement = GetSelectedElement as FrameworkElement;
+                _guiDesignerVm.StatusMessage = $"Selected element position => x:{Math.Round(newXPosition)} y:{Math.Round(newYPosition)}, size => w:{Math.Round(selectedElement?.ActualWidth ?? 0)} x h:{Math.Round(selectedElement?.ActualHeight ?? 0)}";
                 continue;
             }
 
@@ -837,8 +837,8 @@ public partial class GuiDesignerView
 
             // If more than two corners lie outside the canvas, the element is out on two sides at
             // once (a corner of the canvas) and the whole move is refused.
-            var point = new[] { rect.TopLeft, rect.TopRight, rect.BottomLeft, rect.BottomRight }.Count(a => !canvasRect.Contains(a));
-            if (point > 2)
+            var cornersOutside = new[] { rect.TopLeft, rect.TopRight, rect.BottomLeft, rect.BottomRight }.Count(a => !canvasRect.Contains(a));
+            if (cornersOutside > 2)
             {
                 canMove = xAxisMove = false;
                 break;

@@ -501,7 +501,7 @@ namespace SmartButtons.ViewModels
                 return;
             }
 
-            dynamic objOutlook = null;
+            dynamic mailItem = null;
             bool isNewProcess = false;
             dynamic outlook = null;
             try
@@ -523,23 +523,23 @@ namespace SmartButtons.ViewModels
                     return;
                 }
 
-                objOutlook = outlook.CreateItem(0);
-                if (objOutlook == null)
+                mailItem = outlook.CreateItem(0);
+                if (mailItem == null)
                 {
                     UIHelper.Instance.ShowMessageBox("Fenvato Smart Buttons Warning", new List<string> { "Failed to create new outlook message." }, MessageBoxImage.Warning);
                     return;
                 }
 
-                dynamic inspector = objOutlook.GetInspector;
-                objOutlook.Subject = "Smart Buttons - share script - " + config.ButtonName;
+                dynamic inspector = mailItem.GetInspector;
+                mailItem.Subject = "Smart Buttons - share script - " + config.ButtonName;
 
                 string descriptionStr = Environment.NewLine + "Description: \"" + config.Description + "\"";
-                objOutlook.Body = "Hello!" + Environment.NewLine + "\r\nI am sharing my Smart Buttons script (" + config.ButtonName + ") with you.. \r\n" +
+                mailItem.Body = "Hello!" + Environment.NewLine + "\r\nI am sharing my Smart Buttons script (" + config.ButtonName + ") with you.. \r\n" +
                                    (string.IsNullOrWhiteSpace(config.Description) ? string.Empty : descriptionStr) +
                                   "\r\nPlease save xml file from attachment and use import feature in Smart Buttons plugin to import script";
-                objOutlook.Attachments.Add(filePath, 1, 1, Path.GetFileName(filePath));
-                objOutlook.Save();
-                objOutlook.Display(false);
+                mailItem.Attachments.Add(filePath, 1, 1, Path.GetFileName(filePath));
+                mailItem.Save();
+                mailItem.Display(false);
                 inspector.Activate();
             }
             catch (Exception e)
@@ -563,9 +563,9 @@ namespace SmartButtons.ViewModels
             {
                 try
                 {
-                    if (objOutlook != null)
+                    if (mailItem != null)
                     {
-                        Marshal.ReleaseComObject(objOutlook);
+                        Marshal.ReleaseComObject(mailItem);
                     }
                 }
                 catch
@@ -871,9 +871,9 @@ namespace SmartButtons.ViewModels
                     {
                         continue;
                     }
-                    int layer = PersonalButtonsCollection.IndexOf(itemToRemove);
+                    int itemIndex = PersonalButtonsCollection.IndexOf(itemToRemove);
                     OrdinalConfig.HiddenButtonsList.Add(new HiddenButtonsClass { magicButton = pbRo[index], buttonType = ButtonType.personal, position = index });
-                    PersonalButtonsCollection.RemoveAt(layer);
+                    PersonalButtonsCollection.RemoveAt(itemIndex);
                 }
             }
 
@@ -892,9 +892,9 @@ namespace SmartButtons.ViewModels
                     {
                         continue;
                     }
-                    int layer = OfficeButtonsCollection.IndexOf(itemToRemove);
+                    int itemIndex = OfficeButtonsCollection.IndexOf(itemToRemove);
                     OrdinalConfig.HiddenButtonsList.Add(new HiddenButtonsClass { magicButton = obRo[index], buttonType = ButtonType.office, position = index });
-                    OfficeButtonsCollection.RemoveAt(layer);
+                    OfficeButtonsCollection.RemoveAt(itemIndex);
                 }
             }
 
@@ -1172,7 +1172,7 @@ namespace SmartButtons.ViewModels
                     allCSharpMethods.Add(configClasses.Value);
                 }
 
-                BookingFile fileBrowser = null;
+                BookingFile bookingFile = null;
                 foreach (ConfigContainer configElements in allConfigs.Where(c => c.Type != "SnippetClass" && c.Type != "SnippetMethod"))
                 {
                     if (HandleUserRequestedCancellationOfScript(config))
@@ -1198,7 +1198,7 @@ namespace SmartButtons.ViewModels
                     }
                     else if (MyExtensions.EqualsToString(ControlType.BookingFileBrowser, configElements.Type, true))
                     {
-                        var bookingFileBrowser = new BookingFileBrowser(config, configElements, ref fileBrowser);
+                        var bookingFileBrowser = new BookingFileBrowser(config, configElements, ref bookingFile);
                         if (!bookingFileBrowser.Process())
                         {
                             return true;

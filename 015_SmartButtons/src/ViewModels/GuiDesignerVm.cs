@@ -544,18 +544,18 @@ namespace SmartButtons.ViewModels
                 // With a grid of 10, Y 37 leaves 7, so it moves +3 to 40. Y 32 leaves 2, so it
                 // moves -2 to 30. The same rule applies to X below. This is skipped when the
                 // caller passes a ready element it has already positioned.
-                double dpNewX = dropPosition.Y % GridDensityValue;
-                if (dpNewX < GridDensityValue / 2d)
-                    dpNewX = -dpNewX;
+                double snapOffsetY = dropPosition.Y % GridDensityValue;
+                if (snapOffsetY < GridDensityValue / 2d)
+                    snapOffsetY = -snapOffsetY;
                 else
-                    dpNewX = GridDensityValue - dpNewX;
-                Canvas.SetTop(newUiElement, dropPosition.Y + dpNewX);
-                double dpNewY = dropPosition.X % GridDensityValue;
-                if (dpNewY < GridDensityValue / 2d)
-                    dpNewY = -dpNewY;
+                    snapOffsetY = GridDensityValue - snapOffsetY;
+                Canvas.SetTop(newUiElement, dropPosition.Y + snapOffsetY);
+                double snapOffsetX = dropPosition.X % GridDensityValue;
+                if (snapOffsetX < GridDensityValue / 2d)
+                    snapOffsetX = -snapOffsetX;
                 else
-                    dpNewY = GridDensityValue - dpNewY;
-                Canvas.SetLeft(newUiElement, dropPosition.X + dpNewY);
+                    snapOffsetX = GridDensityValue - snapOffsetX;
+                Canvas.SetLeft(newUiElement, dropPosition.X + snapOffsetX);
             }
 
             Helper.AddToCanvasWithOrdinal(canvasPanel, newUiElement);
@@ -631,7 +631,7 @@ namespace SmartButtons.ViewModels
 
         private void IncrementVarName(XElement xmlControl)
         {
-            var count = string.Empty;
+            var namePrefix = string.Empty;
             var attr = CaseInsensitiveExtensionMethods.AttributeIC(xmlControl, "VarName");
             if (attr==null || String.IsNullOrWhiteSpace(attr.Value))
                 return;
@@ -640,13 +640,13 @@ namespace SmartButtons.ViewModels
             Match match = Regex.Match(attr.Value, ".*?(\\d+)$");
             int varNumber = 1;
             var newVarName = attr.Value;
-            count = newVarName;
+            namePrefix = newVarName;
             // If the digits do not fit in an int, TryParse sets varNumber to 0, so the whole old
             // name plus 0 is used.
             if (match.Success && match.Groups.Count > 1 && int.TryParse(match.Groups[1].Value, out varNumber))
             {
                 newVarName = newVarName.TrimEnd(varNumber.ToString(), StringComparison.OrdinalIgnoreCase);
-                count = newVarName;
+                namePrefix = newVarName;
                 ++varNumber;
             }
             newVarName = newVarName + varNumber;
@@ -656,7 +656,7 @@ namespace SmartButtons.ViewModels
             {
                 if (!_view.UiControlEditorViews.Any(v => string.Equals(v.Value.VariableName, newVarName, StringComparison.OrdinalIgnoreCase)))
                     break;
-                var num = count;
+                var num = namePrefix;
                 var varString = "" + ++varNumber;
                 newVarName = num + varString;
             }

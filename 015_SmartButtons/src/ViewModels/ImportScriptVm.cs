@@ -168,18 +168,18 @@ namespace SmartButtons.ViewModels
 
             // listResponse is still null when HttpCall caught an exception, and the handler
             // reports that as a failed load.
-            var isSuccess = HandleScriptListResponse(true, listResponse, out var isError, out var fenvatoScripts, true);
+            var resultMessage = HandleScriptListResponse(true, listResponse, out var isError, out var fenvatoScripts, true);
 
             FenvatoScripts = fenvatoScripts;
             IsErrorMessage = isError;
 
-            if (string.IsNullOrWhiteSpace(isSuccess))
+            if (string.IsNullOrWhiteSpace(resultMessage))
             {
                 return;
             }
 
             // For this list only failures are shown; a successful load clears any earlier text.
-            ConfirmationMessage = isError ? isSuccess : string.Empty;
+            ConfirmationMessage = isError ? resultMessage : string.Empty;
         }
 
         private void ReloadScriptsListCommandExecuted(object obj)
@@ -346,17 +346,17 @@ namespace SmartButtons.ViewModels
                 listResponse = client.GetAsync("api/ScriptShare/list?shareKey=" + shareKey).Result;
             }, () => { IsWorking = false; });
 
-            var isSuccess = HandleScriptListResponse(isReload, listResponse, out var isError, out var sharedScripts);
+            var resultMessage = HandleScriptListResponse(isReload, listResponse, out var isError, out var sharedScripts);
             
             SharedScripts = sharedScripts;
             IsErrorMessage = isError;
 
-            if (string.IsNullOrWhiteSpace(isSuccess))
+            if (string.IsNullOrWhiteSpace(resultMessage))
             {
                 return;
             }
 
-            ConfirmationMessage = isSuccess;
+            ConfirmationMessage = resultMessage;
         }
 
         /// <summary>
