@@ -38,9 +38,9 @@ namespace SmartButtons.ProcessingLogic
             {
                 ExecuteForEachRecursively(_configContainer, runSmartButton);
             }
-            catch (Exception emo)
+            catch (Exception ex)
             {
-                UIHelper.Instance.ShowMessageBox($"Problem occurred when processing ForEach method:\n{emo}", MessageBoxImage.Error);
+                UIHelper.Instance.ShowMessageBox($"Problem occurred when processing ForEach method:\n{ex}", MessageBoxImage.Error);
             }
         }
         internal void ExecuteForEachRecursively(ConfigContainer configElements, Func<ButtonConfig, bool, bool, bool> runSmartButton)

@@ -110,9 +110,9 @@ namespace SmartButtons.ProcessingLogic
                     }
                 }
             }
-            catch (Exception emo)
+            catch (Exception ex)
             {
-                UIHelper.Instance.ShowMessageBox($"Problem occurred when get text from terminal:\n{emo}", MessageBoxImage.Warning);
+                UIHelper.Instance.ShowMessageBox($"Problem occurred when get text from terminal:\n{ex}", MessageBoxImage.Warning);
             }
             return false;
         }

@@ -1129,13 +1129,13 @@ public partial class GuiDesignerView
 
             var generatedUiControl = _guiDesignerVm.GenerateAndSetupUiControl(coordinates, currentDragDropUiControl, null);
 
-            var sss = LoadUiControl(coordinates, generatedUiControl, xmlControl);
+            var propertiesView = LoadUiControl(coordinates, generatedUiControl, xmlControl);
 
-            if (sss == null)
+            if (propertiesView == null)
                 continue;
 
             var label = xmlControl.AttributeIC("Question")?.Value;
-            var isControlHasLabel = sss.DesignerModel.UiElement is MyTextBlock;
+            var isControlHasLabel = propertiesView.DesignerModel.UiElement is MyTextBlock;
 
             // For old non-designer blocks whose controls have no coordinates, a label TextBlock is
             // made from the Question attribute and placed next to each control in the Loaded
@@ -1153,13 +1153,13 @@ public partial class GuiDesignerView
                     textBlockElement.CreatedByMigrationToGuiDesigner = true;
                     textBlockElement.Content = label?.Trim() + ":";
                     var lbl = new XElement("TextBlock", textBlockElement.Content?.ToString());
-                    var a = LoadUiControl(coordinates, textBlockElement, lbl);
-                    if (a is not null)
-                        allPropertiesViews[a] = coordinates;
+                    var labelPropertiesView = LoadUiControl(coordinates, textBlockElement, lbl);
+                    if (labelPropertiesView is not null)
+                        allPropertiesViews[labelPropertiesView] = coordinates;
                 }
             }
 
-            allPropertiesViews[sss] = coordinates;
+            allPropertiesViews[propertiesView] = coordinates;
         }
 
         // The layout waits for Loaded because ActualWidth and ActualHeight are zero until layout.

@@ -301,8 +301,8 @@ namespace SmartButtons.ViewModels
                 if (!(child is FrameworkElement frameworkElement))
                     return;
 
-                double num1 = originalLeft;
-                double num2 = originalTop;
+                double newLeft = originalLeft;
+                double newTop = originalTop;
                 switch (key)
                 {
                     case Key.Down:
@@ -310,32 +310,32 @@ namespace SmartButtons.ViewModels
                         // shortened. With a grid of 10, a control at top 5 does not move up.
                         if (originalTop + GridDensityValue + frameworkElement.ActualHeight <= canvas.ActualHeight)
                         {
-                            num2 = originalTop + GridDensityValue;
-                            Canvas.SetTop(child, num2);
+                            newTop = originalTop + GridDensityValue;
+                            Canvas.SetTop(child, newTop);
                         }
 
                         break;
                     case Key.Up:
                         if (originalTop - GridDensityValue >= 0.0)
                         {
-                            num2 = originalTop - GridDensityValue;
-                            Canvas.SetTop(child, num2);
+                            newTop = originalTop - GridDensityValue;
+                            Canvas.SetTop(child, newTop);
                         }
 
                         break;
                     case Key.Left:
                         if (originalLeft - GridDensityValue >= 0.0)
                         {
-                            num1 = originalLeft - GridDensityValue;
-                            Canvas.SetLeft(child, num1);
+                            newLeft = originalLeft - GridDensityValue;
+                            Canvas.SetLeft(child, newLeft);
                         }
 
                         break;
                     case Key.Right:
                         if (originalLeft + GridDensityValue + frameworkElement.ActualWidth <= canvas.ActualWidth)
                         {
-                            num1 = originalLeft + GridDensityValue;
-                            Canvas.SetLeft(child, num1);
+                            newLeft = originalLeft + GridDensityValue;
+                            Canvas.SetLeft(child, newLeft);
                         }
 
                         break;
@@ -345,8 +345,8 @@ namespace SmartButtons.ViewModels
                 // selection.
                 StatusMessage = string.Format(_view.SizeAndPositionTemplate, new object[4]
                 {
-                    Math.Round(num1),
-                    Math.Round(num2),
+                    Math.Round(newLeft),
+                    Math.Round(newTop),
                     Math.Round(frameworkElement.ActualWidth),
                     Math.Round(frameworkElement.ActualHeight)
                 });
@@ -411,13 +411,13 @@ namespace SmartButtons.ViewModels
                 return;
             // The slider moves in steps of MinGridDensity and is clamped to 5..50. For example, 48
             // + 5 gives 50.
-            double num = slider.Value + (str.Equals("+") ? MinGridDensity : -MinGridDensity);
-            if (num < MinGridDensity)
+            double newValue = slider.Value + (str.Equals("+") ? MinGridDensity : -MinGridDensity);
+            if (newValue < MinGridDensity)
                 slider.Value = MinGridDensity;
-            else if (num > MaxGridDensity)
+            else if (newValue > MaxGridDensity)
                 slider.Value = MaxGridDensity;
             else
-                slider.Value = num;
+                slider.Value = newValue;
         }));
 
         public ICommand SelectAllUiControlCommand => _selectAllUiControlCommand ?? (_selectAllUiControlCommand = new RelayCommand(o =>

@@ -412,7 +412,7 @@ namespace SmartButtons.ViewModels
             {
                 var listResponseContent = JsonConvert.DeserializeObject<dynamic>(listResponse.Content.ReadAsStringAsync().Result);
 
-                var param1 = new Dictionary<string, object>
+                var eventParameters = new Dictionary<string, object>
                 {
                     { "ErrorMessage", string.Join(Environment.NewLine,
                         string.Format("Share API request 'api/ScriptShare/{0}' failed: {1}", isFenvatoScriptsReq ? "fenvatoStandardScripts" : "list", listResponseContent?.error))
@@ -422,7 +422,7 @@ namespace SmartButtons.ViewModels
                 SmartButtons.Telemetry.SbTelemetryHelper.Instance.Log(
                     TraceCustomEvent.EventType.Warning,
                     "Share API Request Failure",
-                    param1);
+                    eventParameters);
             }
             catch
             {
