@@ -807,7 +807,7 @@ namespace SmartButtons.ViewModels
 
         private static MagicButton MagicButtonFor(ButtonConfig button, ButtonType buttonType, bool isEnabled)
         {
-            MagicButton magicButton = new MagicButton
+            return new MagicButton
             {
                 IsButtonEnabled = isEnabled,
                 labelText = button.ButtonName,
@@ -819,7 +819,6 @@ namespace SmartButtons.ViewModels
                 ButtonForeground = Helper.ConvertStringToBrush(SettingsStaticStorage.AllButtonsConfig.FontButtonColor),
                 IsOffice = buttonType == ButtonType.office
             };
-            return magicButton;
         }
 
         private void HideShowButtons(bool showAll)
@@ -1811,10 +1810,8 @@ namespace SmartButtons.ViewModels
                 return false;
             }
 
-            bool result = magicButton.ButtonConfig.ConfigElements.Any(a => a.Name.LocalName.Equals(elementName, StringComparison.OrdinalIgnoreCase) ||
+            return magicButton.ButtonConfig.ConfigElements.Any(a => a.Name.LocalName.Equals(elementName, StringComparison.OrdinalIgnoreCase) ||
                                            a.Descendants().Any(d => d.Name.LocalName.Equals(elementName, StringComparison.OrdinalIgnoreCase)));
-
-            return result;
         }
 
         internal bool SmartButtonCommandExecute(MagicButton magicButton, TriggerType triggerType = TriggerType.Select)

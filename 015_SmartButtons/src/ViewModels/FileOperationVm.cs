@@ -53,8 +53,7 @@ namespace SmartButtons.ViewModels
             if (oFileDialog.ShowDialog() != true)
                 return;
 
-            var newFilePath = oFileDialog.FileName;
-            FilePath = newFilePath;
+            FilePath = oFileDialog.FileName;
         }
 
         public string FilePath

@@ -656,9 +656,8 @@ namespace SmartButtons.ViewModels
             {
                 if (!_view.UiControlEditorViews.Any(v => string.Equals(v.Value.VariableName, newVarName, StringComparison.OrdinalIgnoreCase)))
                     break;
-                var num = namePrefix;
                 var varString = "" + ++varNumber;
-                newVarName = num + varString;
+                newVarName = namePrefix + varString;
             }
             attr.SetValue(newVarName);
         }
