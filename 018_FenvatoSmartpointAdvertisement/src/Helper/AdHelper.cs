@@ -10,7 +10,7 @@ namespace Fenvato.Smartpoint.Advertisement.Helper
     using Fenvato.Smartpoint.Common;
     using Fenvato.Smartpoint.Helpers.Core;
     using Fenvato.Smartpoint.Helpers.UI;
-    using TED = Fenvato.Smartpoint.Advertisement.Properties.Settings;
+    using Fenvato.Smartpoint.Advertisement.Properties;
 
     /// <summary>
     /// AdHelper Class for Advertisement Module
@@ -64,7 +64,7 @@ namespace Fenvato.Smartpoint.Advertisement.Helper
 
             // Matching is exact and case-sensitive. StringSplitOptions.None keeps empty entries,
             // so an empty PCC can match an empty list entry.
-            if (TED.Default.ServiceBureau.Split(new[] { TED.Default.ListSeparator }, StringSplitOptions.None).ToList().Any(x => x == currentPcc))
+            if (Settings.Default.ServiceBureau.Split(new[] { Settings.Default.ListSeparator }, StringSplitOptions.None).ToList().Any(x => x == currentPcc))
             {
                 return true;
             }
