@@ -287,7 +287,7 @@ namespace Fenvato.Smartpoint.Advertisement
             // delegate.
             if (results != null && criterionValue != null && criterionDelegate != null)
             {
-                AdSearchCriterion result = criterionDelegate(criterionValue) as AdSearchCriterion;
+                AdSearchCriterion result = criterionDelegate(criterionValue);
                 if (result != null)
                 {
                     results.Add(result);
