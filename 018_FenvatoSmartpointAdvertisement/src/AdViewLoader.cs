@@ -198,55 +198,55 @@ namespace Fenvato.Smartpoint.Advertisement
                     // is on screen.
                     CacheLastAdvertisement(adsPanelViewModel);
 
-                    foreach (AdViewModel adinfo in adsPanelViewModel.AdView)
+                    foreach (AdViewModel adViewModel in adsPanelViewModel.AdView)
                     {
                         AgentAlertMessage mess = new AgentAlertMessage();
 
-                        if (adinfo.AdImage != null)
+                        if (adViewModel.AdImage != null)
                         {
                             UIHelper.Instance.CurrentTEControl.Dispatcher.Invoke(
                                 System.Windows.Threading.DispatcherPriority.Normal,
                                 new Action(
                                 delegate
                                 {
-                                    mess.Image = LoadBitmap(adinfo.AdImage);
+                                    mess.Image = LoadBitmap(adViewModel.AdImage);
                                 }));
                         }
 
-                        if (!string.IsNullOrEmpty(adinfo.AdRcbCarrier))
+                        if (!string.IsNullOrEmpty(adViewModel.AdRcbCarrier))
                         {
                             UIHelper.Instance.CurrentTEControl.Dispatcher.Invoke(
                                 System.Windows.Threading.DispatcherPriority.Normal,
                                 new Action(
                                 delegate
                                 {
-                                    mess.AdRcbCarrier = adinfo.AdRcbCarrier;
-                                    mess.AdRcbButtonText = adinfo.AdRcbButtonText;
+                                    mess.AdRcbCarrier = adViewModel.AdRcbCarrier;
+                                    mess.AdRcbButtonText = adViewModel.AdRcbButtonText;
                                 }));
                         }
-                        else if (!string.IsNullOrEmpty(adinfo.Ad.ExtUrl))
+                        else if (!string.IsNullOrEmpty(adViewModel.Ad.ExtUrl))
                         {
                             UIHelper.Instance.CurrentTEControl.Dispatcher.Invoke(
                                 System.Windows.Threading.DispatcherPriority.Normal,
                                 new Action(
                                 delegate
                                 {
-                                    mess.AdRcbButtonText = adinfo.AdRcbButtonText;
-                                    mess.ExtUrl = adinfo.Ad.ExtUrl;
+                                    mess.AdRcbButtonText = adViewModel.AdRcbButtonText;
+                                    mess.ExtUrl = adViewModel.Ad.ExtUrl;
                                 }));
                         }
                         else
                         {
                             string bannerText = string.Empty;
-                            bool availableCaseInsensitive = string.Equals(adinfo.Ad.Status, Resources.AVAILABLE_TEXT, StringComparison.InvariantCultureIgnoreCase);
-                            if (availableCaseInsensitive && !string.IsNullOrEmpty(adinfo.Ad.Rate))
+                            bool availableCaseInsensitive = string.Equals(adViewModel.Ad.Status, Resources.AVAILABLE_TEXT, StringComparison.InvariantCultureIgnoreCase);
+                            if (availableCaseInsensitive && !string.IsNullOrEmpty(adViewModel.Ad.Rate))
                             {
-                                bannerText = Resources.BOOK_RATE_NOW + " " + adinfo.Ad.Rate + " " + adinfo.Ad.CurrencyCode;
+                                bannerText = Resources.BOOK_RATE_NOW + " " + adViewModel.Ad.Rate + " " + adViewModel.Ad.CurrencyCode;
                             }
                             else if (!availableCaseInsensitive
-                                && !string.IsNullOrEmpty(adinfo.Ad.Rate))
+                                && !string.IsNullOrEmpty(adViewModel.Ad.Rate))
                             {
-                                bannerText = Resources.CHCK_AVAIL_RTS_FRM + " " + adinfo.Ad.Rate + " " + adinfo.Ad.CurrencyCode;
+                                bannerText = Resources.CHCK_AVAIL_RTS_FRM + " " + adViewModel.Ad.Rate + " " + adViewModel.Ad.CurrencyCode;
                             }
 
                             UIHelper.Instance.CurrentTEControl.Dispatcher.Invoke(
@@ -258,8 +258,8 @@ namespace Fenvato.Smartpoint.Advertisement
                                 }));
                         }
 
-                        mess.RcbAction = adinfo.HandleRcbAdClicked;
-                        mess.Action = adinfo.HandleAdClicked;
+                        mess.RcbAction = adViewModel.HandleRcbAdClicked;
+                        mess.Action = adViewModel.HandleAdClicked;
                         mess.ContentType = (CommonLibrary.Interfaces.MessageContentTypeEnum)MessageContentTypeEnum.Image;
                         mess.Source = Resources.GRAPHICAL_ADS_TEXT;
                         UIHelper.Instance.CurrentTEControl.Dispatcher.Invoke(
