@@ -29,7 +29,7 @@ namespace Fenvato.Smartpoint.Advertisement.ViewModels
         
         private string _closeText;
         private AdInfo _adInfo;
-        private Bitmap _imageSource;
+        private Bitmap _adImage;
         private string _serverMessage;
         private string _validationMessage;
         private Visibility _serverMessageVisibility;
@@ -61,12 +61,12 @@ namespace Fenvato.Smartpoint.Advertisement.ViewModels
         #region Public Properties
         public Bitmap AdImage
         {
-            get { return _imageSource; }
+            get { return _adImage; }
             set
             {
-                if (_imageSource != value)
+                if (_adImage != value)
                 {
-                    _imageSource = value;
+                    _adImage = value;
                     OnPropertyChanged("AdImage");
                 }
             }
@@ -273,7 +273,7 @@ namespace Fenvato.Smartpoint.Advertisement.ViewModels
         /// </summary>
         bool ValidateAdiitionalFields()
         {
-            bool b = true;
+            bool isValid = true;
             AdditionalFieldsViewModel fields = AdditionalFields.FirstOrDefault();
             string validationMessages = "Missing ";
             // Assumes _adInfo is set; this runs from the select command after the click data has
@@ -283,24 +283,24 @@ namespace Fenvato.Smartpoint.Advertisement.ViewModels
                 if (fields != null && string.IsNullOrEmpty(fields.Origin))
                 {
                     validationMessages = validationMessages + Resources.ADDITIONAL_MISSINGORIGIN;
-                    b = false;
+                    isValid = false;
                 }
                 if (fields != null && string.IsNullOrEmpty(fields.Destination))
                 {
-                    validationMessages = validationMessages + ((!b) ? " and " : "") + Resources.ADDITIONAL_MISSINGDESTINATION;
+                    validationMessages = validationMessages + ((!isValid) ? " and " : "") + Resources.ADDITIONAL_MISSINGDESTINATION;
 
-                    b = false;
+                    isValid = false;
                 }
 
             }
 
-            if (!b)
+            if (!isValid)
             {
                 ValidationMessageVisibility = Visibility.Visible;
                 ValidationMessage = validationMessages;
             }
 
-            return b;
+            return isValid;
         }
               
         void HandleAdBookingData(AdInfo ad)
