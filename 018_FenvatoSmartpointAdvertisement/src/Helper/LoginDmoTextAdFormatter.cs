@@ -72,7 +72,7 @@ namespace Fenvato.Smartpoint.Advertisement.Helper
                     var noHeadText = adDmoText.Contains(HeadLineAdTabText) ? adDmoText.Substring(0, adDmoText.LastIndexOf('>') + 1) : adDmoText.Trim(new[] { '>' });
                     // Back links are recognised only when the trimmed line equals one of these
                     // constants exactly; the remainder from the first '·' is added as plain text.
-                    if (new[] { BackToAirAvailability, BackToCarAvailability, BackToHotelAvailability }.Any(match2 => match2 == adDmoText.Trim()))
+                    if (new[] { BackToAirAvailability, BackToCarAvailability, BackToHotelAvailability }.Any(backLink => backLink == adDmoText.Trim()))
                     {
                         noHeadText = adDmoText.Substring(0, adDmoText.IndexOf('>') + 1);
                         paragraph.Inlines.Add(noHeadText);
