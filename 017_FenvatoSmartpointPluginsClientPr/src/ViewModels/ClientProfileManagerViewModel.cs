@@ -388,7 +388,7 @@ namespace Fenvato.Smartpoint.Plugins.ClientProfileManager.ViewModels
             List<Conflict> allConflicts = GetConflicts(allClientFiles, businessFile);
             // ExcludeFalseConflicts removes entries from allConflicts, so the Any check below only
             // sees the conflicts that still need a choice from the agent.
-            List<Conflict> falseOnFalseConflicts = ExcludeFalseConflicts(allConflicts, allClientFiles);
+            List<Conflict> falseConflicts = ExcludeFalseConflicts(allConflicts, allClientFiles);
 
             List<KeyValuePair<int, string>> commandsToRempve = new List<KeyValuePair<int, string>>();
             if (allConflicts.Any())
@@ -418,7 +418,7 @@ namespace Fenvato.Smartpoint.Plugins.ClientProfileManager.ViewModels
 
             // False conflicts are always resolved automatically, even when the agent had no dialog
             // to accept.
-            RemoveFalseConflics(falseOnFalseConflicts, allClientFiles, commandsToRempve);
+            RemoveFalseConflics(falseConflicts, allClientFiles, commandsToRempve);
             // Removal commands must be sent before the move, so removed lines do not collide with
             // the lines being moved in.
             this.SendRemoveCommands(commandsToRempve);
@@ -440,9 +440,9 @@ namespace Fenvato.Smartpoint.Plugins.ClientProfileManager.ViewModels
         /// </summary>
         private void SendRemoveCommands(List<KeyValuePair<int, string>> commandsToRempve)
         {
-            foreach (var entriesNumberAndCommandPair in commandsToRempve.OrderByDescending(k => k.Key).Select(k => k.Value))
+            foreach (var removeCommand in commandsToRempve.OrderByDescending(k => k.Key).Select(k => k.Value))
             {
-                this.traveldataService.SendTerminalCommand(entriesNumberAndCommandPair);
+                this.traveldataService.SendTerminalCommand(removeCommand);
             }
         }
 
