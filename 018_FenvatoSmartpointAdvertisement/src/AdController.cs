@@ -243,17 +243,17 @@ namespace Fenvato.Smartpoint.Advertisement
         /// <summary>
         /// Registers a SizePrototype as one that requires some Ad.
         /// </summary>
-        public void RegisterAdFormat(AdFormat size)
+        public void RegisterAdFormat(AdFormat format)
         {
             lock (_syncLock)
             {
-                if (!_adFormatsRegistered.Contains(size))
+                if (!_adFormatsRegistered.Contains(format))
                 {
-                    _adFormatsRegistered.Add(size);
+                    _adFormatsRegistered.Add(format);
                 }
             }
             // The result is discarded.
-            DoesFormatRequireDispatch(size);
+            DoesFormatRequireDispatch(format);
         }
 
         public void CloneAdControllerConfiguration(IAdController adController)
