@@ -12,7 +12,6 @@ namespace SmartButtonsCommon
         NotSelected = 0,
         DeepLink = 1,
         SecurityKey = 2,
-        ShareKey = SecurityKey,
         FenvatoStandardScript = 3,
 
         /// <summary>

@@ -74,7 +74,7 @@ namespace SmartButtons.Classes
         internal void UpdateSmartButtonsShareIcon(List<ShareScriptModel> sharedScripts = null)
         {
             // Names whose entries all carry the ShareKey option and no other option.
-            var scriptsWithSharedKeysOnly = SharedScripts.GroupBy(a => a.ScriptName).Where(a => a.GroupBy(g => g.ShareOption).Count() == 1 && a.First().ShareOption == ShareScriptOption.ShareKey).Select(a => a.Key).ToArray();
+            var scriptsWithSharedKeysOnly = SharedScripts.GroupBy(a => a.ScriptName).Where(a => a.GroupBy(g => g.ShareOption).Count() == 1 && a.First().ShareOption == ShareScriptOption.SecurityKey).Select(a => a.Key).ToArray();
             var allSharedScripts = sharedScripts ?? SharedScripts;
             // With no argument every personal button is updated; with a list, only buttons whose
             // label is in the ShareKey-only set are touched.

@@ -204,7 +204,7 @@ namespace SmartButtons.Classes {
                 return terminalResponse.Any(a => a.IndexOf(trigger.TerminalCommand, StringComparison.OrdinalIgnoreCase) > -1);
             }
 
-            if (trigger.SelectedMatchType == CommandMatchType.Matches) {
+            if (trigger.SelectedMatchType == CommandMatchType.Equal) {
                 return terminalResponse.Any(a => a.Trim().Equals(trigger.TerminalCommand, StringComparison.OrdinalIgnoreCase));
             }
 
@@ -266,7 +266,7 @@ namespace SmartButtons.Classes {
                 return terminalEntry.IndexOf(trigger.TerminalCommand, StringComparison.OrdinalIgnoreCase) > -1;
             }
 
-            if (trigger.SelectedMatchType == CommandMatchType.Matches) {
+            if (trigger.SelectedMatchType == CommandMatchType.Equal) {
                 return terminalEntry.Equals(trigger.TerminalCommand, StringComparison.OrdinalIgnoreCase);
             }
 
@@ -638,7 +638,7 @@ namespace SmartButtons.Classes {
         /// so existing button links are left unchanged.
         /// </summary>
         internal TriggerStore[] MarkNonEmptyTriggers() {
-            TriggerStore[] notEmptyTriggerStores = TriggerStore.Where(a => a.Triggers != null && a.Triggers.Any(t => t.SelectedTriggerType != TriggerType.NotSet)).ToArray();
+            TriggerStore[] notEmptyTriggerStores = TriggerStore.Where(a => a.Triggers != null && a.Triggers.Any(t => t.SelectedTriggerType != TriggerType.Select)).ToArray();
             if (!notEmptyTriggerStores.Any()) {
                 return notEmptyTriggerStores;
             }

@@ -32,7 +32,7 @@ namespace SmartButtons.Controls
         {
             switch (fieldProperty)
             {
-                case EnumFieldProperty.Content:
+                case EnumFieldProperty.Value:
                     // Content is the selected date as a tick count, e.g. midnight on 1 Jan 2001
                     // gives 631139040000000000; with no selection the result is null.
                     return SelectedDate?.Ticks.ToString() ?? null;

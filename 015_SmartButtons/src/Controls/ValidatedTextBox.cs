@@ -182,7 +182,7 @@ namespace SmartButtons.Controls
         {
             // Only the Default property returns a value; every other property gives an empty
             // string.
-            if (fieldProperty == EnumFieldProperty.Default)
+            if (fieldProperty == EnumFieldProperty.Value)
             {
                 return Text;
             }

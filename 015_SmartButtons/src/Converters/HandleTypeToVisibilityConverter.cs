@@ -24,7 +24,7 @@ namespace SmartButtons.Converters
 
             // With "ignoreCancelRequest", a plain Handle action also shows the element, as well as
             // HandleConditionally.
-            if (parameter != null && parameter.Equals("ignoreCancelRequest") && action == HandleActionType.Handle)
+            if (parameter != null && parameter.Equals("ignoreCancelRequest") && action == HandleActionType.HandleAlways)
             {
                 visibility = Visibility.Visible;
             }

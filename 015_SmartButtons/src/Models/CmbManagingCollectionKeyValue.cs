@@ -9,7 +9,6 @@ namespace SmartButtons.Models
     {
         [Description("Value/Key")]
         ValueKey =0,
-        Element = ValueKey,
         [Description("Value")]
         Value=1,
         [Description("Key")]

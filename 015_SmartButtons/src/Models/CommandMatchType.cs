@@ -8,7 +8,6 @@ namespace SmartButtons.Models
     public enum CommandMatchType
     {
         Equal,
-        Matches = Equal,
         [Description("Starts with")]
         StartsWith,
         [Description("Ends with")]

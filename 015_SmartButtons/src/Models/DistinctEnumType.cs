@@ -10,7 +10,6 @@ namespace SmartButtons.Models
     {
         [Description("No filter")]
         NoFilter,
-        None = NoFilter,
 
         [Description("Element (filter out duplicate elements -in\u00A0case of Key**Value collection compare entire elements)")]
         Element,

@@ -14,7 +14,6 @@ namespace SmartButtons.Models
         [Description("Intercept with Smart Button")]
         [ToolTip("After script is executed intercept the terminal\ncommand and do not send it to host")]
         HandleAlways,
-        Handle = HandleAlways,
         [Description("Intercept if variable found")]
         [ToolTip("After script is executed check if below variable\nis in the script and if yes then intercept the teriminal\ncommand and do not send it to host")]
         HandleConditionally

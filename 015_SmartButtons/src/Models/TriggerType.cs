@@ -9,7 +9,6 @@ namespace SmartButtons.Models
     {
         [Description("-SELECT-")]
         Select,
-        NotSet = Select,
 
         [Description("Terminal command")]
         TerminalCommand,

@@ -122,7 +122,7 @@ namespace SmartButtons.ProcessingLogic
         {
             // An Element request on a plain entry returns the text once, instead of building
             // "x**x".
-            if (returnKeyValue == CmbManagingCollectionKeyValue.Element && string.Equals(keyValuePair.Value, keyValuePair.Key))
+            if (returnKeyValue == CmbManagingCollectionKeyValue.ValueKey && string.Equals(keyValuePair.Value, keyValuePair.Key))
             {
                 return keyValuePair.Key;
             }

@@ -124,7 +124,7 @@ namespace SmartButtons.ViewModels
             // count+1, so they stay unique after deletes, e.g. {1, 3} gives 4.
             var whenCondition = new WhenCondition
             {
-                ConditionOperator = FieldBehaviour.Conditions.Count == 0 ? ConditionOperatorType.Blank : ConditionOperatorType.AND,
+                ConditionOperator = FieldBehaviour.Conditions.Count == 0 ? ConditionOperatorType.Blank : ConditionOperatorType.And,
                 ConditionNumber = FieldBehaviour.Conditions.Count == 0 ? 1 : FieldBehaviour.Conditions.Max(c => c.ConditionNumber) + 1
             };
             FieldBehaviour.Conditions.Add(whenCondition);

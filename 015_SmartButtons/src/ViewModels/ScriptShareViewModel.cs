@@ -325,7 +325,7 @@ namespace SmartButtons.ViewModels
         {
             // A key share with no key asks first. OK goes on with a blank key, and the server may
             // then return a generated key.
-            if (string.IsNullOrWhiteSpace(ShareSecurityCode) && SelectedShareOption == ShareScriptOption.ShareKey)
+            if (string.IsNullOrWhiteSpace(ShareSecurityCode) && SelectedShareOption == ShareScriptOption.SecurityKey)
             {
                 var messages = new List<string>
                 {
@@ -453,7 +453,7 @@ namespace SmartButtons.ViewModels
                 if (deepLinkRecord != null)
                     UpdateLocalSharedRecordFromApi(deepLinkRecord);
 
-                var shareKeyRecord = allRecordsForCurrentButton.FirstOrDefault(a => a.ShareOption == ShareScriptOption.ShareKey);
+                var shareKeyRecord = allRecordsForCurrentButton.FirstOrDefault(a => a.ShareOption == ShareScriptOption.SecurityKey);
                 if (shareKeyRecord != null)
                     UpdateLocalSharedRecordFromApi(shareKeyRecord);
 
@@ -516,7 +516,7 @@ namespace SmartButtons.ViewModels
                         {
                             _currentSharedScriptWithDeepLink = dataRecord;
                         }
-                        if (sharedScript.ShareOption == ShareScriptOption.ShareKey)
+                        if (sharedScript.ShareOption == ShareScriptOption.SecurityKey)
                         {
                             _currentSharedScriptWithKey = dataRecord;
                         }

@@ -86,7 +86,7 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                     = "<ManageCollection"
                         + AddAttribute("VarName", varname)
                         + AddAttribute("ActionType", actionTypeEnum.ToString())
-                        + (filterTypeEnum == DistinctEnumType.None ? string.Empty : AddAttribute("FilterUnique", filterTypeEnum.ToString()))
+                        + (filterTypeEnum == DistinctEnumType.NoFilter ? string.Empty : AddAttribute("FilterUnique", filterTypeEnum.ToString()))
                         + (_actionTypeForOperateOn.Contains(actionTypeEnum) ? AddAttribute("OperateOn", operatedOnEnum.ToString()) : string.Empty)
                         + (_actionTypeForReturn.Contains(actionTypeEnum) ? AddAttribute("Return", returnTypeEnum.ToString()) : string.Empty)
                         + "></ManageCollection>";

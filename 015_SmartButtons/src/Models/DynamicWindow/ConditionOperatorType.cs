@@ -7,7 +7,6 @@ namespace SmartButtons.Models.DynamicWindow
     {
         Blank,
         And,
-        AND = And,
         Or
     }
 }

@@ -6,8 +6,6 @@ namespace SmartButtons.Models.DynamicWindow
     public enum EnumFieldProperty
     {
         Value,
-        Default = Value,
-        Content = Value,
         Comment,
         Element
     }
