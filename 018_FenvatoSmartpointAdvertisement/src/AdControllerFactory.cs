@@ -15,8 +15,6 @@ namespace Fenvato.Smartpoint.Advertisement
         /// </summary>
         private static IAdController _globalController;
 
-        private static bool _teaserRegistered;
-
         public static IAdController GetController()
         {
             if (_globalController == null)
@@ -37,13 +35,9 @@ namespace Fenvato.Smartpoint.Advertisement
                 _globalController = new AdController(new AdLoaderFactory(new RemoteAdProvider(new AdTranslator())));
             }
 
-            // Teaser is registered once, on the first call to this overload, whichever overload
-            // created the controller.
-            if (!_teaserRegistered)
-            {
-                _globalController.RegisterAdFormat(AdFormat.Teaser);
-                _teaserRegistered = true;
-            }
+            // Teaser is registered whichever overload created the controller; registering it again
+            // changes nothing.
+            _globalController.RegisterAdFormat(AdFormat.Teaser);
 
             _globalController.ResetAgentContextDefaults();
             // Profile defaults are reapplied on every call, overwriting same-named criteria
