@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
@@ -141,8 +142,9 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
                     // calls, so the service requests are not held back by the default per-host
                     // limit. It also affects all other HTTP traffic in the process.
                     ServicePointManager.DefaultConnectionLimit = 50;
-                    // The calls run on worker threads, so anything set from inside this lambda on
-                    // view models and groups is done off the UI thread.
+                    // The calls run on worker threads; their results are written to the view
+                    // models and groups afterwards, one call after another, on this thread.
+                    var results = new ConcurrentDictionary<WebServiceCall, DataTable>();
                     Parallel.ForEach(
                         calls,
                         call =>
@@ -157,7 +159,12 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers
                                     call.UniqueName);
                             }
 
-                            var data = this.webServiceService.GetWebServiceData(call.ExternalConnection, parameters);
+                            results[call] = this.webServiceService.GetWebServiceData(call.ExternalConnection, parameters);
+                        });
+                    calls.ForEach(
+                        call =>
+                        {
+                            var data = results[call];
                             if (data == null)
                             {
                                 return;

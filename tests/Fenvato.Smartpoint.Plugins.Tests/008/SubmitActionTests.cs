@@ -1,10 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Threading;
+using Autofac;
 using Fenvato.Smartpoint.Common;
 using Fenvato.Smartpoint.Enterprise.Model;
+using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Interfaces;
+using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Managers;
 using Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.Properties;
 using Fenvato.Smartpoint.StandIn;
+using Fenvato.SmartpointPro.Business.Interfaces;
+using Fenvato.SmartpointPro.Container;
 using Fenvato.TravelData;
 using Xunit;
 
@@ -95,6 +102,47 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part008
             Submit(form);
 
             Assert.Equal(new[] { "NP.SMITH" }, HostTerminal.SentEntries);
+        }
+
+        /// <summary>A web service that answers only when two calls are in flight at once, each with CITY = PARIS.</summary>
+        private class TwoCallsAtOnceWebService : IWebServiceService
+        {
+            private readonly Barrier bothCalls = new Barrier(2);
+
+            public DataTable GetWebServiceData(ExternalConnection externalConnection, Dictionary<string, string> parameters)
+            {
+                bothCalls.SignalAndWait(TimeSpan.FromSeconds(10));
+                var rows = new DataTable();
+                rows.Columns.Add("CITY");
+                rows.Rows.Add("PARIS");
+                return rows;
+            }
+        }
+
+        [Fact]
+        public void FieldsOfSeveralWebServicesAreFilledOnTheFormsThread()
+        {
+            Control City(string name)
+            {
+                Control city = TextBox(name);
+                city.AutoPopulateSource = new AutoPopulateSource { ExternalConnectionParameter = new ExternalConnectionParameter { ParameterName = "CITY", ExternalConnection = new ExternalConnection() } };
+                return city;
+            }
+            var form = Open(Form(new[] { City("FROM"), City("TO") }));
+            var writers = new List<int>();
+            form.GroupViewModels.SelectMany(g => g.Controls).ToList().ForEach(c => c.PropertyChanged += (s, e) => { lock (writers) writers.Add(Thread.CurrentThread.ManagedThreadId); });
+
+            using (var scope = PnrAssistContainer.Instance.BeginLifetimeScope(b =>
+            {
+                b.RegisterInstance(new TwoCallsAtOnceWebService()).As<IWebServiceService>();
+                b.RegisterType<AutoPopupulateManager>().As<IAutoPopupulateManager>();
+            }))
+            {
+                scope.Resolve<IAutoPopupulateManager>().PopulateWebServices(form);
+            }
+
+            Assert.Equal(("PARIS", "PARIS"), (Field(form, "FROM").Value, Field(form, "TO").Value));
+            Assert.All(writers, thread => Assert.Equal(Thread.CurrentThread.ManagedThreadId, thread));
         }
 
         [Theory]
