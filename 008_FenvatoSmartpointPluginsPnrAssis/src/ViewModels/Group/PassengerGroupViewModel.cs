@@ -51,10 +51,14 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Group
         }
 
         /// <summary>
-        /// Unlike the fare group, there is no null check, so clearing the selection throws here.
+        /// Null arrives when the selection is cleared; the controls then keep the names of the
+        /// last passenger, as the fare group keeps its fare.
         /// </summary>
         protected sealed override void PopulateGroupControls(Person person)
         {
+            if (person == null)
+                return;
+
             ControlViewModelBase passengerName = GetChildByUniqueNameEnding(".PASSENGERNAME");
             passengerName.Description = person.ToString();
             passengerName.Value = person.ToString();
