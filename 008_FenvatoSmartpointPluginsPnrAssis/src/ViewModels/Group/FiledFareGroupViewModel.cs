@@ -83,8 +83,8 @@ namespace Fenvato.Smartpoint.Plugins.PnrAssist.PnrCreation.ViewModels.Group
             GetChildByUniqueNameEnding(".CUR").Value = fare.Fares[0].TotalAmountCurrency;
 
             var segmentsNumbers = GetChildByUniqueNameEnding(".SEG");
-            // This has no Any check, so an empty SegmentNumbers list throws in Aggregate.
-            if (segmentsNumbers != null && fare.SegmentNumbers != null)
+            // An empty SegmentNumbers list is skipped like a null one.
+            if (segmentsNumbers != null && fare.SegmentNumbers != null && fare.SegmentNumbers.Any())
                 segmentsNumbers.Value = "S" + fare.SegmentNumbers.Select(n => n.ToString(System.Globalization.CultureInfo.InvariantCulture)).Aggregate((prev, next) => prev + "." + next); 
 
             var paxs = GetChildByUniqueNameEnding(".PAX");
