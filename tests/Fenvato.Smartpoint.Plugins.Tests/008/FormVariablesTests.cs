@@ -142,14 +142,27 @@ namespace Fenvato.Smartpoint.Plugins.Tests.Part008
         private static AccountActivityGroup Group(eGroupType type, params string[] names) =>
             new AccountActivityGroup { Type = type, UniqueName = "G", Controls = names.Select(n => n == "FOPTYPE" ? Dropdown("G." + n) : TextBox("G." + n)).ToList() };
 
-        [Fact]
-        public void FiledFareWithoutPassengerInformationLeavesThePassengerPartEmpty()
+        [Theory]
+        [InlineData(new[] { 1, 2 }, "P/S1.2")]
+        [InlineData(new int[0], "P/S")]
+        public void FiledFareWithoutPassengerInformationOrSegmentsLeavesThatPartEmpty(int[] segments, string paxAndSegments)
         {
-            var fare = new AirFiledFareQuote { Number = 1, AdditionalPassengerInformation = new List<AdditionalPassengerInformation>(), SegmentNumbers = { 1, 2 }, Fares = { new AirFiledFare() } };
+            var fare = new AirFiledFareQuote { Number = 1, AdditionalPassengerInformation = new List<AdditionalPassengerInformation>(), SegmentNumbers = segments.ToList(), Fares = { new AirFiledFare() } };
 
-            var group = new FiledFareGroupViewModel(Group(eGroupType.FiledFare, "FARENUM", "CARRIER", "PAXSEG", "CONSTR", "TOTAL", "CUR", "PAX"), new List<AirFiledFareQuote> { fare }.AsReadOnly());
+            var group = new FiledFareGroupViewModel(Group(eGroupType.FiledFare, "FARENUM", "CARRIER", "PAXSEG", "CONSTR", "TOTAL", "CUR", "SEG", "PAX"), new List<AirFiledFareQuote> { fare }.AsReadOnly());
 
-            Assert.Equal("P/S1.2", group.Controls.Single(c => c.UniqueName == "G.PAXSEG").Value);
+            Assert.Equal(paxAndSegments, group.Controls.Single(c => c.UniqueName == "G.PAXSEG").Value);
+        }
+
+        [Fact]
+        public void PassengerGroupKeepsTheNamesWhenItsSelectionIsCleared()
+        {
+            Booking.Passengers.Add(new Person { LastName = "SMITH", FirstName = "JANE" });
+            var group = new PassengerGroupViewModel(Group(eGroupType.Passenger, "PASSENGERNAME"), PnrAssistHost.BookingFileService);
+
+            group.SelectedValue = null;
+
+            Assert.Equal("SMITH", group.Controls.Single(c => c.UniqueName == "G.LNAME").Value);
         }
 
         [Fact]
