@@ -231,7 +231,7 @@ namespace Fenvato.Smartpoint.Plugins.LccInterceptor
             }
 
             // wheelchair
-            if (!this.PerformLoadExtra(this.Mask, "WEELCHAIR", this.AddWheelchair, this.WheelChairNumber, this.WheelChairNumberLabel))
+            if (!this.PerformLoadExtra(this.Mask, "WHEELCHAIR", this.AddWheelchair, this.WheelChairNumber, this.WheelChairNumberLabel))
             {
                 this.FreeExtrasDisclaimerLabel.Visibility = Visibility.Collapsed;
             }
