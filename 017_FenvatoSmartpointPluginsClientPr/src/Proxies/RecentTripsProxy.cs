@@ -273,7 +273,7 @@ namespace Fenvato.Smartpoint.Plugins.ClientProfileManager.Proxies
                 {
                     BAR = currentBAR,
                     PAR = currentPAR,
-                    MAR = currentPCC,
+                    MAR = string.Empty,
                     PCC = currentPCC
                 };
 
@@ -377,8 +377,8 @@ namespace Fenvato.Smartpoint.Plugins.ClientProfileManager.Proxies
                 ISmartDialogWindow smartDialogWindow = null;
                 smartDialogWindow = UIHelper.Instance.GetSmartDialogWindow(windowName);
 
-                // An existing dialog with the same title is reused as it is. Its content is not
-                // replaced, so the new view is only shown when the dialog is created here.
+                // An existing dialog with the same title is reused, with the new view as its
+                // content.
                 if (smartDialogWindow == null)
                 {
                     smartDialogWindow = UIHelper.Instance.CreateNewSmartDialogWindow(windowName);
@@ -391,8 +391,9 @@ namespace Fenvato.Smartpoint.Plugins.ClientProfileManager.Proxies
                     smartDialogWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                     smartDialogWindow.Owner = UIHelper.Instance.GetOwnerWindow(UIHelper.Instance.CurrentTEControl.SmartTerminalWindow);
                     smartDialogWindow.Title = windowName;
-                    smartDialogWindow.Content = view;
                 }
+
+                smartDialogWindow.Content = view;
 
                 this.ShowPanel(smartDialogWindow);
             }
