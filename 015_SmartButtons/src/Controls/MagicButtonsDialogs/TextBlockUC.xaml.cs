@@ -244,11 +244,11 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
       var maxWidth = GetMaxWidthOrDefault();
 
       var colorValue = string.Format(" FontColor=\"{0}\"", FontColor);
-      // The "n0" format rounds to a whole number and adds group separators for the current
-      // culture, so a size of 12.6 is written as "13".
+      // Sizes are rounded to a whole number, so a size of 12.6 is written as "13". The font size
+      // takes the current culture's group separators; width and height take none.
       var fontSizeValue = string.Format(" FontSize=\"{0:n0}\"", TextFontSize);
-      var widthValue = DesignerModel == null ? string.Empty : string.Format(" Width=\"{0:n0}\"", TextBlockWidth);
-      var heightValue = DesignerModel == null ? string.Empty : string.Format(" Height=\"{0:n0}\"", TextBlockHeight);
+      var widthValue = DesignerModel == null ? string.Empty : string.Format(" Width=\"{0:0}\"", TextBlockWidth);
+      var heightValue = DesignerModel == null ? string.Empty : string.Format(" Height=\"{0:0}\"", TextBlockHeight);
       var isBoldValue = string.Format(" Bold=\"{0}\"", IsBold);
       var isTerminalFont = string.Format(" UseTerminalFontType=\"{0}\"", IsTerminalFontType);
       var icoValue = AddAttribute("Icon", icoCombo.SelectedValue as string); //not valid for textblock added inside addMagicElement uc;
