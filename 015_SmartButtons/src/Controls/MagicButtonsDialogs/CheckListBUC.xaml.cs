@@ -371,8 +371,8 @@ namespace SmartButtons.Controls.MagicButtonsDialogs
                 xml.Append(Helper.AddAttribute("Question", Question) + " ");
             }
             xml.Append(">");
-            // The item list becomes the element's text content exactly as stored.
-            xml.Append(ItemsSource);
+            // The item list becomes the element's text content, escaped.
+            xml.Append(System.Security.SecurityElement.Escape(ItemsSource));
             xml.Append("</CheckListBox>");
             return xml.ToString();
         }
