@@ -507,8 +507,7 @@ namespace SmartButtons.Tests
             // seats + "/" + departure HHmm + arrival HHmm. Example:
             // 0LO123Y23MARWAWMUCAK1/07300945.
             string entryMask = "0{0}{1}{2}{3}{4}{5}AK{6}/{7}{8}";
-            // Only the first phone is copied. It is dereferenced below, so the booking needs at
-            // least one phone.
+            // Only the first phone is copied; a booking without one gets no phone entry.
             BookingFilePhone phone = currentBookingFile.PhoneNumbers.FirstOrDefault();
             List<string> entries = new List<string>();
             foreach (var pax in currentBookingFile.Passengers)
@@ -520,7 +519,10 @@ namespace SmartButtons.Tests
             // example, arrival 24MAR gives T.TAU/23MAR. en-GB keeps month names in English.
             var title = "T.TAU/" + currentBookingFile.AirSegments.FirstOrDefault().EndDateTime.AddDays(-1).ToString("ddMMM", new CultureInfo("en-GB"));
             entries.Add(title);
-            entries.Add("P." + $"{phone.CityCode}" + phone.TypeCode + "*" + phone.PhoneNumber);
+            if (phone != null)
+            {
+                entries.Add("P." + $"{phone.CityCode}" + phone.TypeCode + "*" + phone.PhoneNumber);
+            }
             entries.Add("MT." + seAddress);
             foreach (var airSegment in currentBookingFile.AirSegments)
             {
